@@ -1,0 +1,25 @@
+using System;
+using System.Data.SQLite;
+
+using Ionic.Zlib;
+using Ionic.Zip;
+
+using Spring.Social.OAuth1;
+using Spring.Social.Dropbox.Api;
+using Spring.Rest.Client;
+using Spring.IO;
+using Spring.Http;
+
+
+namespace Cricket.Main {
+    /// <summary>
+    /// Entry point that runs the shot editor form modally.
+    /// </summary>
+    public class EditorShots {
+		[STAThread]
+        public static void Main(String [] args) {
+            ShotEditor s = new ShotEditor();
+            s.ShowDialog();
+        }
+    }
+}

@@ -1,0 +1,387 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+using Cricket.Commentary;
+using Cricket.Localisation;
+using Cricket.Luaproxy;
+using Cricket.Main.GameObject;
+using Cricket.Main.GameObject.Effects;
+using Cricket.RemoteDataManager;
+using Utility.Graphics;
+using Cricket.Utility;
+using Cricket.Utility.Commanding;
+using Cricket.Utility.Control;
+using Cricket.Utility.Graphics;
+using Cricket.Utility.Managing;
+using Cricket.Utility.Maths;
+using Cricket.Utility.Parameter;
+using Cricket.Utility.Parameter.RequestDataMsg;
+
+namespace Cricket.Main
+{
+    public partial class GameInstance
+    {
+        public void ResetBall()
+        {
+            Ball.Instance.Velocity = new Vector3D();
+            Ball.Instance.Bounced = false;
+            Ball.Instance.Thrown = false;
+            // The ball starts at the bowler's position. Copy gives it its own vector, so moving
+            // the ball leaves the bowler where he is.
+            Ball.Instance.Position = this.bowler.Position.Copy();
+            Ball.Instance.Angle = 0.0f;
+            Ball.Instance.AngleInc = 0.0f;
+            Ball.Instance.AngleInc2 = 0.0f;
+            Ball.Instance.AngleInc3 = 0.0f;
+        }
+
+        public void ResetBowler()
+        {
+            // The bowler is stopped and his tween cleared before Reset, so no running motion
+            // carries into the new run-up.
+            this.bowler.ForceStop();
+            this.bowler.ResetTween();
+            Ball.Instance.Reset();
+            this.bowler.Reset();
+            this.bowler.Stop();
+            this.bowler.Role = Player.PlayerRole.Bowler;
+            this.bowler.State = Player.PlayerState.Waiting;
+            switch (PlayerDescriptionManager.Instance.ActiveBowlerDescription.Type)
+            {
+                case PlayerDescription.BowlerType.Fast:
+                case PlayerDescription.BowlerType.MediumFast:
+                case PlayerDescription.BowlerType.FastMedium:
+                case PlayerDescription.BowlerType.Medium:
+                    bowler.Animation = "runup_fast";
+                    // Run-up start grows with the bowler's MaxSpeed: at MaxSpeed 100 the Y offset
+                    // is 180 + 150 = 330, at 0 it is 180, each less half the pitch length. A
+                    // faster bowler therefore starts further back.
+                    bowler.Position = new Vector3D(10, 180 +150 * ( (float) PlayerDescriptionManager.Instance.ActiveBowlerDescription.MaxSpeed/100) - PitchDescription.PITCH_LENGTH/2, 0);
+                    break;
+                case PlayerDescription.BowlerType.OffSpin:
+                case PlayerDescription.BowlerType.LegSpin:
+                    bowler.Animation = "runup_slow";
+                    bowler.Position = new Vector3D(15, 225 - PitchDescription.PITCH_LENGTH/2, 0);
+                    break;
+            }
+            
+
+            // LastApproach picks the side of the stumps: left of stump[0] puts the bowler at the
+            // pitch X, more than 7 units right of it puts him 70 units over. Anywhere in between
+            // keeps the X set by the bowler type above.
+            if (this.bowler.LastApproach < this.stump[0].Position.X) {
+                this.bowler.Position.X = Pitch.Instance.Position.X;
+            }
+            else if (this.bowler.LastApproach > this.stump[0].Position.X + 7.0f) {
+                this.bowler.Position.X = Pitch.Instance.Position.X + 70.0f;
+            }
+            this.bowler.Frame = 0;
+            this.bowler.RepeatAnimation = true;
+        }
+
+        #region Properties
+
+        public Main.GameObject.Player[] Fielder
+        {
+            get { return fielder; }
+            set { fielder = value; }
+        }
+
+        public Main.GameObject.Player[] Batsman
+        {
+            get { return batsman; }
+            set { batsman = value; }
+        }
+
+        public Main.GameObject.Player Bowler
+        {
+            get { return bowler; }
+            set { bowler = value; }
+        }
+
+        public Main.GameObject.Stumps[] Stumps
+        {
+            get { return stump; }
+            set { stump = value; }
+        }
+
+        public Camera2D Camera
+        {
+            get { return camera; }
+        }
+
+        public Main.GameObject.Player WicketKeeper
+        {
+            get { return wicketKeeper; }
+            set { wicketKeeper = value; }
+        }
+
+        public InningStatistics[] InningStatistics
+        {
+            get { return inningStatistics; }
+            set { inningStatistics = value; }
+        }
+
+        public bool IsSummary
+        {
+            get { return false; }
+        }
+
+        #endregion
+
+        #region Actions
+
+        public bool CanTakeNewBall()
+        {
+            // A new ball may be taken only in Test mode once the ball has aged 80 or more. ballAge
+            // is set back to 0 when a new ball is taken.
+            return mode == GameMode.Test && ballAge >= 80;
+        }
+
+        public void TakeNewBall()
+        {
+            if (OptionsManager.Instance.IsVALROLIX)
+            {
+                inningStatistics[inningNumber].Commentary.Add("[event]" + TeamManager.Instance.BattingTeam +
+                                                              " has taken the new ball.[/event]");
+            }
+            else
+            {
+                inningStatistics[inningNumber].Commentary.Add("-- " + TeamManager.Instance.BattingTeam +
+                                                              " has taken the new ball.");
+            }
+            inningStatistics[inningNumber].Notes.Add("New ball taken after " + inningStatistics[inningNumber].Over.Count + " overs");
+            // The old ball's models are cleared before Ball.Instance is replaced by a fresh Ball.
+            // This also drops its velocity and bounce state.
+            Ball.Instance.Model = null;
+            Ball.Instance.Model2 = null;
+            Ball.Instance = new Ball();
+            ballAge = 0;
+        }
+
+        public bool CanDeclare()
+        {
+            int q = 0;
+            int w = 0;
+            string a = inningStatistics[0].Team1;
+            string b = inningStatistics[0].Team2;
+
+            // Counts how many innings so far, the current one included, each side has batted.
+            // Team1 of innings 0 is "a". Any other batting side counts toward "w".
+            for (int i = 0; i <= inningNumber; i++)
+            {
+                if (inningStatistics[i].Team1.CompareTo(a) == 0) 
+                {
+                    q++;
+                }
+                else
+                {
+                    w++;
+                }
+            }
+            // Declaring is only allowed in Test mode, and only while the batting side is still in
+            // its first or second innings by the counts above.
+            return (this.mode == GameMode.Test && ((inningStatistics[inningNumber].Team1.CompareTo(a) == 0 && q < 2) || (inningStatistics[inningNumber].Team1.CompareTo(b) == 0 && w < 2)));
+            
+        }
+
+        public void Declare()
+        {
+            if (OptionsManager.Instance.IsVALROLIX)
+            {
+                inningStatistics[inningNumber].Commentary.Add("[event]" + TeamManager.Instance.BattingTeam +
+                                                              " has declared their inning.[/event]");
+            }
+            else
+            {
+                inningStatistics[inningNumber].Commentary.Add("-- " + TeamManager.Instance.BattingTeam +
+                                                              " has declared their inning.");
+            }
+
+            if (OptionsManager.Instance.IsVALROLIX)
+            {
+                List<string> t = new List<string>();
+                List<int> s = new List<int>();
+
+                foreach (string i in inningStatistics[inningNumber].Batsman.Keys)
+                {
+                    t.Add(i);
+                    s.Add(inningStatistics[inningNumber].Batsman[i].Runs);
+                }
+                for (int i = 0; i < t.Count; i++)
+                {
+                    for (int j = i + 1; j < t.Count; j++)
+                    {
+                        // Selection-style swap sort, descending by runs. On equal runs a not-out
+                        // batsman (empty HowOut) is moved ahead, so the first two entries are the
+                        // top scorers.
+                        if (s[j] > s[i] ||
+                            (s[j] == s[i] &&
+                             inningStatistics[inningNumber].Batsman[t[j]].HowOut.Length == 0))
+                        {
+                            string x = t[j];
+                            t[j] = t[i];
+                            t[i] = x;
+                            int y = s[j];
+                            s[j] = s[i];
+                            s[i] = y;
+                        }
+                    }
+                }
+
+                inningStatistics[inningNumber].Commentary.Add("[event]");
+                for (int i = 0; i < 2 && i < t.Count; i++)
+                {
+                    if (inningStatistics[inningNumber].Batsman[t[i]].Runs > 0)
+                    {
+                        inningStatistics[inningNumber].Commentary.Add(t[i] + " " +
+                                                                      inningStatistics[inningNumber].Batsman[t[i]].
+                                                                          Runs +
+                                                                      (inningStatistics[inningNumber].Batsman[t[i]].
+                                                                           HowOut.Length == 0
+                                                                           ? "*"
+                                                                           : "") + " (" +
+                                                                      inningStatistics[inningNumber].Batsman[t[i]].
+                                                                          Balls + ")");
+                    }
+                }
+
+                t.Clear();
+                s.Clear();
+                foreach (string i in inningStatistics[inningNumber].Bowler.Keys)
+                {
+                    t.Add(i);
+                    s.Add(inningStatistics[inningNumber].Bowler[i].Wickets);
+                }
+                for (int i = 0; i < t.Count; i++)
+                {
+                    for (int j = i + 1; j < t.Count; j++)
+                    {
+                        // Descending by wickets, and on equal wickets the cheaper bowler (fewer
+                        // runs) comes first. Only the top two with at least one wicket are listed.
+                        if (s[j] > s[i] ||
+                            (s[j] == s[i] &&
+                             inningStatistics[inningNumber].Bowler[t[j]].Runs < inningStatistics[inningNumber].Bowler[t[i]].Runs))
+                        {
+                            string x = t[j];
+                            t[j] = t[i];
+                            t[i] = x;
+                            int y = s[j];
+                            s[j] = s[i];
+                            s[i] = y;
+                        }
+                    }
+                }
+                for (int i = 0; i < 2 && i < t.Count; i++)
+                {
+                    if (inningStatistics[inningNumber].Bowler[t[i]].Wickets > 0)
+                    {
+                        inningStatistics[inningNumber].Commentary.Add(t[i] + " " +
+                                                                      inningStatistics[inningNumber].Bowler[t[i]].
+                                                                          Wickets + " / " +
+                                                                      inningStatistics[inningNumber].Bowler[t[i]].
+                                                                          Runs);
+                    }
+                }
+                inningStatistics[inningNumber].Commentary.Add("[/event]");
+            }
+
+            inningStatistics[inningNumber].Notes.Add("Declare at " + this.InningStatistics[inningNumber].Runs + " / " + inningStatistics[inningNumber].Wickets + " after " + inningStatistics[inningNumber].Over.Count + " overs");
+
+            // Scorecards are dumped at the interval when Interval is 1, or when Interval is 0
+            // outside Test mode. The same test below resets the start markers after the increment.
+            if (OptionsManager.Instance.Interval == 1 ||
+                (OptionsManager.Instance.Interval == 0 && Mode != GameMode.Test))
+            {
+                DumpScorecards(false, false);
+            }
+
+            // inningNumber moves past the declared innings here, so the dump above still sees the
+            // innings that was declared.
+            inningNumber++;
+
+            if (OptionsManager.Instance.Interval == 1 ||
+                (OptionsManager.Instance.Interval == 0 && Mode != GameMode.Test))
+            {
+                // The start markers now point at the new innings, with over and commentary offsets
+                // from zero.
+                inningNumberStart = inningNumber;
+                overStart = 0;
+                commentaryStart = 0;
+            }
+
+            if (mode == GameMode.Test)
+            {
+                // In Test mode, 120 is added to the match time for the break between innings.
+                TimeManager.Instance.Time += 120;
+            }
+
+            // Only innings 0 to 3 exist, so no new innings is set up after the fourth. Batting and
+            // bowling teams are swapped before the new statistics read them.
+            if (inningNumber < 4)
+            {
+                string x = TeamManager.Instance.BattingTeam;
+                TeamManager.Instance.BattingTeam = TeamManager.Instance.BowlingTeam;
+                TeamManager.Instance.BowlingTeam = x;
+                inningStatistics[inningNumber] = new InningStatistics();
+                inningStatistics[inningNumber].BattingList =
+                    TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players;
+                inningStatistics[inningNumber].Team1 = TeamManager.Instance.BattingTeam;
+                inningStatistics[inningNumber].Team2 = TeamManager.Instance.BowlingTeam;
+                if (TeamManager.Instance.IsManagedBatting() || TeamManager.Instance.IsManagedBowling())
+                {
+                    this.CopyManagementOptions();
+                }
+
+                inningStatistics[inningNumber].Start();
+                // The state stack is cleared both before and after NewInning, so only the
+                // choose-bowler state remains on it.
+                state.Clear();
+                this.NewInning();
+                state.Clear();
+                GameState gameState = new GameStateChooseBowler();
+                gameState.Parent = this;
+                state.Push(gameState);
+            }
+
+            if (!TeamManager.Instance.IsCPUBatting())
+            {
+                // The teams are already swapped here, so BowlingTeam names the side that declared.
+                GameStateModalDialog dialog = new GameStateModalDialog("INFO",
+                                                                       TeamManager.Instance.BowlingTeam +
+                                                                       " has declared their inning.", false);
+                dialog.Parent = this;
+                dialog.Show();
+            }
+        }
+
+        public void SaveHighlights()
+        {
+            if (Suite != null)
+            {
+                Suite.Close(false);
+            }
+            // Once the match has run past its last innings (4 in Test, 2 otherwise), inningNumber
+            // is one too high. The last real innings is used instead.
+            int i = inningNumber;
+            int inningCount = mode == GameMode.Test ? 4 : 2;
+            if (i > inningCount - 1)
+            {
+                i = i - 1;
+            }
+
+            // A partly bowled over is added to the current bowler's overs only if it has at least
+            // one valid ball and isn't already stored. This keeps repeated saves from adding it
+            // twice.
+            if (inningStatistics[i].CurrentOver != null && inningStatistics[i].CurrentOver.ValidBalls > 0 &&
+                !(inningStatistics[i].Bowler[this.bowler.Name].Over.Contains(inningStatistics[i].CurrentOver)))
+            {
+                inningStatistics[i].Bowler[this.bowler.Name].Over.Add(inningStatistics[i].CurrentOver);
+            }
+        }
+
+        #endregion
+    }
+}

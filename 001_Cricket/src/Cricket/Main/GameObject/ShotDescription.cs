@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Cricket.Utility.Maths;
+using System.IO;
+
+namespace Cricket.Main.GameObject
+{
+    /// <summary>
+    /// One kind of batting shot: the ball height range and minimum X it suits, its direction,
+    /// widths, power, angle range, difficulty and top-edge behaviour.
+    /// </summary>
+    public class ShotDescription
+    {
+        public enum TopEdgeType { None, Edge, Sky };
+        private float minHeight, maxHeight, minX;
+        private Vector3D direction;
+        private float width, width2;
+        public float difficulty;
+        private float bias;
+        /// <summary>
+        /// If the batsman misses it, then it's a TopEdge (or sky)
+        /// Given the height of the ball and the x, then it is a TopEdge
+        /// </summary>
+        private TopEdgeType canTopEdge;
+
+        public float minAngle;
+        public float maxAngle;
+
+        private string uiName;
+        private float power;
+
+        public float Power
+        {
+            get { return power; }
+            set { power = value; }
+        }
+
+        public string UIName
+        {
+            get { return uiName; }
+            set { uiName = value; }
+        }
+
+        public ShotDescription()
+        {
+            minX = 0;
+            minHeight = maxHeight = 0;
+            direction = new Vector3D();
+        }
+
+        public float Width2
+        {
+            get { return width2; }
+            set { width2 = value; }
+        }
+
+        public TopEdgeType CanTopEdge
+        {
+            get { return canTopEdge; }
+            set { canTopEdge = value; }
+        }
+
+        public float Bias
+        {
+            get { return bias; }
+            set { bias = value; }
+        }
+
+        public float MinHeight
+        {
+            get { return minHeight; }
+            set { minHeight = value; }
+        }
+
+        public float MaxHeight
+        {
+            get { return maxHeight; }
+            set { maxHeight = value; }
+        }
+
+        public float Width
+        {
+            get { return width; }
+            set { width = value; }
+        }
+
+        public float MinX
+        {
+            get { return minX; }
+            set { minX = value; }
+        }
+
+        public Vector3D Direction
+        {
+            get { return direction; }
+            set { direction = value; }
+        }
+    }
+
+    public class ShotDescriptionManager
+    {
+        protected Dictionary<string, ShotDescription> shotList;
+        private static ShotDescriptionManager manager;
+
+        /// <summary>
+        /// Created lazily on first access; the public constructor still allows separate instances.
+        /// </summary>
+        public static ShotDescriptionManager Instance
+        {
+            get
+            {
+                if (manager == null)
+                    manager = new ShotDescriptionManager();
+                return manager;
+            }
+        }
+
+        public ShotDescriptionManager()
+        {
+            shotList = new Dictionary<string, ShotDescription>();
+        }
+
+        public Dictionary<string, ShotDescription> ShotList
+        {
+            get { return shotList; }
+            set { shotList = value; }
+        }
+
+        /// <summary>
+        /// Adds the shot, or replaces an existing entry under the same name.
+        /// </summary>
+        public void UpdateShot(string name, ShotDescription sd)
+        {
+            if (shotList.ContainsKey(name))
+            {
+                shotList[name] = sd;
+            }
+            else
+            {
+                shotList.Add(name, sd);
+            }
+        }
+
+        public void RemoveShot(string name)
+        {
+            if (shotList.ContainsKey(name))
+            {
+                shotList.Remove(name);
+            }
+        }
+
+        public void Load(string filename)
+        {
+            // The existing list is replaced before reading, so a failed parse leaves a partly
+            // filled list rather than the old one.
+            shotList = new Dictionary<string, ShotDescription>();
+            StreamReader reader = new StreamReader(filename);
+            // The first line holds the shot count; exactly that many lines are read after it, so a
+            // count larger than the number of lines makes ReadLine return null and Split throw.
+            int numShots = int.Parse(reader.ReadLine());
+            for (int i = 0; i < numShots; ++i)
+            {
+                string str = reader.ReadLine();
+                // Each line needs at least 16 comma-separated fields in the order Save writes
+                // them; a UI name containing a comma shifts every later field.
+                string[] words = str.Split(new char[]{','});
+                ShotDescription sd = new ShotDescription();
+                string name = words[0];
+                sd.MinHeight = float.Parse(words[1]);
+                sd.MaxHeight = float.Parse(words[2]);
+                // MinX is read with int.Parse, so a saved fractional MinX such as 2.5 fails to
+                // load.
+                sd.MinX = int.Parse(words[3]);
+                sd.Direction.X = float.Parse(words[4]);
+                sd.Direction.Y = float.Parse(words[5]);
+                sd.Direction.Z = float.Parse(words[6]);
+                sd.Width = float.Parse(words[7])*1f;
+                sd.Bias = float.Parse(words[8]);
+
+                // Field 9 is the enum's integer value: 0 None, 1 Edge, 2 Sky, matching the cast in
+                // Save.
+                sd.CanTopEdge = (ShotDescription.TopEdgeType)int.Parse(words[9].ToString());
+                sd.Width2 = float.Parse(words[10]);
+                sd.UIName = words[11];
+
+                sd.Power = float.Parse(words[12]);
+                sd.minAngle = float.Parse(words[13]);
+                sd.maxAngle = float.Parse(words[14]);
+                sd.difficulty = float.Parse(words[15]);
+
+                // A negative Width2 shifts MinX by 4 on every load, and Save writes the shifted
+                // value, so each save and reload cycle adds another 4.
+                if (sd.Width2 < 0)
+                {
+                    sd.MinX += 4;
+                }
+
+
+                // Add throws on a duplicate name in the file.
+                shotList.Add(name, sd);
+            }
+            reader.Close();
+        }
+
+        public void Save(string filename)
+        {
+            StreamWriter writer = new StreamWriter(filename);
+
+            // The count comes first so Load knows how many shot lines follow.
+            writer.WriteLine(shotList.Keys.Count);
+            foreach (string name in shotList.Keys)
+            {
+                writer.Write(name + ",");
+                writer.Write(shotList[name].MinHeight + "," + shotList[name].MaxHeight + "," + shotList[name].MinX + ",");
+                writer.Write(shotList[name].Direction.X + "," + shotList[name].Direction.Y + "," + shotList[name].Direction.Z + ",");
+                writer.Write(shotList[name].Width + "," + shotList[name].Bias + ",");
+                writer.Write((int)shotList[name].CanTopEdge + "," + shotList[name].Width2 + "," + shotList[name].UIName + ",");
+                writer.Write(shotList[name].Power + ",");
+                writer.Write(shotList[name].minAngle.ToString() + "," + shotList[name].maxAngle.ToString() + "," + shotList[name].difficulty.ToString());
+
+                writer.WriteLine();
+            }
+
+            
+            writer.Close();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+
+namespace Cricket.Main
+{
+    class Importer
+    {
+        public static void Main(string[] args)
+        {
+            GameData frmGameData = new GameData();
+            frmGameData.ShowDialog();
+        }
+    }
+}
