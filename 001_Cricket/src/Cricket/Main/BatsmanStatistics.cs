@@ -6,7 +6,6 @@ using Cricket.Utility.Maths;
 using LineState = Cricket.Main.GameObject.Ball.LineState;
 using LengthState = Cricket.Main.GameObject.Ball.LengthState;
 using Cricket.Main.GameObject;
-using Cricket.Main.Reduced;
 
 namespace Cricket.Main
 {

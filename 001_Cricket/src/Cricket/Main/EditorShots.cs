@@ -4,11 +4,6 @@ using System.Data.SQLite;
 using Ionic.Zlib;
 using Ionic.Zip;
 
-using Spring.Social.OAuth1;
-using Spring.Social.Dropbox.Api;
-using Spring.Rest.Client;
-using Spring.IO;
-using Spring.Http;
 
 
 namespace Cricket.Main {

@@ -4,12 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 
-using Cricket.Resources.Textures;
-using Cricket.Resources.Models;
-using Cricket.Utility.Game;
-using Cricket.Utility.Graphics.Fonts;
+using Resources.Textures;
+using Resources.Models;
 using Cricket.Utility.Maths;
-using Cricket.Utility.Exceptions;
 using Cricket.Main.GameObject;
 
 using Utility.Graphics;

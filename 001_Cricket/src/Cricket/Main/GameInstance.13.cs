@@ -8,13 +8,7 @@ using Resources.Models;
 using Resources.Sprites;
 using Utility.Graphics;
 using System.IO;
-using Audio.Sound;
 using Cricket;
-using OnlineStorage.Dropbox;
-using Cricket.GameObject;
-using Spring.Social.Dropbox.Api;
-using Cricket.Forms;
-using Cricket.Main.GameObject.ForeignModels;
 using Utility.Input;
 namespace Cricket.Main
 {

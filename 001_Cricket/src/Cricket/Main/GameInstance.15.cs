@@ -3,21 +3,10 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using Cricket.Commentary;
-using Cricket.Localisation;
-using Cricket.Luaproxy;
 using Cricket.Main.GameObject;
-using Cricket.Main.GameObject.Effects;
-using Cricket.RemoteDataManager;
 using Utility.Graphics;
 using Cricket.Utility;
-using Cricket.Utility.Commanding;
-using Cricket.Utility.Control;
-using Cricket.Utility.Graphics;
-using Cricket.Utility.Managing;
 using Cricket.Utility.Maths;
-using Cricket.Utility.Parameter;
-using Cricket.Utility.Parameter.RequestDataMsg;
 
 namespace Cricket.Main
 {

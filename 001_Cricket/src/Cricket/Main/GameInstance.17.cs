@@ -4,21 +4,15 @@ namespace Cricket.Main
 	using System.Data.SQLite;
 	using System.Windows.Forms;
 
-	using Command;
 	using GameObject;
 	using Resources.Textures;
 	using global::Utility.Graphics;
 	using Resources.Fonts;
-	using Resources.Sounds;
-	using Command.CommandObject;
 
 	using Tao.OpenGl;
 	using Tao.Sdl;
 
 	using Cricket.Utility.Maths;
-	using Input;
-	using Undo;
-	using Cricket.Main.Network;
 	
 	// Manages the main game, when game is loaded everything is loaded into a variable of this class
 	public partial class GameInstance

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Timers;
 using Cricket.Utility.Maths;
 using Cricket.Main.GameObject;
-using Cricket.Main.Fielding;
-using Cricket.Main.GameObject.AI;
 using Utility.Graphics;
 using Utility.Input;
 using Resources.Textures;

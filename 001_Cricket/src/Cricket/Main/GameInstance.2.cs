@@ -5,9 +5,7 @@ using System.IO;
 
 using Cricket.Main;
 using Cricket.Main.GameObject;
-using Cricket.Main.Exceptions;
-using Cricket.Main.Resources.Sprites;
-using Cricket.Main.GameState;
+using Resources.Sprites;
 
 namespace Cricket.Main
 {

@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Cricket.Utility.Physics;
 using System.IO;
 using Tao.OpenGl;
 using Tao.Sdl;
 using Cricket.Utility.Maths;
 using Resources.Fonts;
 using Cricket.Main.GameObject;
-using Spring.Rest.Client;
-using Spring.Http;
-using Spring.Http.Converters;
-using Spring.Http.Converters.Json;
-using Spring.Http.Converters.Xml;
-using Utility.Serialisation;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System.Windows.Forms;
@@ -21,7 +14,6 @@ using Utility.Graphics;
 using System.Drawing.Imaging;
 using Ionic.Zip;
 using System.Management;
-using Utility.Misc;
 
 namespace Cricket.Main
 {

@@ -8,19 +8,9 @@ using System.Windows.Forms;
 using Tao.OpenGl;
 
 using Cricket.Main.GameObject;
-using Cricket.Utility.InputDevice;
-using Cricket.Graphics;
 using Cricket.Utility.Maths;
-using Cricket.Graphics.Heightmap;
-using Cricket.Utility.Filter;
-using Cricket.Resource;
-using Cricket.Utility.Sound;
-using Cricket.Utility.Device;
-using Cricket.Utility.Interface;
 using Cricket.Utility;
-using Cricket.Main.VisualObject;
 
-using GUI;
 
 namespace Cricket.Main
 {

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Spring.Rest.Client;
-using Spring.Http;
-using Spring.Http.Client;
 
 using Cricket.Main.GameObject;
-using Cricket.GUI;
 using Cricket.Service;
 
 namespace Cricket.Main

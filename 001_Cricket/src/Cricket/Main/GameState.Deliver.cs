@@ -3,13 +3,8 @@ namespace Cricket.Main
     using System;
     using System.Collections.Generic;
     using System.Media;
-    using Cricket.Utility.Easing;
     using Cricket.Utility.Maths;
-    using GameEngine.Components;
-    using GameEngine.BaseClasses.Active;
     using Cricket.Main.GameObject;
-    using Cricket.Main.GameObject.Scenery;
-	using Cricket.Main.GameObject.Manager;
     using GameEngine.Resources.Sound;
     
     public partial class GameStateDeliver :

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Threading;
-using Utility.Network;
 using Utility.Graphics;
 using Utility.Input;
 
@@ -39,7 +38,7 @@ namespace Cricket.Main
 
         public void BlankScreen()
         {
-            Utility.Graphics.OpenGL.Clear();
+            global::Utility.Graphics.OpenGL.Clear();
         }
 
         public void DoFadeOut()

@@ -7,10 +7,6 @@ using Resources.Fonts;
 using Utility.Input;
 using Cricket.Main.GameObject;
 using Tao.OpenGl;
-using Resources.GameScript;
-using Cricket.Main.GameParticles;
-using Resources.GameScript.Scripts.Actions;
-using Cricket.Main.GameActor;
 
 namespace Cricket.Main
 {
@@ -148,7 +144,7 @@ namespace Cricket.Main
             this.aq = -1;
             for (int i = 0; i < this.option.Count; i++)
             {
-                if (this.option[i].MouseOver(Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY))
+                if (this.option[i].MouseOver(global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY))
                 {
                     this.aq = this.option[i].Index;
                 }
@@ -156,7 +152,7 @@ namespace Cricket.Main
 
             // Key 8 leaves the screen like RETURN. If the stack becomes empty, the profile menu is
             // pushed so there is always a state.
-            if (Utility.Input.SDL.Key(8))
+            if (global::Utility.Input.SDL.Key(8))
             {
                 GameStateMenu.ModalRenderFadeOut(120f);
                 this.parent.RemoveState();
@@ -164,12 +160,12 @@ namespace Cricket.Main
                     this.parent.AddState(new GameStateProfileMenu(), false);
                 return;
             }
-            if (Utility.Input.SDL.MouseClicked && Utility.Input.SDL.LeftButton && this.aq != -1)
+            if (global::Utility.Input.SDL.MouseClicked && global::Utility.Input.SDL.LeftButton && this.aq != -1)
             {
                 // Waits for release so one click scrolls one row and doesn't carry into the next
                 // state.
-                while (Utility.Input.SDL.LeftButton)
-                    Utility.Input.SDL.Update();
+                while (global::Utility.Input.SDL.LeftButton)
+                    global::Utility.Input.SDL.Update();
                 switch (this.aq)
                 {
                     // Clicked up
@@ -189,7 +185,7 @@ namespace Cricket.Main
                             Font font = FontManager.Instance.GetFont(@".\textures\font_default.png");
                             // temporary holders for field counts
                             int[] strLength = font.MeasureString("P");
-                            int iy = Utility.Graphics.OpenGL.Height - 75 - 35;
+                            int iy = global::Utility.Graphics.OpenGL.Height - 75 - 35;
                             int size = 125;
                             int length = ((iy - size) / (strLength[1] + 10));
 
@@ -227,7 +223,7 @@ namespace Cricket.Main
         /// </summary>
         public override void ProcessVisual(float ms, float ms2)
         {
-            OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White);
+            OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White);
             Gl.glColor3f(1.0f, 1.0f, 1.0f);
             SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo", "base", 0, OpenGL.Width / 2 - 416, OpenGL.Height / 2 - 322, 833, 644);
 

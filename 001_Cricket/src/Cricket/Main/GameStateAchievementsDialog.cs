@@ -7,11 +7,6 @@ using Resources.Fonts;
 using Utility.Input;
 using Cricket.Main.GameObject;
 using Tao.OpenGl;
-using Resources.GameScript;
-using Resources.GameScript.Scripts.Actions;
-using Cricket.Main.GameCamera;
-using Cricket.Main.GameActor;
-using Cricket.Main.GameParticles;
 
 namespace Cricket.Main
 {
@@ -233,7 +228,7 @@ namespace Cricket.Main
         /// </summary>
         public override void ProcessVisual(float ms, float ms2)
         {
-            OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White);
+            OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White);
             Gl.glColor3f(1.0f, 1.0f, 1.0f);
             SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo", "base", 0, OpenGL.Width / 2 - 416, OpenGL.Height / 2 - 322, 833, 644);
 

@@ -36,60 +36,60 @@ namespace Cricket.Main
 
             // Top row sits 67 pixels above the centre of the area below a 20-pixel band. For
             // example, a height of 600 gives 20 + 290 - 67 = 243, and each later row is 35 lower.
-            int y = 20 + (Utility.Graphics.OpenGL.Height - 20) / 2 - 67;
+            int y = 20 + (global::Utility.Graphics.OpenGL.Height - 20) / 2 - 67;
             // The last constructor argument is the value that highlight takes when the mouse is
             // over this option. The switch in ProcessInput depends on these values, so 0 here must
             // stay matched to case 0.
-            option.Add(new MenuOption(Utility.Graphics.OpenGL.Width / 2 - 115, y,
-                            Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
+            option.Add(new MenuOption(global::Utility.Graphics.OpenGL.Width / 2 - 115, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
                         "RETURN", 0));
 
             y += 35;
             // The dec/inc buttons carry 4/5 for sound, 10/11 for commentary and 6/7 for music.
             // These numbers must match the cases in ProcessInput.
-            option.Add(new MenuOptionImage(Utility.Graphics.OpenGL.Width / 2 - 145, y,
-                            Utility.Graphics.OpenGL.Width / 2 - 120, y + 30, 4, false,
+            option.Add(new MenuOptionImage(global::Utility.Graphics.OpenGL.Width / 2 - 145, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 - 120, y + 30, 4, false,
                         "gui", "gui", "dec"));
-            option.Add(new MenuOptionImage(Utility.Graphics.OpenGL.Width / 2 + 120, y,
-                            Utility.Graphics.OpenGL.Width / 2 + 145, y + 30, 5, false,
+            option.Add(new MenuOptionImage(global::Utility.Graphics.OpenGL.Width / 2 + 120, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 + 145, y + 30, 5, false,
                        "gui", "gui", "inc"));
-            option.Add(new MenuOption(Utility.Graphics.OpenGL.Width / 2 - 115, y,
-                            Utility.Graphics.OpenGL.Width / 2 - 5, y + 30,
+            option.Add(new MenuOption(global::Utility.Graphics.OpenGL.Width / 2 - 115, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 - 5, y + 30,
                         "SOUND", 0, true));
             // The slider reads the volume once, when it is built. This is why every volume change
             // rebuilds the whole menu through CreateMenu.
-            option.Add(new MenuSlider(Utility.Graphics.OpenGL.Width / 2, y,
-                            Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
+            option.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width / 2, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
                         0, 1, Cricket.Main.GameObject.OptionsManager.Instance.SoundVolume,
                         100, "%"));
 
             y += 35;
-            option.Add(new MenuOptionImage(Utility.Graphics.OpenGL.Width / 2 - 145, y,
-                            Utility.Graphics.OpenGL.Width / 2 - 120, y + 30, 10, false,
+            option.Add(new MenuOptionImage(global::Utility.Graphics.OpenGL.Width / 2 - 145, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 - 120, y + 30, 10, false,
                         "gui", "gui", "dec"));
-            option.Add(new MenuOptionImage(Utility.Graphics.OpenGL.Width / 2 + 120, y,
-                            Utility.Graphics.OpenGL.Width / 2 + 145, y + 30, 11, false,
+            option.Add(new MenuOptionImage(global::Utility.Graphics.OpenGL.Width / 2 + 120, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 + 145, y + 30, 11, false,
                        "gui", "gui", "inc"));
-            option.Add(new MenuOption(Utility.Graphics.OpenGL.Width / 2 - 115, y,
-                            Utility.Graphics.OpenGL.Width / 2 - 5, y + 30,
+            option.Add(new MenuOption(global::Utility.Graphics.OpenGL.Width / 2 - 115, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 - 5, y + 30,
                         "COMMENTARY", 1000, true));
-            option.Add(new MenuSlider(Utility.Graphics.OpenGL.Width / 2, y,
-                            Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
+            option.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width / 2, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
                         0, 1, Cricket.Main.GameObject.OptionsManager.Instance.CommentaryVolume,
                         100, "%"));
 
             y += 35;
-            option.Add(new MenuOptionImage(Utility.Graphics.OpenGL.Width / 2 - 145, y,
-                            Utility.Graphics.OpenGL.Width / 2 - 120, y + 30, 6, false,
+            option.Add(new MenuOptionImage(global::Utility.Graphics.OpenGL.Width / 2 - 145, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 - 120, y + 30, 6, false,
                         "gui", "gui", "dec"));
-            option.Add(new MenuOptionImage(Utility.Graphics.OpenGL.Width / 2 + 120, y,
-                            Utility.Graphics.OpenGL.Width / 2 + 145, y + 30, 7, false,
+            option.Add(new MenuOptionImage(global::Utility.Graphics.OpenGL.Width / 2 + 120, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 + 145, y + 30, 7, false,
                        "gui", "gui", "inc"));
-            option.Add(new MenuOption(Utility.Graphics.OpenGL.Width / 2 - 115, y,
-                            Utility.Graphics.OpenGL.Width / 2 - 5, y + 30,
+            option.Add(new MenuOption(global::Utility.Graphics.OpenGL.Width / 2 - 115, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 - 5, y + 30,
                         "MUSIC", 2000, true));
-            option.Add(new MenuSlider(Utility.Graphics.OpenGL.Width / 2, y,
-                            Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
+            option.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width / 2, y,
+                            global::Utility.Graphics.OpenGL.Width / 2 + 115, y + 30,
                         0, 1, Cricket.Main.GameObject.OptionsManager.Instance.MusicVolume,
                         100, "%"));
         }
@@ -254,7 +254,7 @@ namespace Cricket.Main
 
             //Blits the cursor.
             Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").
-                BlitSprite2D("gui", "cursor", 0, Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY);
+                BlitSprite2D("gui", "cursor", 0, global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY);
 
             // The flag is cleared before AnimateIn, because AnimateIn calls back into this method
             // to draw its frames. Clearing it first keeps those calls from starting the animation

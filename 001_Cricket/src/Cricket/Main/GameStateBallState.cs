@@ -7,12 +7,9 @@ using Cricket.Main.GameObject;
 using Utility.Graphics;
 using Utility.Input;
 
-using Resources.Audio;
 using Resources.Fonts;
 using Resources.Sprites;
-using Resources.Scenes;
 using Resources.Textures;
-using Resources.Zip;
 
 namespace Cricket.Main {
     /// <summary>

@@ -5,13 +5,12 @@ using Utility.Graphics;
 using Utility.Input;
 using Tao.Sdl;
 using Tao.OpenGl;
-using irrKlang;
 using System.IO;
 using Ionic.Zip;
-using GameEngine.Resources.Sprites;
+using Resources.Sprites;
 using GameEngine.Resources.Sound;
 using Cricket.Main.GameObject;
-using GameEngine.Resources.Fonts;
+using Resources.Fonts;
 using System.Net.Cache;
 
 namespace Cricket.Main

@@ -7,12 +7,8 @@ using Tao.Sdl;
 using Gl = Tao.OpenGl.Gl;
 using Utility.Input;
 using Utility.Graphics;
-using Utility.Audio;
-using Resources.Languages;
 using Resources.Fonts;
-using Resources.Sounds;
 using Resources.Sprites;
-using Resources.Xml;
 
 namespace Cricket.Main
 {

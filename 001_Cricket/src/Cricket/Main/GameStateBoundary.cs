@@ -5,12 +5,8 @@ using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 using Utility.Input;
 using GameEngine.Resources.Sound;
-using Cricket.Resources.Images;
 using Tao.Sdl;
 using Tao.OpenGl;
-using GameEngine.Physics;
-using GameEngine.Physics.Dynamics;
-using Cricket.Utility.Misc;
 
 namespace Cricket.Main
 {

@@ -7,8 +7,6 @@ using Tao.OpenGl;
 
 using Utility.Graphics;
 using Utility.Input;
-using Utility.Keyboard;
-using Utility.Localisation;
 
 using Resources.Fonts;
 using Resources.Sprites;

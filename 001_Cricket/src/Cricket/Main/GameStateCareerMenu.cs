@@ -4,14 +4,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Cricket.ImportExport;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 using Resources.Fonts;
 using Resources.Sprites;
 using Tao.OpenGl;
-using Utility.Audio;
-using Utility.AWT;
 using Utility.Graphics;
 using Utility.Input;
 

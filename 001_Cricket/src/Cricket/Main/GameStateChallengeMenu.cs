@@ -6,11 +6,9 @@ using System.IO;
 using Tao.OpenGl;
 using Tao.Sdl;
 
-using Cricket.Main.Attributes;
 using Cricket.Main.GameObject;
 
 using GameEngine.Database;
-using Resources.Sounds;
 using Resources.Fonts;
 using Resources.Sprites;
 using Utility.Graphics;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Cricket.Main.Resources.Campaign;
 
 namespace Cricket.Main
 {
@@ -24,7 +23,7 @@ namespace Cricket.Main
 
         private bool editing = false;
 
-        private Utility.Graphics.Colour black = new Utility.Graphics.Colour(0f, 0f, 0f, 0.25f);
+        private global::Utility.Graphics.Colour black = new global::Utility.Graphics.Colour(0f, 0f, 0f, 0.25f);
 
         private bool faded = true;
         private int mode = 6;
@@ -141,11 +140,11 @@ namespace Cricket.Main
 
             GameObject.PlayerDescription pl = GameObject.PlayerDescriptionManager.Instance.List[name];
 
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "PERSONAL", 601, this.mode == 6));
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "BATTING", 0, this.mode == 0));
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "BOWLING", 1, this.mode == 1));
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "FIELDING", 2, this.mode == 2));
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "PHYSIQUE", 600, this.mode == 5));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "PERSONAL", 601, this.mode == 6));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "BATTING", 0, this.mode == 0));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "BOWLING", 1, this.mode == 1));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "FIELDING", 2, this.mode == 2));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "PHYSIQUE", 600, this.mode == 5));
             // The highlight is applied to the option added just before, so each check must come
             // straight after its Add. In this order, PHYSIQUE and TRAIN light up for an injury,
             // EQUIP for worn gear, and FINANCES for low money.
@@ -153,17 +152,17 @@ namespace Cricket.Main
             {
                 option[option.Count - 1].Light = true;
             }
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "TRAIN", 4, this.mode == 4));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "TRAIN", 4, this.mode == 4));
             if (cantTrain)
             {
                 option[option.Count - 1].Light = true;
             }
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "EQUIP", 3, this.mode == 3));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "EQUIP", 3, this.mode == 3));
             if (equipment)
             {
                 option[option.Count - 1].Light = true;
             }
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "FINANCES", 602, this.mode == 7));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "FINANCES", 602, this.mode == 7));
             // Low funds are judged against 1000 per year of age over 18. For example, a
             // 25-year-old is flagged below 7000. At age 18 or younger the threshold is zero or
             // negative, so only a negative balance triggers it.
@@ -171,15 +170,15 @@ namespace Cricket.Main
             {
                 option[option.Count - 1].Light = true;
             }
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "RANKINGS", 604, this.mode == 9));
-            option.Add(new MenuOption(0, Utility.Graphics.OpenGL.Height - 30, 100, Utility.Graphics.OpenGL.Height - 1, "RETURN", 5, false));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "RANKINGS", 604, this.mode == 9));
+            option.Add(new MenuOption(0, global::Utility.Graphics.OpenGL.Height - 30, 100, global::Utility.Graphics.OpenGL.Height - 1, "RETURN", 5, false));
 
             // Tabs are 100 wide with 5 pixels of spacing. "pages" is how many tabs fit on one row,
             // capped at half the tab count rounded up, so the ten tabs always wrap into at least
             // two rows. At a width of 1024, (1024 - 50) / 105 = 9 is capped to 5, giving two rows
             // of five that are 520 wide.
             int w = ((option.Count - 1) * (100 + 5)) + 100;
-            int pages = (Utility.Graphics.OpenGL.Width - 50) / 105;
+            int pages = (global::Utility.Graphics.OpenGL.Width - 50) / 105;
             if (pages > ((int)Math.Ceiling((double)((float)option.Count / 2f))))
             {
                 pages = ((int)Math.Ceiling((double)((float)option.Count / 2f)));
@@ -187,8 +186,8 @@ namespace Cricket.Main
             // The width is recomputed from the capped row length so that each row is centred. The
             // first value of w, from the full count, is overwritten.
             w = ((pages - 1) * (100 + 5)) + 100;
-            int x1 = (Utility.Graphics.OpenGL.Width / 2) - (w / 2);
-            int y1 = Utility.Graphics.OpenGL.Height - 30;
+            int x1 = (global::Utility.Graphics.OpenGL.Width / 2) - (w / 2);
+            int y1 = global::Utility.Graphics.OpenGL.Height - 30;
             for (int i = 0; i < option.Count; i++)
             {
                 // Each new row starts 35 pixels lower and returns to the same left edge. It lines
@@ -197,7 +196,7 @@ namespace Cricket.Main
                 if (i > 0 && i % pages == 0)
                 {
                     y1 -= 35;
-                    x1 = (Utility.Graphics.OpenGL.Width / 2) - (w / 2);
+                    x1 = (global::Utility.Graphics.OpenGL.Width / 2) - (w / 2);
                 }
 
                 option[i].x1 = x1;
@@ -211,68 +210,68 @@ namespace Cricket.Main
             switch (mode)
             {
                 case 0:
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "BATTING", -1, true));
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "BATTING", -1, true));
 
-                    y = (Utility.Graphics.OpenGL.Height / 2) - (6 * 35 - 5) / 2;
+                    y = (global::Utility.Graphics.OpenGL.Height / 2) - (6 * 35 - 5) / 2;
 
                     // The "dec" flag is true once OriginalTiming is back to its value on entry.
                     // The "inc" flag on the next line is true when no points are left or the
                     // slider is full. Timing moves 0.5 per point, so a slider of 0 to 200 spans 0
                     // to 100 of the stored value.
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 6, pl.OriginalTiming <= prevTiming, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 6, pl.OriginalTiming <= prevTiming, "gui", "gui", "dec"));
                     // This cap tests Timing, but the slider and the step use OriginalTiming. The
                     // two properties are separate members of the player description.
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 7, pl.Points == 0 || pl.Timing / 0.5f >= 200, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SKILL", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 200, pl.OriginalTiming / 0.5f, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 7, pl.Points == 0 || pl.Timing / 0.5f >= 200, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SKILL", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 200, pl.OriginalTiming / 0.5f, 1, "", "", true));
                     y += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 9, pl.Placement <= prevPlacement, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 10, pl.Points == 0 || pl.Placement / 0.25f >= 400, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "PLACEMENT", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 400, pl.Placement / 0.25f, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 9, pl.Placement <= prevPlacement, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 10, pl.Points == 0 || pl.Placement / 0.25f >= 400, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "PLACEMENT", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 400, pl.Placement / 0.25f, 1, "", "", true));
                     y += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 12, pl.OffFrontfoot <= prevFrontfoot, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 13, pl.Points == 0 || pl.OffFrontfoot >= 100, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "FRONT FOOT", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.OffFrontfoot, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 12, pl.OffFrontfoot <= prevFrontfoot, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 13, pl.Points == 0 || pl.OffFrontfoot >= 100, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "FRONT FOOT", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.OffFrontfoot, 1, "", "", true));
                     y += 35;
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 15, pl.OffBackfoot <= prevBackfoot, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 16, pl.Points == 0 || pl.OffBackfoot >= 100, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "BACK FOOT", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.OffBackfoot, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 15, pl.OffBackfoot <= prevBackfoot, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 16, pl.Points == 0 || pl.OffBackfoot >= 100, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "BACK FOOT", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.OffBackfoot, 1, "", "", true));
                     y += 35;
                     // The 0.0001 tolerance is there because VersusPace moves in steps of 0.025f,
                     // and repeated float adds and subtracts may not land exactly on the snapshot.
                     // Without it, the floor check could stay false after the last refund.
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 18, pl.VersusPace <= prevPace + 0.0001f, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 19, pl.Points == 0 || pl.VersusPace >= 1.1f, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "PACE", 1000, false) { disableHover = true });
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 18, pl.VersusPace <= prevPace + 0.0001f, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 19, pl.Points == 0 || pl.VersusPace >= 1.1f, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "PACE", 1000, false) { disableHover = true });
                     // VersusPace is clamped to 1.1 and then divided by its 0.025 step, which gives
                     // the 0 to 44 slider. For example, 0.75 shows as 30.
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 44, Math.Min(1.1f, pl.VersusPace) / 0.025f, 1, "", "", true));
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 44, Math.Min(1.1f, pl.VersusPace) / 0.025f, 1, "", "", true));
                     y += 35;
                     // This uses the same tolerance and step as pace, because VersusSpin also moves
                     // in 0.025f steps.
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 21, pl.VersusSpin <= prevSpin + 0.0001f, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 22, pl.Points == 0 || pl.VersusSpin >= 1.1f, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SPIN", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 44, Math.Min(1.1f, pl.VersusSpin) / 0.025f, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 21, pl.VersusSpin <= prevSpin + 0.0001f, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 22, pl.Points == 0 || pl.VersusSpin >= 1.1f, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SPIN", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 44, Math.Min(1.1f, pl.VersusSpin) / 0.025f, 1, "", "", true));
                     break;
                 case 1:
 
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "BOWLING", -1, true));
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "BOWLING", -1, true));
 
                     // Spin bowlers get two variation rows and everyone else gets five (four
                     // variations plus max speed). The block is centred on that count. For example,
                     // a height of 768 with five rows gives y = 384 - 205/2 = 282.
-                    y = (Utility.Graphics.OpenGL.Height / 2) - (((pl.Type.ToString().ToLower().IndexOf("spin") != -1) ? 2 : 5) * 35 + 30) / 2;
+                    y = (global::Utility.Graphics.OpenGL.Height / 2) - (((pl.Type.ToString().ToLower().IndexOf("spin") != -1) ? 2 : 5) * 35 + 30) / 2;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 23, pl.OriginalSkill <= prevSkill, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 24, pl.Points == 0 || pl.Skill / 0.5f >= 200, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SKILL", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 200, pl.OriginalSkill / 0.5f, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 23, pl.OriginalSkill <= prevSkill, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 24, pl.Points == 0 || pl.Skill / 0.5f >= 200, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SKILL", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 200, pl.OriginalSkill / 0.5f, 1, "", "", true));
                     y += 35;
 
                     // Off-spinners list MaxSpinOff first, with MaxSpinLeg labelled as the doosra.
@@ -280,58 +279,58 @@ namespace Cricket.Main
                     // as the googly. The button ids stay tied to the field, not to the row.
                     if (pl.Type == GameObject.PlayerDescription.BowlerType.OffSpin)
                     {
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 25, pl.MaxSpinOff <= prevSpinOff, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 25, pl.MaxSpinOff <= prevSpinOff, "gui", "gui", "dec"));
                         // Spin, swing and seam fields move 0.25 per point, so a slider of 0 to 80
                         // covers stored values of 0 to 20.
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 26, pl.Points == 0 || pl.MaxSpinOff / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "OFF-SPINNER", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinOff / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 26, pl.Points == 0 || pl.MaxSpinOff / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "OFF-SPINNER", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinOff / 0.25f, 1, "", "", true));
                         y += 35;
 
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 28, pl.MaxSpinLeg <= prevSpinLeg, "gui", "gui", "dec"));
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 29, pl.Points == 0 || pl.MaxSpinLeg / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "DOOSRA", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinLeg / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 28, pl.MaxSpinLeg <= prevSpinLeg, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 29, pl.Points == 0 || pl.MaxSpinLeg / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "DOOSRA", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinLeg / 0.25f, 1, "", "", true));
                         y += 35;
                     }
                     else if (pl.Type == GameObject.PlayerDescription.BowlerType.LegSpin)
                     {
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 28, pl.MaxSpinLeg <= prevSpinLeg, "gui", "gui", "dec"));
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 29, pl.Points == 0 || pl.MaxSpinLeg / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "LEG-SPINNER", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinLeg / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 28, pl.MaxSpinLeg <= prevSpinLeg, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 29, pl.Points == 0 || pl.MaxSpinLeg / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "LEG-SPINNER", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinLeg / 0.25f, 1, "", "", true));
                         y += 35;
 
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 25, pl.MaxSpinOff <= prevSpinOff, "gui", "gui", "dec"));
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 26, pl.Points == 0 || pl.MaxSpinOff / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "GOOGLY", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinOff / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 25, pl.MaxSpinOff <= prevSpinOff, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 26, pl.Points == 0 || pl.MaxSpinOff / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "GOOGLY", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSpinOff / 0.25f, 1, "", "", true));
                         y += 35;
                     }
                     else
                     {
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 30, pl.MaxSwingOff <= prevSwingOff, "gui", "gui", "dec"));
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 31, pl.Points == 0 || pl.MaxSwingOff / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "OUTSWINGER", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSwingOff / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 30, pl.MaxSwingOff <= prevSwingOff, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 31, pl.Points == 0 || pl.MaxSwingOff / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "OUTSWINGER", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSwingOff / 0.25f, 1, "", "", true));
                         y += 35;
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 32, pl.MaxSwingLeg <= prevSwingLeg, "gui", "gui", "dec"));
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 33, pl.Points == 0 || pl.MaxSwingLeg / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "INSWINGER", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSwingLeg / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 32, pl.MaxSwingLeg <= prevSwingLeg, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 33, pl.Points == 0 || pl.MaxSwingLeg / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "INSWINGER", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSwingLeg / 0.25f, 1, "", "", true));
                         y += 35;
                         // The seam rows pair MaxSeamLeg with the "OFF-CUTTER" label and MaxSeamOff
                         // with "LEG-CUTTER". Ids 34 and 35 change MaxSeamLeg, and ids 36 and 37
                         // change MaxSeamOff.
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 34, pl.MaxSeamLeg <= prevSeamLeg, "gui", "gui", "dec"));
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 35, pl.Points == 0 || pl.MaxSeamLeg / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "OFF-CUTTER", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSeamLeg / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 34, pl.MaxSeamLeg <= prevSeamLeg, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 35, pl.Points == 0 || pl.MaxSeamLeg / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "OFF-CUTTER", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSeamLeg / 0.25f, 1, "", "", true));
                         y += 35;
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 36, pl.MaxSeamOff <= prevSeamOff, "gui", "gui", "dec"));
-                        option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 37, pl.Points == 0 || pl.MaxSeamOff / 0.25f >= 80, "gui", "gui", "inc"));
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "LEG-CUTTER", 1000, false) { disableHover = true });
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSeamOff / 0.25f, 1, "", "", true));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 36, pl.MaxSeamOff <= prevSeamOff, "gui", "gui", "dec"));
+                        option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 37, pl.Points == 0 || pl.MaxSeamOff / 0.25f >= 80, "gui", "gui", "inc"));
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "LEG-CUTTER", 1000, false) { disableHover = true });
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 80, pl.MaxSeamOff / 0.25f, 1, "", "", true));
                         y += 35;
 
                         // Strength above 100 blends the base MaxSpeed toward 150, reaching it
@@ -339,35 +338,35 @@ namespace Cricket.Main
                         // + 20 * 0.5 = 140. Strength below 100 makes the factor negative and
                         // lowers the speed. This row has no buttons and is display only.
                         float maxSpeed = pl.MaxSpeed + (150 - pl.MaxSpeed) * (float)Math.Min((pl.Strength - 100) / (130f - 100), 1f);
-                        option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "MAX SPEED", 1000, false) { disableHover = true });
+                        option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "MAX SPEED", 1000, false) { disableHover = true });
                         // The slider runs 0 to 100 with a multiplier of 1.5 and a "km/h" suffix,
                         // so 140 km/h is stored as 93.3.
-                        list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, maxSpeed / 1.5f, 1.5f, "km/h", "", true));
+                        list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, maxSpeed / 1.5f, 1.5f, "km/h", "", true));
                     }
 
                     break;
                 case 2:
 
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "FIELDING", -1, true));
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "FIELDING", -1, true));
 
-                    y = (Utility.Graphics.OpenGL.Height / 2) - (2 * 35 - 5) / 2;
+                    y = (global::Utility.Graphics.OpenGL.Height / 2) - (2 * 35 - 5) / 2;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 40, pl.Accuracy <= prevAccuracy, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 41, pl.Points == 0 || pl.Accuracy >= 100, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SKILL", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.Accuracy, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 40, pl.Accuracy <= prevAccuracy, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 41, pl.Points == 0 || pl.Accuracy >= 100, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "SKILL", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.Accuracy, 1, "", "", true));
                     y += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y, (Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 42, pl.Reflexes <= this.prevReflexes, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y, (Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 43, pl.Points == 0 || pl.Reflexes >= 100, "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y, (Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "REFLEXES", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y, (Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.Reflexes, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y + 30, 42, pl.Reflexes <= this.prevReflexes, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y + 30, 43, pl.Points == 0 || pl.Reflexes >= 100, "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y + 30, "REFLEXES", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y + 30, 0, 100, pl.Reflexes, 1, "", "", true));
                     y += 35;
 
                     break;
                 case 3:
 
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "EQUIP", -1, true));
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "EQUIP", -1, true));
 
                     int topy = 115;
 
@@ -378,44 +377,44 @@ namespace Cricket.Main
                     // must hold at least four entries.
                     string suffix = pl.Equipment[0];
                     option.Add(new MenuOption(160, topy, 280, topy + 30, "BAT", 1000, false) { disableHover = true });
-                    option.Add(new MenuOption(285, topy, Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
+                    option.Add(new MenuOption(285, topy, global::Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
                     // Durability is shown divided by 20 in integer division on a 0 to 100 bar. For
                     // example, 1500 shows as 75.
-                    list.Add(new MenuSlider(Utility.Graphics.OpenGL.Width - 160 - 50, topy, Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[0] / 20, 1, "", "", true));
+                    list.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width - 160 - 50, topy, global::Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[0] / 20, 1, "", "", true));
                     topy += 35;
                     suffix = pl.Equipment[1];
                     option.Add(new MenuOption(160, topy, 280, topy + 30, "PADS", 1000, false) { disableHover = true });
-                    option.Add(new MenuOption(285, topy, Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
-                    list.Add(new MenuSlider(Utility.Graphics.OpenGL.Width - 160 - 50, topy, Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[1] / 20, 1, "", "", true));
+                    option.Add(new MenuOption(285, topy, global::Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
+                    list.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width - 160 - 50, topy, global::Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[1] / 20, 1, "", "", true));
                     topy += 35;
                     suffix = pl.Equipment[2];
                     option.Add(new MenuOption(160, topy, 280, topy + 30, "GLOVES", 1000, false) { disableHover = true });
-                    option.Add(new MenuOption(285, topy, Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
-                    list.Add(new MenuSlider(Utility.Graphics.OpenGL.Width - 160 - 50, topy, Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[2] / 20, 1, "", "", true));
+                    option.Add(new MenuOption(285, topy, global::Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
+                    list.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width - 160 - 50, topy, global::Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[2] / 20, 1, "", "", true));
                     topy += 35;
                     suffix = pl.Equipment[3];
                     option.Add(new MenuOption(160, topy, 280, topy + 30, "HELMET", 1000, false) { disableHover = true });
-                    option.Add(new MenuOption(285, topy, Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
-                    list.Add(new MenuSlider(Utility.Graphics.OpenGL.Width - 160 - 50, topy, Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[3] / 20, 1, "", "", true));
+                    option.Add(new MenuOption(285, topy, global::Utility.Graphics.OpenGL.Width - 160 - 55, topy + 30, suffix, 1000, true) { disableHover = true });
+                    list.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width - 160 - 50, topy, global::Utility.Graphics.OpenGL.Width - 160, topy + 30, 0, 100, pl.Durability[3] / 20, 1, "", "", true));
                     topy += 35;
 
                     // The shop button sits one row above the bottom of the panel. The earlier topy
                     // runs are only used for layout above it.
-                    topy = Utility.Graphics.OpenGL.Height - 40 - 30 - 5 - 35;
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 50, topy, (Utility.Graphics.OpenGL.Width / 2) + 50, topy + 30, "SHOP", 5000, false));
+                    topy = global::Utility.Graphics.OpenGL.Height - 40 - 30 - 5 - 35;
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 50, topy, (global::Utility.Graphics.OpenGL.Width / 2) + 50, topy + 30, "SHOP", 5000, false));
 
                     break;
 
                 case 9:
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "RANKINGS", -1, true));
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "RANKINGS", -1, true));
                     int topy2 = 115;
                     Resources.Fonts.Font f2 = Resources.Fonts.FontManager.Instance.GetFont(@".\textures\font_default.png");
-                    topy2 = Utility.Graphics.OpenGL.Height - 40 - 30 - 5 - 35;
+                    topy2 = global::Utility.Graphics.OpenGL.Height - 40 - 30 - 5 - 35;
                     // Three ranking tabs of 100 pixels with 5 pixels between them give a width of
                     // 310 to centre.
                     w = (100 + 5) * 3 - 5;
 
-                    int x2 = (Utility.Graphics.OpenGL.Width / 2) - (w / 2);
+                    int x2 = (global::Utility.Graphics.OpenGL.Width / 2) - (w / 2);
                     option.Add(new MenuOption(x2, topy2, x2 + 100, topy2 + 30, "BATTING", 10000, subMenu == 0));
                     x2 += 100 + 5;
                     option.Add(new MenuOption(x2, topy2, x2 + 100, topy2 + 30, "BOWLING", 10001, subMenu == 1));
@@ -423,79 +422,79 @@ namespace Cricket.Main
                     option.Add(new MenuOption(x2, topy2, x2 + 100, topy2 + 30, "ALL-ROUNDER", 10002, subMenu == 2));
                     break;
                 case 4:
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "TRAIN", -1, true));
-                    y1 = (Utility.Graphics.OpenGL.Height / 2) - (6 * 35 - 5) / 2;
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "TRAIN", -1, true));
+                    y1 = (global::Utility.Graphics.OpenGL.Height / 2) - (6 * 35 - 5) / 2;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y1, (Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 50, pl.TrainWeights == 0, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 50, pl.TrainWeights == 0, "gui", "gui", "dec"));
                     // The weights "inc" flag tests TotalTraining == 8, while every other row tests
                     // its own activity against 8. All rows also set the flag once the total equals
                     // TrainTime.
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y1, (Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 51, (pl.TotalTraining == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y1, (Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "WEIGHTS", 1000, false) { disableHover = true });
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 51, (pl.TotalTraining == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "WEIGHTS", 1000, false) { disableHover = true });
                     // Each training slider spans 0 to TrainTime, so the bar shows the share of the
                     // available slots.
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y1, (Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainWeights, 1, "", "", true));
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainWeights, 1, "", "", true));
                     y1 += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y1, (Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 52, pl.TrainCardio == 0, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y1, (Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 53, (pl.TrainCardio == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y1, (Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "CARDIO", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y1, (Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainCardio, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 52, pl.TrainCardio == 0, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 53, (pl.TrainCardio == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "CARDIO", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainCardio, 1, "", "", true));
                     y1 += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y1, (Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 54, pl.TrainStretch == 0, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y1, (Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 55, (pl.TrainStretch == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y1, (Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "STRETCHING", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y1, (Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainStretch, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 54, pl.TrainStretch == 0, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 55, (pl.TrainStretch == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "STRETCHING", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainStretch, 1, "", "", true));
                     y1 += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y1, (Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 56, pl.TrainBatting == 0, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y1, (Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 57, (pl.TrainBatting == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y1, (Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "BATTING", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y1, (Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainBatting, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 56, pl.TrainBatting == 0, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 57, (pl.TrainBatting == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "BATTING", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainBatting, 1, "", "", true));
                     y1 += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y1, (Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 58, pl.TrainBowling == 0, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y1, (Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 59, (pl.TrainBowling == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y1, (Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "BOWLING", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y1, (Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainBowling, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 58, pl.TrainBowling == 0, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 59, (pl.TrainBowling == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "BOWLING", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainBowling, 1, "", "", true));
                     y1 += 35;
 
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) - 130, y1, (Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 60, pl.TrainFielding == 0, "gui", "gui", "dec"));
-                    option.Add(new MenuOptionImage((Utility.Graphics.OpenGL.Width / 2) + 105, y1, (Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 61, (pl.TrainFielding == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 100, y1, (Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "FIELDING", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) - 5, y1, (Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainFielding, 1, "", "", true));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) - 130, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 105, y1 + 30, 60, pl.TrainFielding == 0, "gui", "gui", "dec"));
+                    option.Add(new MenuOptionImage((global::Utility.Graphics.OpenGL.Width / 2) + 105, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 130, y1 + 30, 61, (pl.TrainFielding == 8) || (pl.TotalTraining == pl.TrainTime), "gui", "gui", "inc"));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 100, y1, (global::Utility.Graphics.OpenGL.Width / 2) - 10, y1 + 30, "FIELDING", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) - 5, y1, (global::Utility.Graphics.OpenGL.Width / 2) + 100, y1 + 30, 0, pl.TrainTime, pl.TrainFielding, 1, "", "", true));
                     y1 += 35;
                     break;
 
                 case 5:
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "PHYSIQUE", -1, true));
-                    int y3 = (Utility.Graphics.OpenGL.Height / 2) - (6 * 35 - 5) / 2;
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "PHYSIQUE", -1, true));
+                    int y3 = (global::Utility.Graphics.OpenGL.Height / 2) - (6 * 35 - 5) / 2;
 
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 110, y3, (Utility.Graphics.OpenGL.Width / 2), y3 + 30, "STRENGTH", 1000, false) { disableHover = true });
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 110, y3, (global::Utility.Graphics.OpenGL.Width / 2), y3 + 30, "STRENGTH", 1000, false) { disableHover = true });
                     // The physique sliders scale raw values to 0 to 100. Strength is divided by
                     // 1.2, throwing by 3, pads running by 0.4 and fitness by 1.25. For example,
                     // strength 96 shows as 80.
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) +5, y3, (Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)(pl.Strength / 1.2f), 1, "", "", true));
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) +5, y3, (global::Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)(pl.Strength / 1.2f), 1, "", "", true));
                     y3 += 35;
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 110, y3, (Utility.Graphics.OpenGL.Width / 2), y3 + 30, "THROWING", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) + 5, y3, (Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.ThrowStrength / 3)*100), 1, "", "", true));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 110, y3, (global::Utility.Graphics.OpenGL.Width / 2), y3 + 30, "THROWING", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) + 5, y3, (global::Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.ThrowStrength / 3)*100), 1, "", "", true));
                     y3 += 35;
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 110, y3, (Utility.Graphics.OpenGL.Width / 2), y3 + 30, "RUNNING", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) + 5, y3, (Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.FieldSpeed / 1.0)*100), 1, "", "", true));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 110, y3, (global::Utility.Graphics.OpenGL.Width / 2), y3 + 30, "RUNNING", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) + 5, y3, (global::Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.FieldSpeed / 1.0)*100), 1, "", "", true));
                     y3 += 35;
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 110, y3, (Utility.Graphics.OpenGL.Width / 2), y3 + 30, "RUNNING (PADS)", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) + 5, y3, (Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.PitchSpeed / 0.4) * 100), 1, "", "", true));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 110, y3, (global::Utility.Graphics.OpenGL.Width / 2), y3 + 30, "RUNNING (PADS)", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) + 5, y3, (global::Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.PitchSpeed / 0.4) * 100), 1, "", "", true));
                     y3 += 35;
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 110, y3, (Utility.Graphics.OpenGL.Width / 2), y3 + 30, "FITNESS", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) + 5, y3, (Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.Fitness / 1.25f) * 100), 1, "", "", true));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 110, y3, (global::Utility.Graphics.OpenGL.Width / 2), y3 + 30, "FITNESS", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) + 5, y3, (global::Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)((pl.Fitness / 1.25f) * 100), 1, "", "", true));
                     y3 += 35;
-                    option.Add(new MenuOption((Utility.Graphics.OpenGL.Width / 2) - 110, y3, (Utility.Graphics.OpenGL.Width / 2), y3 + 30, "INJURY", 1000, false) { disableHover = true });
-                    list.Add(new MenuSlider((Utility.Graphics.OpenGL.Width / 2) + 5, y3, (Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)(pl.Injury * 100), 1, "", "", true));
+                    option.Add(new MenuOption((global::Utility.Graphics.OpenGL.Width / 2) - 110, y3, (global::Utility.Graphics.OpenGL.Width / 2), y3 + 30, "INJURY", 1000, false) { disableHover = true });
+                    list.Add(new MenuSlider((global::Utility.Graphics.OpenGL.Width / 2) + 5, y3, (global::Utility.Graphics.OpenGL.Width / 2) + 110, y3 + 30, 0, 100, (int)(pl.Injury * 100), 1, "", "", true));
                     y3 += 35;
                     break;
                 case 7:
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "FINANCES", -1, true));
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "FINANCES", -1, true));
                     topy = 115;
                     f = Resources.Fonts.FontManager.Instance.GetFont(@".\textures\font_default.png");
 
@@ -573,7 +572,7 @@ namespace Cricket.Main
 
                     break;
                 case 6:
-                    option.Add(new MenuOption(150, 80, Utility.Graphics.OpenGL.Width - 150, 105, "PERSONAL", -1, true));
+                    option.Add(new MenuOption(150, 80, global::Utility.Graphics.OpenGL.Width - 150, 105, "PERSONAL", -1, true));
                     topy = 115;
                     f = Resources.Fonts.FontManager.Instance.GetFont(@".\textures\font_default.png");
                     option.Add(new MenuOption(160, topy, 280, topy + 30, "AGE", 1000, false) { disableHover = true });
@@ -599,7 +598,7 @@ namespace Cricket.Main
                             }
                             suffix += (j > 0 ? ", " : "") + pl.History[i + j].ToUpper();
                         }
-                        option.Add(new MenuOption(285, topy, Math.Min(295 + f.MeasureString(suffix)[0], Utility.Graphics.OpenGL.Width - 160), topy + 30, suffix, 1000, true) { disableHover = true });
+                        option.Add(new MenuOption(285, topy, Math.Min(295 + f.MeasureString(suffix)[0], global::Utility.Graphics.OpenGL.Width - 160), topy + 30, suffix, 1000, true) { disableHover = true });
                         topy += 35;
                     }
 
@@ -754,20 +753,20 @@ namespace Cricket.Main
             // no case handles, so they never act.
             for (int i = 0; i < this.option.Count; i++)
             {
-                if (this.option[i].MouseOver(Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY))
+                if (this.option[i].MouseOver(global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY))
                 {
                     this.mouseOverId = this.option[i].Index;
                 }
             }
 
             // On LMB
-            if (Utility.Input.SDL.LeftButton && this.mouseOverId != -1)
+            if (global::Utility.Input.SDL.LeftButton && this.mouseOverId != -1)
             {
                 // Input is polled until the button is released, so one press triggers one action.
                 // Without this, a held button would repeat an increment on every frame.
-                while (Utility.Input.SDL.LeftButton)
+                while (global::Utility.Input.SDL.LeftButton)
                 {
-                    Utility.Input.SDL.Update();
+                    global::Utility.Input.SDL.Update();
                 }
 
                 GameObject.PlayerDescription pl = GameObject.PlayerDescriptionManager.Instance.List[name];
@@ -1078,7 +1077,7 @@ namespace Cricket.Main
             }
 
             // On ESC key
-            if (Utility.Input.SDL.Key(8))
+            if (global::Utility.Input.SDL.Key(8))
             {
                 parent.RemoveState();
             }
@@ -1129,17 +1128,17 @@ namespace Cricket.Main
                 }
             }
 
-            Utility.Graphics.OpenGL.DrawBox(0, 0, Utility.Graphics.OpenGL.Width, Utility.Graphics.OpenGL.Height, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White);
+            global::Utility.Graphics.OpenGL.DrawBox(0, 0, global::Utility.Graphics.OpenGL.Width, global::Utility.Graphics.OpenGL.Height, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White);
             Tao.OpenGl.Gl.glColor3f(1f, 1f, 1f);
-            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo", "base", 0, Utility.Graphics.OpenGL.Width / 2 - 416, Utility.Graphics.OpenGL.Height / 2 - 322, 833, 644);
-            Utility.Graphics.OpenGL.DrawBox(0f, 0f, (float)Utility.Graphics.OpenGL.Width, (float)Utility.Graphics.OpenGL.Height, Game.black);
+            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo", "base", 0, global::Utility.Graphics.OpenGL.Width / 2 - 416, global::Utility.Graphics.OpenGL.Height / 2 - 322, 833, 644);
+            global::Utility.Graphics.OpenGL.DrawBox(0f, 0f, (float)global::Utility.Graphics.OpenGL.Width, (float)global::Utility.Graphics.OpenGL.Height, Game.black);
 
             // Get a reference to the font we'll be using
             Resources.Fonts.Font f = Resources.Fonts.FontManager.Instance.GetFont(@".\textures\font_default.png");
 
             // Create the colour
-            Utility.Graphics.Colour col = new Utility.Graphics.Colour(0.05f, 0.31f, 0.38f, 0.6f);
-            Utility.Graphics.Colour col2 = new Utility.Graphics.Colour(0f, 0.69f, 0.73f, 0f);
+            global::Utility.Graphics.Colour col = new global::Utility.Graphics.Colour(0.05f, 0.31f, 0.38f, 0.6f);
+            global::Utility.Graphics.Colour col2 = new global::Utility.Graphics.Colour(0f, 0.69f, 0.73f, 0f);
 
             int[] size = f.MeasureString("CONTROLS");
 
@@ -1147,7 +1146,7 @@ namespace Cricket.Main
             // L3 - 05.07.24".
             string menu = name + " - L" + GameObject.PlayerDescriptionManager.Instance.List[name].Level + " - " + Pad(parent.calendarDay, 2) + "." + Pad(parent.calendarMonth, 2) + "." + Pad(parent.calendarYear % 100, 2);
             GameStateMenu.DrawHeader(menu);
-            Utility.Graphics.OpenGL.DrawButton(150, 105, Utility.Graphics.OpenGL.Width - 150, Utility.Graphics.OpenGL.Height - 40 - 30 - 5, col);
+            global::Utility.Graphics.OpenGL.DrawButton(150, 105, global::Utility.Graphics.OpenGL.Width - 150, global::Utility.Graphics.OpenGL.Height - 40 - 30 - 5, col);
             
             for (int i = 0; i < this.option.Count; i++)
             {
@@ -1216,7 +1215,7 @@ namespace Cricket.Main
                 }
 
                 // display
-                int limit = (Utility.Graphics.OpenGL.Height - 40 - 30 - 5 - 35 - 115) / (size[1] + 5);
+                int limit = (global::Utility.Graphics.OpenGL.Height - 40 - 30 - 5 - 35 - 115) / (size[1] + 5);
                 limit = Math.Min(limit, p.Count);
                 bool miss = true;
                 string me = this.parent.FindCareerPlayer();
@@ -1246,7 +1245,7 @@ namespace Cricket.Main
 
                 int w = 400;
                 
-                int x1 = (Utility.Graphics.OpenGL.Width / 2) - (w / 2);
+                int x1 = (global::Utility.Graphics.OpenGL.Width / 2) - (w / 2);
                 int y1 = 115 + size[1];
                 int total = 0;
 
@@ -1260,11 +1259,11 @@ namespace Cricket.Main
                     }
                     total++;
 
-                    GameState.DrawOutline(x1, y1, (i + 1) + "", Utility.Graphics.Colour.White, f);
-                    GameState.DrawOutline(x1 + 50, y1, p[i], Utility.Graphics.Colour.White, f);
+                    GameState.DrawOutline(x1, y1, (i + 1) + "", global::Utility.Graphics.Colour.White, f);
+                    GameState.DrawOutline(x1 + 50, y1, p[i], global::Utility.Graphics.Colour.White, f);
 
                     int[] sizeS = f.MeasureString(sc[i].ToString("f2"));
-                    GameState.DrawOutline(x1 + w - sizeS[0], y1, sc[i].ToString("f2"), Utility.Graphics.Colour.White, f);
+                    GameState.DrawOutline(x1 + w - sizeS[0], y1, sc[i].ToString("f2"), global::Utility.Graphics.Colour.White, f);
 
                     y1 += sizeS[1] + 5;
                 }
@@ -1272,11 +1271,11 @@ namespace Cricket.Main
                 {
                     if (pos >= 0 && sc[pos] > 0)
                     {
-                        GameState.DrawOutline(x1, y1, "..." + (pos + 1) + "", Utility.Graphics.Colour.Red_, f);
-                        GameState.DrawOutline(x1 + 50, y1, p[pos], Utility.Graphics.Colour.Red_, f);
+                        GameState.DrawOutline(x1, y1, "..." + (pos + 1) + "", global::Utility.Graphics.Colour.Red_, f);
+                        GameState.DrawOutline(x1 + 50, y1, p[pos], global::Utility.Graphics.Colour.Red_, f);
 
                         int[] sizeS = f.MeasureString(sc[pos].ToString("f2"));
-                        GameState.DrawOutline(x1 + w - sizeS[0], y1, sc[pos].ToString("f2"), Utility.Graphics.Colour.Red_, f);
+                        GameState.DrawOutline(x1 + w - sizeS[0], y1, sc[pos].ToString("f2"), global::Utility.Graphics.Colour.Red_, f);
                     }
                 }
 
@@ -1286,9 +1285,9 @@ namespace Cricket.Main
                     string nP = "There are no records to show.";
                     size = f.MeasureString(nP);
 
-                    Utility.Graphics.OpenGL.DrawButton(175, Utility.Graphics.OpenGL.Height / 2 - 25, Utility.Graphics.OpenGL.Width - 175, Utility.Graphics.OpenGL.Height / 2 + 25, col);
+                    global::Utility.Graphics.OpenGL.DrawButton(175, global::Utility.Graphics.OpenGL.Height / 2 - 25, global::Utility.Graphics.OpenGL.Width - 175, global::Utility.Graphics.OpenGL.Height / 2 + 25, col);
                     Tao.OpenGl.Gl.glColor3f(1f, 1f, 1f);
-                    GameState.DrawOutline(Utility.Graphics.OpenGL.Width / 2 - size[0] / 2, Utility.Graphics.OpenGL.Height / 2 + size[1] / 2, nP, Utility.Graphics.Colour.White, f);
+                    GameState.DrawOutline(global::Utility.Graphics.OpenGL.Width / 2 - size[0] / 2, global::Utility.Graphics.OpenGL.Height / 2 + size[1] / 2, nP, global::Utility.Graphics.Colour.White, f);
                 }
             }
 
@@ -1299,7 +1298,7 @@ namespace Cricket.Main
             this.score.Value = GameObject.PlayerDescriptionManager.Instance.List[name].Experience;
             this.score.X1 = 150;
             this.score.Y1 = 45;
-            this.score.X2 = Utility.Graphics.OpenGL.Width - 150;
+            this.score.X2 = global::Utility.Graphics.OpenGL.Width - 150;
             this.score.Y2 = 75;
             
             if (mode == 4)
@@ -1311,7 +1310,7 @@ namespace Cricket.Main
                 this.points.Value = GameObject.PlayerDescriptionManager.Instance.List[name].TrainTime - GameObject.PlayerDescriptionManager.Instance.List[name].TotalTraining;
                 this.points.X1 = 150;
                 this.points.Y1 = 45;
-                this.points.X2 = Utility.Graphics.OpenGL.Width - 150;
+                this.points.X2 = global::Utility.Graphics.OpenGL.Width - 150;
                 this.points.Y2 = 75;
                 this.points.msg = "TIMESLOTS";
             }
@@ -1324,7 +1323,7 @@ namespace Cricket.Main
                 this.points.Value = GameObject.PlayerDescriptionManager.Instance.List[name].Points;
                 this.points.X1 = 150;
                 this.points.Y1 = 45;
-                this.points.X2 = Utility.Graphics.OpenGL.Width - 150;
+                this.points.X2 = global::Utility.Graphics.OpenGL.Width - 150;
                 this.points.Y2 = 75;
                 this.points.msg = "POINTS";
             }
@@ -1342,7 +1341,7 @@ namespace Cricket.Main
             }
 
             Tao.OpenGl.Gl.glDisable(Tao.OpenGl.Gl.GL_BLEND);
-            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY);
+            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY);
 
             // The fade-in runs once, on the first drawn frame.
             if (this.faded)

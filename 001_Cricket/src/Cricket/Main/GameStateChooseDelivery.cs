@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Cricket.Main.Net;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 
-using Utility.Text;
 using Utility.Input;
 using Utility.Graphics;
-using Utility.Sound;
-using Utility.Misc;
 
 namespace Cricket.Main
 {

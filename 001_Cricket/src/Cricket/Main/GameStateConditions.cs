@@ -23,14 +23,14 @@ namespace Cricket.Main
 
 		public override void ProcessInput(float ms)
 		{
-			if (Utility.Input.SDL.KeyPressed || Utility.Input.SDL.MouseClicked)
+			if (global::Utility.Input.SDL.KeyPressed || global::Utility.Input.SDL.MouseClicked)
 			{
 
 				// Spin until every key and mouse button is released, so the same press is not read
 				// again by whichever state takes over after this one closes.
-				while (Utility.Input.SDL.KeyPressed || Utility.Input.SDL.MouseDown)
+				while (global::Utility.Input.SDL.KeyPressed || global::Utility.Input.SDL.MouseDown)
 				{
-					Utility.Input.SDL.Update();
+					global::Utility.Input.SDL.Update();
 				}
 
 				// The fade-out plays before the state is removed, while this screen is still the
@@ -59,16 +59,16 @@ namespace Cricket.Main
 				return;
 
 			// The white box, logo and black overlay form the backdrop behind both panels.
-			Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Colour.White, Colour.White, Colour.White, Colour.White);
+			global::Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Colour.White, Colour.White, Colour.White, Colour.White);
 			Gl.glColor3f(1, 1, 1);
 			Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo", "base", 0, OpenGL.Width / 2 - (833 / 2), OpenGL.Height / 2 - (644 / 2), 833, 644);
-			Utility.Graphics.OpenGL.DrawBox(0f, 0f, (float)OpenGL.Width, (float)OpenGL.Height, Game.black);
+			global::Utility.Graphics.OpenGL.DrawBox(0f, 0f, (float)OpenGL.Width, (float)OpenGL.Height, Game.black);
 			Resources.Fonts.Font f = Resources.Fonts.FontManager.Instance.GetFont(".\\textures\\headerfont.png");
 			Colour c = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
 			int[] measure = f.MeasureString("CONDITIONS");
 			DrawHeader("CONDITIONS - " + Pitch.Instance.Description.Name);
-			Utility.Graphics.OpenGL.DrawButton(20, 50, OpenGL.Width / 2 - 10, OpenGL.Height - 30, c);
-			Utility.Graphics.OpenGL.DrawButton(OpenGL.Width / 2 + 10, 50, OpenGL.Width - 20, OpenGL.Height - 30, c);
+			global::Utility.Graphics.OpenGL.DrawButton(20, 50, OpenGL.Width / 2 - 10, OpenGL.Height - 30, c);
+			global::Utility.Graphics.OpenGL.DrawButton(OpenGL.Width / 2 + 10, 50, OpenGL.Width - 20, OpenGL.Height - 30, c);
 
 
 			// Everything below is shifted down by 25 pixels. The matching shift back at the end

@@ -10,11 +10,8 @@ using Utility.Graphics;
 using Utility.Input;
 
 using GameEngine;
-using GameEngine.Managers;
 
 using Cricket.Main.GameObject;
-using Cricket.Menus.Main;
-using GameEngine.Logic.Enums;
 using GameEngine.Database;
 
 namespace Cricket.Main

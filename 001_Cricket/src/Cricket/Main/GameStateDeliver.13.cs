@@ -5,7 +5,6 @@ using Tao.OpenGl;
 using Cricket.Main.GameObject;
 using Resources.Textures;
 using Resources.Fonts;
-using Resources.Sounds;
 using Resources.Sprites;
 using System.Linq;
 using Cricket.Utility.Maths;

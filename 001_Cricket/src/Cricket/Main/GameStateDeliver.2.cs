@@ -4,13 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using Tao.OpenGl;
-using irrKlang;
-using Spring.Rest.Client;
-using Spring.Social.Dropbox.Api;
-using Spring.Social.Dropbox.Connect;
-using Spring.Social.OAuth1;
 using Cricket.Main.GameObject;
-using Cricket.Graphics;
 using Cricket.Utility;
 using Cricket.Utility.Maths;
 

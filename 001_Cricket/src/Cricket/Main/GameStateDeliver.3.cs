@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using Tao.OpenGl;
 
 using Utility.Graphics;
-using Utility.Graphics.Buttons;
 
-using Cricket.UserInterface.Buttons;
-using Cricket.UserInterface;
-using Cricket.UserInterface.Templates;
-using Cricket.UserInterface.Screens;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
-using Cricket.Services;
-using Cricket.Render.Particles;
 
 namespace Cricket.Main
 {

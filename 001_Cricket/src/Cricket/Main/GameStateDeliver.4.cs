@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Cricket.Main.GameObject;
-using Cricket.Main.Values;
 using Cricket.Utility;
 using Cricket.Utility.Maths;
-using Object = Cricket.Main.GameObject.Object;
 using Tao.Sdl;
 
 namespace Cricket.Main

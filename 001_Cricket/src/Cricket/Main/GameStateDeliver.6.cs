@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameEngine.GameState;
-using GameEngine.Loading.PlayerData;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 

@@ -1,7 +1,6 @@
 using Cricket.Utility.Maths;
 using Cricket.Main.GameObject;
 using GameEngine.Resources;
-using GameEngine.Resources.Util;
 using GameEngine.Resources.Sound;
 
 using Utility.Graphics;

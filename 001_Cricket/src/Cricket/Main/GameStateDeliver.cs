@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Timers;
 using Cricket.Main;
 using Cricket.Main.GameObject;
-using Cricket.Resources.Models;
-using Cricket.Network;
+using Resources.Models;
 using Cricket.Utility.Maths;
 using System.Linq;
 using Cricket.Utility;
-using Cricket.Utility.levels;
-using Cricket.Resources.Audio;
-using Cricket.Utility.Animation;
 
 namespace Cricket.Main
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Tao.OpenGl;
 using Tao.Sdl;
 
-using Cricket.Main.Attributes;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 

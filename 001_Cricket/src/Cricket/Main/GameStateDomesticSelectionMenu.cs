@@ -10,7 +10,7 @@ namespace Cricket.Main
 {
     public class GameStateDomesticSelectionMenu : GameStateMenu
     {
-        private Utility.Graphics.Colour black = new Utility.Graphics.Colour( 0.0f, 0.0f, 0.0f, 0.5f );
+        private global::Utility.Graphics.Colour black = new global::Utility.Graphics.Colour( 0.0f, 0.0f, 0.0f, 0.5f );
         private Dictionary<string, string> files;
 
 
@@ -33,15 +33,15 @@ namespace Cricket.Main
         public void CreateMenu()
         {
             this.option = new List<MenuOption>();
-            this.option.Add( new MenuOptionImage( Utility.Graphics.OpenGL.Width - 40 - 12, 60, Utility.Graphics.OpenGL.Width - 40 + 12, 85, 0, false, "gui", "gui", "up" ) );
-            this.option.Add( new MenuOptionImage( Utility.Graphics.OpenGL.Width - 40 - 12, Utility.Graphics.OpenGL.Height  - 80, Utility.Graphics.OpenGL.Width - 40 + 12, Utility.Graphics.OpenGL.Height - 55, 1, false, "gui", "gui", "down" ) );
+            this.option.Add( new MenuOptionImage( global::Utility.Graphics.OpenGL.Width - 40 - 12, 60, global::Utility.Graphics.OpenGL.Width - 40 + 12, 85, 0, false, "gui", "gui", "up" ) );
+            this.option.Add( new MenuOptionImage( global::Utility.Graphics.OpenGL.Width - 40 - 12, global::Utility.Graphics.OpenGL.Height  - 80, global::Utility.Graphics.OpenGL.Width - 40 + 12, global::Utility.Graphics.OpenGL.Height - 55, 1, false, "gui", "gui", "down" ) );
 
-            int px = Utility.Graphics.OpenGL.Width / 2 - 102;
+            int px = global::Utility.Graphics.OpenGL.Width / 2 - 102;
             // PLAY is disabled while nothing is selected. It is rebuilt after each click, so it
             // enables as soon as a league is picked.
-            this.option.Add( new MenuOption( px, Utility.Graphics.OpenGL.Height - 30, px + 100, Utility.Graphics.OpenGL.Height - 1, "PLAY", 2, ( this.selected.Length == 0 ) ) );
+            this.option.Add( new MenuOption( px, global::Utility.Graphics.OpenGL.Height - 30, px + 100, global::Utility.Graphics.OpenGL.Height - 1, "PLAY", 2, ( this.selected.Length == 0 ) ) );
             px += 105;
-            this.option.Add( new MenuOption( px, Utility.Graphics.OpenGL.Height - 30, px + 100, Utility.Graphics.OpenGL.Height - 1, "RETURN", 3, false ) );
+            this.option.Add( new MenuOption( px, global::Utility.Graphics.OpenGL.Height - 30, px + 100, global::Utility.Graphics.OpenGL.Height - 1, "RETURN", 3, false ) );
 
             this.list = new List<MenuList>();
             List<string> folders = new List<string>();
@@ -77,7 +77,7 @@ namespace Cricket.Main
             // height plus 10 px spacing each. With a height of 768 and a 20 px glyph that is (768
             // - 108) / 30 = 22 rows. The same formula is repeated in ProcessInput and
             // ProcessVisual, so all three must change together.
-            int d = ( Utility.Graphics.OpenGL.Height - 58 - 50 ) / ( s[1] + 10 );
+            int d = ( global::Utility.Graphics.OpenGL.Height - 58 - 50 ) / ( s[1] + 10 );
 
             for ( int i = 0; i < GameObject.DomesticManager.Instance.DomesticList.Count; ++i )
             {
@@ -88,7 +88,7 @@ namespace Cricket.Main
                     string rp = folders[i];
                     f.MeasureString( rp );
 
-                    MenuList m = new MenuListImage( 35, 58 + rx * ( s[1] + 10 ), Utility.Graphics.OpenGL.Width - 60, 58 + ( rx + 1 ) * ( s[1] + 10 ) - 2, rp, rx, "flags", "flags", GameObject.DomesticManager.Instance.DomesticList[rp].Location.ToLower() );
+                    MenuList m = new MenuListImage( 35, 58 + rx * ( s[1] + 10 ), global::Utility.Graphics.OpenGL.Width - 60, 58 + ( rx + 1 ) * ( s[1] + 10 ) - 2, rp, rx, "flags", "flags", GameObject.DomesticManager.Instance.DomesticList[rp].Location.ToLower() );
 m.Center = false;
                     // Only the row whose name equals selected is marked. Rebuilding the menu after
                     // every click therefore keeps at most one league selected.
@@ -114,7 +114,7 @@ m.Center = false;
                 this.aq = -1;
                 for ( int i = 0; i < this.option.Count; ++i )
                 {
-                    if ( this.option[i].MouseOver( Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY ) == true )
+                    if ( this.option[i].MouseOver( global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY ) == true )
                     {
                         this.aq = this.option[i].Index;
                         break;
@@ -123,7 +123,7 @@ m.Center = false;
                 this.lidx = -1;
                 for ( int i = 0; i < this.list.Count; ++i )
                 {
-                    if ( this.list[i].MouseOver( Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY ) == true )
+                    if ( this.list[i].MouseOver( global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY ) == true )
                     {
                         this.lidx = i;
                         break;
@@ -133,9 +133,9 @@ m.Center = false;
 
             // A list click toggles that row. Clicking the selected league again clears the
             // selection and disables PLAY.
-            if ( Utility.Input.SDL.LeftButton == true && this.lidx != -1 && this.error == 0 )
+            if ( global::Utility.Input.SDL.LeftButton == true && this.lidx != -1 && this.error == 0 )
             {
-                while ( Utility.Input.SDL.LeftButton ) Utility.Input.SDL.Update();
+                while ( global::Utility.Input.SDL.LeftButton ) global::Utility.Input.SDL.Update();
                 string rp = this.list[this.lidx].Text;
                 this.list[this.lidx].Selected = !this.list[this.lidx].Selected;
                 if ( this.list[this.lidx].Selected == true )
@@ -148,9 +148,9 @@ m.Center = false;
                 }
                 this.CreateMenu();
             }
-            else if ( Utility.Input.SDL.MouseClicked == true && Utility.Input.SDL.LeftButton == true && this.aq != -1 && this.error == 0 )
+            else if ( global::Utility.Input.SDL.MouseClicked == true && global::Utility.Input.SDL.LeftButton == true && this.aq != -1 && this.error == 0 )
             {
-                while ( Utility.Input.SDL.LeftButton ) Utility.Input.SDL.Update();
+                while ( global::Utility.Input.SDL.LeftButton ) global::Utility.Input.SDL.Update();
                 switch ( this.aq )
                 {
                 case 0:
@@ -165,7 +165,7 @@ m.Center = false;
                     {
                         Resources.Fonts.Font f = FontManager.Instance.GetFont( ".\\textures\\font_default.png" );
                         int[] s = f.MeasureString( "P" );
-                        int d = ( Utility.Graphics.OpenGL.Height - 58 - 50 ) / ( s[1] + 10 );
+                        int d = ( global::Utility.Graphics.OpenGL.Height - 58 - 50 ) / ( s[1] + 10 );
                         // Scrolling down stops once the last league is on screen: start + d may
                         // not exceed the league count.
                         if ( this.start + d < GameObject.DomesticManager.Instance.DomesticList.Count )
@@ -219,13 +219,13 @@ m.Center = false;
                     return;
                 }
             }
-            else if ( Utility.Input.SDL.LeftButton == true && this.error != 0 )
+            else if ( global::Utility.Input.SDL.LeftButton == true && this.error != 0 )
             {
-                while ( Utility.Input.SDL.LeftButton ) Utility.Input.SDL.Update();
+                while ( global::Utility.Input.SDL.LeftButton ) global::Utility.Input.SDL.Update();
                 this.error = 0;
             }
 
-            if ( Utility.Input.SDL.Key( 8 ) == true )
+            if ( global::Utility.Input.SDL.Key( 8 ) == true )
             {
                 ModalRenderFadeOut( 120.0f );
                 this.parent.RemoveState();
@@ -241,23 +241,23 @@ m.Center = false;
                 Game.UpdateLoader( ms, true, 500, true );
                 return;
             }
-            Utility.Graphics.OpenGL.DrawBox( 0, 0, Utility.Graphics.OpenGL.Width, Utility.Graphics.OpenGL.Height, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White );
+            global::Utility.Graphics.OpenGL.DrawBox( 0, 0, global::Utility.Graphics.OpenGL.Width, global::Utility.Graphics.OpenGL.Height, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White );
 
             Gl.glColor3f( 1.0f, 1.0f, 1.0f );
 
-            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet( "logo" ).BlitSpriteScale2D( "logo", "base", 0, Utility.Graphics.OpenGL.Width / 2 - 416, Utility.Graphics.OpenGL.Height / 2 - 322, 833.0f, 644.0f );
+            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet( "logo" ).BlitSpriteScale2D( "logo", "base", 0, global::Utility.Graphics.OpenGL.Width / 2 - 416, global::Utility.Graphics.OpenGL.Height / 2 - 322, 833.0f, 644.0f );
 
-            Utility.Graphics.OpenGL.DrawBox( 0.0f, 0.0f, (float)Utility.Graphics.OpenGL.Width, (float)Utility.Graphics.OpenGL.Height, Game.black );
+            global::Utility.Graphics.OpenGL.DrawBox( 0.0f, 0.0f, (float)global::Utility.Graphics.OpenGL.Width, (float)global::Utility.Graphics.OpenGL.Height, Game.black );
 
             Resources.Fonts.Font f = Resources.Fonts.FontManager.Instance.GetFont( ".\\textures\\font_default.png" );
 
-            Utility.Graphics.Colour c = new Utility.Graphics.Colour( 0.05f, 0.31f, 0.38f, 0.6f );
-            Utility.Graphics.Colour c2 = new Utility.Graphics.Colour( 0.0f, 0.69f, 0.73f, 0.0f );
+            global::Utility.Graphics.Colour c = new global::Utility.Graphics.Colour( 0.05f, 0.31f, 0.38f, 0.6f );
+            global::Utility.Graphics.Colour c2 = new global::Utility.Graphics.Colour( 0.0f, 0.69f, 0.73f, 0.0f );
             int[] mx = f.MeasureString( "SAVED GAMES" );
 
             GameStateMenu.DrawHeader("SELECT DOMESTIC LEAGUE");
 
-            Utility.Graphics.OpenGL.DrawButton(20, 50, Utility.Graphics.OpenGL.Width - 20, Utility.Graphics.OpenGL.Height - 50, c);
+            global::Utility.Graphics.OpenGL.DrawButton(20, 50, global::Utility.Graphics.OpenGL.Width - 20, global::Utility.Graphics.OpenGL.Height - 50, c);
 
             for ( int i = 0; i < this.option.Count; ++i )
             {
@@ -270,19 +270,19 @@ m.Center = false;
             }
 
             int[] a = f.MeasureString( "P" );
-            int d = ( Utility.Graphics.OpenGL.Height - 58 - 50 ) / ( a[1] + 10 );
+            int d = ( global::Utility.Graphics.OpenGL.Height - 58 - 50 ) / ( a[1] + 10 );
 
-            int px = Utility.Graphics.OpenGL.Width;
-            int py = Utility.Graphics.OpenGL.Height;
+            int px = global::Utility.Graphics.OpenGL.Width;
+            int py = global::Utility.Graphics.OpenGL.Height;
             float pc1 = (float)Math.Min( this.start, GameObject.DomesticManager.Instance.DomesticList.Count ) / (float)GameObject.DomesticManager.Instance.DomesticList.Count;
-            px = Utility.Graphics.OpenGL.Width;
-            py = Utility.Graphics.OpenGL.Height;
+            px = global::Utility.Graphics.OpenGL.Width;
+            py = global::Utility.Graphics.OpenGL.Height;
             float pc2 = (float)Math.Min( this.start + d, GameObject.DomesticManager.Instance.DomesticList.Count ) / (float)GameObject.DomesticManager.Instance.DomesticList.Count;
             // The track bar is created on first draw. It spans the league count with a page size
             // of d rows.
             if ( this.bar == null )
             {
-                this.bar = new MenuTrackBar( Utility.Graphics.OpenGL.Width - 40 - 12, 90, Utility.Graphics.OpenGL.Width - 40 + 12, Utility.Graphics.OpenGL.Height - 85, 0, GameObject.DomesticManager.Instance.DomesticList.Count, 0, d );
+                this.bar = new MenuTrackBar( global::Utility.Graphics.OpenGL.Width - 40 - 12, 90, global::Utility.Graphics.OpenGL.Width - 40 + 12, global::Utility.Graphics.OpenGL.Height - 85, 0, GameObject.DomesticManager.Instance.DomesticList.Count, 0, d );
             }
             // The bar returns -1 unless the user moved it. Otherwise the value is the new first
             // visible row.
@@ -295,7 +295,7 @@ m.Center = false;
             this.bar.Draw();
 
             Gl.glColor3f( 1.0f, 1.0f, 1.0f );
-            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet( "gui" ).BlitSprite2D( "gui", "cursor", 0, Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY );
+            Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet( "gui" ).BlitSprite2D( "gui", "cursor", 0, global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY );
 
             // The fade-in plays once, on the first drawn frame.
             if ( this.faded == true )

@@ -38,7 +38,7 @@ namespace Cricket.Main
             // All other input is ignored until then.
             if (error != 0)
             {
-                if (Input.SDL.LeftButton == true)
+                if (SDL.LeftButton == true)
                 {
                     error = 0;
                 }
@@ -80,7 +80,7 @@ namespace Cricket.Main
                 lidx = -1;
                 for (int i = 0; i < option.Count; i++)
                 {
-                    if (option[i].MouseOver(Input.SDL.MouseX, Input.SDL.MouseY))
+                    if (option[i].MouseOver(SDL.MouseX, SDL.MouseY))
                     {
                         lidx = option[i].Index;
                         break;
@@ -99,12 +99,12 @@ namespace Cricket.Main
 
             // The screen busy-waits until the button is released, so the same click cannot fire
             // again on the next screen.
-            if (Input.SDL.LeftButton == true && lidx != -1)
+            if (SDL.LeftButton == true && lidx != -1)
             {
                 // Wait until the mouse button is released
-                while (Input.SDL.LeftButton == true)
+                while (SDL.LeftButton == true)
                 {
-                    Input.SDL.Update();
+                    SDL.Update();
                 }
 
                 switch (lidx)
@@ -776,9 +776,9 @@ namespace Cricket.Main
             {
                 // The loop waits for every key and button to be released, so the next screen does
                 // not see the click that ended this one.
-                while (Input.SDL.KeyPressed == true || Input.SDL.MouseDown == true)
+                while (SDL.KeyPressed == true || SDL.MouseDown == true)
                 {
-                    Input.SDL.Update();
+                    SDL.Update();
                 }
 
                 this.ModalRenderFadeOut(120.0F);
@@ -1212,15 +1212,15 @@ namespace Cricket.Main
                                     GameState achievements = new GameStateAchievementsDialog(update);
                                     achievements.Parent = Parent;
 
-                                    while (Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true)
+                                    while (SDL.KeyPressed == true || SDL.MouseClicked == true)
                                     {
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                     }
 
-                                    while (!(Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true))
+                                    while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
                                         achievements.Render(ms);
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                         OpenGL.Update();
 
                                         System.Windows.Forms.Application.DoEvents();
@@ -1304,15 +1304,15 @@ namespace Cricket.Main
                                     GameState achievements = new GameStateAchievementsDialog(update);
                                     achievements.Parent = Parent;
 
-                                    while (Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true)
+                                    while (SDL.KeyPressed == true || SDL.MouseClicked == true)
                                     {
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                     }
 
-                                    while (!(Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true))
+                                    while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
                                         achievements.Render(ms);
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                         OpenGL.Update();
 
                                         System.Windows.Forms.Application.DoEvents();
@@ -1400,15 +1400,15 @@ namespace Cricket.Main
                                     GameState achievements = new GameStateAchievementsDialog(update);
                                     achievements.Parent = Parent;
 
-                                    while (Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true)
+                                    while (SDL.KeyPressed == true || SDL.MouseClicked == true)
                                     {
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                     }
 
-                                    while (!(Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true))
+                                    while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
                                         achievements.Render(ms);
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                         OpenGL.Update();
 
                                         System.Windows.Forms.Application.DoEvents();
@@ -1483,15 +1483,15 @@ namespace Cricket.Main
                                     GameState achievements = new GameStateAchievementsDialog(update);
                                     achievements.Parent = Parent;
 
-                                    while (Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true)
+                                    while (SDL.KeyPressed == true || SDL.MouseClicked == true)
                                     {
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                     }
 
-                                    while (!(Input.SDL.KeyPressed == true || Input.SDL.MouseClicked == true))
+                                    while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
                                         achievements.Render(ms);
-                                        Input.SDL.Update();
+                                        SDL.Update();
                                         OpenGL.Update();
 
                                         System.Windows.Forms.Application.DoEvents();

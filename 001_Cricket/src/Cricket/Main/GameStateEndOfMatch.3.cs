@@ -5,7 +5,6 @@ using System.Threading;
 using Tao.OpenGl;
 using Resources.Fonts;
 using Cricket.Main.GameObject;
-using GameObject.Personalise;
 
 namespace Cricket.Main
 {

@@ -1,5 +1,4 @@
 using Cricket.Main.GameObject;
-using Utility.Audio;
 using Utility.Graphics;
 using Utility.Input;
 

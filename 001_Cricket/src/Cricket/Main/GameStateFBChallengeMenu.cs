@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using System.IO;
 using System.Threading;
 
-using Spring.Rest.Client;
 
 using Tao.OpenGl;
-using Spring.Social.Facebook.Api;
 
 using Utility.Input;
 using Utility.Graphics;

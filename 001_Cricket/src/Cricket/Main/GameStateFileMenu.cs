@@ -8,7 +8,6 @@ using Resources.Sprites;
 using Tao.OpenGl;
 using System.IO;
 
-using xmlparser;
 
 using Cricket.Main.GameObject;
 

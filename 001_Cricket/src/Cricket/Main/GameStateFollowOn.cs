@@ -7,7 +7,6 @@ using Utility.Input;
 using Resources.Textures;
 using Resources.Fonts;
 using Resources.Sprites;
-using Cricket.Data;
 using Cricket.Main;
 using Cricket.Utility.Maths;
 

@@ -3,8 +3,8 @@ namespace Cricket.Main
     using Cricket.Main.GameObject;
     using System;
     using System.Collections.Generic;
-    using Utility.Graphics;
-    using Utility.Input;
+    using global::Utility.Graphics;
+    using global::Utility.Input;
 
     /// <summary>
     /// Menu reached from the match list that offers the saved replay of each finished innings.

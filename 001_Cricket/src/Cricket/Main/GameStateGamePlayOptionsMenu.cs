@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Tao.OpenGl;
 using Resources.Fonts;
 using Resources.Sprites;
-using Resources.Sounds;
 using Utility.Graphics;
 using Utility.Input;
 using Cricket.Main.GameObject;

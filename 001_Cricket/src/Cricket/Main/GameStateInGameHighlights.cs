@@ -4,8 +4,8 @@ namespace Cricket.Main
     using System.Collections.Generic;
     using System.IO;
     using Cricket.Main.GameObject;
-    using Utility.Graphics;
-    using Utility.Input;
+    using global::Utility.Graphics;
+    using global::Utility.Input;
 
     /// <summary>
     /// In-match menu that pauses the current innings to replay an earlier one, then puts the live

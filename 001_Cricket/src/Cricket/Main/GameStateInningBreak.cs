@@ -7,7 +7,6 @@ using Tao.OpenGl;
 using Utility.Graphics;
 using Utility.Input;
 using Resources.Textures;
-using Cricket.Data;
 using Resources.Fonts;
 using Resources.Sprites;
 using Cricket.Main.GameObject;

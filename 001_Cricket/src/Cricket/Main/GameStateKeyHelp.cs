@@ -4,8 +4,8 @@ using Tao.OpenGl;
 using Utility.Graphics;
 using Utility.Input;
 
-using Cricket.Main.Resources.Sprites;
-using Cricket.Main.Resources.Fonts;
+using Resources.Sprites;
+using Resources.Fonts;
 
 namespace Cricket.Main
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Resources.Sprites;
 using Resources.Fonts;
-using Resources.Audio;
 using Utility.Graphics;
 using Utility.Input;
 using Tao.OpenGl;
@@ -115,22 +114,22 @@ namespace Cricket.Main
 
             for (int i = 0; i < option.Count; i++)
             {
-                if (option[i].MouseOver(Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY))
+                if (option[i].MouseOver(global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY))
                 {
                     hover = option[i].Index;
                 }
             }
 
             // Nothing happens unless the button is down while the cursor is over an option.
-            if (!Utility.Input.SDL.LeftButton || hover == -1)
+            if (!global::Utility.Input.SDL.LeftButton || hover == -1)
             {
                 return;
             }
 
             // Waits for the button to be released so the same press is not seen by the next state.
-            while (Utility.Input.SDL.LeftButton)
+            while (global::Utility.Input.SDL.LeftButton)
             {
-                Utility.Input.SDL.Update();
+                global::Utility.Input.SDL.Update();
             }
 
             switch (hover)
@@ -238,7 +237,7 @@ namespace Cricket.Main
         public override void ProcessVisual(float ms, float ms2)
         {
             // The logo is drawn first and then covered by a full-screen box in Game.black.
-            Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White);
+            global::Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White);
             Gl.glColor3f(1, 1, 1);
             SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo", "base", 0, OpenGL.Width / 2 - 416, OpenGL.Height / 2 - 322, 833, 644);
 

@@ -1,15 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Cricket.Main.GameObject;
-using Cricket.Main.Resources.Sprites;
-using Cricket.Main.Resources.Fonts;
-using Cricket.Main.Resources.Audio;
-using Cricket.Main.Management;
-using Cricket.Main.Logic.BallSimulation;
-using Cricket.Main.Statistics;
-using Cricket.Main.GUI;
-using Cricket.Main.Logic.GameplaySimulation;
-using Cricket.Main.Logic.MatchSimulation;
+using Resources.Sprites;
+using Resources.Fonts;
 using Utility.Graphics;
 using Utility.Input;
 using Tao.OpenGl;

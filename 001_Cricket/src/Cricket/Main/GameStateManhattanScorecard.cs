@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using Microsoft.CSharp;
 using Resources;
 using Resources.Fonts;
-using Resources.Skins;
 using Resources.Sprites;
 using Tao.OpenGl;
-using Utility.File;
 using Utility.Graphics;
 using Utility.Input;
 

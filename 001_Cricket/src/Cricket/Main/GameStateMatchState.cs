@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Tao.OpenGl;
 using Utility.Input;
 using Utility.Graphics;
-using Utility.Resources;
 using Cricket.Main.GameObject;
 using Resources.Fonts;
 using Resources.Sprites;

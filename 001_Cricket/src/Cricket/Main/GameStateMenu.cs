@@ -4,21 +4,12 @@ using System.Management;
 
 using Tao.OpenGl;
 using Tao.Sdl;
-using OpenGLUI.mainmenu;
-using OpenGLUI.mainmenu.GenericDialogs;
-using Spring.Social.Dropbox.Api;
-using Spring.Social.Dropbox.Connect;
-using Spring.Social.OAuth1;
-using Cricket.OpenGLUI;
 
 using Utility.Graphics;
 using Utility.Input;
-using Cricket.Main.Databases;
 using Cricket.Main.GameObject;
 using Resources.Sprites;
-using Resources.Sprites.Animation;
 using Resources.Fonts;
-using Cricket.OpenGLUI.GenericDialogs;
 
 namespace Cricket.Main
 {

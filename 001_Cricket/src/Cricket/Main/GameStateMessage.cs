@@ -40,11 +40,11 @@ namespace Cricket.Main
         /// <param name="ms">Milliseconds since last update.</param>
         public override void ProcessInput(float ms)
         {
-            if (Utility.Input.SDL.LeftButton == true)
+            if (global::Utility.Input.SDL.LeftButton == true)
             {
                 // Waits for release so the click does not also act on the next state.
-                while (Utility.Input.SDL.LeftButton)
-                    Utility.Input.SDL.Update();
+                while (global::Utility.Input.SDL.LeftButton)
+                    global::Utility.Input.SDL.Update();
 
                 if (state == null)
                     parent.State.Pop();
@@ -94,7 +94,7 @@ namespace Cricket.Main
 
             //Blits the cursor.
             Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").
-                BlitSprite2D("gui", "cursor", 0, Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY);
+                BlitSprite2D("gui", "cursor", 0, global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY);
         }
     }
 }

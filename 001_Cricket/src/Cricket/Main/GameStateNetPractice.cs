@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using Tao.OpenGl;
 
 using Cricket.Utility.Maths;
-using Cricket.Utility.Geometry;
 using Utility.Graphics;
 using Utility.Input;
 using Resources;
 using Resources.Sprites;
 using Resources.Models;
 using Resources.Fonts;
-using Resources.Audio;
 using Cricket.Main.GameObject;
 
 namespace Cricket.Main

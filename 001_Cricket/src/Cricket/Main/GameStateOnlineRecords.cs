@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Resources.Fonts;
-using Resources.Maths;
 using Resources.Sprites;
 using Tao.OpenGl;
 using Utility.Graphics;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
 using Resources.Fonts;
-using Resources.Maths;
 using Resources.Sprites;
 using Tao.OpenGl;
 using Utility;

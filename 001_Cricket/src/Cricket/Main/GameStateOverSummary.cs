@@ -7,7 +7,6 @@ using Resources.Sprites;
 using Utility.Graphics;
 using Utility.Input;
 using Cricket.Main.GameObject;
-using Cricket.Main.GameObject.Rule;
 
 using Resources.Fonts;
 
@@ -514,7 +513,7 @@ namespace Cricket.Main
             // The trackbar is created after the current over has been removed, so its range counts
             // completed overs only.
             if(bar == null)
-                bar = new MenuTrackBar(Utility.Graphics.OpenGL.Width - 40 - 12, 90, Utility.Graphics.OpenGL.Width - 40 + 12, Utility.Graphics.OpenGL.Height - 85, 0, parent.InningStatistics[iIdx].Over.Count, 0, max);
+                bar = new MenuTrackBar(global::Utility.Graphics.OpenGL.Width - 40 - 12, 90, global::Utility.Graphics.OpenGL.Width - 40 + 12, global::Utility.Graphics.OpenGL.Height - 85, 0, parent.InningStatistics[iIdx].Over.Count, 0, max);
 
             bar.Draw();
 

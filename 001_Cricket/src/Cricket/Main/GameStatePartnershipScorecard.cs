@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Resources.Sprites;
-using Resources.Sounds;
 using Resources.Fonts;
 using Cricket.Main;
 using Cricket.Main.GameObject;

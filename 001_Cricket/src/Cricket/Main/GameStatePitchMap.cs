@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Cricket.Utility.AI.FuzzyLogic;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 using Resources.Fonts;
 using Resources.Models;
 using Resources.Sprites;
 using Tao.OpenGl;
-using Utility.Audio;
 using Utility.Graphics;
 using Utility.Input;
 using Ionic.Zip;

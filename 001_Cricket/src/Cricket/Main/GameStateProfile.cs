@@ -1,9 +1,8 @@
 namespace Cricket.Main
 {
-    using Cricket.GameEngine;
     using Cricket.Main.GameObject;
-    using Cricket.Resources.Fonts;
-    using Cricket.Resources.Sprites;
+    using Resources.Fonts;
+    using Resources.Sprites;
     using Cricket.Service;
     using Tao.OpenGl;
     using System;

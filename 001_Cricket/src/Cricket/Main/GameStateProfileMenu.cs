@@ -3,13 +3,9 @@ using System.Collections.Generic;
 
 using Tao.OpenGl;
 
-using Spring.Social.Dropbox.Api;
 
-using Addons;
 using GameEngine;
-using GameEngine.Machines;
 using Resources.Fonts;
-using Resources.Plugins;
 using Resources.Sprites;
 
 using Utility.Graphics;

@@ -3,11 +3,9 @@ using Tao.Sdl;
 using Tao.OpenGl;
 using Resources.Textures;
 using Resources.Fonts;
-using Cricket.Data.DB;
 using Utility.Graphics;
 using Utility.Input;
 using Cricket.Utility.Maths;
-using Cricket.Utility.Collidable;
 using Cricket.Main;
 using Cricket.Main.GameObject;
 

@@ -5,11 +5,9 @@ using System.Windows.Forms.VisualStyles;
 using Resources;
 using Resources.Fonts;
 using Resources.Sprites;
-using SynchronizationLibrary;
 using Tao.OpenGl;
 using Utility.Graphics;
 using Utility.Input;
-using Cricket.Main.Net;
 using Cricket.Utility;
 using Cricket.Main.GameObject;
 

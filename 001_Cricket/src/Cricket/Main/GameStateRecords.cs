@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using Cricket.GameEngine.Database;
 using Cricket.Main.GameObject;
 using Utility.Graphics;
 using Utility.Input;
-using Cricket.Resources;
-using Cricket.Resources.Sprites;
-using Cricket.Resources.Fonts;
+using Resources.Sprites;
+using Resources.Fonts;
 
 using Tao.OpenGl;
 namespace Cricket.Main

@@ -4,13 +4,11 @@ using System.Management;
 using System.Windows.Forms;
 using Cricket.Main.GameObject;
 using Resources.Fonts;
-using Resources.Sounds;
 using Resources.Sprites;
 using Tao.OpenGl;
 using Tao.Sdl;
 using Utility.Graphics;
 using Utility.Input;
-using Utility.Sound;
 using GameEngine.Database;
 
 namespace Cricket.Main

@@ -8,11 +8,11 @@ using Tao.OpenGl;
 using Utility.Input;
 using Utility.Graphics;
 
-using Cricket.Main.Resources.Sprites;
-using Cricket.Main.Resources.Fonts;
+using Resources.Sprites;
+using Resources.Fonts;
 
 using Cricket.Utility.Maths;
-using Cricket.Main.Resources.Textures;
+using Resources.Textures;
 using Cricket.Main.GameObject;
 
 #endregion

@@ -9,7 +9,6 @@ using Tao.OpenGl;
 using System.IO;
 using System.Diagnostics;
 
-using xmlparser;
 
 using Cricket.Main.GameObject;
 

@@ -1,6 +1,5 @@
 using Cricket.Main.GameObject;
 using Resources.Fonts;
-using Resources.Sounds;
 using Resources.Sprites;
 using System;
 using System.Collections.Generic;

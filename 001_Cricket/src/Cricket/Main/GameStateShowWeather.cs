@@ -8,7 +8,6 @@ using Utility.Input;
 
 using Cricket.Main.GameObject;
 
-using Debug;
 
 using Tao.Sdl;
 

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Cricket.GameEngine.Database;
 using Cricket.Main.GameObject;
+using GameEngine.Database;
 using Utility.Graphics;
 using Utility.Input;
-using Cricket.Resources;
-using Cricket.Resources.Sprites;
-using Cricket.Resources.Fonts;
+using Resources.Sprites;
+using Resources.Fonts;
 
 using Tao.OpenGl;
 namespace Cricket.Main

@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using Tao.OpenGl;
 using Tao.Sdl;
 using Cricket.Main.GameObject;
-using Common;
 using Resources.Fonts;
 using Resources.Models;
-using Resources.Particles;
 using Resources.Sprites;
 using Utility.Graphics;
 using Utility.Input;
@@ -39,11 +37,11 @@ namespace Cricket.Main
             }
 
             // Any key or click advances the screen once the input has been released.
-            if (Utility.Input.SDL.KeyPressed || Utility.Input.SDL.MouseClicked)
+            if (global::Utility.Input.SDL.KeyPressed || global::Utility.Input.SDL.MouseClicked)
             {
-                while (Utility.Input.SDL.KeyPressed || Utility.Input.SDL.MouseDown)
+                while (global::Utility.Input.SDL.KeyPressed || global::Utility.Input.SDL.MouseDown)
                 {
-                    Utility.Input.SDL.Update();
+                    global::Utility.Input.SDL.Update();
                 }
 
                 // The fade-out finishes before status changes, so the old screen is the one that
@@ -80,7 +78,7 @@ namespace Cricket.Main
             // been added.
             if (parent.State.Peek().GetType() != typeof(GameStateTitle)) return;
 
-            Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White, Utility.Graphics.Colour.White);
+            global::Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White, global::Utility.Graphics.Colour.White);
             Gl.glColor3f(1, 1, 1);
 
             if (status == 0)

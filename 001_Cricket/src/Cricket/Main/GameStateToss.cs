@@ -7,7 +7,6 @@ using Cricket.Utility.Maths;
 using Resources.Sprites;
 using Resources.Fonts;
 using Cricket.Main.GameObject;
-using Utility.Raknet;
 
 using Tao.OpenGl;
 using Utility.Graphics;

@@ -62,7 +62,7 @@ namespace Cricket.Main
 				// Rows that fit between the top margin of 58 and the bottom 50 pixels, each a
 				// glyph height plus 10. For example a 720-pixel screen with 16-pixel glyphs gives
 				// 612 / 26 = 23 rows.
-				int max = (int) (Graphics.OpenGL.Height-58-50) / (fh+10);
+				int max = (int) (OpenGL.Height-58-50) / (fh+10);
 				
 				int mx = 0;
 				
@@ -87,7 +87,7 @@ namespace Cricket.Main
 						{
 							int kwid = 300;
 							
-							list.Add(new MenuListImageList(Graphics.OpenGL.Width/2 - kwid/2 , 58 + k*(fh+10), Graphics.OpenGL.Width/2 + kwid/2 - 25, 58 + (k+1)*(fh+10) - 2,Pad(s+": "+t,mx," "),ref_c,"gui","gui",new string[]{ "humankeyboard", "manage", "cpu" },(int) parent.TeamList[s][t].Control,new string[]{ "Keyboard", "Management mode", "Computer" }));
+							list.Add(new MenuListImageList(OpenGL.Width/2 - kwid/2 , 58 + k*(fh+10), OpenGL.Width/2 + kwid/2 - 25, 58 + (k+1)*(fh+10) - 2,Pad(s+": "+t,mx," "),ref_c,"gui","gui",new string[]{ "humankeyboard", "manage", "cpu" },(int) parent.TeamList[s][t].Control,new string[]{ "Keyboard", "Management mode", "Computer" }));
 							k++;
 						}
 						c++;
@@ -95,15 +95,15 @@ namespace Cricket.Main
 					}
 				}
 				int ow = 205;
-				int px = Graphics.OpenGL.Width/2 - ow/2;
+				int px = OpenGL.Width/2 - ow/2;
 							
-				option.Add(new MenuOption(px,Graphics.OpenGL.Height - 30, px+100, Graphics.OpenGL.Height-1,"OK", (int) 255,false));
+				option.Add(new MenuOption(px,OpenGL.Height - 30, px+100, OpenGL.Height-1,"OK", (int) 255,false));
 				px+=105;
-				option.Add(new MenuOption(px,Graphics.OpenGL.Height - 30, px+100, Graphics.OpenGL.Height-1,"RETURN", (int) 2, false));
+				option.Add(new MenuOption(px,OpenGL.Height - 30, px+100, OpenGL.Height-1,"RETURN", (int) 2, false));
 				
 				
-				option.Add(new MenuOptionImage(Graphics.OpenGL.Width - 40 - 12, 60, Graphics.OpenGL.Width - 40 + 12, 85, (int) 0, false,"gui","gui","up"));
-				option.Add(new MenuOptionImage(Graphics.OpenGL.Width - 40 - 12, Graphics.OpenGL.Height - 80, Graphics.OpenGL.Width - 40 + 12, Graphics.OpenGL.Height-55, (int) 1, false,"gui","gui","down"));
+				option.Add(new MenuOptionImage(OpenGL.Width - 40 - 12, 60, OpenGL.Width - 40 + 12, 85, (int) 0, false,"gui","gui","up"));
+				option.Add(new MenuOptionImage(OpenGL.Width - 40 - 12, OpenGL.Height - 80, OpenGL.Width - 40 + 12, OpenGL.Height-55, (int) 1, false,"gui","gui","down"));
 			}
 		}
 		
@@ -179,7 +179,7 @@ namespace Cricket.Main
 					case 1:
 						Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
 						int i = font.MeasureString("P")[1];
-						int max = (int) (Graphics.OpenGL.Height-58-50) / (i+10);
+						int max = (int) (OpenGL.Height-58-50) / (i+10);
 						// Scrolling down stops once the last visible row reaches the team count.
 						if(start + max < parent.TournamentTeams)
 						{
@@ -209,7 +209,7 @@ namespace Cricket.Main
 										{
 											gsss.ProcessInput(ms);
 											gsss.ProcessVisual(ms,ms);
-											Graphics.OpenGL.Update();
+											OpenGL.Update();
 											SDL.Update();
 											Application.DoEvents();
 										}
@@ -280,16 +280,16 @@ namespace Cricket.Main
 			if(parent.State.Count > 0)
 			if(parent.State.Peek().GetType() != typeof(GameStateTournamentControlSelection))
 			{
-				Graphics.OpenGL.DrawBox(0,0,Graphics.OpenGL.Width,Graphics.OpenGL.Height,Graphics.Colour.Black,Graphics.Colour.Black,Graphics.Colour.Black,Graphics.Colour.Black);
+				OpenGL.DrawBox(0,0,OpenGL.Width,OpenGL.Height,Colour.Black,Colour.Black,Colour.Black,Colour.Black);
 				return;
 			}
 		
-			Graphics.OpenGL.DrawBox(0,0,Graphics.OpenGL.Width,Graphics.OpenGL.Height,Colour.White,Colour.White,Colour.White,Colour.White);
+			OpenGL.DrawBox(0,0,OpenGL.Width,OpenGL.Height,Colour.White,Colour.White,Colour.White,Colour.White);
 			
 			Gl.glColor3f(1.0f,1.0f,1.0f);
-			SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo","base",0,Graphics.OpenGL.Width/2 - 416, Graphics.OpenGL.Height/2 - 322,833, 644);
+			SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo","base",0,OpenGL.Width/2 - 416, OpenGL.Height/2 - 322,833, 644);
 			
-			Graphics.OpenGL.DrawBox(0,0,Graphics.OpenGL.Width,Graphics.OpenGL.Height,Game.black);
+			OpenGL.DrawBox(0,0,OpenGL.Width,OpenGL.Height,Game.black);
 			
 			Font font = FontManager.Instance.GetFont(@".\textures\font_default.png");
 			
@@ -299,7 +299,7 @@ namespace Cricket.Main
 			int w = font.MeasureString("SELECT CONTROLS")[0];
 			DrawHeader("SELECT TEAM CONTROLS");
 			
-			Graphics.OpenGL.DrawButton(20,50,Graphics.OpenGL.Width-20, Graphics.OpenGL.Height-50,c);
+			OpenGL.DrawButton(20,50,OpenGL.Width-20, OpenGL.Height-50,c);
 			for(int i = 0; i < option.Count; i++)
 			{
 				option[i].Draw(selected,ms);
@@ -310,21 +310,21 @@ namespace Cricket.Main
 			}
 			
 			int size = font.MeasureString("P")[1];
-			int max = (int) (Graphics.OpenGL.Height-58-50) / (size+10);
+			int max = (int) (OpenGL.Height-58-50) / (size+10);
 			
-			int cw = Graphics.OpenGL.Width;
-			int ch = Graphics.OpenGL.Height;
+			int cw = OpenGL.Width;
+			int ch = OpenGL.Height;
 			
 			// These fractions give the visible window as a share of all teams; for example start
 			// 10 of 40 gives 0.25.
 			float ss = ((float) Math.Min(start,TeamManager.Instance.TeamList.Keys.Count)) / ((float) TeamManager.Instance.TeamList.Keys.Count);
-			cw = Graphics.OpenGL.Width;
-			ch = Graphics.OpenGL.Height;
+			cw = OpenGL.Width;
+			ch = OpenGL.Height;
 			
 			float ee = ((float) Math.Min(start+max,TeamManager.Instance.TeamList.Keys.Count)) / ((float) TeamManager.Instance.TeamList.Keys.Count);
 			
 			if(bar == null)
-				bar = new MenuTrackBar(Graphics.OpenGL.Width - 40 - 12, 90, Graphics.OpenGL.Width - 40 + 12, Graphics.OpenGL.Height-85, 0, parent.TeamList.Keys.Count, 0, max);
+				bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height-85, 0, parent.TeamList.Keys.Count, 0, max);
 				
 			int x = bar.Update();
 			if(x != -1)

@@ -4,17 +4,12 @@ using System.IO;
 
 using Utility.Graphics;
 using Utility.Input;
-using Cricket.Main.Networking;
-using Cricket.Main.Stats;
-using Cricket.Main.AI;
 
-using Pitch;
 using Cricket.Main.GameObject;
 using Cricket;
 using System.Collections.Generic;
 using Resources.Sprites;
 using Resources.Fonts;
-using Cricket.Main.Simulator;
 using Microsoft.Win32;
 
 namespace Cricket.Main

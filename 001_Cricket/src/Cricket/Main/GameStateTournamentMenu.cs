@@ -5,35 +5,15 @@ using System.Management;
 
 using Tao.OpenGl;
 
-using Resources.Database;
 using Resources.Sprites;
-using Resources.Maps;
-using Resources.Sounds;
 using Resources.Fonts;
-using Resources.Enums;
 
 using Utility;
-using Utility.FileIO;
 using Utility.Graphics;
 using Utility.Input;
-using Utility.Messaging;
 
-using Holders;
 
-using Ixsalio;
 
-using Cricket.Map;
-using Cricket.Map.TileMap;
-using Cricket.Settings;
-using Cricket.Networking;
-using Cricket.Team;
-using Cricket.Squad;
-using Cricket.Player;
-using Cricket.Input;
-using Cricket.Ball;
-using Cricket.Formations;
-using Cricket.GameObject;
-using Cricket.GameObject.MainMenu;
 using Cricket.Main.GameObject;
 
 namespace Cricket.Main
@@ -490,7 +470,7 @@ namespace Cricket.Main
             // menu does not show through.
             if (parent.State.Count > 0 && parent.State.Peek().GetType() != typeof(GameStateTournamentMenu))
             {
-                Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Colour.Black, Colour.Black, Colour.Black, Colour.Black);
+                global::Utility.Graphics.OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Colour.Black, Colour.Black, Colour.Black, Colour.Black);
                 return;
             }
             else

@@ -154,7 +154,7 @@ namespace Cricket.Main
             this.state = -1;
             for (int i = 0; i < this.option.Count; i++)
             {
-                if (this.option[i].MouseOver(Input.SDL.MouseX, Input.SDL.MouseY))
+                if (this.option[i].MouseOver(SDL.MouseX, SDL.MouseY))
                 {
                     this.state = this.option[i].Index;
                     break;
@@ -164,7 +164,7 @@ namespace Cricket.Main
             this.lidx = -1;
             for (int i = 0; i < this.list.Count; i++)
             {
-                if (this.list[i].MouseOver(Input.SDL.MouseX, Input.SDL.MouseY))
+                if (this.list[i].MouseOver(SDL.MouseX, SDL.MouseY))
                 {
                     this.lidx = i;
                 }
@@ -172,7 +172,7 @@ namespace Cricket.Main
 
             // Escape returns to the previous screen, chosen by the custom and series flags. Its
             // order of checks differs from the RETURN button's.
-            if (Input.SDL.Key(Input.SDLKeycode.ESCAPE))
+            if (SDL.Key(Input.SDLKeycode.ESCAPE))
             {
                 this.parent.RemoveState();
 
@@ -190,13 +190,13 @@ namespace Cricket.Main
                 }
                 return;
             }
-            else if (Input.SDL.MouseClicked && Input.SDL.LeftButton && this.state != -1)
+            else if (SDL.MouseClicked && SDL.LeftButton && this.state != -1)
             {
                 // Spins until the button is released so one click is not handled on later frames
                 // too.
-                while (Input.SDL.LeftButton)
+                while (SDL.LeftButton)
                 {
-                    Input.SDL.Update();
+                    SDL.Update();
                 }
                 switch (this.state)
                 {
@@ -296,11 +296,11 @@ namespace Cricket.Main
                         break;
                 }
             }
-            if (Input.SDL.LeftButton && this.lidx != -1)
+            if (SDL.LeftButton && this.lidx != -1)
             {
-                while (Input.SDL.LeftButton)
+                while (SDL.LeftButton)
                 {
-                    Input.SDL.Update();
+                    SDL.Update();
                 }
                 //advance
                 string[] p = this.list[this.lidx].Text.Split(':');
@@ -385,7 +385,7 @@ namespace Cricket.Main
                 }
                 this.bar.Draw();
 
-                Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, Input.SDL.MouseX, Input.SDL.MouseY);
+                Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, SDL.MouseX, SDL.MouseY);
                 // Fades in only once, on the first frame drawn.
                 if (this.faded)
                 {

@@ -6,10 +6,8 @@ using System.Linq;
 using Tao.OpenGl;
 using Tao.Sdl;
 
-using Cricket.Main.Attributes;
 using Cricket.Main.GameObject;
 
-using Resources.Sounds;
 using Resources.Fonts;
 using Resources.Sprites;
 using Utility.Graphics;

@@ -7,7 +7,6 @@ using Resources.Sprites;
 using Tao.OpenGl;
 using Utility.Graphics;
 using Utility.Input;
-using Utility.IO;
 namespace Cricket.Main
 { 
 	/// <summary>

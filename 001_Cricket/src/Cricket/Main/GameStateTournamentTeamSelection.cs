@@ -36,17 +36,17 @@ namespace Cricket.Main
 		public void CreateMenu()
 		{
 			option = new List<MenuOption>();
-			option.Add(new MenuOptionImage(Graphics.OpenGL.Width - 40 - 12, 60, Graphics.OpenGL.Width - 40 + 12, 85, (int) 0, false,"gui","gui","up"));
-			option.Add(new MenuOptionImage(Graphics.OpenGL.Width - 40 - 12, Graphics.OpenGL.Height - 80, Graphics.OpenGL.Width - 40 + 12, Graphics.OpenGL.Height-55, (int) 1, false,"gui","gui","down"));
-			int h = Graphics.OpenGL.Width/2 - 207;
-			option.Add(new MenuOption(h,Graphics.OpenGL.Height - 30, h+100, Graphics.OpenGL.Height-1,((type == Team.TeamType.International) ? "COUNTRY" : ((type == Team.TeamType.Domestic) ? "DOMESTIC" : "IPL")), 5, false));
+			option.Add(new MenuOptionImage(OpenGL.Width - 40 - 12, 60, OpenGL.Width - 40 + 12, 85, (int) 0, false,"gui","gui","up"));
+			option.Add(new MenuOptionImage(OpenGL.Width - 40 - 12, OpenGL.Height - 80, OpenGL.Width - 40 + 12, OpenGL.Height-55, (int) 1, false,"gui","gui","down"));
+			int h = OpenGL.Width/2 - 207;
+			option.Add(new MenuOption(h,OpenGL.Height - 30, h+100, OpenGL.Height-1,((type == Team.TeamType.International) ? "COUNTRY" : ((type == Team.TeamType.Domestic) ? "DOMESTIC" : "IPL")), 5, false));
 			h+=105;
-			option.Add(new MenuOption(h,Graphics.OpenGL.Height - 30, h+100, Graphics.OpenGL.Height-1,"RANDOM", 10, false));
+			option.Add(new MenuOption(h,OpenGL.Height - 30, h+100, OpenGL.Height-1,"RANDOM", 10, false));
 			h+=105;
 			// Start stays disabled until exactly the required number of teams is selected.
-			option.Add(new MenuOption(h,Graphics.OpenGL.Height - 30, h+100, Graphics.OpenGL.Height-1,"START", 2, (selected.Count != teams)));
+			option.Add(new MenuOption(h,OpenGL.Height - 30, h+100, OpenGL.Height-1,"START", 2, (selected.Count != teams)));
 			h+=105;
-			option.Add(new MenuOption(h,Graphics.OpenGL.Height - 30, h+100, Graphics.OpenGL.Height-1,"RETURN", 3, false));
+			option.Add(new MenuOption(h,OpenGL.Height - 30, h+100, OpenGL.Height-1,"RETURN", 3, false));
 			
 			list = new List<MenuList>();
 			
@@ -74,7 +74,7 @@ namespace Cricket.Main
 				if(ref_i >= start && vis_i < per)
 				{
 					int g = font.MeasureString(key).Length;
-					MenuList ml = new MenuList(35,58 + vis_i*(j+10), Graphics.OpenGL.Width - 60, 58 + (vis_i+1)*(j+10) - 2 ,key,vis_i);
+					MenuList ml = new MenuList(35,58 + vis_i*(j+10), OpenGL.Width - 60, 58 + (vis_i+1)*(j+10) - 2 ,key,vis_i);
 					if(selected.Contains(key))
 					{
 						ml.Selected = true;
@@ -281,7 +281,7 @@ namespace Cricket.Main
 				// One row fewer than the other screen's formula, because a glyph height is taken
 				// off before dividing. With a 720-pixel screen and 16-pixel glyphs, (612 - 16) /
 				// 26 = 22 rows.
-				return ((int) ((Graphics.OpenGL.Height-58-50 - j)/ ((j+10))));
+				return ((int) ((OpenGL.Height-58-50 - j)/ ((j+10))));
 			}
 		}
 		
@@ -290,16 +290,16 @@ namespace Cricket.Main
 			if(parent.State.Count > 0)
 			if(parent.State.Peek().GetType() != typeof(GameStateTournamentTeamSelection))
 			{
-				Graphics.OpenGL.DrawBox(0,0,Graphics.OpenGL.Width,Graphics.OpenGL.Height,Graphics.Colour.Black,Graphics.Colour.Black,Graphics.Colour.Black,Graphics.Colour.Black);
+				OpenGL.DrawBox(0,0,OpenGL.Width,OpenGL.Height,Colour.Black,Colour.Black,Colour.Black,Colour.Black);
 				return;
 			}
 		
-			Graphics.OpenGL.DrawBox(0,0,Graphics.OpenGL.Width,Graphics.OpenGL.Height,Colour.White,Colour.White,Colour.White,Colour.White);
+			OpenGL.DrawBox(0,0,OpenGL.Width,OpenGL.Height,Colour.White,Colour.White,Colour.White,Colour.White);
 			
 			Gl.glColor3f(1.0f,1.0f,1.0f);
-			SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo","base",0,Graphics.OpenGL.Width/2 - 416, Graphics.OpenGL.Height/2 - 322,833, 644);
+			SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo","base",0,OpenGL.Width/2 - 416, OpenGL.Height/2 - 322,833, 644);
 			
-			Graphics.OpenGL.DrawBox(0,0,Graphics.OpenGL.Width,Graphics.OpenGL.Height,Game.black);
+			OpenGL.DrawBox(0,0,OpenGL.Width,OpenGL.Height,Game.black);
 			
 			Font font = FontManager.Instance.GetFont(@".\textures\font_default.png");
 			
@@ -309,7 +309,7 @@ namespace Cricket.Main
 			int w = font.MeasureString("SELECT TEAMS")[0];
 			DrawHeader("SELECT TEAMS");
 			
-			Graphics.OpenGL.DrawButton(20,50,Graphics.OpenGL.Width-20, Graphics.OpenGL.Height-50,c);
+			OpenGL.DrawButton(20,50,OpenGL.Width-20, OpenGL.Height-50,c);
 			for(int i = 0; i < option.Count; i++)
 			{
 				option[i].Draw(base.selected,ms);
@@ -325,8 +325,8 @@ namespace Cricket.Main
 			int max = this.Max;
 			
 			float ss = ((float) Math.Min(start,TeamManager.Instance.TeamList.Keys.Count)) / ((float) TeamManager.Instance.TeamList.Keys.Count);
-			int cw = Graphics.OpenGL.Width;
-			int ch = Graphics.OpenGL.Height;
+			int cw = OpenGL.Width;
+			int ch = OpenGL.Height;
 			
 			float ee = ((float) Math.Min(start+max,TeamManager.Instance.TeamList.Keys.Count)) / ((float) TeamManager.Instance.TeamList.Keys.Count);
 			
@@ -342,7 +342,7 @@ namespace Cricket.Main
 						keyz++;
 					}
 				}
-				bar = new MenuTrackBar(Graphics.OpenGL.Width - 40 - 12, 90, Graphics.OpenGL.Width - 40 + 12, Graphics.OpenGL.Height-85, 0, keyz, 0, max);
+				bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height-85, 0, keyz, 0, max);
 			}
 				
 			int x = bar.Update();

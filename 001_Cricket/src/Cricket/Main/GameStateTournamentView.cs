@@ -9,32 +9,16 @@ using System.Security.Cryptography;
 using Tao.Sdl;
 using Tao.OpenGl;
 
-using Cricket.Exceptions;
-using Cricket.Main.AI;
-using Cricket.Main.AI.PlayerPerspective;
-using Cricket.Main.AI.PlayerPerspective.Bowling;
-using Cricket.Main.AI.PlayerPerspective.Batting;
-using Cricket.Main.AI.PlayerPerspective.Fielding;
-using Cricket.Main.AI.PlayerPerspective.Keeping;
 
-using Cricket.Main.AI.OutcomeCalculation;
 
 using Resources;
 using Resources.Fonts;
-using Resources.Hud;
-using Resources.Particles;
 using Resources.Sprites;
 using Resources.Textures;
-using Resources.Music;
 
 using Utility;
-using Utility.Counter;
 using Utility.Graphics;
 using Utility.Input;
-using Utility.Output;
-using Utility.Process;
-using Utility.Scene;
-using Utility.Settings;
 
 using Cricket.Main.GameObject;
 

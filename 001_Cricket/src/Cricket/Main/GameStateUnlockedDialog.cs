@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using In = Utility.Input;
 using Gfx = Utility.Graphics;
 using Res = Resources;
-using GameEngine.Menus;
 using System.Drawing;
 using Resources.Sprites;
 using Utility.Graphics;
 using Resources.Fonts;
 using System.Resources;
 using Tao.OpenGl;
-using GameEngine.Helpers;
 using Resources;
-using Resources.Quads;
-using Resources.Borders;
 using Utility.Input;
-using Resources.Sounds;
-using GameEngine.GameObject;
 using GameEngine.Database;
 using Cricket.Main.GameObject;
 
@@ -91,10 +85,10 @@ namespace Cricket.Main
             }
 
             // Closes on a left click, or at once when nothing was unlocked.
-            if ((Utility.Input.SDL.LeftButton || this.unlocked == null)
+            if ((global::Utility.Input.SDL.LeftButton || this.unlocked == null)
                 || this.unlocked.Count == 0)
             {
-                while (Utility.Input.SDL.LeftButton) { Utility.Input.SDL.Update(); };
+                while (global::Utility.Input.SDL.LeftButton) { global::Utility.Input.SDL.Update(); };
                 parent.RemoveState();
             }
         }
@@ -196,7 +190,7 @@ namespace Cricket.Main
             }
 
             // Cursor is drawn last so it stays on top of the dialog.
-            Res.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, Utility.Input.SDL.MouseX, Utility.Input.SDL.MouseY);
+            Res.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY);
         }
 
         

@@ -4,7 +4,6 @@ using Utility.Input;
 using Utility.Graphics;
 using Resources.Sprites;
 using Resources.Fonts;
-using Resources.Messages;
 using Cricket.Main.GameObject;
 using Tao.OpenGl;
 

@@ -7,9 +7,7 @@ using Cricket.Main.GameObject;
 using Utility.Graphics;
 using Utility.Input;
 using Tao.OpenGl;
-using Cricket.Main.Resources.Sprites;
-using Utility.Math;
-using Utility.Edit;
+using Resources.Sprites;
 using Ionic.Zip;
 
 namespace Cricket.Main

@@ -7,12 +7,10 @@ namespace Cricket.Main
     using Cricket.Properties;
     using Ionic.Zip;
     using Resources.Fonts;
-    using Resources.Main.GameObjects;
     using Resources.Sprites;
     using Tao.OpenGl;
-    using Utility.Graphics;
-    using Utility.Graphics.Lighting;
-    using Utility.Input;
+    using global::Utility.Graphics;
+    using global::Utility.Input;
 
     internal class GameStateWormScorecard : GameStateMenu
     {

@@ -1,6 +1,6 @@
 using System;
-using Cricket.Resources.Sprites;
-using Cricket.Resources.Fonts;
+using Resources.Sprites;
+using Resources.Fonts;
 using Utility.Graphics;
 using Tao.OpenGl;
 

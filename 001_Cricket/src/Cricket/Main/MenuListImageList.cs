@@ -3,7 +3,6 @@ using Resources.Fonts;
 using Resources.Sprites;
 using Utility.Graphics;
 using Tao.OpenGl;
-using Utility.Geometry;
 using Utility.Input;
 
 namespace Cricket.Main

@@ -5,7 +5,6 @@ using Resources.Sprites;
 using Utility.Graphics;
 using Utility.Input;
 using Tao.OpenGl;
-using Utility.Geometry;
 using Cricket.Main.GameObject;
 
 namespace Cricket.Main

@@ -1,12 +1,8 @@
 using Tao.OpenGl;
 using Utility.Graphics;
-using IrrKlang;
-using Timing = Utility.Timing;
-using Scripting = Utility.Scripting;
 using Resources;
 using Resources.Sprites;
 using Resources.Fonts;
-using Resources.Maps;
 
 namespace Cricket.Main
 {

@@ -1,11 +1,8 @@
-using Utility.File;
 using Resources.Sprites;
 using Tao.OpenGl;
 using Utility.Input;
 using Resources.Fonts;
 using Resources;
-using Gui.GameObject;
-using Resources.Items;
 
 namespace Cricket.Main
 {

@@ -1,12 +1,9 @@
 using System;
-using Utility.File;
 using Resources.Sprites;
 using Tao.OpenGl;
 using Utility.Input;
 using Resources.Fonts;
 using Resources;
-using Gui.GameObject;
-using Resources.Items;
 
 namespace Cricket.Main
 {

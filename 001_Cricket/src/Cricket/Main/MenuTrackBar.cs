@@ -113,8 +113,8 @@ namespace Cricket.Main
 			// The lower clamp here is 0, not min.
 			this.value = Math.Max( 0, Math.Min( this.value, this.max - this.size ) );
 		}
-		private static Utility.Graphics.Colour normal = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
-		private static Utility.Graphics.Colour select = new Colour(0.0f, 0.69f, 0.73f, 0.0f);
+		private static global::Utility.Graphics.Colour normal = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
+		private static global::Utility.Graphics.Colour select = new Colour(0.0f, 0.69f, 0.73f, 0.0f);
 
 		/// <summary>
 		///     Draws the track bar.

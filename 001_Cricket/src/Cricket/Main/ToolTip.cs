@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Utility.File;
 using Resources.Sprites;
 using Tao.OpenGl;
 using Resources;

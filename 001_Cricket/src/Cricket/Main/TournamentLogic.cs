@@ -2,21 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 
-using Cricket.Graphics;
-using Cricket.Commentary;
-using Cricket.UI;
-using Cricket.Database;
-using Cricket.Input;
 using Cricket.Utility;
-using Cricket.Utility.MathOperation;
 using Cricket.Utility.Maths;
-using Cricket.Utility.Debug;
-using Cricket.Utility.Paths;
 using Cricket.Main;
 using Cricket.Main.GameObject;
-using Cricket.Audio;
-using Cricket.Main.GameObject.State;
-using Cricket.Main.GameObject.AIEngine;
 
 namespace Cricket.Main
 {

@@ -2,13 +2,10 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using Cricket.Threads;
-using Cricket.Messaging;
 using Main = Cricket.Main;
 
 using Utility.XML;
 using Utility.Graphics;
-using Resources.Files;
 using Resources.Logs;
 using Resources.Textures;
 using Resources.Sprites;

@@ -6,10 +6,9 @@ using System.IO;
 using Tao.OpenGl;
 
 using Cricket.Utility.Maths;
-using Cricket.Resources.Sprites;
-using Cricket.Resources.Textures;
+using Resources.Sprites;
+using Resources.Textures;
 
-using Cricket.Physics;
 
 using Utility.Graphics;
 

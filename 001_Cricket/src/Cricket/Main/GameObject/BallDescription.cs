@@ -4,10 +4,8 @@ using Resources.Models;
 using Resources.Sprites;
 using Resources.Textures;
 using Resources.Fonts;
-using GameInstance.GameEvents;
 using Cricket.Utility;
 using Cricket.Utility.Maths;
-using Cricket.Audio;
 using Utility.Graphics;
 
 namespace Cricket.Main.GameObject

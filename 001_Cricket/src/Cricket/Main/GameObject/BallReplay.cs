@@ -6,8 +6,6 @@ using Utility.Graphics;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 using System.Runtime.Serialization.Formatters.Binary;
-using Cricket.Main.GameObject.AI;
-using Cricket.Main.Fielding;
 using Tao.OpenGl;
 using Tao.Sdl;
 using System.Security.Cryptography;

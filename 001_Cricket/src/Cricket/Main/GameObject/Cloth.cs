@@ -1,9 +1,7 @@
 using System;
 
 using Cricket.Utility.Maths;
-using Cricket.Utility.Geometry;
 using Utility.Input;
-using Utility.Audio;
 using Tao.OpenGl;
 
 

@@ -6,7 +6,6 @@ namespace Cricket.Main.GameObject
 	using System.Linq;
 	using System.IO;
 	using Cricket.Utility.Maths;
-	using Cricket.Structures.Database;
 
 	/// <summary>
 	/// Keeps named fielding positions read from a data file and an ordered list of field settings,

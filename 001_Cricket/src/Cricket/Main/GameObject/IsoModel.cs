@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cricket.Utility.Maths;
-using Cricket.Resources.Textures;
+using Resources.Textures;
 using Utility.Graphics;
 using Tao.OpenGl;
 using System.IO;
@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Diagnostics;
 using System.Drawing.Imaging;
-using Cricket.Resources.Logs;
+using Resources.Logs;
 
 namespace Cricket.Main.GameObject
 {

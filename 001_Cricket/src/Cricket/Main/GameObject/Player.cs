@@ -5,14 +5,12 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Cricket.Main.Graphics;
-using Cricket.Resources.Models;
-using Cricket.Resources.Sprites;
+using Resources.Models;
+using Resources.Sprites;
 using Cricket.Utility;
 using Cricket.Utility.Maths;
 using Utility.Graphics;
-using Cricket.Resources.Textures;
-using Cricket.Physics;
+using Resources.Textures;
 using Tao.OpenGl;
 
 namespace Cricket.Main.GameObject

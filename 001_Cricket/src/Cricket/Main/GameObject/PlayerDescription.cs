@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cricket.Manager;
-using Cricket.Utility.Description;
 #endregion
 namespace Cricket.Main.GameObject
 {

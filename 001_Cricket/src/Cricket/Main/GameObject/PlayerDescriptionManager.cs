@@ -4,11 +4,7 @@ using System.Windows.Forms;
 using System.Linq;
 using System.IO;
 using GameEngine;
-using GameEngine.Loaders;
-using GameEngine.Generators;
 using GameEngine.Database;
-using GameEngine.Ranking;
-using GameEngine.Logging;
 using Cricket.Main;
 
 namespace Cricket.Main.GameObject

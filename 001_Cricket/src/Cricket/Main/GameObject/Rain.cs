@@ -1,7 +1,6 @@
 using System;
 using Tao.OpenGl;
 using Cricket.Utility.Maths;
-using Cricket.Data.DB;
 using Utility.Graphics;
 
 namespace Cricket.Main.GameObject

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 
 using GameEngine.Database;
-using Utility.IO;
 
 namespace Cricket.Main.GameObject
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Tao.OpenGl;
 using Cricket.Utility.Maths;
-using Cricket.Data.DB;
 using Utility.Graphics;
 
 namespace Cricket.Main.GameObject

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Utility.Graphics;
-using Box2DX.Dynamics;
-using Box2DX.Collision;
 using Utility;
-using GameEngine.Main;
 
 namespace Cricket.Main.GameObject
 {

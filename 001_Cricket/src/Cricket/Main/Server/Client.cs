@@ -9,7 +9,7 @@ using System.IO.Compression;
 
 using Cricket.Main;
 using Cricket.Main.GameObject;
-using Cricket.Resources.Logs;
+using Resources.Logs;
 
 namespace Cricket.Main.Server
 {
