@@ -659,8 +659,8 @@ namespace Cricket {
             GameObject.PlayerDescriptionManager.Instance.List.Add(fullname, GameObject.PlayerDescriptionManager.Instance.List[name]);
             // r.Next() % 11 is 0 to 10, so a retiree of 35 becomes a newcomer aged 25 to 35.
             GameObject.PlayerDescriptionManager.Instance.List[fullname].Age -= r.Next() % 11;
-            GameObject.PlayerDescriptionManager.Instance.List[fullname].BattingHand = ((r.Next() % 2 == 0) ? GameObject.PlayerDescription.HandType.LeftHanded : GameObject.PlayerDescription.HandType.RightHanded);
-            GameObject.PlayerDescriptionManager.Instance.List[fullname].BowlingHand = ((r.Next() % 2 == 0) ? GameObject.PlayerDescription.HandType.LeftHanded : GameObject.PlayerDescription.HandType.RightHanded);
+            GameObject.PlayerDescriptionManager.Instance.List[fullname].BattingHand = ((r.Next() % 2 == 0) ? GameObject.PlayerDescription.HandType.Left : GameObject.PlayerDescription.HandType.Right);
+            GameObject.PlayerDescriptionManager.Instance.List[fullname].BowlingHand = ((r.Next() % 2 == 0) ? GameObject.PlayerDescription.HandType.Left : GameObject.PlayerDescription.HandType.Right);
             // The old key is removed only after the copy under the new name is added, so the
             // description is never out of the list.
             GameObject.PlayerDescriptionManager.Instance.List.Remove(name);

@@ -5,32 +5,6 @@ using Cricket.Main.GameObject;
 namespace Cricket.Main{
     public partial class GameInstance {
         /// <summary>
-        /// Tag10 to Tag12 are numbered from 10 so that ResetMode can turn each into a day count by
-        /// subtracting 8: Tag10 gives 2 days, Tag11 gives 3 and Tag12 gives 4.
-        /// </summary>
-        public enum GameMode {
-            T20,
-            Slog,
-            Beach,
-            HongKongSixes,
-            OneDay,
-            Pro40,
-            Split,
-            Pro45,
-            Test,
-            Tag10 = 10,
-            Tag11,
-            Tag12,
-            Tag13
-        }
-
-        public enum PracticeMode {
-            Batting,
-            Bowling,
-            None
-        }
-
-        /// <summary>
         /// A bowling powerplay may be taken only outside every slog window, once the first window
         /// and one powerplay length have passed, while overs remain for all powerplays still held,
         /// and only before the first ball of the current over.
@@ -587,8 +561,7 @@ namespace Cricket.Main{
                     break;
             }
 
-            // No case above matches Tag values, so they are configured here. Tag13 is outside this
-            // range and gets no configuration from either place.
+            // No case above matches Tag values, so they are configured here.
             if (mode >= GameMode.Tag10 && mode <= GameMode.Tag12) {
                 MaxFielders = 9;
                 MaximumOvers = 90;

@@ -18,7 +18,7 @@ namespace Cricket.Main
             {
                 try
                 {
-                    var list = Game.ListFiles();
+                    var list = Cricket.Main.Game.ListFiles();
                     int i = 0;
                     int total = list.Count;
                     foreach (string file in list)
@@ -27,13 +27,13 @@ namespace Cricket.Main
                         string user = filename.Split('-')[0];
                         if (GameObject.ProfileManager.Instance.ActiveProfile != null && user != GameObject.ProfileManager.Instance.ActiveProfile.Name)
                         {
-                            string local = Game.GetFilename(file);
+                            string local = Cricket.Main.Game.GetFilename(file);
                             // Have we already processed it?
                             var processed = GetProcessedShare();
                             if (!processed.Contains(local))
                             {
-                                Game.UpdateBar(i, total, "Processing shared folder");
-                                Game.GetFile(file);
+                                Cricket.Main.Game.UpdateBar(i, total, "Processing shared folder");
+                                Cricket.Main.Game.GetFile(file);
                                 var commands = File.ReadAllLines(local);
                                 for (int q = 0; q < commands.Length; q++)
                                 {

@@ -12,7 +12,7 @@ namespace Cricket.Main
         /// </summary>
         /// <param name="newState">The game state to add</param>
         /// <param name="ignoreAll">Set to true to ignore all checks, false otherwise</param>
-        public void AddState(GameState newState, bool ignoreAll)
+        public void AddState(GameState newState, bool ignoreAll = false)
         {
             // Types are compared by their full name strings here and throughout. Any replacement
             // comparison must still treat subclasses as different types.
@@ -852,7 +852,7 @@ namespace Cricket.Main
                             {
                                 endOfMatch = true;
 
-                                if (this.VERBOSE)
+                                if (VERBOSE)
                                     NOPLn("\nDRAW\n");
                             }
                         }
@@ -886,7 +886,7 @@ namespace Cricket.Main
                                     {
                                         endOfMatch = true;
 
-                                        if (this.VERBOSE)
+                                        if (VERBOSE)
                                             NOPLn("\nTIMES UP\n");
                                     }
                                 }
@@ -2080,7 +2080,7 @@ namespace Cricket.Main
                 this.ResetUmpires();
                 this.ResetCamera();
 
-                if (this.isPracticing != Practice.Nothing)
+                if (this.isPracticing != PracticeMode.None)
                 {
                     this.ResetBatsman();
                 }

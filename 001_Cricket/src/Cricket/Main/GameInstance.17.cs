@@ -52,7 +52,7 @@ namespace Cricket.Main
 
 					// The batsman is only put back in practice mode. In a match he keeps his place
 					// when stepping back from delivery choice.
-					if (this.isPracticing != PracticeMode.No)
+					if (this.isPracticing != PracticeMode.None)
 					{
 						this.ResetBatsman();
 					}

@@ -25,7 +25,7 @@ namespace Cricket.Main
 {
 	public partial class GameInstance
 	{
-		public static string APPFOLDER = Game.PERMISSIONS ? "." : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\CricketHeroes";
+		public static string APPFOLDER = Cricket.Main.Game.PERMISSIONS ? "." : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\CricketHeroes";
 
 		public enum GameMode
 		{ Slog, T20, OneDay, Test, Tournament, Career, None, Pro40, Pro45, Split, Tag10, Tag11, Tag12, Beach, HongKongSixes }
@@ -137,7 +137,7 @@ namespace Cricket.Main
 					{
 						// Restart the menu track when it is absent, or when it is silent and not
 						// already fading, so a fade in progress is never cut off.
-						if (!flag || (SoundManager.Instance.FindSound(".\\music\\menu.ogg").Volume <= 0.01f && SoundManager.Instance.FindSound(".\\music\\menu.ogg").Fade == eFadeStatus.None))
+						if (!flag || (SoundManager.Instance.FindSound(".\\music\\menu.ogg").Volume <= 0.01f && SoundManager.Instance.FindSound(".\\music\\menu.ogg").Fade == Sound.FadeEffect.None))
 						{
 							Sound sound1 = SoundManager.Instance.PlaySound(".\\music\\menu.ogg", 0, true);
 							if (sound1 != null)
@@ -578,7 +578,7 @@ namespace Cricket.Main
 							Gl.glEnable(Gl.GL_BLEND);
 							Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
 							Gl.glColor4f(1, 1, 1, 0.25f);
-							string _ver = "v" + Game.VERSION;
+							string _ver = "v" + Cricket.Main.Game.VERSION;
 							Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
 							int[] tsSize = font.MeasureString(_ver);
 							int tagWidth = tsSize[0] + 10;

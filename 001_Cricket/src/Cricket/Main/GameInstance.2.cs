@@ -252,7 +252,7 @@ namespace Cricket.Main
                 {
                     if (OptionsManager.Instance.IsVALROLIX)
                     {
-                        file.WriteLine("[innings=\"" + Cricket.Main.Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("flags").Sprites["flags"].Animations[TeamManager.Instance.TeamList[this.InningStatistics[k].Team1].Animation].Frames[0].DominantColour.GetHex() + "\"]");
+                        file.WriteLine("[innings=\"" + global::Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("flags").Sprites["flags"].Animations[TeamManager.Instance.TeamList[this.InningStatistics[k].Team1].Animation].Frames[0].DominantColour.GetHex() + "\"]");
                     }
 
                     file.WriteLine(this.InningStatistics[k].Team1.ToUpper() + " " + inningsDesc[inningsCount[this.InningStatistics[k].Team1]] + " INNING");
@@ -560,7 +560,7 @@ namespace Cricket.Main
 
                     if (OptionsManager.Instance.IsVALROLIX)
                     {
-                        file.WriteLine("[innings=\"" + Cricket.Main.Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("flags").Sprites["flags"].Animations[TeamManager.Instance.TeamList[this.InningStatistics[k].Team2].Animation].Frames[0].DominantColour.GetHex() + "\"]");
+                        file.WriteLine("[innings=\"" + global::Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("flags").Sprites["flags"].Animations[TeamManager.Instance.TeamList[this.InningStatistics[k].Team2].Animation].Frames[0].DominantColour.GetHex() + "\"]");
                     }
 
                     file.WriteLine();
@@ -892,6 +892,19 @@ namespace Cricket.Main
             // The file is closed only here, at the very end, so every section above goes into the
             // same file.
             file.Close();
+        }
+
+        /// <summary>
+        /// Writes one scorecard row: each column is padded on the right to its width and the row
+        /// ends with a new line.
+        /// </summary>
+        private void Write(StreamWriter file, string[] columns, int[] widths)
+        {
+            for (int i = 0; i < columns.Length; i++)
+            {
+                file.Write(Pad2(columns[i], widths[i]));
+            }
+            file.WriteLine();
         }
 
     }

@@ -213,7 +213,7 @@ namespace Cricket.Main
                 if (i % 5 == 0)
                 {
                     // The loader is refreshed once every five entries rather than on every one.
-                    Game.UpdateLoader(1.0f, true, 500, true);
+                    Cricket.Main.Game.UpdateLoader(1.0f, true, 500, true);
                 }
                 String home = careerFTPTeams[i].Split(new char[] { ',' })[0];
                 String away = careerFTPTeams[i].Split(new char[] { ',' })[1];

@@ -98,7 +98,7 @@ namespace Cricket.Main
                             // The crowd loop is restarted only when it is missing or has faded to
                             // silence with no fade in progress, so an ongoing fade is never cut
                             // off.
-                            if (!crowdPlaying || (GameEngine.Resources.Sound.SoundManager.Instance.FindSound(@".\music\crowd0.ogg").Volume <= 0.01f && GameEngine.Resources.Sound.SoundManager.Instance.FindSound(@".\music\crowd0.ogg").Fade == GameEngine.Resources.Sound.Sound.FadeType.None))
+                            if (!crowdPlaying || (GameEngine.Resources.Sound.SoundManager.Instance.FindSound(@".\music\crowd0.ogg").Volume <= 0.01f && GameEngine.Resources.Sound.SoundManager.Instance.FindSound(@".\music\crowd0.ogg").Fade == GameEngine.Resources.Sound.Sound.FadeEffect.None))
                             {
                                 GameEngine.Resources.Sound.Sound sound = GameEngine.Resources.Sound.SoundManager.Instance.PlaySound(@".\music\crowd0.ogg", 0, true);
                                 if (sound != null)
@@ -142,7 +142,7 @@ namespace Cricket.Main
                             }
                             // During a no-ball check the batsmen are hidden so the crease stays
                             // clear to see.
-                            if (!this.checkNoBall)
+                            if (!checkNoBall)
                             {
                                 if (ratio < 9)
                                 {
@@ -371,7 +371,7 @@ namespace Cricket.Main
 
                                     Profiler.Start("GFX_Shadows");
 
-                                    Cricket.Main.Resources.Models.AnimatedModel.mode = this.Mode;
+                                    global::Resources.Models.AnimatedModel.mode = this.Mode;
                                     if (this.toRender != null)
                                     {
                                         // Shadows are drawn as a stencil mask: polygon offset
@@ -379,7 +379,7 @@ namespace Cricket.Main
                                         // off so the shadows don't occlude anything.
                                         Tao.OpenGl.Gl.glEnable(Tao.OpenGl.Gl.GL_POLYGON_OFFSET_FILL);
                                         Tao.OpenGl.Gl.glPolygonOffset(-1.0f, -1.0f);
-                                        Tao.OpenGl.Gl.glDepthMask(Tao.OpenGl.Gl.GL_FALSE);
+                                        Tao.OpenGl.Gl.glDepthMask(false);
                                         Tao.OpenGl.Gl.glEnable(Tao.OpenGl.Gl.GL_STENCIL_TEST);
                                         float mul = 0;
                                         float hour = Cricket.Main.GameObject.TimeManager.Instance.Hour + Cricket.Main.GameObject.TimeManager.Instance.Minute / 60f;
@@ -396,7 +396,7 @@ namespace Cricket.Main
                                             if (mul > 0)
                                             {
                                                 Tao.OpenGl.Gl.glClear(Tao.OpenGl.Gl.GL_STENCIL_BUFFER_BIT);
-                                                Tao.OpenGl.Gl.glColorMask(0, 0, 0, 0);
+                                                Tao.OpenGl.Gl.glColorMask(false, false, false, false);
                                                 // First pass: colour writes are off and every shadow
                                                 // pixel sets stencil bit 1.
                                                 Tao.OpenGl.Gl.glStencilFunc(Tao.OpenGl.Gl.GL_ALWAYS, 1, 1);
@@ -422,7 +422,7 @@ namespace Cricket.Main
                                                 }
                                                 global::Utility.Graphics.OpenGL.StopShadows();
                                                 global::Utility.Graphics.OpenGL.Init2D();
-                                                Tao.OpenGl.Gl.glColorMask(1, 1, 1, 1);
+                                                Tao.OpenGl.Gl.glColorMask(true, true, true, true);
                                                 // Second pass: one full-screen black quad darkens
                                                 // only the stencilled pixels, and the stencil is
                                                 // zeroed so no pixel is darkened twice where shadows
@@ -449,13 +449,13 @@ namespace Cricket.Main
                                             {
                                                 Tao.OpenGl.Gl.glEnable(Tao.OpenGl.Gl.GL_POLYGON_OFFSET_FILL);
                                                 Tao.OpenGl.Gl.glPolygonOffset(-1.0f, -1.0f);
-                                                Tao.OpenGl.Gl.glDepthMask(Tao.OpenGl.Gl.GL_FALSE);
+                                                Tao.OpenGl.Gl.glDepthMask(false);
                                                 Tao.OpenGl.Gl.glEnable(Tao.OpenGl.Gl.GL_STENCIL_TEST);
                                                 mul = (float)Math.Min(1, (hour - 17) / 8);
                                                 if (mul > 0)
                                                 {
                                                     Tao.OpenGl.Gl.glClear(Tao.OpenGl.Gl.GL_STENCIL_BUFFER_BIT);
-                                                    Tao.OpenGl.Gl.glColorMask(0, 0, 0, 0);
+                                                    Tao.OpenGl.Gl.glColorMask(false, false, false, false);
                                                     Tao.OpenGl.Gl.glStencilFunc(Tao.OpenGl.Gl.GL_ALWAYS, 1, 1);
                                                     Tao.OpenGl.Gl.glStencilOp(Tao.OpenGl.Gl.GL_KEEP, Tao.OpenGl.Gl.GL_KEEP, Tao.OpenGl.Gl.GL_REPLACE);
                                                     for (int j = 0; j < this.toRender.Count; j++)
@@ -481,7 +481,7 @@ namespace Cricket.Main
                                                         }
                                                     }
                                                     global::Utility.Graphics.OpenGL.Init2D();
-                                                    Tao.OpenGl.Gl.glColorMask(1, 1, 1, 1);
+                                                    Tao.OpenGl.Gl.glColorMask(true, true, true, true);
                                                     Tao.OpenGl.Gl.glStencilFunc(Tao.OpenGl.Gl.GL_EQUAL, 1, 1);
                                                     Tao.OpenGl.Gl.glStencilOp(Tao.OpenGl.Gl.GL_ZERO, Tao.OpenGl.Gl.GL_ZERO, Tao.OpenGl.Gl.GL_ZERO);
                                                     Tao.OpenGl.Gl.glColor4f(0, 0, 0, mul);
@@ -511,7 +511,7 @@ namespace Cricket.Main
                                             if (mul > 0)
                                             {
                                                 Tao.OpenGl.Gl.glClear(Tao.OpenGl.Gl.GL_STENCIL_BUFFER_BIT);
-                                                Tao.OpenGl.Gl.glColorMask(0, 0, 0, 0);
+                                                Tao.OpenGl.Gl.glColorMask(false, false, false, false);
                                                 Tao.OpenGl.Gl.glStencilFunc(Tao.OpenGl.Gl.GL_ALWAYS, 1, 1);
                                                 Tao.OpenGl.Gl.glStencilOp(Tao.OpenGl.Gl.GL_KEEP, Tao.OpenGl.Gl.GL_KEEP, Tao.OpenGl.Gl.GL_REPLACE);
                                                 Cricket.Utility.Maths.Vector3D light = Cricket.Main.GameObject.TimeManager.Instance.Light.Multiply(2000);
@@ -533,7 +533,7 @@ namespace Cricket.Main
                                                 }
                                                 global::Utility.Graphics.OpenGL.StopShadows();
                                                 global::Utility.Graphics.OpenGL.Init2D();
-                                                Tao.OpenGl.Gl.glColorMask(1, 1, 1, 1);
+                                                Tao.OpenGl.Gl.glColorMask(true, true, true, true);
                                                 Tao.OpenGl.Gl.glStencilFunc(Tao.OpenGl.Gl.GL_EQUAL, 1, 1);
                                                 Tao.OpenGl.Gl.glStencilOp(Tao.OpenGl.Gl.GL_ZERO, Tao.OpenGl.Gl.GL_ZERO, Tao.OpenGl.Gl.GL_ZERO);
                                                 Tao.OpenGl.Gl.glColor4f(0, 0, 0, mul);
@@ -552,7 +552,7 @@ namespace Cricket.Main
                                         }
                                         // Depth writes, stencil and offset are restored before the
                                         // solid objects are drawn.
-                                        Tao.OpenGl.Gl.glDepthMask(Tao.OpenGl.Gl.GL_TRUE);
+                                        Tao.OpenGl.Gl.glDepthMask(true);
                                         Tao.OpenGl.Gl.glDisable(Tao.OpenGl.Gl.GL_STENCIL_TEST);
                                         Tao.OpenGl.Gl.glDisable(Tao.OpenGl.Gl.GL_POLYGON_OFFSET_FILL);
                                         Profiler.Stop("GFX_Shadows");
@@ -592,7 +592,7 @@ namespace Cricket.Main
                                                                 if (this.state.Peek().GetType() == typeof(GameStateRunUp) || this.state.Peek().GetType() == typeof(GameStateChooseDelivery))
                                                                 {
                                                                     Tao.OpenGl.Gl.glPolygonMode(Tao.OpenGl.Gl.GL_FRONT_AND_BACK, Tao.OpenGl.Gl.GL_LINE);
-                                                                    this.Wireframe = true;
+                                                                    Wireframe = true;
                                                                 }
                                                             }
                                                         }
@@ -603,10 +603,10 @@ namespace Cricket.Main
                                                     Profiler.Stop("\tGFX_" + (this.toRender[j] as Cricket.Main.GameObject.Player).Role + "_" + (this.toRender[j] as Cricket.Main.GameObject.Player).Name);
                                                     // Wireframe is switched off right after that one
                                                     // player so it cannot leak into later draws.
-                                                    if (this.Wireframe)
+                                                    if (Wireframe)
                                                     {
                                                         Tao.OpenGl.Gl.glPolygonMode(Tao.OpenGl.Gl.GL_FRONT_AND_BACK, Tao.OpenGl.Gl.GL_FILL);
-                                                        this.Wireframe = false;
+                                                        Wireframe = false;
                                                     }
                                                 }
                                                 else
@@ -736,7 +736,7 @@ namespace Cricket.Main
 
                             for (int i = 0; i < this.Poles.Length; i++)
                             {
-                                this.Poles[i].Render(0, 0, 0, camera, 1);
+                                this.Poles[i].Render(0, 0, 0, camera, 1, null, null);
                             }
                             #endregion
                         }
@@ -1318,7 +1318,7 @@ namespace Cricket.Main
                                     }
                                     else
                                     {
-                                        GameStateMatchState gso = new GameStateMatchState("INNINGS BREAK");
+                                        GameStateMatchState gso = new GameStateMatchState("INNINGS BREAK", true, false);
                                         gso.Parent = this;
                                         this.state.Push(gso);
                                     }
@@ -1984,7 +1984,7 @@ namespace Cricket.Main
             else if (this.InningStatistics != null && this.InningStatistics.Length > 0 && inningNumber <= 2 && Cricket.Main.GameObject.OptionsManager.Instance.QuickSimulation)
             {
                 global::Utility.Graphics.OpenGL.DrawBox(0, 0, global::Utility.Graphics.OpenGL.Width, global::Utility.Graphics.OpenGL.Height, GameState.bc1, GameState.bc2, GameState.bc3, GameState.bc4);
-                Cricket.Main.Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0,
+                global::Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0,
                 global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY);
             }
             return false;

@@ -13,36 +13,8 @@ using Tao.OpenGl;
 
 namespace Cricket.Main
 {
-	public class GameStateDeliver : GameState
+	public partial class GameStateDeliver : GameState
 	{
-		public MersenneTwister r;
-		
-		public int facing1;
-		public int ofacing;
-		public bool run;
-		public int runs;
-		
-		public GameObject.Ball ball;
-		public bool hit;
-		public Vector3D pickedUp;
-
-		public bool edged;
-		public bool isNoBall;
-		
-		public float offBat;
-		public Vector3D hitPadAt;
-		public Vector3D velocityAtPad;
-		public bool referred;
-		public bool insideEdge;
-		public bool bottomEdged;
-		public bool leadingEdge;
-		public bool topEdged;
-		public float lastMS;
-		
-		public bool checkedNoBall;
-		
-		public string sshot;
-		
         public int CheckUDRS_RunOut()
         {
         	// Prefer the end whose stumps are already broken. If neither is broken, use the end

@@ -35,7 +35,7 @@ namespace Resources.Fonts
         }
 
 
-        public void DrawString(int x, int y, string str, int dummy)
+        public void DrawString(int x, int y, string str, int dummy = 0)
         {
             Gl.glEnable(Gl.GL_TEXTURE_2D);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureID[0]);
@@ -99,7 +99,7 @@ namespace Resources.Fonts
         /// Same as DrawString but without enabling alpha test, so the black areas made transparent
         /// at load time are drawn unless the caller has blending set up.
         /// </summary>
-        public void DrawStringA(int x, int y, string str, int dummy)
+        public void DrawStringA(int x, int y, string str, int dummy = 0)
         {
             Gl.glEnable(Gl.GL_TEXTURE_2D);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureID[0]);
@@ -213,7 +213,7 @@ namespace Resources.Fonts
         /// Stacks glyphs downward, centred on x. Each step is the glyph height plus 2, while '~'
         /// still advances by the width of glyph 65.
         /// </summary>
-        public void DrawStringVertical(int x, int y, string str, int dummy)
+        public void DrawStringVertical(int x, int y, string str, int dummy = 0)
         {
             Gl.glEnable(Gl.GL_TEXTURE_2D);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureID[0]);

@@ -915,7 +915,7 @@ namespace Utility.Graphics
         /// <param name="r">Radius</param>
         /// <param name="c1">Colour</param>
         /// <param name="detail">How many points to draw with. (anticlockwise)</param>
-        public static void DrawCircle(int x1, int y1, int r, Colour c1, int detail)
+        public static void DrawCircle(int x1, int y1, int r, Colour c1, int detail = 32)
         {
             float radian = 0.0f;
             // Each segment runs from the previous angle to the current one. Starting at -increase
@@ -1113,7 +1113,7 @@ namespace Utility.Graphics
         /// <param name="r">Radius</param>
         /// <param name="c1">Colour</param>
         /// <param name="detail">Anticlockwise</param>
-        public static void DrawFilledCircle(int x1, int y1, int r, Colour c1, int detail)
+        public static void DrawFilledCircle(int x1, int y1, int r, Colour c1, int detail = 32)
         {
             float radian = 0.0f;
             float increase = (float)(Math.PI * 2 / detail);
