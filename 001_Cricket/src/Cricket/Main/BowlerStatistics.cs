@@ -88,8 +88,8 @@ namespace Cricket.Main
         /// </summary>
         public Dictionary<string, List<Vector3D>> Field
         {
-            get { return field; }
-            set { field = value; }
+            get { return this.field; }
+            set { this.field = value; }
         }
 
         protected Dictionary<string, int> approach;

@@ -28,7 +28,9 @@ namespace Cricket.Main
 		public static string APPFOLDER = Cricket.Main.Game.PERMISSIONS ? "." : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\CricketHeroes";
 
 		public enum GameMode
-		{ Slog, T20, OneDay, Test, Tournament, Career, None, Pro40, Pro45, Split, Tag10, Tag11, Tag12, Beach, HongKongSixes }
+		{ Slog, T20, OneDay, Test, Tournament, Career, None, Pro40, Pro45, Split, Tag10, Tag11, Tag12, Beach, HongKongSixes,
+			// Named by callers but set by no code: kept after the 15 modes that GAME_MODE_ID, VALID_MODE_ID and REGISTERED_MODE index.
+			BlastT20, IPL, ChampionsTrophy, WorldCup, TestChampionship, TestFirstClass, Limitless, Community, Club }
 
 		public enum TournamentStages
 		{ Pool, Quarters, Semis, Finals }

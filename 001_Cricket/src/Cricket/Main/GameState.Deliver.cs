@@ -132,7 +132,7 @@ namespace Cricket.Main
         public bool CheckLBW()
         {
 
-            if (parent.IsPracticing == GameInstance.PracticeMode.None || parent.Mode == GameInstance.GameMode.Beach)
+            if (parent.IsPracticing != GameInstance.PracticeMode.None || parent.Mode == GameInstance.GameMode.Beach)
                 return false;
 
             float Prob = this.GetLBWProb();

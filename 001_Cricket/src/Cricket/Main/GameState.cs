@@ -25,6 +25,27 @@ namespace Cricket.Main
         protected bool fadeDone;
         protected bool b;
         protected bool _done;
+        protected bool _newstate;
+        protected bool ao;
+        protected bool firstRun;
+        protected bool newLoad;
+
+        /// <summary>The state's kind, as State reports it to GameInstance.</summary>
+        protected GameState.GameStateEnum an
+        {
+            get { return s; }
+            set { s = value; }
+        }
+
+        /// <summary>Option indices shared by menu screens.</summary>
+        public enum MenuOptionID
+        {
+            GENERIC_RETURN,
+            CUMULATIVE_TEAM_TYPE, CUMULATIVE_VIEW_BAT, CUMULATIVE_VIEW_BOWL, CUMULATIVE_VIEW_FORMAT,
+            CUMULATIVE_CLEAR, CUMULATIVE_EXPORT, CUMULATIVE_FORMAT_LEFT, CUMULATIVE_FORMAT_RIGHT,
+            CUMULATIVE_TEAM_LEFT, CUMULATIVE_TEAM_RIGHT, CUMULATIVE_TEAM_UP, CUMULATIVE_TEAM_DOWN,
+            CUMULATIVE_SEARCH
+        };
 
         public static Colour bc1 = new Colour(1f, 1f, 1f, 0.5f);
         public static Colour bc2 = new Colour(0.95f, 0.95f, 0.95f, 0.5f);

@@ -154,7 +154,7 @@ namespace Cricket.Main
             // pushed so there is always a state.
             if (global::Utility.Input.SDL.Key(8))
             {
-                GameStateMenu.ModalRenderFadeOut(120f);
+                ModalRenderFadeOut(120f);
                 this.parent.RemoveState();
                 if (this.parent.State.Count == 0)
                     this.parent.AddState(new GameStateProfileMenu(), false);
@@ -203,7 +203,7 @@ namespace Cricket.Main
                     // Clicked return
                     case 5:
                         {
-                            GameStateMenu.ModalRenderFadeOut(120f);
+                            ModalRenderFadeOut(120f);
                             this.parent.RemoveState();
                             if (this.parent.State.Count == 0)
                                 this.parent.AddState(new GameStateProfileMenu(), false);
@@ -429,7 +429,7 @@ namespace Cricket.Main
             if (faded)
             {
                 faded = false;
-                GameStateMenu.ModalRenderFadeIn(120f);
+                ModalRenderFadeIn(120f);
             }
         }
         #endregion

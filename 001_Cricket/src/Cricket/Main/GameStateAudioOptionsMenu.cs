@@ -10,6 +10,9 @@ namespace Cricket.Main
     /// </summary>
     public class GameStateAudioOptionsMenu : GameStateMenu
     {
+        private int highlight = -1;
+        private bool isPopped;
+
         /// <summary>
         /// List of options.
         /// </summary>

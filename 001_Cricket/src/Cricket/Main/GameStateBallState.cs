@@ -17,6 +17,8 @@ namespace Cricket.Main {
     /// ask the umpire for a new ball.
     /// </summary>
     public class GameStateBallState : GameStateMenu {
+        private int highlightedOption = -1;
+        private bool outOf;
         public float angle;
 
         private float oldX;

@@ -14,6 +14,7 @@ namespace Cricket.Main
 {
     public class GameStateBattingOrder : GameStateMenu
     {
+        private bool activate;
         public bool faded = true;
 
         List<MenuOption> option;

@@ -8,6 +8,7 @@ using GameEngine.Resources.Sound;
 using Resources.Sprites;
 using Ionic.Zip;
 using Resources.Fonts;
+using Font = Resources.Fonts.Font;
 using Resources.Sprites;
 using Tao.OpenGl;
 using Tao.Sdl;

@@ -8,6 +8,9 @@ namespace Cricket.Main
     /// </summary>
     public class GameStateCharSheet : GameStateMenu
     {
+        private int mouseOverId = -1;
+        private bool reset;
+
         /// <summary>
         /// List containing the menu options for this state.
         /// </summary>

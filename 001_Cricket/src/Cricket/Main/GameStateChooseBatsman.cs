@@ -17,6 +17,15 @@ namespace Cricket.Main
 	public class GameStateChooseBatsman : GameStateMenu
 	{
 		/// <summary>
+		/// The state's kind, as State reports it.
+		/// </summary>
+		private GameState.GameStateEnum En
+		{
+			get { return s; }
+			set { s = value; }
+		}
+
+		/// <summary>
 		/// _retire marks a batsman retiring rather than being dismissed. It stops the Hong Kong
 		/// Sixes and Beach placement from counting the outgoing batsman as still in.
 		/// </summary>
@@ -745,8 +754,8 @@ namespace Cricket.Main
 			Team team = TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam];
 			Colour colour = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
 			Colour colour2 = new Colour(0f, 0.69f, 0.73f, 0f);
-			int width = SpritesheetManager.Instance.GetSpriteSheet("ball").Sprites["ball"].Animations["base"].Frames[0].Width;
-			int height = SpritesheetManager.Instance.GetSpriteSheet("ball").Sprites["ball"].Animations["base"].Frames[0].Height;
+			int width = (int)SpritesheetManager.Instance.GetSpriteSheet("ball").Sprites["ball"].Animations["base"].Frames[0].Width;
+			int height = (int)SpritesheetManager.Instance.GetSpriteSheet("ball").Sprites["ball"].Animations["base"].Frames[0].Height;
 			// Unused here beyond measuring; MeasureString returns [width, height].
 			int lineHeight = font.MeasureString("T")[1];
 			// Stage 0 chooses who bats in; later stages choose who leaves the squad.

@@ -13,6 +13,15 @@ namespace Cricket.Main
     public class GameStateChooseBowler : GameState
     {
         /// <summary>
+        /// The state's kind, as State reports it.
+        /// </summary>
+        private GameStateEnum type
+        {
+            get { return s; }
+            set { s = value; }
+        }
+
+        /// <summary>
         /// Tooltip background colour.
         /// </summary>
         protected static Colour disable = new Colour(0.5f, 0.5f, 0.5f, 0.5f);

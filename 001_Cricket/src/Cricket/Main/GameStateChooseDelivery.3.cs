@@ -50,7 +50,7 @@ namespace Cricket.Main
             // Depth writes are turned off so the overlay's quads do not hide later geometry, and
             // turned back on at the end. An early exit between the two calls would leave depth
             // writes disabled.
-            Tao.OpenGl.Gl.glDepthMask(0);
+            Tao.OpenGl.Gl.glDepthMask(false);
 
             // Each sprite is centred on its anchor point: half its width (3.25, roughly half of
             // 7.5) and half its height (1.5 of 3) are subtracted.
@@ -87,7 +87,7 @@ namespace Cricket.Main
                     xp - 1.5f, yp - 3.25f,
                     2.0f * 1.5f, 7.5f);
 
-            Tao.OpenGl.Gl.glDepthMask(1);
+            Tao.OpenGl.Gl.glDepthMask(true);
         }
 
         public override void ProcessVisual(float ms, float ms2)

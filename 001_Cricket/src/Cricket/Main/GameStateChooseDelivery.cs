@@ -132,7 +132,7 @@ namespace Cricket.Main
 		
 		public void CreateMenu2()
 		{
-			if (parent.IsPracticing == GameInstance.PlayerType.None)
+			if (parent.IsPracticing == GameInstance.PracticeMode.None)
 				return;
 
 			if (option == null)
@@ -212,6 +212,249 @@ namespace Cricket.Main
 			}
 			elevation = maxElev;
 			angle = 45;
+		}
+
+		/// <summary>
+		/// The largest movement the bowler can put on a delivery type; 0 for the types with none.
+		/// </summary>
+		private float MaxSpecialFor(PlayerDescription.BallType t)
+		{
+			switch (t)
+			{
+				case PlayerDescription.BallType.SwingLeg: return description.MaxSwingLeg;
+				case PlayerDescription.BallType.SwingOff: return description.MaxSwingOff;
+				case PlayerDescription.BallType.SeamLeg: return description.MaxSeamLeg;
+				case PlayerDescription.BallType.SeamOff: return description.MaxSeamOff;
+				case PlayerDescription.BallType.OffSpin: return description.MaxSpinOff;
+				case PlayerDescription.BallType.LegSpin: return description.MaxSpinLeg;
+				default: return 0;
+			}
+		}
+
+		/// <summary>
+		/// Lists the deliveries this bowler can bowl: the stock ball, every type he can move, and
+		/// the spinner's variations (arm ball for off-spin; top spinner and flipper for leg-spin).
+		/// The value of validBalls is the delivery's animation on the "indicators" sheet.
+		/// </summary>
+		private void BuildBallList()
+		{
+			ballList = new List<string>();
+			validBalls.Clear();
+			displayName.Clear();
+			foreach (PlayerDescription.BallType t in Enum.GetValues(typeof(PlayerDescription.BallType)))
+			{
+				bool ok = t == PlayerDescription.BallType.Normal || MaxSpecialFor(t) > 0;
+				if (t == PlayerDescription.BallType.ArmBall)
+					ok = description.Type == PlayerDescription.BowlerType.OffSpin;
+				else if (t == PlayerDescription.BallType.TopSpin || t == PlayerDescription.BallType.Flipper)
+					ok = description.Type == PlayerDescription.BowlerType.LegSpin;
+				if (!ok)
+					continue;
+
+				string name = t.ToString();
+				ballList.Add(name);
+				validBalls.Add(name, name.ToLower());
+				for (int i = 1; i < name.Length; i++)
+				{
+					if (char.IsUpper(name[i]))
+					{
+						displayName.Add(name, (name.Substring(0, i) + " " + name.Substring(i)).ToUpper());
+						break;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The landing spot for a line and length ("Any" picks at random). Off is the side of
+		/// the stumps away from the batsman's legs, so it flips for a left-hander.
+		/// </summary>
+		private Vector3D AimFor(Ball.LineState line, Ball.LengthState length)
+		{
+			bool spin = description.Type == PlayerDescription.BowlerType.OffSpin || description.Type == PlayerDescription.BowlerType.LegSpin;
+			if (line == Ball.LineState.Any)
+				line = (Ball.LineState)r.Next(3);
+			if (length == Ball.LengthState.Any)
+				length = (Ball.LengthState)r.Next(3);
+
+			float x = parent.Stumps[0].Position.X + 3;
+			bool left = PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand == PlayerDescription.HandType.Left;
+			if (line == Ball.LineState.Off) x += left ? 5 : -5;
+			else if (line == Ball.LineState.Leg) x += left ? -5 : 5;
+
+			float y = parent.Stumps[0].Position.Y + 24;
+			if (length == Ball.LengthState.Full) y += PitchDescription.PITCH_LENGTH * (spin ? 0.1f : 0.06f);
+			else if (length == Ball.LengthState.Good) y += PitchDescription.PITCH_LENGTH * (spin ? 0.18f : 0.15f);
+			else y += PitchDescription.PITCH_LENGTH * (spin ? 0.25f : 0.3f);
+
+			return new Vector3D(x, y, 0);
+		}
+
+		/// <summary>
+		/// Hands the choice to the bowler's description and starts the run-up. RemoveState copies
+		/// Elevation, Special and Speed over again as this state is taken off.
+		/// </summary>
+		private void Deliver()
+		{
+			subState = ChooseDeliveryState.Done;
+			PlayerDescription.BallType t = (PlayerDescription.BallType)Enum.Parse(typeof(PlayerDescription.BallType), ballList[idx]);
+			description.DeliveryType = t;
+			description.ActualMaxSpecial = MaxSpecialFor(t);
+			description.ActualSpecial = special;
+			description.ActualSpeed = speed;
+			description.ActualElevation = elevation;
+			description.ActualPosition = land.Copy();
+			Ball.Instance.Approach = (int)ax;
+			parent.Bowler.LastApproach = ax;
+
+			Calculate();
+
+			SwitchState(true, new GameStateRunUp());
+		}
+
+		/// <summary>
+		/// Takes the bowler's choice. The CPU (and a quick simulation) chooses at once; a human
+		/// steps through the sub-states: left/right and up/down move the choice, the run key locks
+		/// it in and moves on. The bottom bar works as in the run-up.
+		/// </summary>
+		public override void ProcessInput(float ms)
+		{
+			if (paused)
+				return;
+
+			if (firstRun2)
+			{
+				firstRun2 = false;
+				CreateMenu();
+				CreateMenu2();
+				BuildBallList();
+				ax = parent.Bowler.LastApproach != 0 ? parent.Bowler.LastApproach : parent.Stumps[0].Position.X - 8;
+				land = AimFor(parent.line, parent.length);
+
+				// The computer sets its field once for each batsman it bowls to.
+				string bat = PlayerDescriptionManager.Instance.ActiveBatsman;
+				if (TeamManager.Instance.IsCPUBowling() && !fieldSet && (!parent.FieldSet.ContainsKey(bat) || !parent.FieldSet[bat]))
+					SetField();
+			}
+
+			if (TeamManager.Instance.IsCPUBowling() || parent.QuickSim || TeamManager.Instance.IsSimulated())
+			{
+				idx = r.Next(ballList.Count);
+				PlayerDescription.BallType t = (PlayerDescription.BallType)Enum.Parse(typeof(PlayerDescription.BallType), ballList[idx]);
+				speed = description.MinSpeed + (float)r.NextDouble() * (description.MaxSpeed - description.MinSpeed);
+				special = (float)r.NextDouble() * MaxSpecialFor(t);
+				Deliver();
+				return;
+			}
+
+			lidx = -1;
+			for (int i = 0; i < option.Count; i++)
+			{
+				if (option[i].MouseOver(SDL.MouseX, SDL.MouseY))
+				{
+					lidx = option[i].Index;
+					break;
+				}
+			}
+
+			hideOption = !(SDL.MouseY > OpenGL.Height - 35 && wakeup > 0);
+
+			if (SDL.LeftButton && lidx != -1 && !hideOption)
+			{
+				while (SDL.LeftButton)
+					SDL.Update();
+
+				switch (lidx)
+				{
+					case 0:
+						parent.AddState(new GameStateInGameMenu(), false);
+						return;
+					case 6:
+						parent.AddState(new GameStateStatsMenu(true, false), false);
+						return;
+					case 5:
+						parent.QuickSim = true;
+						parent.QuickSimEnd = 1000;
+						parent.Simulation.CreateMenu();
+						CreateMenu();
+						return;
+					case 100:
+					case 101:
+					case 102:
+						parent.QuickSim = true;
+						parent.QuickSimEnd = parent.InningStatistics[parent.InningNumber].Over.Count + (lidx == 100 ? 1 : lidx == 101 ? 5 : 10);
+						parent.Simulation.CreateMenu();
+						CreateMenu();
+						return;
+					case 110:
+						parent.QuickSim = true;
+						parent.QuickSimEnd = 10101;
+						parent.Simulation.CreateMenu();
+						CreateMenu();
+						return;
+					case 1000:
+						parent.showBatsman = !parent.showBatsman;
+						CreateMenu();
+						CreateMenu2();
+						return;
+					case 1001:
+						parent.showBowler = !parent.showBowler;
+						CreateMenu();
+						CreateMenu2();
+						return;
+				}
+			}
+
+			// wait spaces out the steps of a held key.
+			if (wait > 0)
+			{
+				wait -= ms;
+				return;
+			}
+
+			bool dec = SDL.Key(OptionsManager.Instance.KeyA) || SDL.Key(OptionsManager.Instance.KeyX);
+			bool inc = SDL.Key(OptionsManager.Instance.KeyD) || SDL.Key(OptionsManager.Instance.KeyW);
+			bool lockIn = SDL.Key(OptionsManager.Instance.KeyS) || SDL.Key(OptionsManager.Instance.KeyB1);
+
+			PlayerDescription.BallType type = (PlayerDescription.BallType)Enum.Parse(typeof(PlayerDescription.BallType), ballList[idx]);
+			switch (subState)
+			{
+				case ChooseDeliveryState.ChooseBall:
+					if (dec) { idx = (idx + ballList.Count - 1) % ballList.Count; wait = 150; }
+					else if (inc) { idx = (idx + 1) % ballList.Count; wait = 150; }
+					break;
+				case ChooseDeliveryState.ChooseApproach:
+					if (dec && ax > parent.Stumps[0].Position.X - 20) { ax -= 1; wait = 20; }
+					else if (inc && ax < parent.Stumps[0].Position.X + 26) { ax += 1; wait = 20; }
+					break;
+				case ChooseDeliveryState.ChoosePosition:
+					if (SDL.Key(OptionsManager.Instance.KeyA) && land.X > Pitch.Instance.Position.X) { land.X -= 0.5f; wait = 10; }
+					if (SDL.Key(OptionsManager.Instance.KeyD) && land.X < Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH) { land.X += 0.5f; wait = 10; }
+					if (SDL.Key(OptionsManager.Instance.KeyW) && land.Y > Pitch.Instance.Position.Y) { land.Y -= 0.5f; wait = 10; }
+					if (SDL.Key(OptionsManager.Instance.KeyX) && land.Y < Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH * 0.6f) { land.Y += 0.5f; wait = 10; }
+					break;
+				case ChooseDeliveryState.ChooseMovement:
+					if (dec) { special = Math.Max(0, special - 0.5f); wait = 20; }
+					else if (inc) { special = Math.Min(MaxSpecialFor(type), special + 0.5f); wait = 20; }
+					break;
+				case ChooseDeliveryState.ChooseSpeed:
+					if (dec) { speed = Math.Max(description.MinSpeed, speed - 1); wait = 20; }
+					else if (inc) { speed = Math.Min(description.MaxSpeed, speed + 1); wait = 20; }
+					break;
+			}
+
+			if (lockIn)
+			{
+				while (SDL.Key(OptionsManager.Instance.KeyS) || SDL.Key(OptionsManager.Instance.KeyB1))
+					SDL.Update();
+
+				subState++;
+				// A delivery with no movement has nothing to choose in the movement step.
+				if (subState == ChooseDeliveryState.ChooseMovement && MaxSpecialFor(type) <= 0)
+					subState++;
+				if (subState == ChooseDeliveryState.Done)
+					Deliver();
+			}
 		}
 
 		public bool faded = true;

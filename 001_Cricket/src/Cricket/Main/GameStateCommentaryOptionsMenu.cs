@@ -18,6 +18,8 @@ namespace Cricket.Main
 	/// </summary>
 	public class GameStateCommentaryOptionsMenu : GameStateMenu
 	{
+		private bool inTransition;
+		private int menuSelection = -1;
 		private List<MenuSlider> list = new List<MenuSlider>();
 		private List<MenuOption> option = new List<MenuOption>();
 		private bool animate = true;
@@ -377,7 +379,7 @@ namespace Cricket.Main
 			Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
 			Colour labelColour = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
 			Colour labelColour2 = new Colour(0.0f, 0.69f, 0.73f, 0.0f);
-			int width = (int)font.MeasureString("GAMEPLAY");
+			int width = font.MeasureString("GAMEPLAY")[0];
 
 			DrawHeader("REPORT OPTIONS");
 

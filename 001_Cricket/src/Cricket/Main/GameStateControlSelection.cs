@@ -6,6 +6,7 @@ using Cricket.Main;
 using Cricket.Utility.Maths;
 using Resources.Sprites;
 using Resources.Fonts;
+using Font = Resources.Fonts.Font;
 using Cricket.Main.GameObject;
 
 using Tao.OpenGl;

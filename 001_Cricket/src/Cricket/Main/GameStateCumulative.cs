@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 
 using Tao.OpenGl;
+using Tao.Sdl;
 using Resources.Sprites;
 using Utility.Graphics;
 using Utility.Input;
@@ -865,7 +866,7 @@ namespace Cricket.Main
             if (edit)
             {
                 // Enter confirms the search only when text exists, and edit mode ends.
-                if (SDL.Key((int)SDL.KeyCode.SDLK_RETURN) && n.Length > 0)
+                if (SDL.Key(Sdl.SDLK_RETURN) && n.Length > 0)
                 {
                     this.CreateMenu();
                     FindNext();
@@ -877,7 +878,7 @@ namespace Cricket.Main
                         SDL.Update();
                     }
                 }
-                else if (SDL.Key((int)SDL.KeyCode.SDLK_BACKSPACE))
+                else if (SDL.Key(Sdl.SDLK_BACKSPACE))
                 {
                     if (n.Length > 0)
                     {
@@ -890,7 +891,7 @@ namespace Cricket.Main
                     start = 0;
                     bar.SetValue(0);
                     FindNext();
-                    while (SDL.Key((int)SDL.KeyCode.SDLK_BACKSPACE))
+                    while (SDL.Key(Sdl.SDLK_BACKSPACE))
                     {
                         SDL.Update();
                     }
@@ -900,7 +901,7 @@ namespace Cricket.Main
                     // Only letters, space and comma can be typed. Shift produces upper case.
                     if ((SDL.KeyPress >= 'a' && SDL.KeyPress <= 'z') || (SDL.KeyPress >= 'A' && SDL.KeyPress <= 'Z') || SDL.KeyPress == ' ' || SDL.KeyPress == ',')
                     {
-                        if (SDL.Key((int)SDL.KeyCode.SDLK_LSHIFT) || SDL.Key((int)SDL.KeyCode.SDLK_RSHIFT))
+                        if (SDL.Key(Sdl.SDLK_LSHIFT) || SDL.Key(Sdl.SDLK_RSHIFT))
                             n += char.ToUpper((char)SDL.KeyPress);
                         else
                             n += (char)SDL.KeyPress;
@@ -1616,7 +1617,7 @@ namespace Cricket.Main
             }
 
             Gl.glColor3f(1, 1, 1);
-            SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", (int)GameIcon.CsrNormal, SDL.MouseX, SDL.MouseY);
+            SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, SDL.MouseX, SDL.MouseY);
         }
         /// <summary>
         /// Career batting totals for one player. hs is -1 when no highest score was found, and hsNO

@@ -26,9 +26,9 @@ namespace Cricket.Main
 			float theta = (float) Math.Atan2(y, x);
 			
 			// Atan2 returns -pi..pi; this wraps the angle into 0..2pi so FindPosition sees 0..360.
-			if (theta < 0) theta += 2 * Maths.PIf;
+			if (theta < 0) theta += 2 * (float)Math.PI;
 			
-			float angle = theta / (2.0f * Maths.PIf) * 360;
+			float angle = theta / (2.0f * (float)Math.PI) * 360;
 			x = x / Field.Instance.BoundaryRadiusW;
 			y = y / Field.Instance.BoundaryRadiusH;
 			float distance = (float)Math.Sqrt(x*x + y*y);

@@ -336,7 +336,7 @@ namespace Cricket.Main
             	// A free hit follows only in these modes.
             	GameObject.Ball.Instance.FreeHit = this.parent.Mode == GameInstance.GameMode.OneDay || 
             									   this.parent.Mode == GameInstance.GameMode.T20 || 
-            									   this.parent.Mode == GameInstance.GameMode.TestMatch || 
+            									   this.parent.Mode == GameInstance.GameMode.Test || 
             									   this.parent.Mode == GameInstance.GameMode.Beach;
 			
 				this.parent.AddMessage("NO BALL", new Colour(1, 0, 0, 0.75f), 5);

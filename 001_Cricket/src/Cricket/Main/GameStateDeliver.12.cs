@@ -7,6 +7,8 @@ namespace Cricket.Main
 {
 	public partial class GameStateDeliver : GameState
 	{
+		private MersenneTwister random = new MersenneTwister((int)DateTime.Now.Ticks);
+
 		/// <summary>
 		/// Runs one collision check per call between the ball and the facing batsman. A pad hit
 		/// returns true only when the ball missed the bat, the delivery is not a free hit and

@@ -311,7 +311,7 @@ namespace Cricket.Main
 
             // The options are always shown in normal play; hideOption only takes effect in
             // practice.
-            if (parent.IsPracticing == GameInstance.PracticingType.NoPrac)
+            if (parent.IsPracticing == GameInstance.PracticeMode.None)
             {
                 hideOption = false;
             }
@@ -431,7 +431,7 @@ namespace Cricket.Main
                     {
                         // The camera zoom is forced to 2.6 while drawing and restored afterward.
                         float z = parent.Camera.Zoom;
-                        if (parent.IsPracticing == GameInstance.PracticingType.NoPrac)
+                        if (parent.IsPracticing == GameInstance.PracticeMode.None)
                         {
                             parent.Camera.Zoom = 2.6f;
                         }
@@ -617,7 +617,7 @@ namespace Cricket.Main
                         GameState.DrawOutlineA((x0 + x1) / 2 - (extents2[0] / 2), (y0 + y1) / 2 + (extents2[1] / 2), s, ballColour, area_font);                    
 
                         Gl.glColor4f(1, 1, 1, 1);
-                        if (parent.IsPracticing == GameInstance.PracticingType.NoPrac)
+                        if (parent.IsPracticing == GameInstance.PracticeMode.None)
                         {
                             parent.Camera.Zoom = z;
                         }

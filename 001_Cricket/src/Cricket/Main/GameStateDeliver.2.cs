@@ -151,7 +151,7 @@ namespace Cricket.Main
                 {
                     float angleTemp = (float)Math.Atan2(parent.Fielder[i].ActualPosition.Y - HitAt.Y, parent.Fielder[i].ActualPosition.X - HitAt.X);
                     float diff = Diff(angleF1, angleTemp);
-                    if (diff < MathHelper.ToRadians(+15f))
+                    if (diff < ((+15f) * (float)Math.PI / 180f))
                     {
                         float diffX = (parent.Fielder[i].Position.X - (Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2)) / Field.Instance.BoundaryRadiusW;
                         float diffY = (parent.Fielder[i].Position.Y - (Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2)) / Field.Instance.BoundaryRadiusH;
@@ -207,7 +207,7 @@ namespace Cricket.Main
             }
 
             // The result of this StartsWith is discarded, so this block changes nothing.
-            if ((distanceF1 > 0.125f && distanceF1 > maxDistanceF1 + 0.05f && maxDistanceF1 <= 0.7f && Ball.Instance.Velocity.Length() > 1f) || maxAngleF1 > MathHelper.ToRadians(+10f))
+            if ((distanceF1 > 0.125f && distanceF1 > maxDistanceF1 + 0.05f && maxDistanceF1 <= 0.7f && Ball.Instance.Velocity.Length() > 1f) || maxAngleF1 > ((+10f) * (float)Math.PI / 180f))
             {
                 if (which != -1)
                 {
@@ -406,7 +406,7 @@ namespace Cricket.Main
                 {
                     float angleTemp = (float)Math.Atan2(parent.Fielder[i].ActualPosition.Y - HitAt.Y, parent.Fielder[i].ActualPosition.X - HitAt.X);
                     float diff = Diff(angleF1, angleTemp);                    
-                    if (diff < MathHelper.ToRadians(30f))
+                    if (diff < ((30f) * (float)Math.PI / 180f))
                     {
                         float diffX = (parent.Fielder[i].Position.X  - (Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2))/ Field.Instance.BoundaryRadiusW;
                         float diffY = (parent.Fielder[i].Position.Y - (Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2)) / Field.Instance.BoundaryRadiusH;
@@ -439,12 +439,12 @@ namespace Cricket.Main
 
             // A ball line more than 15 degrees from every fielder, the bowler and the keeper means
             // nobody is cutting it off, so the run goes on.
-            if (maxAngleF1 > MathHelper.ToRadians(15f))
+            if (maxAngleF1 > ((15f) * (float)Math.PI / 180f))
             {
                 return false;
             }
 
-            if ((distanceF1 > maxDistanceF1 + 0.05f && maxDistanceF1 <= 0.7f) || maxAngleF1 > MathHelper.ToRadians(+15f))
+            if ((distanceF1 > maxDistanceF1 + 0.05f && maxDistanceF1 <= 0.7f) || maxAngleF1 > ((+15f) * (float)Math.PI / 180f))
             {
                 if (which == -1 || !parent.Fielder[which].Animation.StartsWith("dive"))
                 {

@@ -303,6 +303,31 @@ namespace Cricket.Main
 				parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Stamina += 0.001f;
 		}
 
+		/// <summary>
+		/// During replay recording the camera offset and wait time are stored per frame along with
+		/// every actor, so replay frames stay in step.
+		/// </summary>
+		public void UpdateReplays()
+		{
+			if (GameObjectReplay.DoUpdate)
+			{
+				parent.Offset.Add(new Vector2D(parent.Camera.Offset.X, parent.Camera.Offset.Y));
+				parent.WaitTimes.Add(parent.waitTime);
+			}
+
+			Ball.Instance.AddReplay();
+			parent.Stumps[0].AddReplay();
+			parent.Stumps[1].AddReplay();
+			parent.Bowler.AddReplay();
+			parent.WicketKeeper.AddReplay();
+			parent.Batsman[0].AddReplay();
+			parent.Batsman[1].AddReplay();
+			parent.Umpires[0].AddReplay();
+			parent.Umpires[1].AddReplay();
+			for (int i = 0; i < parent.Fielders; i++)
+				parent.Fielder[i].AddReplay();
+		}
+
 		string[] KNOWN_SHOTS = new string[]{ "defense_back", "drive_off", "drive_straight", "drive_on", "drive_off_back", "drive_straight_back", "drive_on_back",
 			"cut", "upper_cut", "late_cut", "square_drive", "defense_front", "pull", "hook", "sweep", "reverse_sweep", "leg_glance" };
 		public bool hideOption = true;

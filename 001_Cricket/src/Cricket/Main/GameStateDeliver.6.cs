@@ -763,7 +763,7 @@ namespace Cricket.Main
                 prevPos = Ball.Instance.PreviousPosition.Copy();
                 newPos = Ball.Instance.Position.Copy();
 
-                BatsmanState batStyle = 
+                PlayerDescription.HandType batStyle = 
                 PlayerDescriptionManager.Instance.List[parent.Batsman[facing1].Name].BattingHand;
 
                 steps = 10.0f;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
+using Utility.Input;
 
 #endregion
 
@@ -116,6 +117,293 @@ namespace Cricket.Main {
                             attacked[parent.Bowler.Name] = true;
                         }
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The shot for a direction key, front foot or back foot, as the key help lists them.
+        /// dirKey: 0 left, 1 right, 2 up, 3 down, 4 run2, 5 runback3, 6 dab, 7 runback2.
+        /// </summary>
+        private static readonly Player.PlayerSubState[] FRONT_SHOTS = {
+            Player.PlayerSubState.ShotSquareDrive, Player.PlayerSubState.ShotLegGlance, Player.PlayerSubState.ShotStraightDrive, Player.PlayerSubState.ShotForwardDefensive,
+            Player.PlayerSubState.ShotLateCut, Player.PlayerSubState.ShotSweep, Player.PlayerSubState.ShotCoverDrive, Player.PlayerSubState.ShotOnDrive };
+        private static readonly Player.PlayerSubState[] BACK_SHOTS = {
+            Player.PlayerSubState.ShotCut, Player.PlayerSubState.ShotPull, Player.PlayerSubState.ShotStraightDriveBack, Player.PlayerSubState.ShotBackfootDefensive,
+            Player.PlayerSubState.ShotUpperCut, Player.PlayerSubState.ShotHook, Player.PlayerSubState.ShotCoverDriveBack, Player.PlayerSubState.ShotOnDriveBack };
+
+        private float endTimer = -1;
+
+        /// <summary>
+        /// Starts the stroke: the batsman's sub-state picks the shot animation.
+        /// </summary>
+        private void PlayShot(Player.PlayerSubState shot)
+        {
+            Player bat = parent.Batsman[facing1];
+            bat.State = Player.PlayerState.Hitting;
+            bat.SubState = shot;
+            bat.RepeatAnimation = false;
+            bat.AnimationDone = false;
+            bat.Frame = 0;
+            playedShot = true;
+            selectShot = true;
+            backFoot = Array.IndexOf(BACK_SHOTS, shot) != -1;
+            toLoft = locked == 2 || locked == 3;
+        }
+
+        /// <summary>
+        /// The human batsman: the stroke keys (B1 front foot, B2 back foot, B3/B4 lofted) held with
+        /// a direction key play a shot; the run key alone leaves the ball.
+        /// </summary>
+        private void ReadBattingKeys()
+        {
+            if (SDL.Key(OptionsManager.Instance.KeyB1)) locked = 0;
+            else if (SDL.Key(OptionsManager.Instance.KeyB2)) locked = 1;
+            else if (SDL.Key(OptionsManager.Instance.KeyB3)) locked = 2;
+            else if (SDL.Key(OptionsManager.Instance.KeyB4)) locked = 3;
+
+            int[] keys = { OptionsManager.Instance.KeyA, OptionsManager.Instance.KeyD, OptionsManager.Instance.KeyW, OptionsManager.Instance.KeyX,
+                OptionsManager.Instance.KeyZ, OptionsManager.Instance.KeyC, OptionsManager.Instance.KeyQ, OptionsManager.Instance.KeyE };
+            int dirKey = -1;
+            for (int i = 0; i < keys.Length && dirKey == -1; i++)
+                if (SDL.Key(keys[i])) dirKey = i;
+
+            bool shotKey = SDL.Key(OptionsManager.Instance.KeyB1) || SDL.Key(OptionsManager.Instance.KeyB2) || SDL.Key(OptionsManager.Instance.KeyB3) || SDL.Key(OptionsManager.Instance.KeyB4);
+            if (shotKey && dirKey != -1 && locked != -1)
+                PlayShot((locked % 2 == 0) ? FRONT_SHOTS[dirKey] : BACK_SHOTS[dirKey]);
+            else if (SDL.Key(OptionsManager.Instance.KeyS))
+                PlayShot(Ball.Instance.Position.Z >= 20 ? Player.PlayerSubState.ShotDuck : Player.PlayerSubState.ShotLeave);
+        }
+
+        /// <summary>
+        /// The CPU batsman picks a stroke from the ball's line and bounce once it is within reach:
+        /// short balls are cut or pulled, full ones driven, and wide ones sometimes left.
+        /// </summary>
+        private void ChooseCPUShot()
+        {
+            Player bat = parent.Batsman[facing1];
+            if (Ball.Instance.Position.Y - bat.Position.Y > 40 + Ball.Instance.Velocity.Length() * 8)
+                return;
+
+            bool left = PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand == PlayerDescription.HandType.Left;
+            float dx = Ball.Instance.Position.X - (parent.Stumps[0].Position.X + 3);
+            if (left) dx = -dx;
+            int dirKey;
+            if (dx < -6) dirKey = r.NextDouble() < 0.3 ? 0 : 6;      // off side
+            else if (dx > 6) dirKey = r.NextDouble() < 0.5 ? 1 : 7;  // leg side
+            else dirKey = r.NextDouble() < 0.4 ? 3 : 2;              // at the stumps
+
+            if (dx < -12 && r.NextDouble() < 0.5)
+            {
+                PlayShot(Player.PlayerSubState.ShotLeave);
+                return;
+            }
+
+            locked = (Ball.Instance.Bounced && Ball.Instance.Position.Z > 12) ? 1 : 0;
+            if (r.NextDouble() < aggressiveness * 0.5f) locked += 2;
+            PlayShot((locked % 2 == 0) ? FRONT_SHOTS[dirKey] : BACK_SHOTS[dirKey]);
+        }
+
+        /// <summary>
+        /// Bat meets ball: the ball leaves along the shot's direction at the shot's power, scaled
+        /// by how well it was timed; a poorly timed stroke takes an edge.
+        /// </summary>
+        private void MakeHit()
+        {
+            Player bat = parent.Batsman[facing1];
+            ShotDescription desc = ShotDescriptionManager.Instance.ShotList[bat.Animation];
+
+            float skill = PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f;
+            float timing = (float)Math.Min(1.0, Math.Max(0.0, skill * 0.6 + r.NextDouble() * 0.6 - ((float)bat.Frame / Math.Max(1, bat.Frames) - 0.5f) * 0.5f));
+
+            Vector3D dir = desc.Direction.Copy();
+            if (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand == PlayerDescription.HandType.Left)
+                dir.X = -dir.X;
+            if (dir.Length() > 0)
+                dir = dir.Normalize();
+
+            edged = timing < 0.15f;
+            if (edged)
+            {
+                // An edge carries on behind the wicket at a fraction of the ball's pace.
+                dir = Ball.Instance.Velocity.Copy().Normalize();
+                dir.X += (float)(r.NextDouble() - 0.5);
+                dir.Z = Math.Abs(dir.Z) * 0.5f;
+            }
+
+            float pw = (desc.Power > 0 ? desc.Power : 3f) * (0.4f + 0.6f * timing) * (toLoft ? 1.1f : 1f);
+            Vector3D v = dir.Multiply(pw);
+            if (toLoft && !edged) v.Z = Math.Max(v.Z, pw * 0.35f);
+
+            hitAt = Ball.Instance.Position.Y;
+            hitVec = Ball.Instance.Position.Copy();
+            contactPoint = Ball.Instance.Position.Copy();
+            Ball.Instance.Velocity = v;
+            Ball.Instance.State = Ball.BallState.Hit;
+            Ball.Instance.Bounced = false;
+            hit = true;
+            didHit = true;
+            offBat = v.Length();
+            sshot = bat.Animation;
+            aggressiveness = oldAggro;
+        }
+
+        /// <summary>
+        /// A run: each batsman heads for the other's crease; when both are in, the run counts and
+        /// the strike changes. TakeRun decides whether they go again.
+        /// </summary>
+        private void UpdateRunning(float ms)
+        {
+            Player b0 = parent.Batsman[0], b1 = parent.Batsman[1];
+            if (!running)
+            {
+                if ((forceRun || TakeRun(ms)) && Ball.Instance.State != Ball.BallState.Held)
+                {
+                    forceRun = false;
+                    running = true;
+                    didRun = true;
+                    Vector3D end0 = b1.OriginalPosition.Copy(), end1 = b0.OriginalPosition.Copy();
+                    b0.MoveTo(ms, end0, 1f, parent.Mode);
+                    b1.MoveTo(ms, end1, 1f, parent.Mode);
+                    impact1 = end0;
+                    impact2 = end1;
+                }
+                return;
+            }
+
+            if (b0.Position.Sub(impact1).Length() < 4f && b1.Position.Sub(impact2).Length() < 4f)
+            {
+                running = false;
+                runs++;
+                b0.Stop();
+                b1.Stop();
+                Vector3D o = b0.OriginalPosition;
+                b0.OriginalPosition = b1.OriginalPosition;
+                b1.OriginalPosition = o;
+                parent.InningStatistics[parent.InningNumber].Facing = (parent.InningStatistics[parent.InningNumber].Facing + 1) % 2;
+            }
+        }
+
+        /// <summary>
+        /// The delivery, frame by frame: the ball and the players move in small steps, the batsman
+        /// (human keys or the CPU) plays his stroke, bat, pad and fielders are checked, and the
+        /// ball ends in the hand-offs the fragments hold: WicketLBW / WicketCaught (fall of
+        /// wicket), GameStateBoundary, or NextBall (statistics, then ChooseDelivery).
+        /// </summary>
+        public override void ProcessInput(float ms)
+        {
+            if (paused)
+                return;
+
+            lastMS = ms;
+
+            if (ao)
+            {
+                ao = false;
+                facing1 = parent.InningStatistics[parent.InningNumber].Facing;
+                facing2 = (facing1 + 1) % 2;
+                ofacing = facing1;
+                ball = Ball.Instance;
+                oldAggro = aggressiveness;
+                deliverFrom = Ball.Instance.Position.Copy();
+                CreateMenu();
+                CreateMenu2();
+
+                // Release: the pace the run-up used (ActualSpeed / 40 towards the batsman), across
+                // to the aimed spot, and the upward speed the run-up's landing search found.
+                PlayerDescription desc = PlayerDescriptionManager.Instance.ActiveBowlerDescription;
+                float vy = -desc.ActualSpeed / 40f;
+                float steps = vy != 0 ? (desc.ActualPosition.Y - Ball.Instance.Position.Y) / vy : 0;
+                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f ? desc.VZ : 0f);
+                Ball.Instance.State = Ball.BallState.Bowled;
+                Ball.Instance.Recording = true;
+                initVel = Ball.Instance.Velocity.Copy();
+            }
+
+            if (parent.State.Count == 0 || parent.State.Peek() != this)
+                return;
+
+            if (!playedShot && Ball.Instance.State == Ball.BallState.Bowled)
+            {
+                if (TeamManager.Instance.IsCPUBatting() || parent.QuickSim)
+                    ChooseCPUShot();
+                else
+                    ReadBattingKeys();
+            }
+            else if (hit && !TeamManager.Instance.IsCPUBatting() && SDL.Key(OptionsManager.Instance.KeyS))
+            {
+                forceRun = true;
+            }
+
+            int n = Math.Max(1, (int)Math.Ceiling(ms / 2f));
+            float dt = ms / n;
+            for (int i = 0; i < n; i++)
+            {
+                if (parent.Mode == GameInstance.GameMode.Test)
+                    Ball.Instance.UpdateTest(false, dt, parent.BallAge, parent.Day, PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand, parent.Stumps[0].Position, true, parent.IsFlipped, parent.Cloud != null ? parent.Cloud.CloudCover : 0f);
+                else
+                    Ball.Instance.Update(false, dt, parent.InningStatistics[parent.InningNumber].Over.Count, PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand, parent.Stumps[0].Position, true, parent.IsFlipped, parent.Cloud != null ? parent.Cloud.CloudCover : 0f, parent.Mode);
+
+                parent.Batsman[0].Update(dt, false);
+                parent.Batsman[1].Update(dt, false);
+                parent.Bowler.Update(dt, false);
+                parent.WicketKeeper.Update(dt, false);
+                parent.Umpires[0].Update(dt, false);
+                parent.Umpires[1].Update(dt, false);
+                parent.Stumps[0].Update(dt, false);
+                parent.Stumps[1].Update(dt, false);
+                for (int f = 0; f < parent.Fielders; f++)
+                    parent.Fielder[f].Update(dt, true);
+
+                if (!hit && playedShot && Ball.Instance.State == Ball.BallState.Bowled &&
+                    ShotDescriptionManager.Instance.ShotList.ContainsKey(parent.Batsman[facing1].Animation) && IsValidHit())
+                {
+                    MakeHit();
+                }
+
+                // A pad hit that the umpire gives out ends the ball with the fall of wicket.
+                if (!hit && CheckPad(dt) && CheckLBW())
+                {
+                    WicketLBW();
+                    return;
+                }
+
+                // Over the rope: the boundary state scores it.
+                if (hit && !IsPointInsideEllipse(Ball.Instance.Position.X, Ball.Instance.Position.Y, Field.Instance.BoundaryRadiusW, Field.Instance.BoundaryRadiusH, pp.X, pp.Y))
+                {
+                    StopAll();
+                    SwitchState(true, new GameStateBoundary(hitPad, hitBody, edged, hit, ofacing, contactPoint, sshot, sshot2, isWide, isNoBall, offBat, runs, this));
+                    return;
+                }
+
+                // Once the ball is past the bat or hit, the fielding side goes after it; a catch
+                // hands over to the fall of wicket.
+                if (hit || hitPad || Ball.Instance.Position.Y < parent.Batsman[facing1].Position.Y - 8)
+                {
+                    bool settled = DoFielding(dt, true);
+                    if (parent.State.Count == 0 || parent.State.Peek() != this)
+                        return;
+                    if (settled && heldBy != -1 && Ball.Instance.State != Ball.BallState.Held)
+                        Ball.Instance.State = Ball.BallState.Held;
+                }
+
+                if (hit)
+                    UpdateRunning(dt);
+
+                UpdateReplays();
+            }
+
+            // The ball is dead once it is held or at rest and the batsmen are in their ground.
+            if (!running && (Ball.Instance.State == Ball.BallState.Held || Ball.Instance.State == Ball.BallState.AtRest ||
+                (!hit && Ball.Instance.Position.Y < parent.Stumps[0].Position.Y - 40)))
+            {
+                if (endTimer < 0)
+                    endTimer = 0;
+                endTimer += ms;
+                if (endTimer > 30f)
+                {
+                    Ball.Instance.Recording = false;
+                    NextBall();
                 }
             }
         }

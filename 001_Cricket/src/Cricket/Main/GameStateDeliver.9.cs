@@ -19,8 +19,8 @@ namespace Cricket.Main
 		/// </summary>
 		private bool DoFielding(float ms, bool update)
 		{
-			// Outside practice the method returns true at once and does no fielding work.
-			if (parent.IsPracticing == false)
+			// In practice the method returns true at once and does no fielding work.
+			if (parent.IsPracticing != GameInstance.PracticeMode.None)
 			{
 				return true;
 			}

@@ -11,6 +11,7 @@ namespace Cricket.Main
 {
     public class GameStateDeliverySummary : GameStateMenu
     {
+        private bool focus;
         private float pause;
         private int playIdx;
         private float playTime;
@@ -328,8 +329,8 @@ namespace Cricket.Main
                 
                 GameState.DrawOutline(OpenGL.Width / 2 - font.MeasureString(temp)[0] / 2, 104, temp, Colour.White, font);
                 
-                int width = SpritesheetManager.Instance.GetSpriteSheet("pitch").Sprites["pitch"].Animations["base"].Frames[0].Width;
-                int height = SpritesheetManager.Instance.GetSpriteSheet("pitch").Sprites["pitch"].Animations["base"].Frames[0].Height * 2;
+                int width = (int)SpritesheetManager.Instance.GetSpriteSheet("pitch").Sprites["pitch"].Animations["base"].Frames[0].Width;
+                int height = (int)SpritesheetManager.Instance.GetSpriteSheet("pitch").Sprites["pitch"].Animations["base"].Frames[0].Height * 2;
                 
                 Vector3D center = Pitch.Instance.Position.Copy();
                 center.X += PitchDescription.PITCH_WIDTH / 2;

@@ -1219,7 +1219,7 @@ namespace Cricket.Main
 
                                     while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
-                                        achievements.Render(ms);
+                                        achievements.ProcessVisual(ms, ms);
                                         SDL.Update();
                                         OpenGL.Update();
 
@@ -1311,7 +1311,7 @@ namespace Cricket.Main
 
                                     while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
-                                        achievements.Render(ms);
+                                        achievements.ProcessVisual(ms, ms);
                                         SDL.Update();
                                         OpenGL.Update();
 
@@ -1407,7 +1407,7 @@ namespace Cricket.Main
 
                                     while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
-                                        achievements.Render(ms);
+                                        achievements.ProcessVisual(ms, ms);
                                         SDL.Update();
                                         OpenGL.Update();
 
@@ -1490,7 +1490,7 @@ namespace Cricket.Main
 
                                     while (!(SDL.KeyPressed == true || SDL.MouseClicked == true))
                                     {
-                                        achievements.Render(ms);
+                                        achievements.ProcessVisual(ms, ms);
                                         SDL.Update();
                                         OpenGL.Update();
 

@@ -371,11 +371,6 @@ namespace Cricket.Main
             return s;
         }
 
-        private static string EscapeSql(string value)
-        {
-            return value == null ? value : value.Replace("\"", "\"\"");
-        }
-
         private float GetTeamScore(string team)
         {
             List<List<object>> team_ranking = DatabaseManager.Instance.ExecuteQuery("main", "select score from team_ranking where team = \"" + EscapeSql(team) + "\" and mode = " + (int)parent.Mode + " and profile=\"" + EscapeSql(ProfileManager.Instance.ActiveProfile.Name) + "\"");

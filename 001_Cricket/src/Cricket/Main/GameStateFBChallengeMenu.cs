@@ -6,6 +6,7 @@ using System.Threading;
 
 
 using Tao.OpenGl;
+using Tao.Sdl;
 
 using Utility.Input;
 using Utility.Graphics;
@@ -20,6 +21,7 @@ namespace Cricket.Main
 {
     public class GameStateFBChallengeMenu : GameStateMenu
     {
+        private int cursor = -1;
         public static string SERVER_URI = "App_Data\\server.db";
         public static string LOCAL_URI = "server.db";
 
@@ -350,7 +352,7 @@ namespace Cricket.Main
                 error = 0;
             }
 
-            if (SDL.Key(SDL_Key.SDLK_ESCAPE))
+            if (SDL.Key(Sdl.SDLK_ESCAPE))
             {
                 parent.RemoveState();
                 parent.AddState(new GameStateModeMenu(), false);

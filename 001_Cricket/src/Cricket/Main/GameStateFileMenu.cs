@@ -21,6 +21,8 @@ namespace Cricket.Main
 	{
 		private enum Option
 		{
+			UP = 0,
+			DOWN = 1,
 			SAVE = 2,
 			LOAD = 3,
 			RETURN = 4,
@@ -283,14 +285,14 @@ namespace Cricket.Main
 					SDL.Update();
 
 				switch ( this.selectedIdx ) {
-					case (int)MenuOptions.UP:
+					case (int)Option.UP:
 						if ( this.start > 0 ) {
 							this.start--;
 							bar.SetValue( start );
 							this.CreateMenu();
 						}
 						break;
-					case (int)MenuOptions.DOWN:
+					case (int)Option.DOWN:
 						Font f = FontManager.Instance.GetFont( ".\\textures\\font_default.png" );
 						int[] size = f.MeasureString( "P" );
 						int max = ( OpenGL.Height - 58 - 50 ) / ( size[ 1 ] + 10 );

@@ -18,6 +18,8 @@ namespace Cricket.Main
 	/// </summary>
 	public class GameStateFollowOn : GameStateMenu
 	{
+		private bool ProcessAI;
+		private int SelectedOption = -1;
 		private bool done = false;
 		private bool enforce = false;
 		private List<MenuOption> option = new List<MenuOption>();

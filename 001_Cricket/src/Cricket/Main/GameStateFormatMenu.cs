@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Tao.OpenGl;
+using Tao.Sdl;
 
 using Utility.Graphics;
 using Utility.Input;
@@ -508,7 +509,7 @@ namespace Cricket.Main
                 }
             }
 
-            if (SDL.Key((int)KeyboardMapping.BACK))
+            if (SDL.Key(Sdl.SDLK_ESCAPE))
             {
                 GameStateMenu.AnimateOut(option, ProcessVisual);
                 parent.RemoveState();

@@ -179,7 +179,7 @@ namespace Cricket.Main
             Resources.Fonts.Font font = Resources.Fonts.FontManager.Instance.GetFont(".\\textures\\font_default.png");
             Colour col = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
             Colour col2 = new Colour(0f, 0.69f, 0.73f, 0f);
-            float size = font.MeasureString("RECORDS");
+            float size = font.MeasureString("RECORDS")[0];
 
             GameStateMenu.DrawHeader("SELECT AN INNING");
 

@@ -23,6 +23,7 @@ namespace Cricket.Main
         private List<MenuSlider> list = new List<MenuSlider>();
         private List<MenuOption> option = new List<MenuOption>();
         private bool animate = true;
+        private bool building;
 
         public GameStateGamePlayOptionsMenu()
         {

@@ -439,7 +439,7 @@ namespace Cricket.Main
 			Colour c1 = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
 			Colour c2 = new Colour(0.00f, 0.69f, 0.73f, 0.0f);
 
-			float width = font.MeasureString("MAIN");
+			float width = font.MeasureString("MAIN")[0];
 
 			DrawHeader("CRICKET HEROES");
 			for(int i = 0; i < option.Count; i++)

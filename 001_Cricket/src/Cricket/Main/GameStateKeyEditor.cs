@@ -435,9 +435,44 @@ namespace Cricket.Main
                 }
             }
 
-            if (SDL.Key(SDL_DEF.SDLK_BACKSPACE))
+            if (SDL.Key(Tao.Sdl.Sdl.SDLK_BACKSPACE))
                 parent.RemoveState();
         }
+        /// <summary>
+        /// Draws text centred across the screen, broken at spaces into lines that fit between
+        /// 50 px margins; the last line sits on y and earlier lines above it. With outline set the
+        /// lines are drawn outlined, otherwise plain white.
+        /// </summary>
+        private void DrawJustifiedText(int y, string text, Font f, bool outline)
+        {
+            List<string> lines = new List<string>();
+            string line = "";
+            foreach (string word in text.Split(' '))
+            {
+                string next = line.Length == 0 ? word : line + " " + word;
+                if (line.Length > 0 && f.MeasureString(next)[0] > OpenGL.Width - 100)
+                {
+                    lines.Add(line);
+                    line = word;
+                }
+                else
+                    line = next;
+            }
+            lines.Add(line);
+
+            int h = f.MeasureString("P")[1] + 5;
+            Gl.glColor3f(1.0f, 1.0f, 1.0f);
+            for (int i = 0; i < lines.Count; i++)
+            {
+                int[] size = f.MeasureString(lines[i]);
+                int ly = y - (lines.Count - 1 - i) * h;
+                if (outline)
+                    DrawOutline(OpenGL.Width / 2 - size[0] / 2, ly, lines[i], Colour.White, f);
+                else
+                    f.DrawString(OpenGL.Width / 2 - size[0] / 2, ly, lines[i]);
+            }
+        }
+
         /// <summary>
         /// Processes visual for this frame.
         /// Draw the elements of this gamestate to screen.

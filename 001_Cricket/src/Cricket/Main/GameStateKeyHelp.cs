@@ -9,6 +9,19 @@ using Resources.Fonts;
 
 namespace Cricket.Main
 {
+	/// <summary>
+	/// Batting and bowling controls of the help pages. Each value is the font's key-icon glyph of
+	/// the key, as the key editor labels them: 0 A, 1 D, 2 X, 3 W, 4 Q, 5 E, 6 Z, 7 C, 8 S, 9-12
+	/// B1-B4, 20/21 B5/B6, 24 B7. Cancel is 8, which as a key code is also backspace.
+	/// </summary>
+	public enum Control
+	{
+		Left = 0, Right = 1, Down = 2, Up = 3,
+		Dab = 4, RunBack2 = 5, Run2 = 6, RunBack3 = 7,
+		Run = 8, Cancel = 8,
+		ExtFront1 = 9, ExtBack1 = 10, ExtFront2 = 11, ExtBack2 = 12,
+		ExtFront3 = 20, ExtBack3 = 21, RunBack1 = 24
+	}
 	
 	public class GameStateKeyHelp : GameStateMenu
 	{

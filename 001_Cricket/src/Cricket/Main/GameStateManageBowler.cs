@@ -17,6 +17,8 @@ namespace Cricket.Main
         protected System.Collections.Generic.List<MenuOption> option=new System.Collections.Generic.List<MenuOption>();
 
         public bool faded = true;
+        private bool focusOnly;
+        private int over = -1;
 
         public GameStateManageBowler(string player)
         {
@@ -267,7 +269,7 @@ namespace Cricket.Main
             Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
             Colour top = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
             Colour bottom = new Colour(0, 0.69f, 0.73f, 0);
-            float width = font.MeasureString(p);
+            float width = font.MeasureString(p)[0];
 
             GameStateMenu.DrawHeader("BOWLING TACTICS");
 

@@ -24,6 +24,7 @@ namespace Cricket.Main
 		#region Variables
 		List<MenuOption> option = new List<MenuOption>();
 		bool animate = true;
+		int current_option = -1;
 		#endregion
 
 		#region Create

@@ -24,6 +24,7 @@ namespace Cricket.Main
         /// Index of the button under the mouse this frame, or -1 when the mouse is over none.
         /// </summary>
         int idx = -1;
+        bool modal;
         /// <summary>
         /// Innings shown. It is set to the latest innings on the first input frame, and Extract
         /// leaves it at the last innings it saved.
@@ -329,7 +330,7 @@ namespace Cricket.Main
                     labelStepX = 2;
                     labelStepY = 4;
                 }
-                else if (parent.Mode == GameInstance.GameMode.ODI)
+                else if (parent.Mode == GameInstance.GameMode.OneDay)
                 {
                     labelStepX = 1;
                     // In ODI mode there is one Y gridline for each over of the maximum.

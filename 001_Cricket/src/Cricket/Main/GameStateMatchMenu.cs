@@ -27,6 +27,7 @@ namespace Cricket.Main
         /// Animate?
         /// </summary>
         private bool animate = true;
+        private int highlighted = -1;
 
         /// <summary>
         /// Initializes a new instance of the GameStateMatchMenu.

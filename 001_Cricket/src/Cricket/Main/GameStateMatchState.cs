@@ -250,7 +250,7 @@ namespace Cricket.Main
 
 			OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Colour.White, Colour.White, Colour.White, Colour.White);	
 			Gl.glColor3f(1, 1, 1);
-			SpriteSheet sheet = SpritesheetManager.Instance.GetSpriteSheet("logo");
+			Spritesheet sheet = SpritesheetManager.Instance.GetSpriteSheet("logo");
 			sheet.BlitSpriteScale2D("logo", "base", 0, OpenGL.Width / 2 - 416, OpenGL.Height / 2 - 322, 833, 644);
 			
 			OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Game.black);

@@ -353,7 +353,7 @@ namespace Cricket.Main
             Gl.glLineWidth(1f);
 
             FieldingZoneCol = null; FieldingZoneCol2 = null;
-            int x = Pitch.Instance.Position.X, y = Pitch.Instance.Position.Y, mx = Field.Instance.BoundaryRadius, my = Field.Instance.BoundaryRadius;
+            int x = (int)Pitch.Instance.Position.X, y = (int)Pitch.Instance.Position.Y, mx = (int)Field.Instance.BoundaryRadius, my = (int)Field.Instance.BoundaryRadius;
             int tmp = 0;
 
             Colour FieldingZoneCol3 = new Colour(0.95f, 0.5f, 0.5f, 1);
@@ -443,6 +443,7 @@ namespace Cricket.Main
     /// </summary>
     public class GameStateInGameControls : GameStateMenu
     {
+        private int idx2 = -1;
         private List<MenuOption> option = new List<MenuOption>();
         private bool firstRun = true;
         private bool animate = true;

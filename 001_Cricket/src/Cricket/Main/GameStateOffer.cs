@@ -196,7 +196,7 @@ namespace Cricket.Main
             Colour c2 = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
             Colour c3 = new Colour(0.0f, 0.69f, 0.73f, 0.0f);
 
-            int width = font.MeasureString("RECORDS");
+            int width = font.MeasureString("RECORDS")[0];
 
             GameStateMenu.DrawHeader("TRANSFER OFFER");
 

@@ -42,7 +42,7 @@ namespace Cricket.Main{
                     }
                 }
 
-                if (SDL.Key((int) KeyScancode.ESCAPE)){
+                if (SDL.Key(Tao.Sdl.Sdl.SDLK_ESCAPE)){
                     parent.RemoveState();
                     // If removing this state emptied the stack, the profile menu is pushed so
                     // there is always a state to run.

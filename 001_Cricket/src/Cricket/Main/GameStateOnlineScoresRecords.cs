@@ -188,7 +188,7 @@ namespace Cricket.Main{
                 }
             }
 
-            if (SDL.Key((int) KeyScancode.ESCAPE)){
+            if (SDL.Key(Tao.Sdl.Sdl.SDLK_ESCAPE)){
                 parent.RemoveState();
                 return;
             }

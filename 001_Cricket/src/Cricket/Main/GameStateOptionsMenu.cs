@@ -18,6 +18,7 @@ namespace Cricket.Main
         private List<MenuOption> option = new List<MenuOption>();
 
         private bool animate = true;
+        private bool back;
 
         public GameStateOptionsMenu() : base()
         {
@@ -174,7 +175,7 @@ namespace Cricket.Main
             // These colours and the measured width are not used further in this method.
             Colour colour = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
             Colour colour2 = new Colour(0f, 0.69f, 0.73f, 0f);
-            int width = font.MeasureString("OPTIONS");
+            int width = font.MeasureString("OPTIONS")[0];
 
             DrawHeader("OPTIONS");
 

@@ -29,6 +29,7 @@ namespace Cricket.Main
         /// arrow. A click with idx == -1 closes the screen.
         /// </summary>
         private int idx = -1;
+        private bool shrinkModal;
         /// <summary>
         /// Index into parent.InningStatistics of the innings being shown. It stays -1 until the
         /// first ProcessInput call sets it.

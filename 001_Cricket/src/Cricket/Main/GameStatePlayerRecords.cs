@@ -469,6 +469,7 @@ namespace Cricket.Main
         /// -1, input only dismisses the message.
         /// </summary>
         private int error = -1;
+        private bool firstUpdate;
 
         /// <summary>
         /// These are the game modes shown, in order, in the career tables.
@@ -1763,7 +1764,7 @@ namespace Cricket.Main
             }
 
             Gl.glColor3f(1, 1, 1);
-            SpriteSheet ss = SpritesheetManager.Instance.GetSpriteSheet("gui");
+            Spritesheet ss = SpritesheetManager.Instance.GetSpriteSheet("gui");
             // The cursor is drawn last, so it stays above every overlay.
             ss.BlitSprite2D("gui", "cursor", 0, SDL.MouseX, SDL.MouseY);
         }

@@ -257,7 +257,7 @@ namespace Cricket.Main
 
 			if (edit)
 			{
-                if (SDL.Key((int)SDL.K_RETURN) && n.Length >= 0)
+                if (SDL.Key(Tao.Sdl.Sdl.SDLK_RETURN) && n.Length >= 0)
                 {
                     edit = false;
 
@@ -271,19 +271,19 @@ namespace Cricket.Main
                     while (SDL.KeyPressed)
                         SDL.Update();
                 }
-                else if (SDL.Key((int)SDL.K_BACKSPACE))
+                else if (SDL.Key(Tao.Sdl.Sdl.SDLK_BACKSPACE))
                 {
                     if (n.Length > 0)
                         n = n.Remove(n.Length - 1);
 
-                    while (SDL.Key((int)SDL.K_BACKSPACE))
+                    while (SDL.Key(Tao.Sdl.Sdl.SDLK_BACKSPACE))
                         SDL.Update();
                 }
                 else
                 {
                     char ch = (char)SDL.KeyPress;
 
-                    if (SDL.Key((int)SDL.K_LSHIFT) || SDL.Key((int)SDL.K_RSHIFT))
+                    if (SDL.Key(Tao.Sdl.Sdl.SDLK_LSHIFT) || SDL.Key(Tao.Sdl.Sdl.SDLK_RSHIFT))
                     {
                         if (ch >= 'a' && ch <= 'z')
                         {

@@ -22,6 +22,7 @@ namespace Cricket.Main
         List<MenuOption> option = new List<MenuOption>();
 
         bool animate = true;
+        int value = -1;
         public GameStateRecordings()
         {
             newLoad = true;
@@ -134,7 +135,7 @@ namespace Cricket.Main
             Colour c2 = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
             Colour c3 = new Colour(0.0f, 0.69f, 0.73f, 0.0f);
 
-            int width = font.MeasureString("MAIN");
+            int width = font.MeasureString("MAIN")[0];
 
             DrawHeader("PROFILE DATA");
 

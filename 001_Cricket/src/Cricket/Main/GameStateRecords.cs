@@ -23,6 +23,7 @@ namespace Cricket.Main
 		/// menu.
 		/// </summary>
 		private bool animate = true;
+		private bool input_wait;
 
 		public GameStateRecords()
 		{
@@ -56,7 +57,7 @@ namespace Cricket.Main
 						active = option[n].Index;
 					}
 				}
-				if (SDL.Key((int)KeyboardKeys.Escape)) {
+				if (SDL.Key(Tao.Sdl.Sdl.SDLK_ESCAPE)) {
 					GameStateMenu.AnimateOut(option, new Render(ProcessVisual));
 					parent.RemoveState();
 					// Keeps a state on the stack so the game does not continue with nothing to

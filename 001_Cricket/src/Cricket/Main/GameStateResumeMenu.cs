@@ -27,6 +27,7 @@ namespace Cricket.Main
 			RETURN = 3,
 			ERASE = 4
 		}
+		private enum MenuOptions { UP, DOWN }
 
 		/// <summary>
 		/// Holds a list index as text, and "-1" means no row is chosen. The LOAD and ERASE buttons

@@ -5,6 +5,7 @@ using Utility.Input;
 using Resources.Sprites;
 using Cricket.Main.GameObject;
 using Resources.Fonts;
+using Font = Resources.Fonts.Font;
 using Utility.Graphics;
 using Tao.OpenGl;
 using Ionic.Zip;

@@ -851,6 +851,8 @@ namespace Cricket.Main
                 // The accuracy offset from Calculate is added to the aimed position exactly once,
                 // on the first frame, before any human aim replaces it.
                 PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualPosition = PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualPosition.Add(parent.Circle);
+                // A human bowler's aim during the run-up starts from the chosen spot.
+                land1 = PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualPosition.Copy();
             }
 
             // The bottom menu shows only while the cursor is in the lowest 35 pixels and was moved
@@ -1854,7 +1856,7 @@ namespace Cricket.Main
                         }
                     }
 
-                    if (TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] == TeamManager.PlayerControls.Human)
+                    if (TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] == TeamManager.Control.HumanKeyboard)
                     {
                         // Allow batsmen to alter left/right position
                         if (OptionsManager.Instance.BattingMethod == 0)
@@ -2036,7 +2038,7 @@ namespace Cricket.Main
 
             Gl.glColor3f(1f, 1f, 1f);
 
-            Gl.glDepthMask(0);
+            Gl.glDepthMask(false);
 
             float xx = x;
             float yy = y - r;
@@ -2057,7 +2059,7 @@ namespace Cricket.Main
             yy = y;
 
             SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSpriteScale2D("gui", "circle4", 0, xx - 1.5f, yy - 3.25f, 3f, 7.5f);
-            Gl.glDepthMask(1);
+            Gl.glDepthMask(true);
             Gl.glColor3f(1f, 1f, 1f);
         }
 

@@ -24,6 +24,8 @@ namespace Cricket.Main
 		protected static Colour dark = new Colour(0.15f, 0.15f, 0.2f, 0.75f);
 
 		List<MenuOption> option;
+		int mselection = -1;
+		bool needsUpdate;
 		Colour black = new Colour(0, 0, 0, 0.25f);
 		int start = 0;
 		int mode;

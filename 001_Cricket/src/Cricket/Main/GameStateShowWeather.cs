@@ -21,6 +21,7 @@ namespace Cricket.Main
     public class GameStateShowWeather : GameStateMenu
     {
         private bool sameScreen = false;
+        private bool initial;
 
         /// <summary>
         /// Time this state was loaded at

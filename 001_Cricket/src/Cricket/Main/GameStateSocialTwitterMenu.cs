@@ -14,6 +14,8 @@ namespace Cricket.Main
 
         int hilight;
         bool edit;
+        bool acceptingInput;
+        int current = -1;
         bool logging;
         bool connected;
 

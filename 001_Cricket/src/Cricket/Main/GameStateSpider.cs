@@ -433,7 +433,7 @@ namespace Cricket.Main
                             }
                             string hand = display_batsman + " ";
                             if (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List[batsman_base].BattingHand ==
-                                Cricket.Main.GameObject.PlayerDescriptionManager.BattingHandedness.LEFT)
+                                Cricket.Main.GameObject.PlayerDescription.HandType.Left)
                             {
                                 hand += "(left)";
                             }
@@ -552,7 +552,7 @@ namespace Cricket.Main
                                     }
                                 }
                                 if (PlayerDescriptionManager.Instance.List[batsman_base].BattingHand ==
-                                        Cricket.Main.GameObject.PlayerDescriptionManager.BattingHandedness.LEFT)
+                                        Cricket.Main.GameObject.PlayerDescription.HandType.Left)
                                 {
                                     Gl.glScalef(-1.0f, 1.0f, 1.0f);
                                 }

@@ -17,6 +17,7 @@ namespace Cricket.Main
 	{
 		private bool ingame;
 		private bool end;
+		private int mouseselect = -1;
 		private List<MenuOption> option = new List<MenuOption>();
 		private bool animate = true;
 
@@ -58,7 +59,7 @@ namespace Cricket.Main
 			// A split match with SplitCount above zero always reads inning 1.
 			if (this.parent.IsSplit && this.parent.SplitCount > 0) innings = 1;
 
-			Batter facingBatter = null;
+			string facingBatter = null;
 			int facing = this.parent.InningStatistics[ innings ].Facing;
 			if (facing == 0) facingBatter = this.parent.InningStatistics[ innings ].Batter1;
 			else facingBatter = this.parent.InningStatistics[ innings ].Batter2;

@@ -27,6 +27,7 @@ namespace Cricket.Main
 		/// When true, the next ProcessVisual fills in default rows for this mode before drawing.
 		/// </summary>
 		private bool firstWrite = true; 
+		private bool animate;
 
 		protected static Colour light2 = new Colour(0.3f, 0.3f, 0.4f, 0.8f);
 		protected static Colour dark2 = new Colour(0.1f, 0.1f, 0.15f, 0.8f);

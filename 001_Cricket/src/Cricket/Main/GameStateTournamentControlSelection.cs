@@ -242,7 +242,7 @@ namespace Cricket.Main
 			
 			// Escape does not go back a screen: it accepts the current controls and opens the
 			// tournament view, but skips the squad filling that OK performs.
-			if(SDL.Key(SDLKey.SDLK_ESCAPE))
+			if(SDL.Key(Sdl.SDLK_ESCAPE))
 			{
 				parent.RemoveState();
 				{

@@ -27,6 +27,7 @@ namespace Cricket.Main
 
         List<MenuOption> option;
         List<MenuSlider> slider;
+        bool initialise;
 
         #endregion
 
@@ -211,12 +212,12 @@ namespace Cricket.Main
 
                 foreach(string s in TeamManager.Instance.TeamList.Keys)
                 {
-                    if (TeamManager.Instance.TeamList[s].Type == TEAM_TYPE.ENGLAND)
+                    if (TeamManager.Instance.TeamList[s].Type == Team.TeamType.International)
                     {
                         locations.Add(s);
                     }
                 }
-                // Throws if no team has the ENGLAND type, since the list would be empty.
+                // Throws if no team has the International type, since the list would be empty.
                 location = locations[0];
                 CreateMenu();
             }
@@ -234,7 +235,7 @@ namespace Cricket.Main
                 }
             }
 
-            if (SDL.Key(SDL_Scancodes.SDL_SCANCODE_E))
+            if (SDL.Key(Tao.Sdl.Sdl.SDLK_e))
             {
                 parent.RemoveState();
                 parent.AddState(new GameStateModeMenu(), false);

@@ -4,7 +4,7 @@ using System.Linq;
 using Tao.OpenGl;
 using Utility.Graphics;
 using Cricket.Main.GameObject;
-using Input = Utility.Input;
+using Utility.Input;
 
 namespace Cricket.Main
 {
@@ -172,7 +172,7 @@ namespace Cricket.Main
 
             // Escape returns to the previous screen, chosen by the custom and series flags. Its
             // order of checks differs from the RETURN button's.
-            if (SDL.Key(Input.SDLKeycode.ESCAPE))
+            if (SDL.Key(Tao.Sdl.Sdl.SDLK_ESCAPE))
             {
                 this.parent.RemoveState();
 

@@ -282,8 +282,8 @@ namespace Cricket.Main
 					yt = 50+17+d[1];
 					mx = OpenGL.Height-50;
 					Gl.glColor3f(1.0f,1.0f,1.0f);
-					int xw = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["ball"].Frames[0].Width;
-					int yw = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["ball"].Frames[0].Height;
+					int xw = (int)SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["ball"].Frames[0].Width;
+					int yw = (int)SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["ball"].Frames[0].Height;
 					int c = 0;
     	    	    // The loop runs up to start+m inclusive, so up to m+1 rows are drawn; the
     	    	    // Count check skips indices past the end.

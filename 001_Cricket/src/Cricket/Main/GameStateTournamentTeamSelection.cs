@@ -263,7 +263,7 @@ namespace Cricket.Main
 				
 				// Escape is only checked while the button is held over an option that matches none
 				// of the cases above.
-				if(SDL.Key(SDLKey.SDLK_ESCAPE))
+				if(SDL.Key(Sdl.SDLK_ESCAPE))
 				{
 					this.ModalRenderFadeOut(120.0f);
 					parent.RemoveState();

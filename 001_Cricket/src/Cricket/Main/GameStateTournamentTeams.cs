@@ -26,6 +26,7 @@ namespace Cricket.Main
 
 		Colour black = new Colour(0, 0, 0, 0.25f);
 		List<MenuOption> option = null;
+		bool advance;
 		int start = 0;
 		int error = -1;
 		int mode = 0;

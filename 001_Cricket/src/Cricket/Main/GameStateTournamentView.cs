@@ -728,7 +728,7 @@ namespace Cricket.Main
                             }
                             break;
                     }
-                    if (SDL.Key((int)SDL.SDLK_BACKSPACE))
+                    if (SDL.Key(Sdl.SDLK_BACKSPACE))
                     {
                         ModalRenderFadeOut();
                         parent.RemoveAllStates();

@@ -24,6 +24,7 @@ namespace Cricket.Main
     {
         private List<String> unlocked = new List<String>();
         private bool first = true;
+        private bool Init;
 
         public GameStateUnlockedDialog()
         {

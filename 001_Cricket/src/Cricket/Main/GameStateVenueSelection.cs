@@ -298,7 +298,7 @@ namespace Cricket.Main
                 }
             }
 
-            if (SDL.Key(SDL.ESCAPE))
+            if (SDL.Key(Tao.Sdl.Sdl.SDLK_ESCAPE))
             {
                 ModalRenderFadeOut(120.0f);
                 parent.RemoveState();

@@ -24,6 +24,7 @@ namespace Cricket.Main
 		private bool done;
 		private string[] themes;
 		private int error;
+		private bool stop;
 		private bool full;
 		private List<MenuSlider> list = new List<MenuSlider>();
 		private List<MenuOption> option = new List<MenuOption>();
@@ -172,7 +173,7 @@ namespace Cricket.Main
 				}
 				 
 				// This key leaves straight away and skips the restart check made by RETURN.
-				if (SDL.Key(SDL.GP2X_BUTTON.BUTTON9))
+				if (SDL.Key(Tao.Sdl.Sdl.SDLK_BACKSPACE))
 				{
 					GameStateMenu.AnimateOut(this.option, new GameStateMenu.Render(ProcessVisual));
 					this.parent.RemoveState();

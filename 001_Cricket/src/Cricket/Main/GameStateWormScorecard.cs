@@ -17,6 +17,7 @@ namespace Cricket.Main
         protected static Colour disable = new Colour(0.5f, 0.5f, 0.5f, 0.5f);
         private int Idx = -1;
         private int IIdx = -1;
+        private bool NoCommentary;
 
         private List<MenuOption> Option = new List<MenuOption>();
 
@@ -269,7 +270,7 @@ namespace Cricket.Main
             int x, y, r, c, offset;
 
             Font DefaultBig = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-            TeamStatistics team1 = TeamManager.Instance.TeamList[this.parent.InningStatistics[this.IIdx].Team1];
+            Team team1 = TeamManager.Instance.TeamList[this.parent.InningStatistics[this.IIdx].Team1];
             Colour semi = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
             // The total header width is each team name plus 10 px padding and a 37 px flag, plus "
             // VS ". It is used to center the header row.
@@ -314,7 +315,7 @@ namespace Cricket.Main
                 ballslot = 2;
                 overslot = 4;
             }
-            else if (this.parent.Mode == GameInstance.GameMode.TestMatch)
+            else if (this.parent.Mode == GameInstance.GameMode.Test)
             {
                 ballslot = 1;
                 overslot = this.parent.OldMaximumOvers;

@@ -4,6 +4,7 @@ namespace Cricket.Main
 {
     class Importer
     {
+        [System.STAThread]
         public static void Main(string[] args)
         {
             GameData frmGameData = new GameData();

@@ -12,6 +12,16 @@ namespace Cricket.Main
         #region Member Variables
 
         protected bool check;
+        protected bool show;
+        protected bool interactable;
+
+        /// <summary>
+        /// The option's value; "*" marks the label red.
+        /// </summary>
+        protected string code
+        {
+            get { return this.value; }
+        }
 
         #endregion
 

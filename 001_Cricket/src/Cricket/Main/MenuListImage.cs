@@ -78,7 +78,7 @@ namespace Cricket.Main
     public override void Draw()
     {
       float _width1;
-      float z = 0;
+      int z = 0;
 
       // Selected takes priority over hover, as in the value entry. The two states use different
       // frame pieces: "normal" for hover and "box" for selected.

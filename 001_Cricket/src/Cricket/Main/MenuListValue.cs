@@ -43,7 +43,7 @@ namespace Cricket.Main
     public override void Draw()
     {
       float _width1;
-      float z = 0;
+      int z = 0;
 
       // Hover is checked only while the entry is not selected. A selected entry always takes the
       // select colour, even when the mouse is over it.

@@ -41,6 +41,26 @@
 		public static Colour select = new Colour( 0.0f, 0.69f, 0.73f, 0.0f );
 		public static Colour disable = new Colour( 0.5f, 0.5f, 0.5f, 0.0f );
 		protected float transition;
+		protected float alpha;
+		protected bool selectable;
+
+		/// <summary>
+		///     The option's index under the name the subclasses use.
+		/// </summary>
+		protected int idx
+		{
+			get { return this.index; }
+			set { this.index = value; }
+		}
+
+		/// <summary>
+		///     Option indices of the format and bat/field menus.
+		/// </summary>
+		public enum Option
+		{
+			Return, SlogFormat, BeachFormat, HongKongSixesFormat, T20Format, OneDayFormat, Pro40, Pro45, Split,
+			TestFormat, TestSeriesTwoDays, TestSeriesThreeDays, TestSeriesFourDays, Bat, Field
+		}
 
 		#endregion
 
@@ -58,7 +78,7 @@
 		/// </summary>
 		/// <param name="_text">The text.</param>
 		/// <param name="_idx">The index.</param>
-		public MenuOption( int _x1, int _y1, int _x2, int _y2, string _text, int _idx, bool _d )
+		public MenuOption( int _x1, int _y1, int _x2, int _y2, string _text, int _idx, bool _d = false )
 		{
 			this.disabled = _d;
 			this.editing = false;

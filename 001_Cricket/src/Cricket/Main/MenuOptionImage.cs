@@ -15,6 +15,17 @@ namespace Cricket.Main
 		string sheet;
 		string sprite;
 		string animation;
+		bool fix;
+		bool selected;
+
+		/// <summary>
+		/// Set when the button is disabled: drawn at half brightness, no highlight, no clicks.
+		/// </summary>
+		bool draw
+		{
+			get { return this.disabled; }
+			set { this.disabled = value; }
+		}
 
 		public MenuOptionImage(int _x1, int _y1, int _x2, int _y2, int _idx, bool _d, string _sheet, string _sprite, string _animation)
 		{

@@ -14,6 +14,7 @@ namespace Cricket.Main
     public class MenuOptionImageOver : MenuOption
     {
         private string sheet, sprite, animation, popOver;
+        private float fade;
 
         /// <summary>
         /// The popup label comes from _p and the image is looked up by sheet, sprite and animation

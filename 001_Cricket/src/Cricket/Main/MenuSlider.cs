@@ -135,7 +135,7 @@ namespace Cricket.Main
 			}
 		}
 
-		public MenuSlider(int _x1, int _y1, int _x2, int _y2, float m1, float m2, float v, float r, string u, string _msg, bool _convert=false)
+		public MenuSlider(int _x1, int _y1, int _x2, int _y2, float m1, float m2, float v, float r, string u, string _msg = "", bool _convert=false)
 		{
 			convert = _convert;
 			integer = false;

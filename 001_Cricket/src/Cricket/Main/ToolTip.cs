@@ -31,7 +31,6 @@ namespace Cricket.Main
         protected bool editing, center;
         protected string text, value;
         protected string sound = ".\\sounds\\button.ogg";
-        protected int idx;
         public int x1, y1, x2, y2;
         protected float fade;
 

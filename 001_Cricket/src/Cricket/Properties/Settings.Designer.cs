@@ -22,5 +22,15 @@ namespace Cricket.Properties {
                 return ((string)(this["Cricket_Service_Service"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1/CricketHeroesWebService.asmx")]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public string CricketHeroesWebService {
+            get {
+                return ((string)(this["CricketHeroesWebService"]));
+            }
+        }
     }
 }

@@ -443,7 +443,8 @@ namespace Resources.Fonts
 
                 r.Close();
 
-                Bitmap bitmap = new Bitmap(filename);
+                // System.Drawing does not map Windows separators under Mono, so they are mended here.
+                Bitmap bitmap = new Bitmap(filename.Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 // Rotating 180 degrees and then flipping X amounts to a vertical flip. This
                 // matches OpenGL's bottom-up rows, which is why DrawString samples at 1 - fv.
                 bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);

@@ -1697,7 +1697,7 @@ namespace Resources.Models
         {
             // Skips drawing entirely when the shared static position and rotation put the model
             // out of view.
-            if (!Animations["base"].Frames[0].IsVisible(staticRotation, false, staticPosition)) return;
+            if (!Animations["base"].Frames[0].IsVisible(staticRotation, false, staticPosition, null)) return;
 
             BeginRender();
 

@@ -213,8 +213,8 @@ namespace Resources.Models
             Gl.glEnable(Gl.GL_STENCIL_TEST);
             Gl.glStencilFunc(Gl.GL_ALWAYS, 1, 1);
             Gl.glStencilOp(Gl.GL_REPLACE, Gl.GL_REPLACE, Gl.GL_REPLACE);
-            Gl.glDepthMask(Gl.GL_FALSE);
-            Gl.glColorMask(Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE, Gl.GL_FALSE);
+            Gl.glDepthMask(false);
+            Gl.glColorMask(false, false, false, false);
             Gl.glPushMatrix();
             Gl.glLoadIdentity();
             Gl.glBegin(Gl.GL_QUADS);
@@ -224,8 +224,8 @@ namespace Resources.Models
             Gl.glVertex3f(0, OpenGL.Height, 0);
             Gl.glEnd();
             Gl.glPopMatrix();
-            Gl.glColorMask(Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE, Gl.GL_TRUE);
-            Gl.glDepthMask(Gl.GL_TRUE);
+            Gl.glColorMask(true, true, true, true);
+            Gl.glDepthMask(true);
 
             //Shadow stencil.
             Gl.glStencilFunc(Gl.GL_EQUAL, 1, 1);
@@ -942,7 +942,7 @@ namespace Resources.Models
             Gl.glDisable(Gl.GL_BLEND);
             Gl.glDisable(Gl.GL_STENCIL_TEST);
             Gl.glEnable(Gl.GL_DEPTH_TEST);
-            Gl.glDepthMask(Gl.GL_TRUE);
+            Gl.glDepthMask(true);
         }
 
         /// <summary>

@@ -155,11 +155,11 @@ namespace Resources.Sprites
 			switch(n)
 			{
 				case -1:
-					LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Mismatched tag in: "+filename);
+					LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Mismatched tag in: "+filename);
 				break;
 
 				case -2:
-					LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Non-terminated tag in: "+filename);
+					LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Non-terminated tag in: "+filename);
 				break;
 			}
 
@@ -202,7 +202,7 @@ namespace Resources.Sprites
 								}
 								catch (Exception)
 								{
-									LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Expected an RGB triple. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
+									LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Expected an RGB triple. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
 								}
 
 							}
@@ -210,7 +210,7 @@ namespace Resources.Sprites
 							{
 								// Any simple tag other than transparent inside a texture aborts
 								// the whole load. Sprites added so far are kept.
-								LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Transparent tag expected but not found in: "+filename+" @  line "+node.Line);
+								LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Transparent tag expected but not found in: "+filename+" @  line "+node.Line);
 								return;
 							}
 						}
@@ -231,7 +231,7 @@ namespace Resources.Sprites
 									}
 									catch (Exception)
 									{
-										LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
+										LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
 									}
 								}
 								else if (node.Tag.CompareTo("y")==0)
@@ -242,7 +242,7 @@ namespace Resources.Sprites
 									}
 									catch (Exception)
 									{
-										LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
+										LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
 									}
 								}
 								else if (node.Tag.CompareTo("fix")==0)
@@ -408,7 +408,7 @@ namespace Resources.Sprites
 									}
 									catch (Exception)
 									{
-										LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
+										LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
 									}
 								}
 								else if (node.Tag.CompareTo("h")==0)
@@ -421,7 +421,7 @@ namespace Resources.Sprites
 									}
 									catch (Exception)
 									{
-										LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
+										LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Expected a floating point value. Got: "+node.Value+" in: "+filename+" @  line "+node.Line);
 									}
 								}
 								else
@@ -433,7 +433,7 @@ namespace Resources.Sprites
 
 									// An unknown frame tag aborts the load. The frame being read
 									// and its animation and sprite are not added.
-									LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. x/y/w/h tag expected but not found in: "+filename+" @  line "+node.Line);
+									LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. x/y/w/h tag expected but not found in: "+filename+" @  line "+node.Line);
 									return;
 								}
 							}
@@ -449,7 +449,7 @@ namespace Resources.Sprites
 						{
 							if (node.Attribute==null || node.Attribute.Count==0)
 							{
-								LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Texture name expected but not found in: "+filename+" @  line "+node.Line);
+								LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Texture name expected but not found in: "+filename+" @  line "+node.Line);
 								return;
 							}
 					
@@ -468,7 +468,7 @@ namespace Resources.Sprites
 						{
 							if (node.Attribute==null || node.Attribute.Count==0)
 							{
-								LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Spritesheet name expected but not found in: "+filename+" @  line "+node.Line);
+								LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Spritesheet name expected but not found in: "+filename+" @  line "+node.Line);
 								return;
 							}
 					
@@ -481,7 +481,7 @@ namespace Resources.Sprites
 							{
 								if (node.Attribute==null || node.Attribute.Count==0)
 								{
-									LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Sprite name expected but not found in: "+filename+" @  line "+node.Line);
+									LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Sprite name expected but not found in: "+filename+" @  line "+node.Line);
 									return;
 								}
 
@@ -490,7 +490,7 @@ namespace Resources.Sprites
 							}
 							else
 							{
-								LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Sprite tag expected but not found in: "+filename+" @  line "+node.Line);
+								LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Sprite tag expected but not found in: "+filename+" @  line "+node.Line);
 								return;
 							}
 						}
@@ -500,7 +500,7 @@ namespace Resources.Sprites
 							{
 								if (node.Attribute==null || node.Attribute.Count==0)
 								{
-									LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Animation name expected but not found in: "+filename+" @  line "+node.Line);
+									LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Animation name expected but not found in: "+filename+" @  line "+node.Line);
 									return;
 								}
 							
@@ -509,7 +509,7 @@ namespace Resources.Sprites
 							}
 							else
 							{
-								LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Texture/animation tag expected but not found in: "+filename+" @  line "+node.Line);
+								LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Texture/animation tag expected but not found in: "+filename+" @  line "+node.Line);
 								return;
 							}
 						}
@@ -522,7 +522,7 @@ namespace Resources.Sprites
 							}
 							else
 							{
-								LogManager.Instance.AddMessage(LOG_ERROR, "Error in spritesheet description. Frame tag expected but not found in: "+filename+" @  line "+node.Line);
+								LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error in spritesheet description. Frame tag expected but not found in: "+filename+" @  line "+node.Line);
 								return;
 							}
 						}
@@ -634,7 +634,7 @@ namespace Resources.Sprites
 									sprite.AddAnimation(animation);
 								}
 
-								LogManager.Instance.AddMessage(LOG_INFORMATION, "Loaded animation: "+animation.Name+" ("+animation.FrameCount+" frames)");
+								LogManager.Instance.AddMessage(LogManager.LOG_MESSAGE, "Loaded animation: "+animation.Name+" ("+animation.FrameCount+" frames)");
 							}
 							catch (Exception) {}
 						}
@@ -647,7 +647,7 @@ namespace Resources.Sprites
 								this.AddSprite(sprite);
 							}
 
-							LogManager.Instance.AddMessage(LOG_INFORMATION, "Loaded sprite: "+sprite.Name+" ("+sprite.AnimationCount+" animations)");
+							LogManager.Instance.AddMessage(LogManager.LOG_MESSAGE, "Loaded sprite: "+sprite.Name+" ("+sprite.AnimationCount+" animations)");
 						}
 						else if (node.Tag.CompareTo("texture")==0)
 						{
@@ -657,7 +657,7 @@ namespace Resources.Sprites
 							state = SPRITE_START;
 							TextureManager.Instance.AddTexture(this.texture, description);
 
-							LogManager.Instance.AddMessage(LOG_INFORMATION, "Loaded texture: "+this.texture);
+							LogManager.Instance.AddMessage(LogManager.LOG_MESSAGE, "Loaded texture: "+this.texture);
 
 							if (TextureManager.Instance.GetTexture(this.texture).IDPtr != null)
 							{

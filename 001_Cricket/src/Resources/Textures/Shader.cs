@@ -22,7 +22,7 @@ namespace Resources.Textures
 
 	        // The same id may name a shader or a program; glIsShader picks which log query
 	        // applies.
-	        if(Gl.glIsShader(id) != 0)
+	        if(Gl.glIsShader(id))
 				Gl.glGetShaderiv(id, Gl.GL_INFO_LOG_LENGTH, success);
 			else
 				Gl.glGetProgramiv(id, Gl.GL_INFO_LOG_LENGTH, success);
@@ -30,7 +30,7 @@ namespace Resources.Textures
 			System.Text.StringBuilder log = new System.Text.StringBuilder();
 			int[] len = new int[1];
 
-			if(Gl.glIsShader(id) != 0)
+			if(Gl.glIsShader(id))
 				Gl.glGetShaderInfoLog(id, success[0], len, log);
 			else
 				Gl.glGetProgramInfoLog(id, success[0], len, log);

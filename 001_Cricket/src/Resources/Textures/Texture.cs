@@ -56,7 +56,7 @@ namespace Resources.Textures
             // "pack.dat" and reads "bat.png".
             if (filename.IndexOf("|") == -1)
             {
-                Main.GameInstance.NOPLn("Loading " + filename);
+                Cricket.Main.GameInstance.NOPLn("Loading " + filename);
                 LoadTextureBMP(filename, false, description);
                 return;
             }
@@ -86,7 +86,7 @@ namespace Resources.Textures
         {
             if (filename.IndexOf("|") == -1)
             {
-                Main.GameInstance.NOPLn("Loading " + filename);
+                Cricket.Main.GameInstance.NOPLn("Loading " + filename);
                 LoadTextureBMP(filename, storeData, description);
                 return;
             }
@@ -143,7 +143,8 @@ namespace Resources.Textures
             {
                 // Any exception while loading is logged below and leaves the texture without an
                 // id, so callers must check IsIDValid.
-                Bitmap bmp = new Bitmap(filename);
+                // System.Drawing does not map Windows separators under Mono, so they are mended here.
+                Bitmap bmp = new Bitmap(filename.Replace('\\', Path.DirectorySeparatorChar));
 
                 // set the width and height
                 width = bmp.Width;
@@ -218,8 +219,8 @@ namespace Resources.Textures
 
                 Gl.glBindTexture(textureType, textureID[0]);
                 
-                if (Main.GameInstance.VERBOSE)
-                    Main.GameInstance.NOPLn("TEXTUREID: " + textureID[0] + " - " + textureID.GetHashCode());
+                if (Cricket.Main.GameInstance.VERBOSE)
+                    Cricket.Main.GameInstance.NOPLn("TEXTUREID: " + textureID[0] + " - " + textureID.GetHashCode());
 
                 // Nearest filtering is the default; names containing flag, logo or stadium switch
                 // to linear below.
@@ -241,8 +242,8 @@ namespace Resources.Textures
                 switch (bmp.PixelFormat)
                 {
                     case PixelFormat.Format24bppRgb:
-                        if (Main.GameInstance.VERBOSE)
-                            Main.GameInstance.NOPLn(filename + " = 24bit");
+                        if (Cricket.Main.GameInstance.VERBOSE)
+                            Cricket.Main.GameInstance.NOPLn(filename + " = 24bit");
 
                         // Names containing "gui" get a single level without mipmaps; all others
                         // build a mipmap chain and override the filters set above.
@@ -269,8 +270,8 @@ namespace Resources.Textures
                     case PixelFormat.Format32bppRgb:
                     case PixelFormat.Format32bppPArgb:
                     case PixelFormat.Format32bppArgb:
-                        if (Main.GameInstance.VERBOSE)
-                            Main.GameInstance.NOPLn(filename + " = 32bit");
+                        if (Cricket.Main.GameInstance.VERBOSE)
+                            Cricket.Main.GameInstance.NOPLn(filename + " = 32bit");
                         if (filename.IndexOf("gui") == -1)
                         {
                             Glu.gluBuild2DMipmaps(Gl.GL_TEXTURE_2D, Gl.GL_RGBA, bmp.Width, bmp.Height, Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, data.Scan0);

@@ -699,7 +699,7 @@ namespace Utility.Graphics
             // after SDL_SetVideoMode.
             GlExtensionLoader.LoadAllExtensions();
 
-            Resources.Logs.LogManager.Instance.AddMessage(Resources.Logs.LogMessageType.Info, "Successfully set video mode!");
+            Resources.Logs.LogManager.Instance.AddMessage(Resources.Logs.LogManager.LOG_MESSAGE, "Successfully set video mode!");
             int r = -1;
             Sdl.SDL_GL_GetAttribute(Sdl.SDL_GL_STENCIL_SIZE, out r);
             return true;
@@ -716,6 +716,31 @@ namespace Utility.Graphics
         public static void Update()
         {
             Sdl.SDL_GL_SwapBuffers();
+
+            // Frames presented over the last full second; until one second has been measured
+            // FPS keeps the nominal 60 that the 16 ms frame sleeps aim at.
+            int now = Sdl.SDL_GetTicks();
+            if (fpsStart == 0)
+                fpsStart = now;
+            fpsFrames++;
+            if (now - fpsStart >= 1000)
+            {
+                fps = fpsFrames * 1000f / (now - fpsStart);
+                fpsFrames = 0;
+                fpsStart = now;
+            }
+        }
+
+        private static float fps = 60f;
+        private static int fpsFrames = 0;
+        private static int fpsStart = 0;
+
+        /// <summary>
+        /// Frames per second presented through Update.
+        /// </summary>
+        public static float FPS
+        {
+            get { return fps; }
         }
 
         #region 2D

@@ -39,10 +39,10 @@ namespace Utility.XML
             switch (response)
             {
                 case XMLParser.XML_ERROR_MISMATCHED_TAG:
-                    Resources.Logs.LogManager.Instance.AddMessage(Resources.Logs.LogManager.Log.EngineError, "Mismatched tag found in: "+filename);
+                    Resources.Logs.LogManager.Instance.AddMessage(Resources.Logs.LogManager.LOG_ERROR, "Mismatched tag found in: "+filename);
                     break;
                 case XMLParser.XML_ERROR_NONTERMINATED_TAG:
-                    Resources.Logs.LogManager.Instance.AddMessage(Resources.Logs.LogManager.Log.EngineError, "Non-terminated tag found in: " + filename);
+                    Resources.Logs.LogManager.Instance.AddMessage(Resources.Logs.LogManager.LOG_ERROR, "Non-terminated tag found in: " + filename);
                     break;
             }
         }

@@ -50,6 +50,18 @@ namespace Cricket.Main.GameObject
             Any
         }
 
+        /// <summary>
+        /// Values of OptionsManager.BallColour, matching the textures Render picks: 0 red (Test),
+        /// 1 pink, 2 white; orange has no texture of its own and keeps the last one.
+        /// </summary>
+        public static class BallColour
+        {
+            public const int Red = 0;
+            public const int Pink = 1;
+            public const int White = 2;
+            public const int Orange = 3;
+        }
+
         public enum LengthState
         {
             Short,
@@ -2827,7 +2839,7 @@ namespace Cricket.Main.GameObject
 
             Gl.glColor3f(1, 1, 1);
 
-            Gl.glDepthMask(0);
+            Gl.glDepthMask(false);
             float tx = x;
             float ty = y - r;
             SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSpriteScale2D("gui", "circle1", 0, tx - 3.25f, ty - 1.5f, 7.5f, 3f);
@@ -2844,7 +2856,7 @@ namespace Cricket.Main.GameObject
             ty = y;
             SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSpriteScale2D("gui", "circle4", 0, tx - 1.5f, ty - 3.25f, 3f, 7.5f);
 
-            Gl.glDepthMask(1);
+            Gl.glDepthMask(true);
 
             Gl.glTranslatef(0, 0, -0.1f);
 

@@ -4,9 +4,256 @@ using System.Text;
 using System.Collections.Generic;
 
 using Cricket.Utility.Maths;
+using Resources.Sprites;
+using Utility.Graphics;
 
 namespace Cricket.Main.GameObject
 {
+    /// <summary>
+    /// Base of every drawn object on the field (ball, players, stumps, pitch, splashes). It holds
+    /// the position (ar), the sprite sheet, sprite, animation and frame used to draw it, an
+    /// animation timer and the replay snapshots recorded by AddReplay.
+    /// </summary>
+    public class GameObject
+    {
+        /// <summary>
+        /// Timer units each animation frame is shown for by the base Update.
+        /// </summary>
+        public static float FRAME_DELAY = 4.0f;
+
+        protected string id = "";
+        protected string sheet = "";
+        protected string sprite = "";
+        protected string animation = "";
+        protected int frame = 0;
+        protected float timer = 0.0f;
+        protected float alpha = 1.0f;
+        protected float width = 0.0f;
+        protected float height = 0.0f;
+
+        protected Vector3D ar = new Vector3D();
+        protected Vector3D previousPosition = null;
+
+        protected List<GameObjectReplay> replay = new List<GameObjectReplay>();
+
+        public GameObject()
+        {
+        }
+
+        /// <summary>
+        /// The kind of object ("Ball", "Player", "Stumps", "Pitch"), as set in its constructor.
+        /// </summary>
+        public string Name
+        {
+            get { return id; }
+            set { id = value; }
+        }
+
+        public Vector3D Position
+        {
+            get { return ar; }
+            set { ar = value; }
+        }
+
+        public Vector3D PreviousPosition
+        {
+            get { return previousPosition; }
+            set { previousPosition = value; }
+        }
+
+        /// <summary>
+        /// Setting a new animation restarts it from its first frame.
+        /// </summary>
+        public virtual string Animation
+        {
+            get { return animation; }
+            set
+            {
+                animation = value;
+                frame = 0;
+                timer = 0.0f;
+            }
+        }
+
+        public int Frame
+        {
+            get { return frame; }
+            set { frame = value; }
+        }
+
+        public string Sheet
+        {
+            get { return sheet; }
+            set { sheet = value; }
+        }
+
+        public string Sprite
+        {
+            get { return sprite; }
+            set { sprite = value; }
+        }
+
+        public List<GameObjectReplay> Replay
+        {
+            get { return replay; }
+            set { replay = value; }
+        }
+
+        /// <summary>
+        /// The current frame of the sprite animation, or null when the sheet is not loaded or has
+        /// no such sprite or animation.
+        /// </summary>
+        protected SpriteAnimation CurrentAnimation
+        {
+            get
+            {
+                if (String.IsNullOrEmpty(sheet) || String.IsNullOrEmpty(sprite) || animation == null || !SpritesheetManager.Instance.FindSpriteSheet(sheet))
+                    return null;
+                Spritesheet s = SpritesheetManager.Instance.GetSpriteSheet(sheet);
+                if (s == null || !s.Sprites.ContainsKey(sprite) || !s.Sprites[sprite].Animations.ContainsKey(animation))
+                    return null;
+                return s.Sprites[sprite].Animations[animation];
+            }
+        }
+
+        /// <summary>
+        /// A set width wins; otherwise the width of the current sprite frame.
+        /// </summary>
+        public virtual float Width
+        {
+            get
+            {
+                if (width > 0)
+                    return width;
+                SpriteAnimation a = CurrentAnimation;
+                return a != null && a.FrameCount > 0 ? a.Frames[Math.Min(frame, a.FrameCount - 1)].Width : 0;
+            }
+            set { width = value; }
+        }
+
+        /// <summary>
+        /// A set height wins; otherwise the height of the current sprite frame.
+        /// </summary>
+        public virtual float Height
+        {
+            get
+            {
+                if (height > 0)
+                    return height;
+                SpriteAnimation a = CurrentAnimation;
+                return a != null && a.FrameCount > 0 ? a.Frames[Math.Min(frame, a.FrameCount - 1)].Height : 0;
+            }
+            set { height = value; }
+        }
+
+        /// <summary>
+        /// Steps the sprite animation: every FRAME_DELAY timer units the frame advances. Past the
+        /// last frame it wraps to 0, or, with constrain, holds the last frame.
+        /// </summary>
+        public virtual void Update(float ratio, bool constrain = false)
+        {
+            previousPosition = ar != null ? ar.Copy() : null;
+            timer += ratio;
+            if (timer < FRAME_DELAY)
+                return;
+            timer = 0.0f;
+            SpriteAnimation a = CurrentAnimation;
+            if (a == null || a.FrameCount == 0)
+                return;
+            frame++;
+            if (frame >= a.FrameCount)
+                frame = constrain ? a.FrameCount - 1 : 0;
+        }
+
+        /// <summary>
+        /// Draws the current sprite frame on the ground plane at the position, when the sheet is
+        /// loaded.
+        /// </summary>
+        public virtual void Render(float ratio, Camera2D camera)
+        {
+            if (CurrentAnimation == null)
+                return;
+            SpritesheetManager.Instance.GetSpriteSheet(sheet).BlitSprite3DAlpha(sprite, animation, frame, ar.X, ar.Y, alpha);
+        }
+
+        /// <summary>
+        /// Draws the sprite's shadow cast from the base light, or from straight above when no base
+        /// light is set.
+        /// </summary>
+        public virtual void RenderShadow(float ratio, Camera2D camera)
+        {
+            if (CurrentAnimation == null)
+                return;
+            Vector3D l = LightManager.Instance.BaseLight != null && LightManager.Instance.BaseLight.Position != null ? LightManager.Instance.BaseLight.Position : new Vector3D(ar.X, ar.Y, 100);
+            SpritesheetManager.Instance.GetSpriteSheet(sheet).BlitSprite2DShadow(sprite, animation, frame, ar.X, ar.Y, l.X, l.Y, l.Z);
+        }
+
+        /// <summary>
+        /// Records one snapshot per update while recording is on. A snapshot equal to the last
+        /// stored one is kept as null, which SetReplay reads as "unchanged".
+        /// </summary>
+        public virtual void AddReplay()
+        {
+            if (!GameObjectReplay.DoUpdate)
+                return;
+            GameObjectReplay r = new GameObjectReplay(this);
+            for (int i = replay.Count - 1; i >= 0; i--)
+            {
+                if (replay[i] == null)
+                    continue;
+                if (replay[i].Position.IsSame(r.Position) && replay[i].Animation == r.Animation && replay[i].Frame == r.Frame)
+                {
+                    replay.Add(null);
+                    return;
+                }
+                break;
+            }
+            replay.Add(r);
+        }
+
+        /// <summary>
+        /// Restores the snapshot at idx, stepping back over null entries to the last stored one.
+        /// </summary>
+        public virtual void SetReplay(int idx)
+        {
+            while (idx > 0 && replay[idx] == null)
+                idx--;
+            SetReplay(replay[idx]);
+        }
+
+        public virtual void SetReplay(GameObjectReplay r)
+        {
+            previousPosition = r.PreviousPosition != null ? r.PreviousPosition.Copy() : null;
+            ar = r.Position.Copy();
+            animation = r.Animation;
+            frame = r.Frame;
+        }
+
+        /// <summary>
+        /// Halts the animation on its first frame.
+        /// </summary>
+        public virtual void Stop()
+        {
+            timer = 0.0f;
+            frame = 0;
+        }
+
+        /// <summary>
+        /// The base object does not blend animations; this restarts the frame timer.
+        /// </summary>
+        public virtual void ResetTween()
+        {
+            timer = 0.0f;
+        }
+
+        /// <summary>
+        /// Called when obj touches this object; the base object does not react.
+        /// </summary>
+        public virtual void GameObjectCollisionCallBack(GameObject obj)
+        {
+        }
+    }
+
     /// <summary>
     /// A snapshot of one game object at one moment: position, previous position, animation name and
     /// frame. Vectors are held as copies, so later changes to the live object do not reach a stored

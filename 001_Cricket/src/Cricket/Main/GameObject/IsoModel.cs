@@ -959,7 +959,7 @@ namespace Cricket.Main.GameObject
                         }
                     }
 
-                    LogManager.Instance.AddMessage(LogMessageLevel.Normal, "Loaded model: " + filename);
+                    LogManager.Instance.AddMessage(LogManager.LOG_MESSAGE, "Loaded model: " + filename);
                  }
             }
         }
@@ -1877,7 +1877,7 @@ namespace Cricket.Main.GameObject
             {
                 for (int i = 0; i < this.vertex.Count; i++)
                 {
-                    this.transform[i].Copy(this.vertex[i]);
+                    this.transform[i] = this.vertex[i].Copy();
                 }
             }
 
@@ -2374,7 +2374,7 @@ namespace Cricket.Main.GameObject
             {
                 for (int i = 0; i < this.vertex.Count; i++)
                 {
-                    this.transform[i].Copy(this.vertex[i]);
+                    this.transform[i] = this.vertex[i].Copy();
                 }
             }
 

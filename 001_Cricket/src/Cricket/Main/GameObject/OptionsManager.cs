@@ -118,6 +118,11 @@ namespace Cricket.Main.GameObject
             get;
             set;
         }
+        public bool IsPCPL
+        {
+            get;
+            set;
+        }
         public bool OpenGL2
         {
             get;

@@ -12,6 +12,7 @@ using Cricket.Utility.Maths;
 using Tao.OpenGl;
 using Resources.Fonts;
 using Utility.Graphics;
+using GameMode = Cricket.Main.GameInstance.GameMode;
 
 namespace Cricket.Main.GameObject
 {
@@ -251,7 +252,7 @@ namespace Cricket.Main.GameObject
         /// match; the result depends on the mode, the pitch-variation option and, in multi-match
         /// play, earlier results.
         /// </summary>
-        public void GenerateWeather(GameMode mode, GameInstance.GameInstance instance)
+        public void GenerateWeather(GameMode mode, GameInstance instance)
         {
             // The 0.25 power pushes the roll toward 1, so temperatures lean toward maxTemp.
             temperature = minTemp + (float)Math.Pow(r.NextDouble(), 0.25) * (maxTemp - minTemp);

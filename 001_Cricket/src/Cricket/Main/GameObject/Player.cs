@@ -78,7 +78,9 @@ namespace Cricket.Main.GameObject
             HitLow,
             Celebrate,
             FumbleLow,
-            FumbleHigh
+            FumbleHigh,
+            WTrigger1 = AppealArms,
+            WTrigger2 = AppealKneel
         }
         public enum PlayerRole 
         {
@@ -367,6 +369,30 @@ namespace Cricket.Main.GameObject
         public Vector3D diveVector;
         public bool IgnoreSwitch;
         private List<string> animHistory = new List<string>();
+        protected Dictionary<string, int> lastframe = new Dictionary<string, int>();
+        public string prevAnimation;
+        public int prevFrame = -1;
+        public float tweenTime;
+        public new string Name { get; set; }
+        public float Alpha { get { return alpha; } set { alpha = value; } }
+        /// <summary>
+        /// Frame count of the current animation: from the role's 3D model when there is one,
+        /// else from the sprite sheet; -1 when neither has the animation.
+        /// </summary>
+        public int Frames
+        {
+            get
+            {
+                string key = role == PlayerRole.Fielder ? "fielder" : role == PlayerRole.Keeper ? "keeper" : role == PlayerRole.Batsman ? "batsman" : role == PlayerRole.Umpire ? "umpire" : "bowler";
+                AnimatedModel m = ModelCache.FetchModel(key);
+                if (m != null && animation != null && m.Animations.ContainsKey(animation))
+                    return m.Animations[animation].Frames.Count;
+                if (Resources.Sprites.SpritesheetManager.Instance.FindSpriteSheet(sheet) && Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet(sheet).Sprites.ContainsKey(sprite) &&
+                    Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet(sheet).Sprites[sprite].Animations.ContainsKey(animation))
+                    return Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet(sheet).Sprites[sprite].Animations[animation].FrameCount;
+                return -1;
+            }
+        }
 
         public Player()
         {

@@ -161,7 +161,7 @@ namespace Cricket.Main.GameObject
             if (mode == GameInstance.GameMode.Test) return DefaultStrikeRateODI * 0.75f;
             switch (mode)
             {
-                case GameInstance.GameMode.ODI: return DefaultStrikeRateODI;
+                case GameInstance.GameMode.OneDay: return DefaultStrikeRateODI;
                 case GameInstance.GameMode.T20: return DefaultStrikeRateT20;
                 case GameInstance.GameMode.Beach: return DefaultStrikeRateT20;
                 case GameInstance.GameMode.IPL: return DefaultStrikeRateT20;
@@ -515,7 +515,8 @@ namespace Cricket.Main.GameObject
         {
             Left,
             Right,
-            None
+            None,
+            Switch
         }
 
         public enum BowlerType

@@ -109,7 +109,7 @@ namespace Cricket.Main.GameObject
             foreach ( string p in Instance.List.Keys )
             {
                 string t = TeamManager.Instance.GetPlayerTeam(p);
-                if ( t != null && TeamManager.Instance.TeamList[t].Type != TeamDescription.TeamType.Custom )
+                if ( t != null && TeamManager.Instance.TeamList[t].Type != Team.TeamType.Custom )
                 {
                     bool active = false;
                     if ( TeamManager.Instance.TeamList[team1].Players.Contains(p) || TeamManager.Instance.TeamList[team2].Players.Contains(p) )

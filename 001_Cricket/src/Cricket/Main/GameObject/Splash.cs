@@ -72,7 +72,7 @@ namespace Cricket.Main.GameObject
             for (int k = position.Count - 1; k >= 0; k--)
             {
             	// Update velocity
-                velocity[k] = velocity[k].Add(Cricket.Main.GameObject.Physics.Physics.ApplyGravity(0.00982f).Multiply(ratio));
+                velocity[k] = velocity[k].Add(global::Physics.Physics.ApplyGravity(0.00982f).Multiply(ratio));
                 
                 // Update position
                 prevPosition[k] = position[k].Copy();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using global::Cricket.Utility;
 using global::Cricket.Utility.Maths;
-using global::Cricket.Utility.IO;
 
 using Resources.Models;
 using Resources.Textures;
@@ -745,6 +744,22 @@ namespace Cricket.Main.GameObject
 
 		public override void Update (float ratio, bool constrain = false)
 		{}
+
+		/// <summary>
+		/// Width of the wicket: three stumps of width 1.5 set border apart.
+		/// </summary>
+		public override float Width
+		{
+			get { return border * 2 + 1.5f; }
+		}
+
+		/// <summary>
+		/// Height of the stumps.
+		/// </summary>
+		public override float Height
+		{
+			get { return h; }
+		}
 
 		public Vector3D[] GetBoundingBox()
 		{

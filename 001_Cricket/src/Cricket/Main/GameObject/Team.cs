@@ -11,7 +11,7 @@ namespace Cricket.Main.GameObject
     /// </summary>
     public class Team
     {
-        public enum TeamType { International, IPL, Domestic }
+        public enum TeamType { International, IPL, Domestic, Professional, Custom, Country = International }
 
         private List<string> players;
         private List<string> startingLineup;

@@ -170,8 +170,8 @@ namespace Cricket.Main.Server
                 if (Cricket.Main.GameObject.OptionsManager.Instance.OUT_DEBUG && GameInstance.VERBOSE)
                     GameInstance.NOPLn("Stack: " + e.StackTrace);
 
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Error compressing data: " + e.Message);
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Stack trace: " + e.StackTrace);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error compressing data: " + e.Message);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Stack trace: " + e.StackTrace);
             }
 
             return null;
@@ -216,8 +216,8 @@ namespace Cricket.Main.Server
                 if (Cricket.Main.GameObject.OptionsManager.Instance.OUT_DEBUG && GameInstance.VERBOSE)
                     GameInstance.NOPLn("Stack: " + e.StackTrace);
 
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Error decompressing data: " + e.Message);
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Stack trace: " + e.StackTrace);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error decompressing data: " + e.Message);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Stack trace: " + e.StackTrace);
             }
 
             return null;
@@ -261,8 +261,8 @@ namespace Cricket.Main.Server
             }
             catch (Exception e)
             {
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Error sending data: " + e.Message);
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Stack trace: " + e.StackTrace);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Error sending data: " + e.Message);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Stack trace: " + e.StackTrace);
             }
         }
 
@@ -323,8 +323,8 @@ namespace Cricket.Main.Server
             }
             catch (Exception e)
             {
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Client network error: " + e.Message);
-                LogManager.Instance.AddMessage(LogMsgType.ERROR, "Stack trace: " + e.StackTrace);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Client network error: " + e.Message);
+                LogManager.Instance.AddMessage(LogManager.LOG_ERROR, "Stack trace: " + e.StackTrace);
             }
         }
     }

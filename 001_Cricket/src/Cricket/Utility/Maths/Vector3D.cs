@@ -83,6 +83,14 @@ namespace Cricket.Utility.Maths
         }
 
         /// <summary>
+        /// Adds the same amount to each of X, Y and Z; W is kept.
+        /// </summary>
+        public Vector3D Add(float s)
+        {
+            return new Vector3D(x + s, y + s, z + s, w);
+        }
+
+        /// <summary>
         /// Component-wise difference of X, Y and Z; W is kept from this vector.
         /// </summary>
         public Vector3D Sub(Vector3D v)
@@ -96,6 +104,15 @@ namespace Cricket.Utility.Maths
         public Vector3D Multiply(float s)
         {
             return new Vector3D(x * s, y * s, z * s, w);
+        }
+
+        /// <summary>
+        /// Scales each axis by the matching component of v, as in (x * v.X, y * v.Y, z * v.Z);
+        /// W is kept.
+        /// </summary>
+        public Vector3D Multiply(Vector3D v)
+        {
+            return new Vector3D(x * v.x, y * v.y, z * v.z, w);
         }
 
         /// <summary>

@@ -35,7 +35,9 @@ namespace GameEngine.Resources.Sound {
             foreach (string file in list)
             {
                 Game.UpdateBar(i, list.Length, "Loading [sounds]");
-                string name = @".\sounds\commentary\" + file.Substring(file.LastIndexOf("\\") + 1);
+                // Mono lists the files as ".\sounds\commentary/name.ogg", so the name starts after
+                // the last separator of either kind.
+                string name = @".\sounds\commentary\" + file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                 // For example "great shot.ogg" becomes "great_shot_ogg".
                 string id = name.Substring(name.LastIndexOf(@"\")+1).Replace('.', '_').Replace(' ', '_');
                 Sound s = new Sound { Filename = name, ID = id, Loop = false };
@@ -122,7 +124,7 @@ namespace GameEngine.Resources.Sound {
         /// for at zero volume or less, and also when all MAX_SIMULTANEOUS copies of a file are
         /// busy.
         /// </summary>
-        public Sound PlaySound(string filename, float volume, bool loop) {
+        public Sound PlaySound(string filename, float volume, bool loop = false) {
             if (!File.Exists(filename)) {
                 return null;
             }

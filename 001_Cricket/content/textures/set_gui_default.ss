@@ -1,0 +1,56 @@
+<spritesheet name="gui">
+	<sprite name="gui">
+		<texture name=".\textures\gui.png">
+			<transparent>255,0,255</transparent>
+		</texture>
+		<animation name="cursor"><frame><x>0</x><y>0</y><w>16</w><h>16</h></frame></animation>
+		<animation name="gen_button_normal"><frame><x>32</x><y>0</y><w>24</w><h>24</h></frame></animation>
+		<animation name="gen_button_select"><frame><x>64</x><y>0</y><w>24</w><h>24</h></frame></animation>
+		<animation name="gen_button_box"><frame><x>96</x><y>0</y><w>24</w><h>24</h></frame></animation>
+		<animation name="prev"><frame><x>0</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="next"><frame><x>24</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="up"><frame><x>48</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="down"><frame><x>72</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="inc"><frame><x>96</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="dec"><frame><x>120</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="menu"><frame><x>144</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="stats"><frame><x>168</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="short"><frame><x>192</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="off"><frame><x>216</x><y>32</y><w>24</w><h>24</h></frame></animation>
+		<animation name="middle"><frame><x>0</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="leg"><frame><x>24</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="good"><frame><x>48</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="full"><frame><x>72</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="delivery_spin_off"><frame><x>96</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="delivery_spin_leg"><frame><x>120</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="delivery_fast"><frame><x>144</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="bowler_right"><frame><x>168</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="bowler_left"><frame><x>192</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="batter_right"><frame><x>216</x><y>56</y><w>24</w><h>24</h></frame></animation>
+		<animation name="batter_left"><frame><x>0</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="any_line"><frame><x>24</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="any_length"><frame><x>48</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="action"><frame><x>72</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="simulate"><frame><x>96</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="rw"><frame><x>120</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="ffw"><frame><x>144</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="locked"><frame><x>168</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="humankeyboard"><frame><x>192</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="manage"><frame><x>216</x><y>80</y><w>24</w><h>24</h></frame></animation>
+		<animation name="cpu"><frame><x>0</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="nextb"><frame><x>24</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="prevb"><frame><x>48</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="circle1"><frame><x>72</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="circle2"><frame><x>96</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="circle3"><frame><x>120</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="circle4"><frame><x>144</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="marker_gold"><frame><x>168</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="marker_red"><frame><x>192</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="star"><frame><x>216</x><y>104</y><w>24</w><h>24</h></frame></animation>
+		<animation name="star_bronze"><frame><x>0</x><y>128</y><w>24</w><h>24</h></frame></animation>
+		<animation name="star_empty"><frame><x>24</x><y>128</y><w>24</w><h>24</h></frame></animation>
+		<animation name="star_gold"><frame><x>48</x><y>128</y><w>24</w><h>24</h></frame></animation>
+		<animation name="star_silver"><frame><x>72</x><y>128</y><w>24</w><h>24</h></frame></animation>
+		<animation name="ball"><frame><x>96</x><y>128</y><w>24</w><h>24</h></frame></animation>
+	</sprite>
+</spritesheet>
