@@ -308,7 +308,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 6, 2 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.White;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.White;
 
                             break;
                         }
@@ -348,7 +348,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 6, 5 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.Orange;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.Orange;
 
                             break;
                         }
@@ -388,7 +388,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 9, 6 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.Orange;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.Orange;
 
                             break;
                         }
@@ -428,7 +428,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 9, 6 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.Orange;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.Orange;
 
                             break;
                         }
@@ -468,7 +468,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 9, 2 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.White;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.White;
 
                             break;
                         }
@@ -508,7 +508,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 9, 2 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.White;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.White;
 
                             // Pro40 keeps its own 40 over and 20 abandon figures but is stored as
                             // OneDay. Reading Mode afterwards therefore never returns Pro40.
@@ -553,7 +553,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 9, 2 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.White;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.White;
 
                             // Split is stored as OneDay, and isSplit is the only record that it
                             // was Split. isSplit is cleared at the top of the setter, so switching
@@ -600,7 +600,7 @@ namespace Cricket.Main {
                             origFieldRestrictions = new List<int[]>();
                             origFieldRestrictions.Add(new int[] { 0, 9, 2 });
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.White;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.White;
 
                             // Pro45 differs from Split only in that isSplit stays false. Both end
                             // up stored as OneDay with 45 overs.
@@ -641,7 +641,7 @@ namespace Cricket.Main {
 
                             maxLegField = 9;
 
-                            OptionsManager.Instance.BallColour = (int)Ball.BallColour.Red;
+                            OptionsManager.Instance.BallColour = Ball.BallColour.Red;
 
                             maxDays = 5;
 
@@ -668,7 +668,7 @@ namespace Cricket.Main {
                     FieldRestrictions = new List<int[]>();
                     origFieldRestrictions = new List<int[]>();
 
-                    OptionsManager.Instance.BallColour = (int)Ball.BallColour.Red;
+                    OptionsManager.Instance.BallColour = Ball.BallColour.Red;
 
                     maxLegField = 9;
 

@@ -282,7 +282,7 @@ namespace Cricket.Main {
 		public float GetSettled () {
 
 			// Short-format modes count a batsman as fully settled from the first ball.
-			if (Mode == GameMode.Beach || Mode == GameMode.HongKongSixes)
+			if (Mode == GameMode.Beach || Mode == GameMode.Community || Mode == GameMode.HongKongSixes)
 				return 1;
 
 			float highSpin = 1;
@@ -354,9 +354,9 @@ namespace Cricket.Main {
 				int max_bat_chance = (int)(prob * Math.Max(0, Math.Min(1, bat.Balls / overs) * 100));
 				float SettledFactor = max_bat_chance / 100f;
 
-				// The earlier early return already covers these two modes, so this branch is
+				// The earlier early return already covers these three modes, so this branch is
 				// never reached here; only the T20 and limited-overs bonuses take effect.
-				if (Mode == GameMode.Beach || Mode == GameMode.HongKongSixes)
+				if (Mode == GameMode.Beach || Mode == GameMode.Community || Mode == GameMode.HongKongSixes)
 					SettledFactor = Math.Min (1f, SettledFactor + 0.125f);
 				else if (Mode == GameMode.T20)
 					SettledFactor = Math.Min (1f, SettledFactor + 0.1f);
@@ -370,7 +370,7 @@ namespace Cricket.Main {
 		/// </summary>
 		public float GetSettled (int idx) {
 
-			if (Mode == GameMode.Beach || Mode == GameMode.HongKongSixes)
+			if (Mode == GameMode.Beach || Mode == GameMode.Community || Mode == GameMode.HongKongSixes)
 				return 1;
 
 			float highSpin = 1;
@@ -421,7 +421,7 @@ namespace Cricket.Main {
 				int max_bat_chance = (int)(prob * Math.Max (0, Math.Min (1, bat.Balls / overs) * 100));
 				float SettledFactor = max_bat_chance / 100f;
 
-				if (Mode == GameMode.Beach || Mode == GameMode.HongKongSixes)
+				if (Mode == GameMode.Beach || Mode == GameMode.Community || Mode == GameMode.HongKongSixes)
 					SettledFactor = Math.Min(1f, SettledFactor + 0.125f);
 				else if (Mode == GameMode.T20)
 					SettledFactor = Math.Min (1f, SettledFactor + 0.1f);

@@ -297,10 +297,13 @@ namespace Cricket.Main.Server
                     while (response.Length > 0 && !response.StartsWith("<server-message>"))
                         response = response.Remove(0, 1);
 
-                    if (response.IndexOf("</server-message>") != -1)
+                    while (response.IndexOf("</server-message>") != -1)
                     {
+                        // One message at a time: each comes on its own line, and several can arrive in one read.
+                        string message = response.Substring(0, response.IndexOf("</server-message>") + "</server-message>".Length);
+
                         if (Cricket.Main.GameObject.OptionsManager.Instance.OUT_DEBUG && GameInstance.VERBOSE)
-                            GameInstance.NOPLn("RECEIVED: " + response + "\n");
+                            GameInstance.NOPLn("RECEIVED: " + message + "\n");
 
                         lock (events)
                         {
@@ -309,15 +312,12 @@ namespace Cricket.Main.Server
 
                             foreach (string command in keys)
                             {
-                                if (response.IndexOf(command) != -1)
-                                    events[command](response, this);
+                                if (message.IndexOf(command) != -1)
+                                    events[command](message, this);
                             }
                         }
 
-                        if (response.IndexOf("</server-message><server-message>") != -1)
-                            response = response.Remove(0, response.IndexOf("</server-message><server-message>") - "<server-message>".Length);
-                        else
-                            response = "";
+                        response = response.Substring(message.Length).TrimStart();
                     }
                 }
             }

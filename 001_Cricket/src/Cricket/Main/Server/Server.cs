@@ -85,9 +85,18 @@ namespace Cricket.Main.Server
 		{
 			while (this.running)
 			{
+				// Poll, so that Stop (running = false) ends the loop instead of a blocking accept.
+				if (!this.listener.Pending())
+				{
+					Thread.Sleep(50);
+					continue;
+				}
+
 				TcpClient handler = this.listener.AcceptTcpClient();
 				new ServerConnection(this, handler);
 			}
+
+			this.listener.Stop();
 		}
 
 		public void Broadcast(String message)
@@ -150,11 +159,23 @@ namespace Cricket.Main.Server
 				{
 					if (this.gameOpen[username] == true)
 					{
-						GameInstance game = new GameInstance();
-						game.DeserializeGame(this.games[username]);
+						GameInstance.GameMode mode = GameInstance.GameMode.None;
 						String type = "";
 
-						switch (game.Mode)
+						// Reading the match needs the game's data loaded, as in the game itself; a server
+						// without it still lists the game, with no type.
+						try
+						{
+							GameInstance game = new GameInstance();
+							game.DeserializeGame(this.games[username]);
+							mode = game.Mode;
+						}
+						catch (Exception e)
+						{
+							Resources.Logs.LogManager.Instance.AddMessage(1, "Cannot read the type of the game of " + username + ": " + e.Message);
+						}
+
+						switch (mode)
 						{
 							case GameInstance.GameMode.OneDay:
 								type = "ODI";
@@ -485,6 +506,7 @@ namespace Cricket.Main.Server
 			this.streamIn = new StreamReader(handler.GetStream());
 
 			this.thread = new Thread(new ThreadStart(this.HandleMessages));
+			this.thread.IsBackground = true;
 			this.thread.Start();
 		}
 
@@ -535,6 +557,13 @@ namespace Cricket.Main.Server
 				while (true)
 				{
 					String part = this.streamIn.ReadLine();
+
+					// The client closed the connection without a disconnect command.
+					if (part == null)
+					{
+						this.server.DisconnectUser(this.client);
+						break;
+					}
 
 					if (part != null)
 					{

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Cricket.Main.Server;
+using GameEngine.Database;
+using Xunit;
+
+namespace Cricket.Tests
+{
+    public class LobbyServerTests
+    {
+        // The server messages a client received, taken in arrival order by command.
+        class Inbox
+        {
+            readonly List<string> messages = new List<string>();
+
+            public Inbox(Client client)
+            {
+                foreach (string command in new[] { "success", "error", "chat", "users", "games", "join", "synch", "synch-update", "info" })
+                    client.RegisterEvent("<command>" + command + "</command>", (m, c) => { lock (messages) { messages.Add(m); Monitor.PulseAll(messages); } });
+            }
+
+            public string Next(string command)
+            {
+                lock (messages)
+                {
+                    DateTime end = DateTime.Now.AddSeconds(10);
+                    while (true)
+                    {
+                        string found = messages.Find(m => m.Contains("<command>" + command + "</command>"));
+                        if (found != null) { messages.Remove(found); return found; }
+                        Assert.True(DateTime.Now < end, "no '" + command + "' message");
+                        Monitor.Wait(messages, 200);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void TwoClientsRegisterChatListHostJoinAndUpdateThroughTheLobbyServer()
+        {
+            // As LobbyServer.exe starts: in the folder of the exe and the game's data, with a fresh server.db.
+            string home = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            Directory.CreateDirectory(Cricket.Main.Game.APPFOLDER);
+            File.Delete("server.db");
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var server = new Server();
+            try
+            {
+                Assert.True(File.Exists("server.db"));
+                Assert.True(DatabaseManager.Instance.DoesTableExist("main", "users"));
+                server.Start(IPAddress.Loopback, port);
+
+                var ann = new Client("ann");
+                var bob = new Client("bob");
+                var a = new Inbox(ann);
+                var b = new Inbox(bob);
+                Assert.True(ann.Start(IPAddress.Loopback, port));
+                Assert.True(bob.Start(IPAddress.Loopback, port));
+
+                // Registering also logs in; ann logs out and back in, once with a wrong password.
+                ann.Register("ann", "pw1");
+                Assert.Contains("User successfully registered", a.Next("success"));
+                bob.Register("bob", "pw2");
+                Assert.Contains("User successfully registered", b.Next("success"));
+                bob.Register("bob", "other");
+                Assert.Contains("User already exists", b.Next("error"));
+                ann.Logout("ann");
+                Assert.Contains("User successfully logged out", a.Next("success"));
+                Assert.DoesNotContain("<user>ann", b.Next("users"));
+                ann.Login("ann", "wrong");
+                Assert.Contains("User/password mismatch", a.Next("error"));
+                ann.Login("ann", "pw1");
+                Assert.Contains("User logged in!", a.Next("success"));
+                Assert.Contains("<user>ann (900)</user>", a.Next("users"));
+                Assert.Contains("<user>ann (900)</user>", b.Next("users"));
+
+                ann.ChatBroadcast("hello all");
+                Assert.Contains("<text>hello all</text><user>ann</user>", a.Next("chat"));
+                Assert.Contains("<text>hello all</text><user>ann</user>", b.Next("chat"));
+                // The directed chat takes the name after its one-character prefix, as typed "@bob".
+                ann.ChatDirected("hi bob", "@bob");
+                Assert.Contains("<text>hi bob</text><user>ann</user>", b.Next("chat"));
+                bob.ChatDirected("hi", "@nobody");
+                Assert.Contains("User is not logged in", b.Next("error"));
+
+                bob.ListUsers();
+                string users = b.Next("users");
+                Assert.Contains("<user>ann (900)</user>", users);
+                Assert.Contains("<user>bob (900)</user>", users);
+
+                // ann hosts a game: its state goes up as text, bob sees it listed, joins and synchs it.
+                // (Without the game's data loaded the server cannot read the match type, so the list shows none.)
+                string game = "0\r\n0.5\r\nmatch state\r\n";
+                ann.UpdateGame("ann", game);
+                Assert.Contains("<info>ack</info>", a.Next("info"));
+                bob.ListGames();
+                Assert.Contains("<game>ann []</game>", b.Next("games"));
+                bob.JoinGame("ann");
+                Assert.Contains("Successfully joined game", b.Next("success"));
+                Assert.Contains("<user>bob</user>", a.Next("join"));
+                bob.SynchGame("ann");
+                Assert.Equal(game, Client.Decompress(ServerConnectionValue(b.Next("synch"))));
+                bob.ListGames();
+                Assert.DoesNotContain("<game>", b.Next("games"));
+                bob.JoinGame("ann");
+                Assert.Contains("Game is no longer available", b.Next("error"));
+
+                ann.UpdateUpdates("ann", "over 1, ball 1: four");
+                Assert.Contains("<info>ack-update</info>", a.Next("info"));
+                bob.SynchUpdates("ann");
+                Assert.Equal("over 1, ball 1: four", Client.Decompress(ServerConnectionValue(b.Next("synch-update"))));
+                bob.DirectInfo("ready", "ann");
+                Assert.Contains("<info>ready</info>", a.Next("info"));
+
+                Task.WaitAll(Task.Run(() => ann.Stop()), Task.Run(() => bob.Stop()));
+            }
+            finally
+            {
+                server.Stop();
+                Directory.SetCurrentDirectory(home);
+            }
+        }
+
+        static string ServerConnectionValue(string message)
+        {
+            return ServerConnection.ExtractValue(message, "<data>");
+        }
+    }
+}
