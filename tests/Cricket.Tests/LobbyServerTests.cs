@@ -41,10 +41,10 @@ namespace Cricket.Tests
         }
 
         [Fact]
-        public void TwoClientsRegisterChatListHostJoinAndUpdateThroughTheLobbyServer()
+        public async Task TwoClientsRegisterChatListHostJoinAndUpdateThroughTheLobbyServer()
         {
             // As LobbyServer.exe starts: in the folder of the exe and the game's data, with a fresh server.db.
-            string home = Directory.GetCurrentDirectory();
+            // The folder stays current, so that the log the client and server threads write lands there.
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Directory.CreateDirectory(Cricket.Main.Game.APPFOLDER);
             File.Delete("server.db");
@@ -122,12 +122,11 @@ namespace Cricket.Tests
                 bob.DirectInfo("ready", "ann");
                 Assert.Contains("<info>ready</info>", a.Next("info"));
 
-                Task.WaitAll(Task.Run(() => ann.Stop()), Task.Run(() => bob.Stop()));
+                await Task.WhenAll(Task.Run(() => ann.Stop()), Task.Run(() => bob.Stop()));
             }
             finally
             {
                 server.Stop();
-                Directory.SetCurrentDirectory(home);
             }
         }
 

@@ -20,6 +20,8 @@ namespace Cricket.Main
 
             try
             {
+                // Every player description is made with default equipment from this list.
+                EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
                 PlayerDescriptionManager.Instance.Load(PLAYERS);
             }
             catch (Exception ex)
