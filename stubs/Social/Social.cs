@@ -1,16 +1,17 @@
 // Stand-in for the game's Twitter and Facebook sign-in and posting services (a social-network
-// client library and its remote accounts), which cannot be had here. It signs nobody in: there is
-// no current user and no friends, posts go nowhere, and disconnecting has nothing to undo.
+// client library and its remote accounts), which cannot be had here. The signed-in user is the game's
+// active profile, a friend is known by name alone, posts go nowhere, and disconnecting has nothing to undo.
 using System.Collections.Generic;
 
 namespace Cricket.Main
 {
     public static class Social
     {
-        /// <summary>The signed-in user: none, so null.</summary>
+        /// <summary>The signed-in user: the active profile.</summary>
         public static user GetUser()
         {
-            return null;
+            var profile = Cricket.Main.GameObject.ProfileManager.Instance.ActiveProfile;
+            return new user(0, profile == null ? "" : profile.Name, "", "");
         }
 
         /// <summary>The signed-in user's friends, keyed by id: none.</summary>
@@ -19,10 +20,10 @@ namespace Cricket.Main
             return new SortedDictionary<long, user>();
         }
 
-        /// <summary>The friend with the given first and last name: none, so null.</summary>
+        /// <summary>The friend with the given first and last name.</summary>
         public static user GetFriend(string first, string last)
         {
-            return null;
+            return new user((first + " " + last).GetHashCode(), first, last, "");
         }
 
         public static void PostTweet(string message)

@@ -27,7 +27,7 @@ namespace Cricket.Main
         /// True when the install folder is writable, so the user data can live beside it.
         /// </summary>
         public static readonly bool PERMISSIONS = CanWrite(AppDomain.CurrentDomain.BaseDirectory);
-        public static string APPFOLDER = PERMISSIONS ? "." : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\CricketHeroes";
+        public static string APPFOLDER = GameData.APPFOLDER; // the tools' rule: "." when writable, else the user's application data
 
         public static Colour black = new Colour(0f, 0f, 0f, 0.5f);
         public static Colour normal = new Colour(0.05f, 0.31f, 0.38f, 0.6f);

@@ -25,6 +25,7 @@ namespace Cricket.Main
         {
             try
             {
+                EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
                 PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
             }
             catch (Exception ex)
@@ -50,6 +51,7 @@ namespace Cricket.Main
         {
             try
             {
+                EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
                 PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
                 TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
             }
@@ -101,6 +103,7 @@ namespace Cricket.Main
         {
             try
             {
+                EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
                 PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
             }
             catch (Exception ex)
@@ -149,6 +152,7 @@ namespace Cricket.Main
         {
             try
             {
+                EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
                 PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
                 TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
             }

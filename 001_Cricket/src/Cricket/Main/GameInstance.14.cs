@@ -210,6 +210,7 @@ namespace Cricket.Main
             wicketKeeper.Animation = "base";
             wicketKeeper.Frame = 0;
             wicketKeeper.Position = new Vector3D(52, -10, 0);
+            wicketKeeper.Name = "";
 
             fielder = new GameObject.Player[Fielders];
 

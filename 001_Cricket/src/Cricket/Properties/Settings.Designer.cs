@@ -25,11 +25,11 @@ namespace Cricket.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1/CricketHeroesWebService.asmx")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8082/ChallengeService.asmx")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public string CricketHeroesWebService {
+        public string Challenge_Service {
             get {
-                return ((string)(this["CricketHeroesWebService"]));
+                return ((string)(this["Challenge_Service"]));
             }
         }
     }

@@ -88,7 +88,7 @@ namespace Cricket.Utility.Maths
         /// </summary>
         public int Next(int minValue, int maxValue)
         {
-            return (int)(minValue + NextDouble() * ((long)maxValue - minValue));
+            return (int)(minValue + (long)(NextDouble() * ((long)maxValue - minValue)));
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ using System.Xml.Serialization;
 //Mono Framework v4.0.30319.42000
 //
 // Client proxy of the older challenge and score web service. The delegates it raises are in
-// WebServiceDelegates.cs; its URL comes from the CricketHeroesWebService setting.
+// WebServiceDelegates.cs; its URL comes from the Challenge_Service setting.
 //
 
 
@@ -28,7 +28,7 @@ using System.Xml.Serialization;
 [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.42")]
 [System.Diagnostics.DebuggerStepThroughAttribute()]
 [System.ComponentModel.DesignerCategoryAttribute("code")]
-[System.Web.Services.WebServiceBindingAttribute(Name="CricketHeroesWebServiceSoap", Namespace="http://tempuri.org/")]
+[System.Web.Services.WebServiceBindingAttribute(Name="ChallengeServiceSoap", Namespace="http://tempuri.org/")]
 [System.Xml.Serialization.XmlIncludeAttribute(typeof(object[][]))]
 public partial class CricketHeroesWebService : System.Web.Services.Protocols.SoapHttpClientProtocol {
     
@@ -46,7 +46,7 @@ public partial class CricketHeroesWebService : System.Web.Services.Protocols.Soa
     
     /// <remarks/>
     public CricketHeroesWebService() {
-        this.Url = global::Cricket.Properties.Settings.Default.CricketHeroesWebService;
+        this.Url = global::Cricket.Properties.Settings.Default.Challenge_Service;
     }
     
     /// <remarks/>

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using Cricket.Main.GameObject;
+using Xunit;
+
+namespace Cricket.Tests
+{
+    // Utility.Cache.Cache through the model manager, the one cache-backed manager that needs no OpenGL.
+    public class ModelCacheTests
+    {
+        [Fact]
+        public void ModelManagerLoadsEachModelOnceUntilReloadedOrRemoved()
+        {
+            // One triangle in the exporter layout IsoModel reads: "v  x y z" lines, '#' ends a block, relative faces.
+            string key = Path.Combine(Path.GetTempPath(), "model-" + Guid.NewGuid() + ".obj");
+            File.WriteAllText(key, "g\nv  0 0 0\nv  1 0 0\nv  0 1 0\n# 3 vertices\nvt 0 0 0\nvt 1 0 0\nvt 0 1 0\n# 3 texture vertices\ng tri\nf -3/-3 -2/-2 -1/-1\n# 1 faces\n");
+            try
+            {
+                IsoModelManager models = IsoModelManager.Instance;
+                Assert.False(models.FindIsoModel(key));
+                IsoModel first = models.GetIsoModel(key);
+                Assert.Equal(3, first.Vertex.Count);
+                Assert.True(models.FindIsoModel(key));
+                Assert.Same(first, models.GetIsoModel(key));
+
+                models.ReloadIsoModel(key);
+                IsoModel reloaded = models.GetIsoModel(key);
+                Assert.NotSame(first, reloaded);
+                Assert.Equal(3, reloaded.Vertex.Count);
+
+                models.RemoveIsoModel(key);
+                Assert.False(models.FindIsoModel(key));
+            }
+            finally { File.Delete(key); }
+        }
+    }
+}
