@@ -75,10 +75,11 @@ namespace Cricket.Tests
         [Fact]
         public void EqualBallsExchangeTheirVelocityAlongTheLineOfCentres()
         {
-            object[] args = { new Vector3D(0, 0, 0), new Vector3D(2, 0, 0), new Vector3D(1, 1, 0), new Vector3D(-1, 0, 0), 1f, 1f, 0f, 0f };
+            // One ball above the other: only the vertical components are exchanged.
+            object[] args = { new Vector3D(0, 0, 0), new Vector3D(0, 0, 2), new Vector3D(1, 0, 1), new Vector3D(0, 1, -1), 1f, 1f, 0f, 0f };
             Physics("ElasticCollision", args);
-            Near(-1, 1, 0, (Vector3D)args[2]);
-            Near(1, 0, 0, (Vector3D)args[3]);
+            Near(1, 0, -1, (Vector3D)args[2]);
+            Near(0, 1, 1, (Vector3D)args[3]);
         }
     }
 }

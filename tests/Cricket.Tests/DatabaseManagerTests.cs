@@ -8,6 +8,12 @@ using Xunit;
 
 namespace Cricket.Tests
 {
+    // Game singletons ("main" database, TeamManager): run alone, after the parallel tests, so no other test
+    // (the lobby server's opens "main" too) swaps them in mid-test.
+    [CollectionDefinition("Game singletons", DisableParallelization = true)]
+    public class GameSingletons { }
+
+    [Collection("Game singletons")]
     public class DatabaseManagerTests
     {
         [Fact]

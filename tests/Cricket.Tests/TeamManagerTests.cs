@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Cricket.Tests
 {
-    // TeamManager is a process-wide singleton: its tests live in one class so they never run side by side.
+    [Collection("Game singletons")]
     public class TeamManagerTests
     {
         static string Describe(Team t)
