@@ -9,7 +9,7 @@ namespace Cricket.Main
 {
     public partial class GameData : Form
     {
-        public static string APPFOLDER = Game.PERMISSIONS ? "." : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\CricketHeroes";
+        public static string APPFOLDER { get { return Game.PERMISSIONS ? "." : Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\CricketHeroes"; } }
 
         public GameData()
         {

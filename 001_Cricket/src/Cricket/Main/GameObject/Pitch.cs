@@ -754,7 +754,7 @@ namespace Cricket.Main.GameObject
                 }
             }
 
-            pitch.Save(filename);
+            pitch.Save(filename.Replace('\\', Path.DirectorySeparatorChar));
 
             if (generateSpritesheet)
             {

@@ -189,8 +189,7 @@ namespace Cricket.Main.GameObject
                 sd.maxAngle = float.Parse(words[14]);
                 sd.difficulty = float.Parse(words[15]);
 
-                // A negative Width2 shifts MinX by 4 on every load, and Save writes the shifted
-                // value, so each save and reload cycle adds another 4.
+                // A negative Width2 shifts MinX by 4 on load; Save takes the 4 off again.
                 if (sd.Width2 < 0)
                 {
                     sd.MinX += 4;
@@ -212,7 +211,7 @@ namespace Cricket.Main.GameObject
             foreach (string name in shotList.Keys)
             {
                 writer.Write(name + ",");
-                writer.Write(shotList[name].MinHeight + "," + shotList[name].MaxHeight + "," + shotList[name].MinX + ",");
+                writer.Write(shotList[name].MinHeight + "," + shotList[name].MaxHeight + "," + (shotList[name].Width2 < 0 ? shotList[name].MinX - 4 : shotList[name].MinX) + ",");
                 writer.Write(shotList[name].Direction.X + "," + shotList[name].Direction.Y + "," + shotList[name].Direction.Z + ",");
                 writer.Write(shotList[name].Width + "," + shotList[name].Bias + ",");
                 writer.Write((int)shotList[name].CanTopEdge + "," + shotList[name].Width2 + "," + shotList[name].UIName + ",");
