@@ -7,6 +7,7 @@
 		<animation name="gen_button_normal"><frame><x>32</x><y>0</y><w>24</w><h>24</h></frame></animation>
 		<animation name="gen_button_select"><frame><x>64</x><y>0</y><w>24</w><h>24</h></frame></animation>
 		<animation name="gen_button_box"><frame><x>96</x><y>0</y><w>24</w><h>24</h></frame></animation>
+		<animation name="gen_button_disable"><frame><x>96</x><y>0</y><w>24</w><h>24</h></frame></animation>
 		<animation name="prev"><frame><x>0</x><y>32</y><w>24</w><h>24</h></frame></animation>
 		<animation name="next"><frame><x>24</x><y>32</y><w>24</w><h>24</h></frame></animation>
 		<animation name="up"><frame><x>48</x><y>32</y><w>24</w><h>24</h></frame></animation>

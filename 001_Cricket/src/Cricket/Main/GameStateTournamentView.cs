@@ -795,6 +795,8 @@ namespace Cricket.Main
                                 case GameInstance.TournamentStages.Finals:writer.WriteLine("FINALS");
                                     break;
                             }
+                        else
+                            writer.WriteLine("SERIES");
                     }
                 }
 

@@ -137,6 +137,13 @@ namespace Cricket.Main.GameObject
             }
             foreach (string folder in Folders(name))
                 Directory.CreateDirectory(folder);
+            // The save and resume screens list only existing .sv files, and SAVE overwrites a
+            // selected one, so a profile starts with empty "EMPTY" slots as the lineup screen does.
+            if (Directory.GetFiles(Folders(name)[0], "*.sv").Length == 0)
+                for (int i = 0; i < SAVE_SLOTS; i++)
+                    File.WriteAllText(Folders(name)[0] + "\\save" + i + ".sv", "EMPTY\r\n");
         }
+
+        private const int SAVE_SLOTS = 20;
     }
 }

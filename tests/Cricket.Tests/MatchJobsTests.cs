@@ -1,0 +1,255 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Cricket.Main;
+using Cricket.Main.GameObject;
+using GameEngine.Database;
+using Resources.Fonts;
+using Resources.Sprites;
+using Tao.Sdl;
+using Xunit;
+using OpenGL = global::Utility.Graphics.OpenGL;
+using SDL = global::Utility.Input.SDL;
+
+namespace Cricket.Tests
+{
+    /// <summary>
+    /// Save/resume, net practice and offline challenges, each through the game's own screens and
+    /// managers on the game's window (run under xvfb-run). Clicks are given to the screens the way
+    /// SDL.Update leaves them: pointer position and left button in the SDL input statics.
+    /// </summary>
+    [Collection("Game singletons")]
+    public class MatchJobsTests
+    {
+        static GameInstance game;
+        const string PROFILE = "Match Jobs";
+
+        /// <summary>The game's own start (Game.Main) up to its first screen, without the loop.</summary>
+        static GameInstance Start()
+        {
+            if (game != null)
+                return game;
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            foreach (string folder in new[] { "data", "textures", "saves", "reports", "commentary", "replays", "snaps", "squads", "lineups" })
+                Directory.CreateDirectory(Game.APPFOLDER + "\\" + folder);
+            if (Game.APPFOLDER != ".")
+                foreach (string file in new[] { "data\\options.ini", "data\\players.bdb", "data\\teams.bdb", "textures\\set_pitch.ss", "textures\\pitch.png" })
+                    File.Copy(".\\" + file, Game.APPFOLDER + "\\" + file, true);
+            OptionsManager options = OptionsManager.Instance;
+            options.Load(Game.APPFOLDER + "\\data\\options.ini");
+            // Another test class may have opened the window already; one window serves all.
+            if (!SpritesheetManager.Instance.FindSpriteSheet("gui"))
+            {
+                OpenGL.Start(options.Width, options.Height, 32, false, false);
+                OpenGL.Init2D();
+                SDL.Start();
+                foreach (string font in new[] { "font_default.png", "headerfont.png", "header.png", "simulatefont_" + options.Theme + ".bmp", "clockfont_" + options.Theme + ".bmp" })
+                    FontManager.Instance.AddFont(".\\textures\\" + font, ".\\textures\\" + Path.GetFileNameWithoutExtension(font) + ".dat");
+                foreach (string sheet in new[] { "logo", "logo2", "gui_" + options.Theme, "flags", "ball", "overhead", "indicators", "pitch2", "pitch3", "weather_wind", "weather_temp", "weather_rain", "weather_cloud", "umpire", "batsman", "bowler", "fielder", "keeper" })
+                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\set_" + sheet + ".ss");
+                foreach (string sheet in Directory.GetFiles(".\\textures", "set_ads_*.ss"))
+                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\" + Path.GetFileName(sheet));
+                SpritesheetManager.Instance.AddSpriteSheet(Game.APPFOLDER + "\\textures\\set_pitch.ss");
+            }
+            DatabaseManager.Instance.OpenConnection("main", Game.APPFOLDER + "\\data\\cricket.db", !File.Exists(Game.APPFOLDER + "\\data\\cricket.db"), true, false);
+            DatabaseManager.Instance.ExecuteCommand("main", "create table if not exists challenge_history(id integer primary key, title text)");
+            ShotDescriptionManager.Instance.Load(".\\data\\shots.bdb");
+            CommentaryManager.Instance.Load(".\\data\\commentary.bdb");
+            BallDescriptionManager.Instance.Load(".\\data\\balls.bdb");
+            InjuryDescriptionManager.Instance.Load(".\\data\\injuries.bdb");
+            EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
+            RegionalDescriptionManager.Instance.Load(".\\data\\regional.bdb");
+            NameManager.Instance.Load(".\\data\\names.bdb");
+            SurnameManager.Instance.Load(".\\data\\surnames.bdb");
+            SelectionPolicyManager.Instance.Load(".\\data\\selection.bdb");
+            PitchDescriptionManager.Instance.Load(".\\data\\pitches.bdb");
+            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            UmpireManager.Instance.Load(".\\data\\umpires.bdb");
+            game = new GameInstance();
+            game.LoadCameraConfig(".\\data\\cameras.ini");
+            // A new local profile, as the profile screen's PLAY leaves it.
+            ProfileManager.Instance.Recreate(PROFILE);
+            ProfileManager.Instance.ActiveProfile = ProfileManager.Instance.ProfileList.First(p => p.Name == PROFILE);
+            return game;
+        }
+
+        static readonly BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        static object Field(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, ANY);
+                if (f != null)
+                    return f.GetValue(o);
+            }
+            throw new MissingFieldException(name);
+        }
+
+        static void SetInput(string name, object value)
+        {
+            typeof(SDL).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+        }
+
+        /// <summary>One frame of the loop for the screen on top: scene, input, screen.</summary>
+        static void Frame(GameInstance gi)
+        {
+            GameState s = gi.State.Peek();
+            OpenGL.Clear();
+            bool done2D = gi.Display(1.0f);
+            s.ProcessInput(16f);
+            if (gi.State.Count > 0 && gi.State.Peek() == s)
+                s.ProcessVisual(16f, 1.1f);
+            OpenGL.Update();
+            if (done2D)
+                OpenGL.Stop2D();
+            SDL.Update();
+        }
+
+        /// <summary>Moves the pointer over the screen's option with this text and presses the left button.</summary>
+        static void Click(GameInstance gi, string text)
+        {
+            MenuOption o = ((IEnumerable)Field(gi.State.Peek(), "option")).Cast<MenuOption>().First(m => m.Text == text);
+            SDL.UseGamepad = false;
+            SDL.Update();
+            SetInput("mouseX", (o.x1 + o.x2) / 2);
+            SetInput("mouseY", (o.y1 + o.y2) / 2);
+            gi.State.Peek().ProcessInput(16f);
+            SetInput("leftButton", true);
+            SetInput("oldLeftButton", false);
+            Frame(gi);
+        }
+
+        /// <summary>A quick match as GameStateQuickMatch sets it up, played by the CPU up to the first delivery.</summary>
+        static void StartMatch(GameInstance gi)
+        {
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            TeamManager.Instance.ClearSquads();
+            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            TeamManager.Instance.ResetSquads();
+            gi.IsCareer = false; gi.IsTournament = false; gi.IsSeries = false; gi.IsChallenge = false;
+            gi.QuickSim = false; gi.SimulateFromStart = false; gi.SimulateUntilGame = false;
+            gi.IsPracticing = GameInstance.PracticeMode.None;
+            OptionsManager.Instance.QuickSimulation = false;
+            GameStateFormatMenu format = new GameStateFormatMenu(); format.Parent = gi; format.Process(0, (int)GameInstance.GameMode.T20);
+            GameStateTimeMenu time = new GameStateTimeMenu(); time.Parent = gi; time.Process(0, 0);
+            GameStateTeamSelection teams = new GameStateTeamSelection(); teams.Parent = gi; teams.ChooseRandom(); teams.ChooseRandom();
+            TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Squad = null;
+            TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Squad = null;
+            new GameStateControlSelection().ChooseRandom();
+            foreach (string k in TeamManager.Instance.Controls.Keys.ToList())
+                TeamManager.Instance.Controls[k] = TeamManager.Control.CPU;
+            GameStateLineupSelection lineup = new GameStateLineupSelection(true); lineup.Parent = gi; lineup.ChooseRandom();
+            GameStateUmpireSelection.GlobalAutoSelect(gi);
+            GameStateVenueSelection venue = new GameStateVenueSelection(); venue.Parent = gi; venue.ChooseRandom();
+            gi.State.Clear();
+            gi.AddState(new GameStateToss(), true);
+            for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateChooseDelivery); i++)
+            {
+                SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
+                Frame(gi);
+            }
+            Assert.IsType<GameStateChooseDelivery>(gi.State.Peek());
+        }
+
+        [Fact]
+        public void SaveInMatchThenResumeFromMatchMenu()
+        {
+            GameInstance gi = Start();
+            string slots = Game.APPFOLDER + "\\saves\\" + PROFILE.Replace(' ', '_');
+            Assert.NotEmpty(Directory.GetFiles(slots, "*.sv"));
+            StartMatch(gi);
+            string bat = TeamManager.Instance.BattingTeam, bowl = TeamManager.Instance.BowlingTeam;
+
+            // In-game menu FILE -> slot -> SAVE, confirmed.
+            GameStateFileMenu file = new GameStateFileMenu();
+            gi.AddState(file, true);
+            typeof(GameStateFileMenu).GetField("selected", ANY).SetValue(file, "0");
+            string slot = ((Dictionary<int, string>)Field(file, "names"))[0];
+            file.ProcessSave();
+            string[] saved = File.ReadAllLines(slot);
+            Assert.StartsWith(bat + " vs " + bowl + " - ", saved[1]);
+            Assert.True(gi.State.Peek() is GameStateChooseDelivery || gi.State.Peek() is GameStateChooseBowler);
+
+            // Match menu RESUME -> the saved row -> LOAD.
+            gi.RemoveAllStates();
+            TeamManager.Instance.BattingTeam = bowl; TeamManager.Instance.BowlingTeam = bat;
+            GameStateResumeMenu resume = new GameStateResumeMenu();
+            gi.AddState(resume, true);
+            Dictionary<int, string> names = (Dictionary<int, string>)Field(resume, "names");
+            int row = names.First(n => n.Value == slot).Key;
+            typeof(GameStateResumeMenu).GetField("selected", ANY).SetValue(resume, "" + row);
+            resume.CreateMenu();
+            Click(gi, "LOAD");
+            Assert.Equal(0, (int)Field(resume, "error"));
+            Assert.True(gi.State.Peek() is GameStateChooseDelivery || gi.State.Peek() is GameStateChooseBowler);
+            Assert.Equal(bat, TeamManager.Instance.BattingTeam);
+            Assert.Equal(bowl, TeamManager.Instance.BowlingTeam);
+        }
+
+        [Fact]
+        public void NetPracticeLoadsTheBattingTutorial()
+        {
+            GameInstance gi = Start();
+            gi.RemoveAllStates();
+            gi.AddState(new GameStateMatchMenu(), true);
+            Frame(gi);
+            Click(gi, "NET PRACTICE");
+            for (int i = 0; i < 5 && gi.State.Peek() is GameStateNetPractice; i++)
+                Frame(gi);
+            Assert.Equal(GameInstance.PracticeMode.Batting, gi.IsPracticing);
+            Assert.True(gi.State.Peek() is GameStateChooseBowler || gi.State.Peek() is GameStateChooseDelivery);
+            Assert.Equal(TeamManager.Control.HumanKeyboard, TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam]);
+            Assert.False(string.IsNullOrEmpty(gi.Batsman[0].Name));
+        }
+
+        [Fact]
+        public void ChallengesListPlayAndUnlock()
+        {
+            GameInstance gi = Start();
+            GameInstance._isRegistered = true;
+            try
+            {
+                DatabaseManager.Instance.ExecuteCommand("main", "delete from challenge_history");
+                gi.RemoveAllStates();
+                GameStateChallengeMenu menu = new GameStateChallengeMenu();
+                gi.AddState(menu, true);
+                Dictionary<string, bool> unlocked = (Dictionary<string, bool>)Field(menu, "unlocked");
+                Assert.True(unlocked["FIRST CHASE"]);
+                Assert.False(unlocked["SECOND CHASE"]);
+
+                // Select the first challenge and PLAY it.
+                typeof(GameStateChallengeMenu).GetField("selected", ANY).SetValue(menu, "FIRST CHASE");
+                menu.CreateMenu();
+                Frame(gi);
+                Click(gi, "PLAY");
+                Assert.Equal(0, (int)Field(menu, "error"));
+                Assert.True(gi.IsChallenge);
+                Assert.Equal("FIRST CHASE", gi.ChallengeName);
+                Assert.IsType<GameStateChooseBowler>(gi.State.Peek());
+                Assert.Equal(1, gi.InningNumber);
+
+                // Won: the end of match shows the challenge dialog, which stores the win and
+                // unlocks the challenge that names it.
+                GameStateChallengeDialog dialog = new GameStateChallengeDialog();
+                dialog.Parent = gi;
+                gi.State.Push(dialog);
+                dialog.ProcessInput(16f);
+                Assert.Contains("SECOND CHASE", (List<string>)Field(dialog, "challenges"));
+                gi.RemoveAllStates();
+                menu = new GameStateChallengeMenu();
+                gi.AddState(menu, true);
+                Assert.True(((Dictionary<string, bool>)Field(menu, "unlocked"))["SECOND CHASE"]);
+            }
+            finally
+            {
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+            }
+        }
+    }
+}
