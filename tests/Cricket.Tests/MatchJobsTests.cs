@@ -59,12 +59,7 @@ namespace Cricket.Tests
             ShotDescriptionManager.Instance.Load(".\\data\\shots.bdb");
             CommentaryManager.Instance.Load(".\\data\\commentary.bdb");
             BallDescriptionManager.Instance.Load(".\\data\\balls.bdb");
-            InjuryDescriptionManager.Instance.Load(".\\data\\injuries.bdb");
             EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
-            RegionalDescriptionManager.Instance.Load(".\\data\\regional.bdb");
-            NameManager.Instance.Load(".\\data\\names.bdb");
-            SurnameManager.Instance.Load(".\\data\\surnames.bdb");
-            SelectionPolicyManager.Instance.Load(".\\data\\selection.bdb");
             PitchDescriptionManager.Instance.Load(".\\data\\pitches.bdb");
             PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
             TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");

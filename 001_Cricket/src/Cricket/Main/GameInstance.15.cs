@@ -369,6 +369,25 @@ namespace Cricket.Main
             {
                 inningStatistics[i].Bowler[this.bowler.Name].Over.Add(inningStatistics[i].CurrentOver);
             }
+
+            if (OptionsManager.Instance.SaveGraphs) SaveGraphs();
+        }
+
+        /// <summary>
+        /// The REPORTS option GRAPHS: every graph screen writes its images for each innings into
+        /// one zip under reports, named by the shared time. A screen draws only while it is on
+        /// top, so each is pushed for its Extract and popped after.
+        /// </summary>
+        public void SaveGraphs()
+        {
+            DateTime now = DateTime.Now;
+            foreach (GameState graph in new GameState[] { new GameStateBatsmanScorecard(false), new GameStateBowlerScorecard(false), new GameStateRunRateScorecard(), new GameStateWormScorecard(), new GameStateManhattanScorecard(), new GameStateWagonWheel(), new GameStateSpider(), new GameStatePitchMap() })
+            {
+                graph.Parent = this;
+                state.Push(graph);
+                graph.GetType().GetMethod("Extract").Invoke(graph, new object[] { now });
+                state.Pop();
+            }
         }
 
         #endregion

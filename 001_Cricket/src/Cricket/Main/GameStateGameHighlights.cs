@@ -72,9 +72,9 @@ namespace Cricket.Main
             for (int i = 0; i < Math.Min(numInnings, this.suites.Count); i++)
             {
                 // The label comes from the file name, taking the part after the first '-' and
-                // before the first '.'. For example, "x-2.rep" gives index 2 and the label "3rd
+                // before the extension. For example, "x-2.rep" gives index 2 and the label "3rd
                 // INNING". Any other name makes int.Parse or the array lookup throw.
-                int idx = int.Parse(this.suites[i].Filename.Split(new char[] { '.' })[0].Split(new char[] { '-' })[1]);
+                int idx = int.Parse(System.IO.Path.GetFileNameWithoutExtension(this.suites[i].Filename).Split(new char[] { '-' })[1]);
                 this.option.Add(new MenuOption(OpenGL.Width / 2 - 100, yoff, OpenGL.Width / 2 + 100, yoff + 30, s[idx] + " INNING", 1 + i, this.suites[i] != null && this.suites[i].Batches > 0));
                 yoff += 35;
             }

@@ -114,9 +114,8 @@ namespace Cricket.Main {
                 for (int n = 0; n < f.Length; ++n) {
                     if (f[n].Extension.CompareTo(".rep") == 0) {
                         string filename = f[n].FullName;
-                        // Takes the text between the last backslash and the first '.' in the full
-                        // path. A dot in a folder name makes the length negative and throws.
-                        string id = filename.Substring(filename.LastIndexOf("\\") + 1, filename.IndexOf(".") - filename.LastIndexOf("\\") - 1);
+                        // The file name without its extension, "<id>-<inning>".
+                        string id = Path.GetFileNameWithoutExtension(filename);
                         string sid = id.Split('-')[0];
 
                         // If the open game suite uses this file, it is closed first so

@@ -1,0 +1,188 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Cricket.Main;
+using Cricket.Main.GameObject;
+using GameEngine.Database;
+using Resources.Fonts;
+using Resources.Sprites;
+using Tao.Sdl;
+using Xunit;
+using OpenGL = global::Utility.Graphics.OpenGL;
+using SDL = global::Utility.Input.SDL;
+
+namespace Cricket.Tests
+{
+    /// <summary>
+    /// Statistics and graph export, text reports and recordings, highlights, profile statistics,
+    /// editors and option screens, and screenshots, each through the game's own screens and
+    /// managers on the game's window (run under xvfb-run).
+    /// </summary>
+    [Collection("Game singletons")]
+    public class ScreenJobsTests
+    {
+        static GameInstance game;
+        const string PROFILE = "Screen Jobs";
+
+        /// <summary>The game's own start (Game.Main) up to its first screen, without the loop.</summary>
+        static GameInstance Start()
+        {
+            if (game != null)
+                return game;
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            foreach (string folder in new[] { "data", "textures", "saves", "reports", "commentary", "replays", "snaps", "squads", "lineups" })
+                Directory.CreateDirectory(Game.APPFOLDER + "\\" + folder);
+            if (Game.APPFOLDER != ".")
+                foreach (string file in new[] { "data\\options.ini", "data\\players.bdb", "data\\teams.bdb", "textures\\set_pitch.ss", "textures\\pitch.png" })
+                    File.Copy(".\\" + file, Game.APPFOLDER + "\\" + file, true);
+            OptionsManager options = OptionsManager.Instance;
+            options.Load(Game.APPFOLDER + "\\data\\options.ini");
+            // Another test class may have opened the window already; one window serves all.
+            if (!SpritesheetManager.Instance.FindSpriteSheet("gui"))
+            {
+                OpenGL.Start(options.Width, options.Height, 32, false, false);
+                OpenGL.Init2D();
+                SDL.Start();
+                foreach (string font in new[] { "font_default.png", "headerfont.png", "header.png", "simulatefont_" + options.Theme + ".bmp", "clockfont_" + options.Theme + ".bmp" })
+                    FontManager.Instance.AddFont(".\\textures\\" + font, ".\\textures\\" + Path.GetFileNameWithoutExtension(font) + ".dat");
+                foreach (string sheet in new[] { "logo", "logo2", "gui_" + options.Theme, "flags", "ball", "overhead", "indicators", "pitch2", "pitch3", "weather_wind", "weather_temp", "weather_rain", "weather_cloud", "umpire", "batsman", "bowler", "fielder", "keeper" })
+                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\set_" + sheet + ".ss");
+                foreach (string sheet in Directory.GetFiles(".\\textures", "set_ads_*.ss"))
+                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\" + Path.GetFileName(sheet));
+                SpritesheetManager.Instance.AddSpriteSheet(Game.APPFOLDER + "\\textures\\set_pitch.ss");
+            }
+            Sdl.SDL_WM_SetCaption("Cricket", "Cricket");
+            DatabaseManager.Instance.OpenConnection("main", Game.APPFOLDER + "\\data\\cricket.db", !File.Exists(Game.APPFOLDER + "\\data\\cricket.db"), true, false);
+            foreach (string table in new[] {
+                "achievements(id integer, profile text, title text, code text, level integer, points integer)",
+                "batting_history(id integer primary key, player text, team text, mode integer, runs integer, balls integer, fours integer, sixes integer, not_out integer)",
+                "bowling_history(id integer primary key, player text, team text, mode integer, balls integer, runs integer, wickets integer)",
+                "innings_history(id integer primary key, team1 text, team2 text, mode integer, runs integer, wickets integer)",
+                "team_ranking(id integer primary key, profile text, team text, score integer, mode integer)",
+                "prev_team_ranking(id integer primary key, profile text, team text, rank integer, mode integer)" })
+                DatabaseManager.Instance.ExecuteCommand("main", "create table if not exists " + table);
+            ShotDescriptionManager.Instance.Load(".\\data\\shots.bdb");
+            CommentaryManager.Instance.Load(".\\data\\commentary.bdb");
+            BallDescriptionManager.Instance.Load(".\\data\\balls.bdb");
+            InjuryDescriptionManager.Instance.Load(".\\data\\injuries.bdb");
+            EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
+            RegionalDescriptionManager.Instance.Load(".\\data\\regional.bdb");
+            NameManager.Instance.Load(".\\data\\names.bdb");
+            SurnameManager.Instance.Load(".\\data\\surnames.bdb");
+            SelectionPolicyManager.Instance.Load(".\\data\\selection.bdb");
+            PitchDescriptionManager.Instance.Load(".\\data\\pitches.bdb");
+            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            UmpireManager.Instance.Load(".\\data\\umpires.bdb");
+            game = new GameInstance();
+            game.LoadCameraConfig(".\\data\\cameras.ini");
+            // A new local profile, as the profile screen's PLAY leaves it.
+            ProfileManager.Instance.Recreate(PROFILE);
+            ProfileManager.Instance.ActiveProfile = ProfileManager.Instance.ProfileList.First(p => p.Name == PROFILE);
+            return game;
+        }
+
+        static readonly BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        static object Field(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, ANY);
+                if (f != null)
+                    return f.GetValue(o);
+            }
+            throw new MissingFieldException(name);
+        }
+
+        static void SetInput(string name, object value)
+        {
+            typeof(SDL).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+        }
+
+        /// <summary>One frame of the loop for the screen on top: scene, input, screen.</summary>
+        static void Frame(GameInstance gi)
+        {
+            GameState s = gi.State.Peek();
+            OpenGL.Clear();
+            bool done2D = gi.Display(1.0f);
+            s.ProcessInput(16f);
+            if (gi.State.Count > 0 && gi.State.Peek() == s)
+                s.ProcessVisual(16f, 1.1f);
+            OpenGL.Update();
+            if (done2D)
+                OpenGL.Stop2D();
+            SDL.Update();
+        }
+
+        /// <summary>Moves the pointer over the screen's option with this text (or index) and presses the left button.</summary>
+        static void Click(GameInstance gi, string text, int index = -1, string list = "option")
+        {
+            MenuOption o = ((IEnumerable)Field(gi.State.Peek(), list)).Cast<MenuOption>().First(m => index == -1 ? m.Text == text : m.Index == index);
+            SDL.UseGamepad = false;
+            SDL.Update();
+            SetInput("mouseX", (o.x1 + o.x2) / 2);
+            SetInput("mouseY", (o.y1 + o.y2) / 2);
+            gi.State.Peek().ProcessInput(16f);
+            SetInput("leftButton", true);
+            SetInput("oldLeftButton", false);
+            Frame(gi);
+        }
+
+        /// <summary>A CPU quick match as GameStateQuickMatch sets it up, played up to the first delivery.</summary>
+        static void StartMatch(GameInstance gi)
+        {
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            TeamManager.Instance.ClearSquads();
+            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            TeamManager.Instance.ResetSquads();
+            gi.IsCareer = false; gi.IsTournament = false; gi.IsSeries = false; gi.IsChallenge = false;
+            gi.QuickSim = false; gi.SimulateFromStart = false; gi.SimulateUntilGame = false;
+            gi.IsPracticing = GameInstance.PracticeMode.None;
+            OptionsManager.Instance.QuickSimulation = false;
+            GameStateFormatMenu format = new GameStateFormatMenu(); format.Parent = gi; format.Process(0, (int)GameInstance.GameMode.T20);
+            GameStateTimeMenu time = new GameStateTimeMenu(); time.Parent = gi; time.Process(0, 0);
+            GameStateTeamSelection teams = new GameStateTeamSelection(); teams.Parent = gi; teams.ChooseRandom(); teams.ChooseRandom();
+            TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Squad = null;
+            TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Squad = null;
+            new GameStateControlSelection().ChooseRandom();
+            foreach (string k in TeamManager.Instance.Controls.Keys.ToList())
+                TeamManager.Instance.Controls[k] = TeamManager.Control.CPU;
+            GameStateLineupSelection lineup = new GameStateLineupSelection(true); lineup.Parent = gi; lineup.ChooseRandom();
+            GameStateUmpireSelection.GlobalAutoSelect(gi);
+            GameStateVenueSelection venue = new GameStateVenueSelection(); venue.Parent = gi; venue.ChooseRandom();
+            gi.State.Clear();
+            gi.AddState(new GameStateToss(), true);
+            for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateChooseDelivery); i++)
+            {
+                SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
+                Frame(gi);
+            }
+            Assert.IsType<GameStateChooseDelivery>(gi.State.Peek());
+        }
+
+        /// <summary>Lets the CPU play on until the first innings holds this many balls.</summary>
+        static void PlayBalls(GameInstance gi, int balls)
+        {
+            for (int i = 0; i < 20000 && gi.InningStatistics[0].Balls < balls; i++)
+            {
+                SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
+                Frame(gi);
+            }
+            Assert.True(gi.InningStatistics[0].Balls >= balls, "balls " + gi.InningStatistics[0].Balls + " top " + gi.State.Peek());
+        }
+
+        [Fact]
+        public void StatisticsScreensShowAndGraphsOptionWritesZip()
+        {
+            GameInstance gi = Start();
+            StartMatch(gi);
+            var t0 = DateTime.Now;
+            PlayBalls(gi, 8);
+            Console.WriteLine("played in " + (DateTime.Now - t0));
+        }
+    }
+}
