@@ -28,7 +28,7 @@ namespace Cricket.Tests
         const string PROFILE = "Match Jobs";
 
         /// <summary>The game's own start (Game.Main) up to its first screen, without the loop.</summary>
-        static GameInstance Start()
+        internal static GameInstance Start()
         {
             if (game != null)
                 return game;
@@ -91,7 +91,7 @@ namespace Cricket.Tests
         }
 
         /// <summary>One frame of the loop for the screen on top: scene, input, screen.</summary>
-        static void Frame(GameInstance gi)
+        internal static void Frame(GameInstance gi)
         {
             GameState s = gi.State.Peek();
             OpenGL.Clear();
@@ -120,7 +120,7 @@ namespace Cricket.Tests
         }
 
         /// <summary>A quick match as GameStateQuickMatch sets it up, played by the CPU up to the first delivery.</summary>
-        static void StartMatch(GameInstance gi)
+        internal static void StartMatch(GameInstance gi)
         {
             TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
             TeamManager.Instance.ClearSquads();

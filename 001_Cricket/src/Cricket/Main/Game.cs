@@ -159,6 +159,17 @@ namespace Cricket.Main
         [STAThread]
         public static void Main(string[] args)
         {
+            GameInstance game = Start();
+            game.Loop();
+            Stop();
+        }
+
+        /// <summary>
+        /// Main's start steps up to the title screen: folders, options, window, input, art, data,
+        /// and the game with GameStateTitle pushed, ready for Loop.
+        /// </summary>
+        internal static GameInstance Start()
+        {
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             foreach (string folder in new string[] { "data", "textures", "models\\batsman", "models\\bowler", "models\\fielder", "models\\wicketkeeper", "saves", "squads", "lineups", "replays", "reports", "snaps", "commentary", "share" })
             {
@@ -237,9 +248,12 @@ namespace Cricket.Main
             if (File.Exists("shader.cfg"))
                 game.LoadShaderConfig("shader.cfg");
             game.AddState(new GameStateTitle(), true);
-            game.Loop();
+            return game;
+        }
 
-            sound.Close();
+        internal static void Stop()
+        {
+            SoundManager.Instance.Close();
             OpenGL.Stop();
             Sdl.SDL_Quit();
             LogManager.Instance.Close();
