@@ -34,7 +34,7 @@ namespace Cricket.Tests
             // Frames of the loop until the first over has six legal balls and the next over begins.
             Type last = null;
             int frames = 0;
-            for (; frames < 60000; frames++)
+            for (; frames < 20000; frames++)
             {
                 if (gi.State.Peek().GetType() != last)
                 {
@@ -46,6 +46,9 @@ namespace Cricket.Tests
                     bowler = PlayerDescriptionManager.Instance.ActiveBowler;
                 if (inning.Over.Count > 0 && inning.Over[0].ValidBalls >= 6 && gi.State.Peek() is GameStateChooseDelivery)
                     break;
+                // "Press any key for next delivery...": the run-up waits for a key, which the
+                // test gives every other frame (a press is a key down that was up).
+                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, gi.State.Peek() is GameStateRunUp && frames % 2 == 0);
                 MatchJobsTests.Frame(gi);
             }
             Assert.True(inning.Over.Count > 0 && inning.Over[0].ValidBalls == 6, "an over of six legal balls after " + frames + " frames");

@@ -164,25 +164,100 @@ namespace Cricket.Tests
             Assert.IsType<GameStateChooseDelivery>(gi.State.Peek());
         }
 
-        /// <summary>Lets the CPU play on until the first innings holds this many balls.</summary>
-        static void PlayBalls(GameInstance gi, int balls)
+        /// <summary>The first offline challenge, loaded by its menu's PLAY: a match with a finished first innings.</summary>
+        static void LoadChallenge(GameInstance gi)
         {
-            for (int i = 0; i < 20000 && gi.InningStatistics[0].Balls < balls; i++)
-            {
-                SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
-                Frame(gi);
-            }
-            Assert.True(gi.InningStatistics[0].Balls >= balls, "balls " + gi.InningStatistics[0].Balls + " top " + gi.State.Peek());
+            GameInstance._isRegistered = true;
+            gi.RemoveAllStates();
+            GameStateChallengeMenu menu = new GameStateChallengeMenu();
+            gi.AddState(menu, true);
+            typeof(GameStateChallengeMenu).GetField("selected", ANY).SetValue(menu, "FIRST CHASE");
+            menu.CreateMenu();
+            Frame(gi);
+            Click(gi, "PLAY");
+            Assert.Equal(1, gi.InningNumber);
         }
 
         [Fact]
         public void StatisticsScreensShowAndGraphsOptionWritesZip()
         {
             GameInstance gi = Start();
-            StartMatch(gi);
-            var t0 = DateTime.Now;
-            PlayBalls(gi, 8);
-            Console.WriteLine("played in " + (DateTime.Now - t0));
+            try
+            {
+                LoadChallenge(gi);
+                gi.IsChallenge = false;
+                GameStateStatsMenu stats = new GameStateStatsMenu(true, false);
+                gi.AddState(stats, true);
+                Frame(gi);
+                foreach (string view in new[] { "BATTING", "BOWLING", "PARTNERSHIP", "RUN RATE", "WORM", "MANHATTAN", "WAGON WHEEL", "SPIDER", "OVER", "PITCH MAP", "OVER BREAKDOWN", "INNING", "BALL SHAPE" })
+                {
+                    Click(gi, view);
+                    Assert.True(stats != gi.State.Peek(), view + " " + Field(stats, "mouseselect") + " " + SDL.MouseX + "," + SDL.MouseY + " " + gi.State.Count);
+                    Frame(gi);
+                    while (gi.State.Peek() != stats)
+                        gi.RemoveState();
+                    Frame(gi);
+                }
+
+                // REPORTS options: GRAPHS on, then the match end writes the graphs zip.
+                OptionsManager.Instance.SaveGraphs = false;
+                gi.AddState(new GameStateCommentaryOptionsMenu(), true);
+                Frame(gi);
+                Click(gi, null, 601);
+                Assert.True(OptionsManager.Instance.SaveGraphs);
+                gi.RemoveState();
+                foreach (string f in Directory.GetFiles(Game.APPFOLDER + "\\reports", "*.zip"))
+                    File.Delete(f);
+                gi.SaveHighlights();
+                string zip = Directory.GetFiles(Game.APPFOLDER + "\\reports", "*.zip").Single();
+                using (Ionic.Zip.ZipFile z = Ionic.Zip.ZipFile.Read(zip))
+                {
+                    Assert.Contains(z.EntryFileNames, e => e.StartsWith("batting-"));
+                    Assert.Contains(z.EntryFileNames, e => e.StartsWith("bowling-"));
+                }
+            }
+            finally
+            {
+                OptionsManager.Instance.SaveGraphs = false;
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+            }
+        }
+
+        [Fact]
+        public void ReportsIntervalOptionThenMatchReportIsWritten()
+        {
+            GameInstance gi = Start();
+            int interval = OptionsManager.Instance.Interval;
+            try
+            {
+                LoadChallenge(gi);
+                // REPORTS options: the SCORECARDS interval arrows (registered only) step and save it.
+                OptionsManager.Instance.Interval = 0;
+                gi.AddState(new GameStateCommentaryOptionsMenu(), true);
+                Frame(gi);
+                Click(gi, null, 1001);
+                Assert.Equal(1, OptionsManager.Instance.Interval);
+                OptionsManager.Instance.Load(Game.APPFOLDER + "\\data\\options.ini");
+                Assert.Equal(1, OptionsManager.Instance.Interval);
+                gi.RemoveState();
+
+                foreach (string f in Directory.GetFiles(Game.APPFOLDER + "\\commentary", "*.txt"))
+                    File.Delete(f);
+                // The report at the end of the first innings.
+                gi.InningNumber = 0;
+                gi.DumpScorecards(false, false);
+                string report = File.ReadAllText(Directory.GetFiles(Game.APPFOLDER + "\\commentary", "*.txt").Single());
+                Assert.Contains("BATTING SCORECARD", report);
+                Assert.Contains(gi.InningStatistics[0].Team1.ToUpper() + " 1st INNING", report);
+            }
+            finally
+            {
+                OptionsManager.Instance.Interval = interval;
+                OptionsManager.Instance.Save(Game.APPFOLDER + "\\data\\options.ini");
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+            }
         }
     }
 }
