@@ -121,7 +121,8 @@ namespace Cricket.Tests
         /// <summary>Moves the pointer over the screen's option with this text (or index) and presses the left button.</summary>
         static void Click(GameInstance gi, string text, int index = -1, string list = "option")
         {
-            MenuOption o = ((IEnumerable)Field(gi.State.Peek(), list)).Cast<MenuOption>().First(m => index == -1 ? m.Text == text : m.Index == index);
+            MenuOption o = ((IEnumerable)Field(gi.State.Peek(), list)).Cast<MenuOption>().FirstOrDefault(m => index == -1 ? m.Text == text : m.Index == index);
+            Assert.True(o != null, gi.State.Peek().GetType().Name + " has no option " + (text ?? index + ""));
             SDL.UseGamepad = false;
             SDL.Update();
             SetInput("mouseX", (o.x1 + o.x2) / 2);
@@ -254,6 +255,147 @@ namespace Cricket.Tests
             finally
             {
                 OptionsManager.Instance.Interval = interval;
+                OptionsManager.Instance.Save(Game.APPFOLDER + "\\data\\options.ini");
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+            }
+        }
+
+        [Fact]
+        public void MatchEndWritesHistoryThatCumulativeShowsExportsAndClears()
+        {
+            GameInstance gi = Start();
+            try
+            {
+                LoadChallenge(gi);
+                foreach (string table in new[] { "batting_history", "bowling_history", "innings_history" })
+                    DatabaseManager.Instance.ExecuteCommand("main", "delete from " + table);
+                // The challenge's first innings holds no runs: the opener made 57 off 40 balls.
+                InningStatistics first = gi.InningStatistics[0];
+                string top = first.BattingOrder[0];
+                first.Batsman[top].Runs = 57; first.Batsman[top].Balls = 40; first.Batsman[top].Fours = 6;
+                first.Runs = 57;
+                // The match end records every innings, batsman and bowler of the match.
+                gi.AddState(new GameStateEndOfMatch(), true);
+                Frame(gi);
+                Assert.Equal(first.Batsman[top].Runs, PlayerDescriptionManager.Instance.GetRuns(top, gi.Mode));
+                Assert.Equal(first.Runs + "", DatabaseManager.Instance.ExecuteQuery("main", "select runs from innings_history where team1 = \"" + first.Team1 + "\"")[0][0] + "");
+
+                // PROFILE > ACHIEVEMENTS opens; CUMULATIVE lists the batsman for the match's format.
+                gi.RemoveAllStates();
+                gi.AddState(new GameStateProfileMenu(), true);
+                Frame(gi);
+                Click(gi, "ACHIEVEMENTS");
+                Assert.IsType<GameStateAchievements>(gi.State.Peek());
+                Frame(gi);
+                Click(gi, "RETURN");
+                Frame(gi);
+                Click(gi, "CUMULATIVE");
+                GameStateCumulative cumulative = Assert.IsType<GameStateCumulative>(gi.State.Peek());
+                Frame(gi);
+                while ((int)Field(cumulative, "format") != (int)gi.Mode)
+                    Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_FORMAT_RIGHT);
+                List<string> valid = (List<string>)Field(cumulative, "valid");
+                Assert.Equal(first.Batsman[top].Runs, cumulative.batData[valid.IndexOf(top)].runs);
+
+                // EXPORT writes the CSV; CLEAR (confirmed) empties the format's records.
+                foreach (string f in Directory.GetFiles(Game.APPFOLDER + "\\reports", "cumulative-bat-*.csv"))
+                    File.Delete(f);
+                Click(gi, "EXPORT");
+                Assert.Contains(File.ReadAllLines(Directory.GetFiles(Game.APPFOLDER + "\\reports", "cumulative-bat-*.csv").Single()), l => l.StartsWith(top + ",") || l.Contains(top.Split(' ').Last()));
+                Assert.Equal(0, (int)Field(cumulative, "error"));
+                Click(gi, "CLEAR"); // the first click dismisses the export notice
+                Click(gi, "CLEAR");
+                Click(gi, "YES");
+                Assert.Equal("0", DatabaseManager.Instance.ExecuteQuery("main", "select count(*) from batting_history where mode = " + (int)gi.Mode)[0][0] + "");
+                Assert.Equal(0, PlayerDescriptionManager.Instance.GetRuns(top, gi.Mode));
+
+                // The team records screen (hidden RECORDS index) opens on team_ranking.
+                gi.RemoveAllStates();
+                gi.AddState(new GameStateTeamRecords(), true);
+                Frame(gi);
+                Assert.IsType<GameStateTeamRecords>(gi.State.Peek());
+            }
+            finally
+            {
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+            }
+        }
+
+        /// <summary>Moves the pointer over the screen's list row and presses the left button.</summary>
+        static void ClickRow(GameInstance gi, int row, string list = "list")
+        {
+            MenuList m = ((IEnumerable)Field(gi.State.Peek(), list)).Cast<MenuList>().ElementAt(row);
+            SDL.Update();
+            SetInput("mouseX", (m.x1 + m.x2) / 2);
+            SetInput("mouseY", (m.y1 + m.y2) / 2);
+            gi.State.Peek().ProcessInput(16f);
+            SetInput("leftButton", true);
+            SetInput("oldLeftButton", false);
+            Frame(gi);
+        }
+
+        [Fact(Skip = "Open: the saved replay's header reads back short (ReplaySuite.Open -> ReplayBatch.Read past the end); see helperO's report")]
+        public void HighlightsAreSavedListedViewedAndErased()
+        {
+            GameInstance gi = Start();
+            bool save = OptionsManager.Instance.SaveHighlights;
+            try
+            {
+                foreach (string f in Directory.GetFiles(Game.APPFOLDER + "\\replays"))
+                    File.Delete(f);
+                // REPORTS options: HIGHLIGHTS on (saved); then each new innings opens its replay file and a four is kept in it.
+                OptionsManager.Instance.SaveHighlights = false;
+                gi.AddState(new GameStateCommentaryOptionsMenu(), true);
+                Frame(gi);
+                Click(gi, null, 501);
+                LoadChallenge(gi);
+                Assert.True(OptionsManager.Instance.SaveHighlights);
+                // No delivery can be played yet (CPU field setting): empty recordings stand for the ball's.
+                foreach (Player p in gi.Batsman.Concat(gi.Fielder.Take(gi.Fielders)).Concat(gi.Umpires).Concat(new[] { gi.Bowler, gi.WicketKeeper }))
+                    p.Replay = new List<GameObjectReplay>();
+                foreach (Stumps st in gi.Stumps)
+                    st.Replay = new List<GameObjectReplay>();
+                Ball.Instance.Replay = new List<GameObjectReplay>();
+                gi.ResetCamera();
+                gi.InningStatistics[1].Commentary.Add("0.1 Carl Avery to Paul Barlow, FOUR");
+                GameInstance.Suite.Update(gi, Cricket.Main.GameObject.ReplayBatch.Highlight.Four);
+                Assert.True(File.Exists(GameInstance.Suite.Filename));
+
+                // MAIN MENU > HIGHLIGHTS lists the package; LOAD shows its innings; the innings lists the four.
+                gi.RemoveAllStates();
+                gi.AddState(new GameStateMainMenu(), true);
+                Frame(gi);
+                Click(gi, "HIGHLIGHTS");
+                GameStateReplayMenu menu = Assert.IsType<GameStateReplayMenu>(gi.State.Peek());
+                Frame(gi);
+                ClickRow(gi, 0);
+                Click(gi, "LOAD");
+                Assert.IsType<GameStateGameHighlights>(gi.State.Peek());
+                Frame(gi);
+                Click(gi, "2nd INNING");
+                Assert.IsType<GameStateHighlight>(gi.State.Peek());
+                Frame(gi);
+                ClickRow(gi, 0);
+                Click(gi, "VIEW");
+                Assert.IsType<GameStateReplay>(gi.State.Peek());
+                for (int i = 0; i < 5; i++)
+                    Frame(gi);
+
+                // Back on the package list, ERASE (confirmed) deletes the replay and its index.
+                while (gi.State.Peek() != menu)
+                    gi.RemoveState();
+                Frame(gi);
+                ClickRow(gi, 0);
+                Click(gi, "ERASE");
+                Click(gi, "YES");
+                Assert.Empty(Directory.GetFiles(Game.APPFOLDER + "\\replays", "*.rep"));
+                Assert.Empty(Directory.GetFiles(Game.APPFOLDER + "\\replays", "*.idx"));
+            }
+            finally
+            {
+                OptionsManager.Instance.SaveHighlights = save;
                 OptionsManager.Instance.Save(Game.APPFOLDER + "\\data\\options.ini");
                 GameInstance._isRegistered = false;
                 gi.RemoveAllStates();

@@ -57,6 +57,7 @@ namespace Cricket.Main
                 // In Test mode, results are written only when the match was set to five days.
                 // Shorter Test matches never update team scores or achievements.
                 if (parent.Mode == GameInstance.GameMode.Test) { write = write && parent.MaxDays == 5; }
+                WriteHistory();
 
                 parent.QuickSim = false;
                 // Bowler figures are recalculated before anything reads Economy or Wickets further

@@ -389,6 +389,25 @@ namespace Cricket.Main
             return score;
         }
 
+        /// <summary>
+        /// Records each innings of the match, and each batsman's and bowler's figures in it, in
+        /// the history tables that the cumulative records and player descriptions read.
+        /// </summary>
+        private void WriteHistory()
+        {
+            foreach (InningStatistics inning in parent.InningStatistics)
+            {
+                if (inning == null)
+                    continue;
+                DatabaseManager.Instance.ExecuteCommand("main", "insert into innings_history(team1, team2, mode, runs, wickets, team) values(@p0, @p1, @p2, @p3, @p4, @p0)", inning.Team1, inning.Team2, (int)parent.Mode, inning.Runs, inning.Wickets);
+                foreach (KeyValuePair<string, BatsmanStatistics> b in inning.Batsman)
+                    if (b.Value.Balls > 0 || !string.IsNullOrEmpty(b.Value.HowOut))
+                        DatabaseManager.Instance.ExecuteCommand("main", "insert into batting_history(player, team, mode, runs, balls, fours, sixes, not_out) values(@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7)", b.Key, inning.Team1, (int)parent.Mode, b.Value.Runs, b.Value.Balls, b.Value.Fours, b.Value.Sixes, string.IsNullOrEmpty(b.Value.HowOut) ? 1 : 0);
+                foreach (KeyValuePair<string, BowlerStatistics> b in inning.Bowler)
+                    DatabaseManager.Instance.ExecuteCommand("main", "insert into bowling_history(player, team, mode, balls, runs, wickets) values(@p0, @p1, @p2, @p3, @p4, @p5)", b.Key, inning.Team2, (int)parent.Mode, b.Value.Balls, b.Value.Runs, b.Value.Wickets);
+            }
+        }
+
         private void UpdateTeamScore(string team, float score)
         {
             if (TeamManager.Instance.TeamList[team].Type == Team.TeamType.Professional)

@@ -98,7 +98,7 @@ namespace Cricket.Main
                 switch (value)
                 {
                     case 9: break;
-                    case 7: System.Diagnostics.Process.Start(Game.APPFOLDER + "\\snaps"); break;
+                    case 7: System.Diagnostics.Process.Start((Game.APPFOLDER + "\\snaps").Replace('\\', System.IO.Path.DirectorySeparatorChar)); break;
                     case 30: AnimateOut(this.option, ProcessVisual); parent.RemoveState();
                         parent.AddState(new GameStateKeyHelp(), false); break;
                     case 8: AnimateOut(this.option, ProcessVisual); parent.RemoveState();
@@ -116,8 +116,8 @@ namespace Cricket.Main
                     case 10: AnimateOut(this.option, ProcessVisual); parent.RemoveState();
                         parent.AddState(new GameStateNetPractice(), false); break;
                     case 40: System.Diagnostics.Process.Start(@"http://game-site.example/Downloads.html"); break;
-                    case 5: System.Diagnostics.Process.Start(Game.APPFOLDER + "\\commentary"); break;
-                    case 6: System.Diagnostics.Process.Start(Game.APPFOLDER + "\\reports"); break;
+                    case 5: System.Diagnostics.Process.Start((Game.APPFOLDER + "\\commentary").Replace('\\', System.IO.Path.DirectorySeparatorChar)); break;
+                    case 6: System.Diagnostics.Process.Start((Game.APPFOLDER + "\\reports").Replace('\\', System.IO.Path.DirectorySeparatorChar)); break;
                     case 4: AnimateOut(this.option, ProcessVisual); parent.RemoveAllStates();
                         parent.Mode = GameInstance.GameMode.None; break;
                 }

@@ -121,7 +121,7 @@ namespace Cricket.Main {
                         // If the open game suite uses this file, it is closed first so
                         // ReplaySuite.Open below can read it. Substring(1) drops the first
                         // character of the stored file name before the suffix match.
-                        if ((GameInstance.Suite != null) && filename.EndsWith(GameInstance.Suite.Filename.Substring(1))) {
+                        if ((GameInstance.Suite != null) && filename.EndsWith(GameInstance.Suite.Filename.Substring(1).Replace('\\', Path.DirectorySeparatorChar))) {
                             GameInstance.Suite.Close(false);
                         }
 

@@ -118,7 +118,8 @@ namespace GameEngine.Database {
             }
         }
 
-        public void ExecuteCommand(string name, string sql) {
+        /// <summary>Runs sql; any values are bound in order to @p0, @p1, ...</summary>
+        public void ExecuteCommand(string name, string sql, params object[] values) {
             Connection c = Get(name);
             if (c == null) {
                 return;
@@ -127,6 +128,8 @@ namespace GameEngine.Database {
             lock (c) {
                 try {
                     using (SQLiteCommand command = new SQLiteCommand(sql, c.Database)) {
+                        for (int i = 0; i < values.Length; i++)
+                            command.Parameters.AddWithValue("@p" + i, values[i]);
                         command.ExecuteNonQuery();
                     }
                 } catch (Exception e) {

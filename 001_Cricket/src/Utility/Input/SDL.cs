@@ -745,7 +745,7 @@ namespace Utility.Input
 
                         // Slashes and colons in the local date text are replaced because they are
                         // not allowed in file names.
-                        bmp.Save(Game.APPFOLDER + "\\snaps\\snap-" + DateTime.Now.ToString().Replace('/', '-').Replace(':', '.') + ".jpg", ImageFormat.Jpeg);
+                        bmp.Save((Game.APPFOLDER + "\\snaps\\snap-" + DateTime.Now.ToString().Replace('/', '-').Replace(':', '.') + ".jpg").Replace('\\', System.IO.Path.DirectorySeparatorChar), ImageFormat.Jpeg);
                         bmp.Dispose();
                     }
                 }
