@@ -1,0 +1,21 @@
+#!/bin/bash
+# Builds everything and runs the tests under Xvfb. Each test class that opens the game's window (one SDL
+# surface and the game's singletons per process) runs in a test host of its own; the rest run together.
+# The last line is "N passed, N failed".
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all SDL_AUDIODRIVER=dummy
+dotnet build Cricket.sln -v q -clp:NoSummary || exit 1
+WINDOWED="GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests"
+log=$(mktemp)
+run() { xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee -a "$log"; }
+rest=""
+for c in $WINDOWED; do
+  rest="$rest&FullyQualifiedName!~Cricket.Tests.$c"
+  run "FullyQualifiedName~Cricket.Tests.$c"
+done
+run "${rest#&}"
+passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{n+=$2} END {print n+0}')
+failed=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{n+=$2} END {print n+0}')
+aborted=$(grep -c 'Test Run Aborted' "$log")
+echo "$passed passed, $((failed + aborted)) failed"
+[ "$failed" -eq 0 ] && [ "$aborted" -eq 0 ] && [ "$passed" -gt 0 ]
