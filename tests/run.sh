@@ -7,7 +7,14 @@ export MONO_IOMAP=all SDL_AUDIODRIVER=dummy
 dotnet build Cricket.sln -v q -clp:NoSummary || exit 1
 WINDOWED="GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests"
 log=$(mktemp)
-run() { xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee -a "$log"; }
+broken=0
+# A run that ends without its summary (a crash, or stopped after 12 minutes) counts as one failure.
+run() {
+  out=$(mktemp)
+  timeout 720 xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
+  cat "$out" >> "$log"
+  grep -qE '^(Passed|Failed)! |No test matches' "$out" || broken=$((broken + 1))
+}
 rest=""
 for c in $WINDOWED; do
   rest="$rest&FullyQualifiedName!~Cricket.Tests.$c"
@@ -16,6 +23,5 @@ done
 run "${rest#&}"
 passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{n+=$2} END {print n+0}')
 failed=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{n+=$2} END {print n+0}')
-aborted=$(grep -c 'Test Run Aborted' "$log")
-echo "$passed passed, $((failed + aborted)) failed"
-[ "$failed" -eq 0 ] && [ "$aborted" -eq 0 ] && [ "$passed" -gt 0 ]
+echo "$passed passed, $((failed + broken)) failed"
+[ "$failed" -eq 0 ] && [ "$broken" -eq 0 ] && [ "$passed" -gt 0 ]
