@@ -40,7 +40,6 @@ namespace Cricket.Tests
                 {
                     last = gi.State.Peek().GetType();
                     output.WriteLine(frames + " " + last.Name + " overs " + inning.Over.Count + " balls " + inning.Over.Sum(o => o.ValidBalls) + " runs " + inning.Runs);
-                    Console.WriteLine(frames + " " + last.Name + " overs " + inning.Over.Count + " balls " + inning.Over.Sum(o => o.ValidBalls) + " runs " + inning.Runs);
                 }
                 if (bowler == null && gi.State.Peek() is GameStateDeliver)
                     bowler = PlayerDescriptionManager.Instance.ActiveBowler;

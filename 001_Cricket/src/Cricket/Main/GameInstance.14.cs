@@ -619,6 +619,18 @@ namespace Cricket.Main
                 fielder[i].AnimationDone = true;
                 fielder[i].Frame = 0;
             }
+
+            // The fielders are the bowling side's eleven less its keeper and the bowler.
+            if (GameObject.TeamManager.Instance.BowlingTeam != null && GameObject.TeamManager.Instance.TeamList.ContainsKey(GameObject.TeamManager.Instance.BowlingTeam))
+            {
+                GameObject.Team team = GameObject.TeamManager.Instance.TeamList[GameObject.TeamManager.Instance.BowlingTeam];
+                int k = 0;
+                for (int i = 0; i < Math.Min(11, team.Players.Count) && k < Fielders; i++)
+                {
+                    if (team.Players[i] != team.Keeper && (bowler == null || team.Players[i] != bowler.Name))
+                        fielder[k++].Name = team.Players[i];
+                }
+            }
         }
     }
 }

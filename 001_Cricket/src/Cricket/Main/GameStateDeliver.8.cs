@@ -316,7 +316,6 @@ namespace Cricket.Main {
                 float steps = vy != 0 ? (desc.ActualPosition.Y - Ball.Instance.Position.Y) / vy : 0;
                 Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f ? desc.VZ : 0f);
                 Ball.Instance.State = Ball.BallState.Bowled;
-                Ball.Instance.Recording = true;
                 initVel = Ball.Instance.Velocity.Copy();
             }
 
@@ -361,8 +360,9 @@ namespace Cricket.Main {
                     MakeHit();
                 }
 
-                // A pad hit that the umpire gives out ends the ball with the fall of wicket.
-                if (!hit && CheckPad(dt) && CheckLBW())
+                // A pad hit that the umpire gives out ends the ball with the fall of wicket. The pad
+                // boxes come from the batsman's 3D model, so without models (2D) there is no pad test.
+                if (!hit && parent.Batsman[facing1].GetBoundingBox()[0] != null && CheckPad(dt) && CheckLBW())
                 {
                     WicketLBW();
                     return;

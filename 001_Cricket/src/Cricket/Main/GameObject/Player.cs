@@ -2255,7 +2255,7 @@ namespace Cricket.Main.GameObject
                 }
                 // A non-repeating animation that reaches its last frame is marked done. Action
                 // animations then also stop the player.
-                if (frame == m2.Animations[animation].Frames.Count - 1 && !repeatAnimation)
+                if ((m2 != null && frame == m2.Animations[animation].Frames.Count - 1 || m2 == null && frame == this.Frames - 1) && !repeatAnimation)
                 {
                     if (state == PlayerState.Hitting || subState.ToString().ToLower().IndexOf("shot") != -1 || animation.IndexOf("pick") != -1 || animation.IndexOf("catch") != -1 || animation.IndexOf("throw") != -1 || animation.IndexOf("appeal") != -1 || animation.IndexOf("stump") != -1 || animation.IndexOf("celebrate") != -1 || animation.IndexOf("fumble") != -1)
                         repeatAnimation = false;
