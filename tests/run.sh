@@ -5,7 +5,7 @@
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all SDL_AUDIODRIVER=dummy
 dotnet build Cricket.sln -v q -clp:NoSummary || exit 1
-WINDOWED="GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests"
+WINDOWED="GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests OnlineProfileTests"
 log=$(mktemp)
 broken=0
 # A run that ends without its summary (a crash, or stopped after 12 minutes) counts as one failure.

@@ -385,6 +385,10 @@ namespace Cricket.Main {
                         return;
                     if (settled && heldBy != -1 && Ball.Instance.State != Ball.BallState.Held)
                         Ball.Instance.State = Ball.BallState.Held;
+                    // A ball in someone's hands keeps no speed of its own (Update leaves a held ball
+                    // alone, so the fielding look-aheads would follow a moving held ball forever).
+                    if (heldBy != -1 && Ball.Instance.State == Ball.BallState.Held)
+                        Ball.Instance.Stop();
                 }
 
                 if (hit)

@@ -673,8 +673,9 @@ namespace Cricket.Main
 					boxes.Add(bb);
 				}
 				// If the ball's path already meets someone's bounding box, nobody needs to dive
-				// for the rest of the delivery.
-				if (Ball.Instance.WillField(this.boxes, ms, 1))
+				// for the rest of the delivery. Without models (2D) there are no boxes to meet, and
+				// a held ball keeps its velocity but never moves, so the path is not followed.
+				if (this.boxes.Count > 0 && Ball.Instance.WillField(this.boxes, ms, 1))
 				{
 					needToDive = false;
 				}
