@@ -1,11 +1,12 @@
 #!/bin/bash
 # Builds everything and runs the tests under Xvfb. Each test class that opens the game's window (one SDL
-# surface and the game's singletons per process) runs in a test host of its own; the rest run together.
+# surface and the game's singletons per process), and the lobby server whose threads outlive its test, runs in a
+# test host of its own; the rest run together.
 # The last line is "N passed, N failed".
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all SDL_AUDIODRIVER=dummy
 dotnet build Cricket.sln -v q -clp:NoSummary || exit 1
-WINDOWED="GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests OnlineProfileTests"
+WINDOWED="LobbyServerTests GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests OnlineProfileTests"
 log=$(mktemp)
 broken=0
 # A run that ends without its summary (a crash, or stopped after 12 minutes) counts as one failure.
@@ -13,7 +14,7 @@ run() {
   out=$(mktemp)
   timeout 720 xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
   cat "$out" >> "$log"
-  grep -qE '^(Passed|Failed)! |No test matches' "$out" || broken=$((broken + 1))
+  grep -qE '^(Passed|Failed|Skipped)! |No test matches' "$out" || broken=$((broken + 1))
 }
 rest=""
 for c in $WINDOWED; do

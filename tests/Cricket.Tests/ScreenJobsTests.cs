@@ -60,7 +60,7 @@ namespace Cricket.Tests
                 "achievements(id integer, profile text, title text, code text, level integer, points integer)",
                 "batting_history(id integer primary key, player text, team text, mode integer, runs integer, balls integer, fours integer, sixes integer, not_out integer)",
                 "bowling_history(id integer primary key, player text, team text, mode integer, balls integer, runs integer, wickets integer)",
-                "innings_history(id integer primary key, team1 text, team2 text, mode integer, runs integer, wickets integer)",
+                "innings_history(id integer primary key, team1 text, team2 text, mode integer, runs integer, wickets integer, team text)",
                 "team_ranking(id integer primary key, profile text, team text, score integer, mode integer)",
                 "prev_team_ranking(id integer primary key, profile text, team text, rank integer, mode integer)" })
                 DatabaseManager.Instance.ExecuteCommand("main", "create table if not exists " + table);
