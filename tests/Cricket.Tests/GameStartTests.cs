@@ -41,7 +41,7 @@ namespace Cricket.Tests
         private GameInstance game;
         private volatile bool finished;
 
-        [Fact(Skip = "Issue 4 is open: the path reaches the quick-simulated T20 (title, FREE BETA, profile, main menu, quick match, toss), but the simulation stays at 0% and never reaches the end screen")]
+        [Fact(Skip = "Issue 4 is open: the path reaches the quick-simulated T20 (title, FREE BETA, profile, main menu, quick match, toss) and the simulation advances, but a NullReferenceException in GameStateDeliver.DoFielding late in the match stops it before the end screen")]
         public void NewUserPlaysQuickSimulatedT20AndQuits()
         {
             Assert.False(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")), "needs a DISPLAY: run under xvfb-run");

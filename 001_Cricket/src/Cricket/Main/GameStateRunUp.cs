@@ -1380,9 +1380,9 @@ namespace Cricket.Main
                 }
             }
 
-            // Outside practice, nothing else runs after the first frame until a key or click. The
+            // Outside practice and quick simulation, nothing else runs after the first frame until a key or click. The
             // loop waits for release so the same press does not also start the run-up.
-            if (waiting && parent.IsPracticing == GameInstance.PracticeMode.None)
+            if (waiting && parent.IsPracticing == GameInstance.PracticeMode.None && !parent.QuickSim)
             {
                 if (SDL.KeyPressed || SDL.MouseClicked)
                 {
