@@ -74,7 +74,7 @@ namespace Cricket.Tests
 
         static readonly BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-        static object Field(object o, string name)
+        internal static object Field(object o, string name)
         {
             for (Type t = o.GetType(); t != null; t = t.BaseType)
             {
@@ -85,7 +85,7 @@ namespace Cricket.Tests
             throw new MissingFieldException(name);
         }
 
-        static void SetInput(string name, object value)
+        internal static void SetInput(string name, object value)
         {
             typeof(SDL).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
         }

@@ -87,36 +87,9 @@ namespace Cricket.Tests
 
         static readonly BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-        static object Field(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, ANY);
-                if (f != null)
-                    return f.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
-
-        static void SetInput(string name, object value)
-        {
-            typeof(SDL).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-        }
-
-        /// <summary>One frame of the loop for the screen on top: scene, input, screen.</summary>
-        static void Frame(GameInstance gi)
-        {
-            GameState s = gi.State.Peek();
-            OpenGL.Clear();
-            bool done2D = gi.Display(1.0f);
-            s.ProcessInput(16f);
-            if (gi.State.Count > 0 && gi.State.Peek() == s)
-                s.ProcessVisual(16f, 1.1f);
-            OpenGL.Update();
-            if (done2D)
-                OpenGL.Stop2D();
-            SDL.Update();
-        }
+        static object Field(object o, string name) { return MatchJobsTests.Field(o, name); }
+        static void SetInput(string name, object value) { MatchJobsTests.SetInput(name, value); }
+        static void Frame(GameInstance gi) { MatchJobsTests.Frame(gi); }
 
         /// <summary>Moves the pointer over the screen's option with this text (or index) and presses the left button.</summary>
         static void Click(GameInstance gi, string text, int index = -1, string list = "option")
@@ -133,37 +106,7 @@ namespace Cricket.Tests
             Frame(gi);
         }
 
-        /// <summary>A CPU quick match as GameStateQuickMatch sets it up, played up to the first delivery.</summary>
-        static void StartMatch(GameInstance gi)
-        {
-            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
-            TeamManager.Instance.ClearSquads();
-            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
-            TeamManager.Instance.ResetSquads();
-            gi.IsCareer = false; gi.IsTournament = false; gi.IsSeries = false; gi.IsChallenge = false;
-            gi.QuickSim = false; gi.SimulateFromStart = false; gi.SimulateUntilGame = false;
-            gi.IsPracticing = GameInstance.PracticeMode.None;
-            OptionsManager.Instance.QuickSimulation = false;
-            GameStateFormatMenu format = new GameStateFormatMenu(); format.Parent = gi; format.Process(0, (int)GameInstance.GameMode.T20);
-            GameStateTimeMenu time = new GameStateTimeMenu(); time.Parent = gi; time.Process(0, 0);
-            GameStateTeamSelection teams = new GameStateTeamSelection(); teams.Parent = gi; teams.ChooseRandom(); teams.ChooseRandom();
-            TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Squad = null;
-            TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Squad = null;
-            new GameStateControlSelection().ChooseRandom();
-            foreach (string k in TeamManager.Instance.Controls.Keys.ToList())
-                TeamManager.Instance.Controls[k] = TeamManager.Control.CPU;
-            GameStateLineupSelection lineup = new GameStateLineupSelection(true); lineup.Parent = gi; lineup.ChooseRandom();
-            GameStateUmpireSelection.GlobalAutoSelect(gi);
-            GameStateVenueSelection venue = new GameStateVenueSelection(); venue.Parent = gi; venue.ChooseRandom();
-            gi.State.Clear();
-            gi.AddState(new GameStateToss(), true);
-            for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateChooseDelivery); i++)
-            {
-                SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
-                Frame(gi);
-            }
-            Assert.IsType<GameStateChooseDelivery>(gi.State.Peek());
-        }
+        static void StartMatch(GameInstance gi) { MatchJobsTests.StartMatch(gi); }
 
         /// <summary>The first offline challenge, loaded by its menu's PLAY: a match with a finished first innings.</summary>
         static void LoadChallenge(GameInstance gi)
