@@ -279,7 +279,7 @@ namespace Cricket.Tests
             Frame(gi);
         }
 
-        [Fact(Skip = "Open: the saved replay's header reads back short (ReplaySuite.Open -> ReplayBatch.Read past the end); see helperO's report")]
+        [Fact]
         public void HighlightsAreSavedListedViewedAndErased()
         {
             GameInstance gi = Start();
@@ -295,16 +295,15 @@ namespace Cricket.Tests
                 Click(gi, null, 501);
                 LoadChallenge(gi);
                 Assert.True(OptionsManager.Instance.SaveHighlights);
-                // No delivery can be played yet (CPU field setting): empty recordings stand for the ball's.
-                foreach (Player p in gi.Batsman.Concat(gi.Fielder.Take(gi.Fielders)).Concat(gi.Umpires).Concat(new[] { gi.Bowler, gi.WicketKeeper }))
-                    p.Replay = new List<GameObjectReplay>();
-                foreach (Stumps st in gi.Stumps)
-                    st.Replay = new List<GameObjectReplay>();
-                Ball.Instance.Replay = new List<GameObjectReplay>();
-                gi.ResetCamera();
+                // Play on into the first delivery: the bowler is chosen, the keeper named, and the ball recorded.
+                for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateDeliver); i++)
+                {
+                    SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
+                    Frame(gi);
+                }
                 gi.InningStatistics[1].Commentary.Add("0.1 Carl Avery to Paul Barlow, FOUR");
                 GameInstance.Suite.Update(gi, Cricket.Main.GameObject.ReplayBatch.Highlight.Four);
-                Assert.True(File.Exists(GameInstance.Suite.Filename));
+                Assert.True(File.Exists(gi.InningStatistics[1].ReplayFile));
 
                 // MAIN MENU > HIGHLIGHTS lists the package; LOAD shows its innings; the innings lists the four.
                 gi.RemoveAllStates();
@@ -326,11 +325,10 @@ namespace Cricket.Tests
                 for (int i = 0; i < 5; i++)
                     Frame(gi);
 
-                // Back on the package list, ERASE (confirmed) deletes the replay and its index.
+                // Back on the package list (still selected), ERASE (confirmed) deletes the replay and its index.
                 while (gi.State.Peek() != menu)
                     gi.RemoveState();
                 Frame(gi);
-                ClickRow(gi, 0);
                 Click(gi, "ERASE");
                 Click(gi, "YES");
                 Assert.Empty(Directory.GetFiles(Game.APPFOLDER + "\\replays", "*.rep"));

@@ -574,6 +574,8 @@ namespace Cricket.Main
             // Undoes the final increment so InningNumber points at the last inning read, which is
             // the one play resumes in.
             instance.InningNumber--;
+            // Read took the challenge file's empty replay name; the live innings keeps the file NewInning opened for it.
+            if (GameInstance.Suite != null && OptionsManager.Instance.SaveHighlights) instance.InningStatistics[instance.InningNumber].ReplayFile = GameInstance.Suite.Filename;
 
             // BowlingTeam now holds the last inning's fielding side. If several of its players are
             // flagged as keeper, the last one in squad order becomes keeper.

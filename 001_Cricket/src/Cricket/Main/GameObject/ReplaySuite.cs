@@ -163,7 +163,7 @@ namespace Cricket.Main.GameObject {
                 Mode = instance.Mode;
                 Team1 = TeamManager.Instance.BattingTeam;
                 Team2 = TeamManager.Instance.BowlingTeam;
-                Umpire = new string[] { instance.Umpires[0].Name, instance.Umpires[1].Name };
+                Umpire = new string[] { instance.OfficiatingUmpires[0], instance.OfficiatingUmpires[1] };
 
                 Set = true;
 
