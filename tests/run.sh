@@ -6,7 +6,7 @@
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all SDL_AUDIODRIVER=dummy
 dotnet build Cricket.sln -v q -clp:NoSummary || exit 1
-WINDOWED="LobbyServerTests GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests OnlineProfileTests"
+WINDOWED="LobbyServerTests GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests OnlineProfileTests SettingsJobsTests"
 log=$(mktemp)
 broken=0
 # A run that ends without its summary (a crash, or stopped after 12 minutes) counts as one failure.

@@ -186,6 +186,14 @@ namespace Cricket.Main
 
             OptionsManager options = OptionsManager.Instance;
             options.Load(APPFOLDER + "\\data\\options.ini");
+            // A resolution chosen on the VISUAL screen is applied at this start and kept
+            // as the size in use (-1: none pending).
+            if (options.NewWidth != -1 && options.NewHeight != -1)
+            {
+                options.Width = options.NewWidth;
+                options.Height = options.NewHeight;
+                options.Save(APPFOLDER + "\\data\\options.ini");
+            }
 
             OpenGL.Start(options.Width, options.Height, 32, false, options.Fullscreen);
             Sdl.SDL_WM_SetCaption("Cricket", "Cricket");

@@ -35,9 +35,8 @@ namespace Cricket.Main
 			// Work out if you are in the middle of a tournament
 			bool tournament = (parent.State.Count > 1 && parent.State.ToArray()[1].GetType() == typeof (GameStateTournamentView));
 
-			// Only the practice case here is mode None; the limited overs branch below repeats
-			// that check but is only reached when practicing, so its condition never holds.
-			if(parent.IsPracticing == GameInstance.PracticeMode.None)
+			// Practice shows only RETURN and QUIT; matches get the branches below.
+			if(parent.IsPracticing != GameInstance.PracticeMode.None)
 			{
 				int numOfItems = 1;
 

@@ -1106,7 +1106,7 @@ namespace Cricket.Main.GameObject
             writer.WriteLine(NewWidth);
             writer.WriteLine(NewHeight);
             writer.WriteLine(SaveHighlights ? 1 : 0);
-            // The last five values below are the ones Load reads inside its try block, so files
+            // The last eight values below are the ones Load reads inside its try blocks, so files
             // written before they existed still load.
             writer.WriteLine(CommentaryVolume);
             writer.WriteLine(Camera);
@@ -1116,6 +1116,9 @@ namespace Cricket.Main.GameObject
             writer.WriteLine(KeyB7);
             writer.WriteLine(KeyB8);
             writer.WriteLine(ShareStats ? 1 : 0);
+            writer.WriteLine(IsPCPL ? 1 : 0);
+            writer.WriteLine(keyB5);
+            writer.WriteLine(keyB6);
 
             writer.Close();
         }
@@ -1301,6 +1304,16 @@ namespace Cricket.Main.GameObject
             {
                 this.IsVALROLIX = false;
                 this.Interval = 3;
+            }
+            // Added after those; a file written before them keeps the current values.
+            try
+            {
+                this.IsPCPL = reader.ReadLine().CompareTo("1") == 0;
+                this.keyB5 = int.Parse(reader.ReadLine());
+                this.keyB6 = int.Parse(reader.ReadLine());
+            }
+            catch (Exception)
+            {
             }
 
             // The catch does not rethrow, so the reader is closed on both paths through the block
