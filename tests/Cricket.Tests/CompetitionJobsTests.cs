@@ -1,12 +1,18 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using Cricket.Main;
 using Cricket.Main.GameObject;
+using GameEngine.Database;
 using Resources.Fonts;
 using Resources.Sprites;
 using Tao.Sdl;
 using OpenGL = global::Utility.Graphics.OpenGL;
+using SDL = global::Utility.Input.SDL;
 using Xunit;
 
 namespace Cricket.Tests
@@ -42,6 +48,8 @@ namespace Cricket.Tests
             foreach (string sheet in new[] { "logo", "logo2", "gui_" + options.Theme, "flags", "ball", "overhead", "indicators", "pitch2", "pitch3", "weather_wind", "weather_temp", "weather_rain", "weather_cloud", "umpire", "batsman", "bowler", "fielder", "keeper" })
                 SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\set_" + sheet + ".ss");
             SpritesheetManager.Instance.AddSpriteSheet(Game.APPFOLDER + "\\textures\\set_pitch.ss");
+            DatabaseManager.Instance.OpenConnection("main", Game.APPFOLDER + "\\data\\cricket.db", !File.Exists(Game.APPFOLDER + "\\data\\cricket.db"), true, false);
+            BallDescriptionManager.Instance.Load(".\\data\\balls.bdb");
             ShotDescriptionManager.Instance.Load(".\\data\\shots.bdb");
             CommentaryManager.Instance.Load(".\\data\\commentary.bdb");
             EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
@@ -133,6 +141,111 @@ namespace Cricket.Tests
             }
             finally
             {
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+            }
+        }
+
+        /// <summary>Points at (x, y) and presses the left button for one frame, as SDL.Update leaves it.</summary>
+        static void ClickAt(GameInstance gi, int x, int y)
+        {
+            SDL.UseGamepad = false;
+            SDL.Update();
+            MatchJobsTests.SetInput("mouseX", x);
+            MatchJobsTests.SetInput("mouseY", y);
+            gi.State.Peek().ProcessInput(16f);
+            MatchJobsTests.SetInput("leftButton", true);
+            MatchJobsTests.SetInput("oldLeftButton", false);
+            MatchJobsTests.Frame(gi);
+        }
+
+        static void Click(GameInstance gi, Func<MenuOption, bool> which)
+        {
+            MenuOption o = ((IEnumerable)MatchJobsTests.Field(gi.State.Peek(), "option")).Cast<MenuOption>().First(which);
+            ClickAt(gi, (o.x1 + o.x2) / 2, (o.y1 + o.y2) / 2);
+        }
+
+        [Fact]
+        public void CareerTrainsShopsAndSkipsAFixtureFromTheHub()
+        {
+            GameInstance gi = Start();
+            GameInstance._isRegistered = true;
+            // The game's modal notices (GameInstance.ModalMessage) wait for a click; this gives it.
+            bool done = false;
+            Thread clicker = new Thread(() => { while (!done) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); } catch (InvalidOperationException) { } Thread.Sleep(50); } });
+            clicker.IsBackground = true;
+            clicker.Start();
+            try
+            {
+                // Career menu: a name typed in, then START, to the career hub.
+                gi.RemoveAllStates();
+                GameStateCareerMenu menu = new GameStateCareerMenu();
+                gi.AddState(menu, true);
+                MatchJobsTests.Frame(gi);
+                typeof(GameStateCareerMenu).GetField("n", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, "Zed Hero");
+                typeof(GameStateCareerMenu).GetMethod("CreateMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, null);
+                Click(gi, o => o.Text == "START");
+                Assert.IsType<GameStateTournamentView>(gi.State.Peek());
+                PlayerDescription me = PlayerDescriptionManager.Instance.List["Zed Hero"];
+
+                // CAREER -> character sheet TRAIN: one slot moved from weights to batting.
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "CAREER");
+                Assert.IsType<GameStateCharSheet>(gi.State.Peek());
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "TRAIN");
+                int batting = me.TrainBatting;
+                Click(gi, o => o.Index == 50);
+                Click(gi, o => o.Index == 57);
+                Assert.Equal(batting + 1, me.TrainBatting);
+
+                // EQUIP -> SHOP: the first bat bought (YES), paid for, and shown on the sheet.
+                me.Money = 1000;
+                Click(gi, o => o.Text == "EQUIP");
+                Click(gi, o => o.Text == "SHOP");
+                Assert.IsType<GameStateShop>(gi.State.Peek());
+                MatchJobsTests.Frame(gi);
+                ClickAt(gi, OpenGL.Width - 100, 90 + FontManager.Instance.GetFont(".\\textures\\font_default.png").MeasureString("P")[1] / 2);
+                string bat = ((List<string>)MatchJobsTests.Field(gi.State.Peek(), "valid"))[0];
+                ClickAt(gi, OpenGL.Width / 2 - 52, OpenGL.Height / 2 + 18);
+                Assert.Equal(bat, me.Equipment[0]);
+                Assert.Equal(1000 - EquipmentDescriptionManager.Instance.List[EquipmentDescription.EQUIPMENT_TYPE.bat][bat].Cost, me.Money);
+                Click(gi, o => o.Text == "RETURN");
+                Click(gi, o => o.Text == "EQUIP");
+                Assert.Contains(((IEnumerable)MatchJobsTests.Field(gi.State.Peek(), "option")).Cast<MenuOption>(), o => o.Text == bat);
+                Click(gi, o => o.Text == "RETURN");
+
+                // SKIP: the next all-CPU fixture is quick-simulated through the match states and
+                // the hub comes back with its result; the career player, not playing, trains.
+                TournamentFixture first = gi.GetNextGame("A");
+                float timing = me.OriginalTiming;
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "SKIP");
+                for (int i = 0; i < 100000 && !(gi.State.Peek() is GameStateTournamentView && gi.TournamentResult.Count > 0); i++)
+                {
+                    GameState s = gi.State.Peek();
+                    if (s is GameStateDialog)
+                        Click(gi, o => o.Text == "NO");
+                    else if (gi.QuickSim && !(s is GameStateMenu) && !(s is GameStateEndOfMatch))
+                    {
+                        // As GameInstance.Loop steps a quick simulation: update only, no drawing.
+                        gi.UpdateOnly(2f);
+                        s.ProcessInput(2f);
+                        gi.Simulation.ProcessInput(2f);
+                        SDL.Update();
+                    }
+                    else
+                        MatchJobsTests.Frame(gi);
+                }
+                Assert.Single(gi.TournamentResult);
+                Assert.NotSame(first, gi.GetNextGame("A"));
+                Assert.True(gi.IsPlayerInTeam(gi.GetNextGame("A").Team1) || gi.IsPlayerInTeam(gi.GetNextGame("A").Team2));
+                Assert.All(TeamManager.Instance.TeamList[first.Team1].Players, p => Assert.Equal(1, PlayerDescriptionManager.Instance.List[p].career[GameInstance.GameMode.T20].matches));
+                Assert.True(me.OriginalTiming > timing);
+            }
+            finally
+            {
+                done = true;
                 GameInstance._isRegistered = false;
                 gi.RemoveAllStates();
             }

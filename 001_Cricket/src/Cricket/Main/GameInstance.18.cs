@@ -98,9 +98,9 @@ namespace Cricket.Main {
 			GameStateMessage gsm = new GameStateMessage(title, message);
 			gsm.Parent = this;
 			State.Push(gsm);
-			// The loop ends only when something other than gsm is on top of the state stack, which
-			// normally happens when the message pops itself.
-			while (State.Peek() == gsm) {
+			// The loop ends only when something other than gsm is on top of the state stack, or the
+			// stack is empty, which normally happens when the message pops itself.
+			while (State.Count > 0 && State.Peek() == gsm) {
 				OpenGL.Clear();
 				gsm.Update(1, 1);
 				OpenGL.Update();
