@@ -59,5 +59,52 @@ namespace Cricket.Tests
             Assert.Equal(over.Runs, inning.Runs);
             Assert.Equal(over.Wickets, inning.Wickets);
         }
+
+        [Fact]
+        public void TheUserBatsAnOverWithTheShotKeys()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            string team = TeamManager.Instance.BattingTeam;
+            TeamManager.Instance.Controls[team] = TeamManager.Control.HumanKeyboard;
+            InningStatistics inning = gi.InningStatistics[gi.InningNumber];
+            OptionsManager o = OptionsManager.Instance;
+            int deliveries = 0, strokes = 0, chosen = 0;
+            object last = null;
+            for (int frames = 0; frames < 20000 && !(inning.Over.Count > 0 && gi.State.Peek() is GameStateChooseDelivery); frames++)
+            {
+                GameState s = gi.State.Peek();
+                Player bat = gi.Batsman[inning.Facing];
+                // Each ball is bowled at the striker standing at his crease.
+                if (s != last && s is GameStateDeliver && ++deliveries > 0)
+                    Assert.Equal(gi.Stumps[0].Position.Y + 5, bat.Position.Y);
+                // The stroke the keys ask for, once per delivery.
+                if (s is GameStateDeliver && bat.SubState == Player.PlayerSubState.ShotStraightDrive && (bool)MatchJobsTests.Field(s, "playedShot") && strokes < deliveries)
+                    strokes++;
+                last = s;
+                // The front-foot key with "up" held as the ball comes within reach: a straight drive.
+                bool near = s is GameStateDeliver && Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y - bat.Position.Y < 60;
+                global::Utility.Input.SDL.SetKey(o.KeyB1, near);
+                global::Utility.Input.SDL.SetKey(o.KeyW, near);
+                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseBatsman) && frames % 2 == 0);
+                // After a wicket the user clicks the first player who has not batted.
+                if (s is GameStateChooseBatsman && MatchJobsTests.Field(s, "list") != null)
+                {
+                    MenuList list = (MenuList)MatchJobsTests.Field(s, "list");
+                    int row = TeamManager.Instance.TeamList[team].Players.FindIndex(p => !inning.Batsman.ContainsKey(p) || inning.Batsman[p].Balls == 0 && inning.Batsman[p].HowOut.Length == 0 && p != inning.Batter1 && p != inning.Batter2);
+                    MatchJobsTests.SetInput("mouseX", (list.x1 + list.x2) / 2);
+                    MatchJobsTests.SetInput("mouseY", 80 + row * Math.Min(40, (global::Utility.Graphics.OpenGL.Height - 85) / 11) + 15);
+                    MatchJobsTests.SetInput("leftButton", frames % 2 == 0);
+                    chosen = frames % 2 == 0 ? chosen + 1 : chosen;
+                }
+                MatchJobsTests.Frame(gi);
+            }
+            output.WriteLine("deliveries " + deliveries + " strokes " + strokes + " wickets " + inning.Wickets + " runs " + inning.Runs);
+            Assert.Equal(6, inning.Over[0].ValidBalls);
+            Assert.Equal(inning.Over[0].ValidBalls, inning.Batsman.Values.Sum(b => b.Balls));
+            Assert.Equal(deliveries, strokes);
+            Assert.Equal(2 + inning.Wickets, inning.BattingOrder.Count);
+            Assert.True(inning.Wickets == 0 || chosen > 0, "the user chose the next batsman");
+        }
     }
 }

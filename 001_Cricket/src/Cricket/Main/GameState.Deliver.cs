@@ -10,7 +10,7 @@ namespace Cricket.Main
     public partial class GameStateDeliver :
         GameState
     {
-        void WicketLBW()
+        void WicketLBW(string how = "lbw|")
         {
             parent.Batsman[facing1].Alpha = 0.1f;
             // Facing must be set here because bs.ID and the power reset below read it back.
@@ -37,7 +37,7 @@ namespace Cricket.Main
             bs.Result = parent.Mode == GameInstance.GameMode.Beach ? BallStatistics.BallResult.Bounced : BallStatistics.BallResult.Out;
             bs.Runs = parent.Mode == GameInstance.GameMode.Beach ? -5 : 0;
             bs.ID = parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name;
-            bs.Aux = "lbw|" + Strip(parent.Bowler.Name);
+            bs.Aux = how + Strip(parent.Bowler.Name);
             bs.Speed = Cricket.Main.GameObject.PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpeed;
 
             // Z is zeroed on a copy so hitPadAt itself stays intact for UpdateField and replays.

@@ -329,11 +329,17 @@ namespace Cricket.Main
 				CreateMenu2();
 				BuildBallList();
 				ax = parent.Bowler.LastApproach != 0 ? parent.Bowler.LastApproach : parent.Stumps[0].Position.X - 8;
+				// The ball is bowled at the batsman on strike; a side the CPU does not bat for is
+				// put at the crease here, as the run-up does for the CPU.
+				PlayerDescriptionManager.Instance.ActiveBatsman = parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name;
+				if (!TeamManager.Instance.IsCPUBatting())
+					parent.ResetBatsman();
 				land = AimFor(parent.line, parent.length);
 
-				// The computer sets its field once for each batsman it bowls to.
+				// The computer sets its field once for each batsman it bowls to; a user's side starts
+				// from the computer's field and changes it in the field editor.
 				string bat = PlayerDescriptionManager.Instance.ActiveBatsman;
-				if (TeamManager.Instance.IsCPUBowling() && !fieldSet && (!parent.FieldSet.ContainsKey(bat) || !parent.FieldSet[bat]))
+				if ((TeamManager.Instance.IsCPUBowling() || parent.Fielder[0].FieldPosition == null) && !fieldSet && (!parent.FieldSet.ContainsKey(bat) || !parent.FieldSet[bat]))
 					SetField();
 			}
 

@@ -216,8 +216,11 @@ namespace Cricket.Main {
             float skill = PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f;
             float timing = (float)Math.Min(1.0, Math.Max(0.0, skill * 0.6 + r.NextDouble() * 0.6 - ((float)bat.Frame / Math.Max(1, bat.Frames) - 0.5f) * 0.5f));
 
+            // The shot table reads from the batsman's side (+X his off side, -Y towards the bowler);
+            // on the field the bowler is at +Y and a right-hander's off side at -X (AimFor).
             Vector3D dir = desc.Direction.Copy();
-            if (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand == PlayerDescription.HandType.Left)
+            dir.Y = -dir.Y;
+            if (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand != PlayerDescription.HandType.Left)
                 dir.X = -dir.X;
             if (dir.Length() > 0)
                 dir = dir.Normalize();
@@ -231,7 +234,8 @@ namespace Cricket.Main {
                 dir.Z = Math.Abs(dir.Z) * 0.5f;
             }
 
-            float pw = (desc.Power > 0 ? desc.Power : 3f) * (0.4f + 0.6f * timing) * (toLoft ? 1.1f : 1f);
+            // The shot's power is a share of what the batsman's own power (0-100) puts behind it.
+            float pw = (desc.Power > 0 ? desc.Power : 3f) * (0.4f + 0.6f * timing) * (1f + PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Power / 50f) * (toLoft ? 1.1f : 1f);
             Vector3D v = dir.Multiply(pw);
             if (toLoft && !edged) v.Z = Math.Max(v.Z, pw * 0.35f);
 
@@ -300,6 +304,13 @@ namespace Cricket.Main {
             if (ao)
             {
                 ao = false;
+                // Quick simulation leaves the run-up at once: the batsmen are put at the crease and
+                // the ball in the bowler's hand (20 ahead, at his height) here.
+                if (parent.QuickSim)
+                {
+                    parent.ResetBatsman();
+                    Ball.Instance.Position = parent.Bowler.Position.Copy().Add(new Vector3D(0f, 20f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.Height));
+                }
                 facing1 = parent.InningStatistics[parent.InningNumber].Facing;
                 facing2 = (facing1 + 1) % 2;
                 ofacing = facing1;
@@ -310,11 +321,12 @@ namespace Cricket.Main {
                 CreateMenu2();
 
                 // Release: the pace the run-up used (ActualSpeed / 40 towards the batsman), across
-                // to the aimed spot, and the upward speed the run-up's landing search found.
+                // to the aimed spot, and the upward speed the run-up's landing search found (quick
+                // simulation has no search: straight down to the spot).
                 PlayerDescription desc = PlayerDescriptionManager.Instance.ActiveBowlerDescription;
                 float vy = -desc.ActualSpeed / 40f;
                 float steps = vy != 0 ? (desc.ActualPosition.Y - Ball.Instance.Position.Y) / vy : 0;
-                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f ? desc.VZ : 0f);
+                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim ? desc.VZ : (steps > 0 ? -Ball.Instance.Position.Z / steps : 0f));
                 Ball.Instance.State = Ball.BallState.Bowled;
                 initVel = Ball.Instance.Velocity.Copy();
             }
@@ -366,6 +378,22 @@ namespace Cricket.Main {
                 {
                     WicketLBW();
                     return;
+                }
+
+                // Missed and into the stumps (Width across from their Position, Height high): out
+                // bowled, through the same fall of wicket as lbw.
+                if (willHitStumps == -1 && !hit && Ball.Instance.Position.Y <= parent.Stumps[0].Position.Y)
+                {
+                    Vector3D b = Ball.Instance.Position;
+                    willHitStumps = b.X >= parent.Stumps[0].Position.X && b.X <= parent.Stumps[0].Position.X + parent.Stumps[0].Width && b.Z <= parent.Stumps[0].Height ? 1 : 0;
+                    if (willHitStumps == 1)
+                    {
+                        hitStumps = true;
+                        parent.Stumps[0].Animation = "broken";
+                        hitPadAt = b.Copy();
+                        WicketLBW("b|");
+                        return;
+                    }
                 }
 
                 // Over the rope: the boundary state scores it.
