@@ -41,7 +41,7 @@ namespace Cricket.Tests
         private GameInstance game;
         private volatile bool finished;
 
-        [Fact(Skip = "Issue 4 is open: the path reaches the quick-simulated T20 (title, FREE BETA, profile, main menu, quick match, toss) and the simulation advances, but a NullReferenceException in GameStateDeliver.DoFielding late in the match stops it before the end screen")]
+        [Fact]
         public void NewUserPlaysQuickSimulatedT20AndQuits()
         {
             Assert.False(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")), "needs a DISPLAY: run under xvfb-run");
@@ -138,7 +138,7 @@ namespace Cricket.Tests
             {
                 Type top = Top();
                 if (top != last && top != null) { seen.Add(top.Name); last = top; }
-                if (!Click("CONTINUE") && !Click("MENU") && !Click("RETURN")) Key("Return");
+                if (!Click("Next") && !Click("CONTINUE") && !Click("MENU") && !Click("RETURN")) Key("Return");
                 Thread.Sleep(3000);
             });
             Until(() => finished, 60, () => { Click("QUIT"); Thread.Sleep(3000); });
