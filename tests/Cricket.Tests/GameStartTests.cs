@@ -128,6 +128,8 @@ namespace Cricket.Tests
                 }
                 else if (top == typeof(GameStateChooseBatOrField))
                     Click("BAT");
+                else if (top == typeof(GameStateMessage))
+                    ClickAt(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2);
                 Thread.Sleep(2000);
             });
             seen.Add("GameStateEndOfMatch");
