@@ -67,6 +67,9 @@ namespace Cricket.Tests
             UmpireManager.Instance.Load(".\\data\\umpires.bdb");
             game = new GameInstance();
             game.LoadCameraConfig(".\\data\\cameras.ini");
+            // A local profile is active, as the profile screen's PLAY leaves it.
+            ProfileManager.Instance.Recreate("Competition Jobs");
+            ProfileManager.Instance.ActiveProfile = ProfileManager.Instance.ProfileList.First(p => p.Name == "Competition Jobs");
             return game;
         }
 
