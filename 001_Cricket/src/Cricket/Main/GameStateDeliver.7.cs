@@ -547,7 +547,7 @@ namespace Cricket.Main
                 catchIdx = bc.Index;
             }
 
-            if (Ball.Instance.Position.Z > 0.0f && !Ball.Instance.Bounced && !isNoBall && !isFreehit)
+            if (caughtBy != null && Ball.Instance.Position.Z > 0.0f && !Ball.Instance.Bounced && !isNoBall && !isFreehit)
             {
                 // Without a faint, caught is always true. With a faint, the catch stands when
                 // faintProb is not negative, meaning the distance times 10 is at least the appeals

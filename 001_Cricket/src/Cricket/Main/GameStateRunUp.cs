@@ -1220,6 +1220,8 @@ namespace Cricket.Main
 
                 parent.InningStatistics[parent.InningNumber].BallDescr1 = null;
                 parent.InningStatistics[parent.InningNumber].BallDescr2 = null;
+                parent.InningStatistics[parent.InningNumber].BatDescr = null;
+                parent.InningStatistics[parent.InningNumber].FieldDescr = null;
 
                 if (Ball.Instance.FreeHit)
                 {
