@@ -9,7 +9,6 @@ using Cricket.Main;
 using Cricket.Main.GameObject;
 using GameEngine.Database;
 using Resources.Fonts;
-using Resources.Sprites;
 using Tao.Sdl;
 using OpenGL = global::Utility.Graphics.OpenGL;
 using SDL = global::Utility.Input.SDL;
@@ -25,53 +24,8 @@ namespace Cricket.Tests
     [Collection("Game singletons")]
     public class CompetitionJobsTests
     {
-        static GameInstance game;
 
-        /// <summary>The game's own start (Game.Main) up to its first screen, without the loop.</summary>
-        static GameInstance Start()
-        {
-            if (game != null)
-                return game;
-            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            foreach (string folder in new[] { "data", "textures", "saves", "reports", "commentary", "replays", "snaps" })
-                Directory.CreateDirectory(Game.APPFOLDER + "\\" + folder);
-            if (Game.APPFOLDER != ".")
-                foreach (string file in new[] { "data\\options.ini", "data\\players.bdb", "data\\teams.bdb", "textures\\set_pitch.ss", "textures\\pitch.png" })
-                    File.Copy(".\\" + file, Game.APPFOLDER + "\\" + file, true);
-            OptionsManager options = OptionsManager.Instance;
-            options.Load(Game.APPFOLDER + "\\data\\options.ini");
-            OpenGL.Start(options.Width, options.Height, 32, false, false);
-            OpenGL.Init2D();
-            global::Utility.Input.SDL.Start();
-            foreach (string font in new[] { "font_default.png", "headerfont.png", "header.png", "simulatefont_" + options.Theme + ".bmp", "clockfont_" + options.Theme + ".bmp" })
-                FontManager.Instance.AddFont(".\\textures\\" + font, ".\\textures\\" + Path.GetFileNameWithoutExtension(font) + ".dat");
-            foreach (string sheet in new[] { "logo", "logo2", "gui_" + options.Theme, "flags", "ball", "overhead", "indicators", "pitch2", "pitch3", "weather_wind", "weather_temp", "weather_rain", "weather_cloud", "umpire", "batsman", "bowler", "fielder", "keeper" })
-                SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\set_" + sheet + ".ss");
-            SpritesheetManager.Instance.AddSpriteSheet(Game.APPFOLDER + "\\textures\\set_pitch.ss");
-            DatabaseManager.Instance.OpenConnection("main", Game.APPFOLDER + "\\data\\cricket.db", !File.Exists(Game.APPFOLDER + "\\data\\cricket.db"), true, false);
-            BallDescriptionManager.Instance.Load(".\\data\\balls.bdb");
-            ShotDescriptionManager.Instance.Load(".\\data\\shots.bdb");
-            CommentaryManager.Instance.Load(".\\data\\commentary.bdb");
-            EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
-            RegionalDescriptionManager.Instance.Load(".\\data\\regional.bdb");
-            SeriesDescriptionManager.Instance.Load(".\\data\\series.bdb");
-            SponsorshipDescriptionManager.Instance.List.Clear();
-            SponsorshipDescriptionManager.Instance.Load(".\\data\\sponsorship.bdb");
-            NameManager.Instance.Load(".\\data\\names.bdb");
-            SurnameManager.Instance.Load(".\\data\\surnames.bdb");
-            SelectionPolicyManager.Instance.Load(".\\data\\selection.bdb");
-            PitchDescriptionManager.Instance.Load(".\\data\\pitches.bdb");
-            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
-            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
-            DomesticManager.Instance.Load(".\\data\\domestic.bdb");
-            UmpireManager.Instance.Load(".\\data\\umpires.bdb");
-            game = new GameInstance();
-            game.LoadCameraConfig(".\\data\\cameras.ini");
-            // A local profile is active, as the profile screen's PLAY leaves it.
-            ProfileManager.Instance.Recreate("Competition Jobs");
-            ProfileManager.Instance.ActiveProfile = ProfileManager.Instance.ProfileList.First(p => p.Name == "Competition Jobs");
-            return game;
-        }
+        static GameInstance Start() { return MatchJobsTests.Start("Competition Jobs"); }
 
         [Fact]
         public void DomesticSeriesTournamentAndCareerRunFromTheirScreens()

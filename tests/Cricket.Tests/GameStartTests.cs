@@ -28,14 +28,14 @@ namespace Cricket.Tests
         private readonly ITestOutputHelper output;
         public GameStartTests(ITestOutputHelper output) { this.output = output; }
 
-        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string name);
-        [DllImport("libX11.so.6")] static extern int XFlush(IntPtr dpy);
-        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr dpy);
-        [DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr dpy, IntPtr keysym);
-        [DllImport("libX11.so.6")] static extern IntPtr XStringToKeysym(string s);
-        [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr dpy, uint keycode, bool down, ulong delay);
-        [DllImport("libXtst.so.6")] static extern int XTestFakeButtonEvent(IntPtr dpy, uint button, bool down, ulong delay);
-        [DllImport("libXtst.so.6")] static extern int XTestFakeMotionEvent(IntPtr dpy, int screen, int x, int y, ulong delay);
+        [DllImport("libX11.so.6")] internal static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] internal static extern int XFlush(IntPtr dpy);
+        [DllImport("libX11.so.6")] internal static extern int XCloseDisplay(IntPtr dpy);
+        [DllImport("libX11.so.6")] internal static extern byte XKeysymToKeycode(IntPtr dpy, IntPtr keysym);
+        [DllImport("libX11.so.6")] internal static extern IntPtr XStringToKeysym(string s);
+        [DllImport("libXtst.so.6")] internal static extern int XTestFakeKeyEvent(IntPtr dpy, uint keycode, bool down, ulong delay);
+        [DllImport("libXtst.so.6")] internal static extern int XTestFakeButtonEvent(IntPtr dpy, uint button, bool down, ulong delay);
+        [DllImport("libXtst.so.6")] internal static extern int XTestFakeMotionEvent(IntPtr dpy, int screen, int x, int y, ulong delay);
 
         private IntPtr dpy;
         private GameInstance game;

@@ -7,8 +7,6 @@ using System.Reflection;
 using Cricket.Main;
 using Cricket.Main.GameObject;
 using GameEngine.Database;
-using Resources.Fonts;
-using Resources.Sprites;
 using Tao.Sdl;
 using Xunit;
 using OpenGL = global::Utility.Graphics.OpenGL;
@@ -27,48 +25,18 @@ namespace Cricket.Tests
         static GameInstance game;
         const string PROFILE = "Match Jobs";
 
-        /// <summary>The game's own start (Game.Main) up to its first screen, without the loop.</summary>
-        internal static GameInstance Start()
+        /// <summary>
+        /// The game's own start (Game.Main up to its title screen), without the loop and the title,
+        /// with a new local profile active, as the profile screen's PLAY leaves it.
+        /// </summary>
+        internal static GameInstance Start(string profile = PROFILE)
         {
             if (game != null)
                 return game;
-            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            foreach (string folder in new[] { "data", "textures", "saves", "reports", "commentary", "replays", "snaps", "squads", "lineups" })
-                Directory.CreateDirectory(Game.APPFOLDER + "\\" + folder);
-            if (Game.APPFOLDER != ".")
-                foreach (string file in new[] { "data\\options.ini", "data\\players.bdb", "data\\teams.bdb", "textures\\set_pitch.ss", "textures\\pitch.png" })
-                    File.Copy(".\\" + file, Game.APPFOLDER + "\\" + file, true);
-            OptionsManager options = OptionsManager.Instance;
-            options.Load(Game.APPFOLDER + "\\data\\options.ini");
-            // Another test class may have opened the window already; one window serves all.
-            if (!SpritesheetManager.Instance.FindSpriteSheet("gui"))
-            {
-                OpenGL.Start(options.Width, options.Height, 32, false, false);
-                OpenGL.Init2D();
-                SDL.Start();
-                foreach (string font in new[] { "font_default.png", "headerfont.png", "header.png", "simulatefont_" + options.Theme + ".bmp", "clockfont_" + options.Theme + ".bmp" })
-                    FontManager.Instance.AddFont(".\\textures\\" + font, ".\\textures\\" + Path.GetFileNameWithoutExtension(font) + ".dat");
-                foreach (string sheet in new[] { "logo", "logo2", "gui_" + options.Theme, "flags", "ball", "overhead", "indicators", "pitch2", "pitch3", "weather_wind", "weather_temp", "weather_rain", "weather_cloud", "umpire", "batsman", "bowler", "fielder", "keeper" })
-                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\set_" + sheet + ".ss");
-                foreach (string sheet in Directory.GetFiles(".\\textures", "set_ads_*.ss"))
-                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\" + Path.GetFileName(sheet));
-                SpritesheetManager.Instance.AddSpriteSheet(Game.APPFOLDER + "\\textures\\set_pitch.ss");
-            }
-            DatabaseManager.Instance.OpenConnection("main", Game.APPFOLDER + "\\data\\cricket.db", !File.Exists(Game.APPFOLDER + "\\data\\cricket.db"), true, false);
-            DatabaseManager.Instance.ExecuteCommand("main", "create table if not exists challenge_history(id integer primary key, title text)");
-            ShotDescriptionManager.Instance.Load(".\\data\\shots.bdb");
-            CommentaryManager.Instance.Load(".\\data\\commentary.bdb");
-            BallDescriptionManager.Instance.Load(".\\data\\balls.bdb");
-            EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
-            PitchDescriptionManager.Instance.Load(".\\data\\pitches.bdb");
-            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
-            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
-            UmpireManager.Instance.Load(".\\data\\umpires.bdb");
-            game = new GameInstance();
-            game.LoadCameraConfig(".\\data\\cameras.ini");
-            // A new local profile, as the profile screen's PLAY leaves it.
-            ProfileManager.Instance.Recreate(PROFILE);
-            ProfileManager.Instance.ActiveProfile = ProfileManager.Instance.ProfileList.First(p => p.Name == PROFILE);
+            game = Game.Start();
+            game.RemoveAllStates();
+            ProfileManager.Instance.Recreate(profile);
+            ProfileManager.Instance.ActiveProfile = ProfileManager.Instance.ProfileList.First(p => p.Name == profile);
             return game;
         }
 

@@ -7,11 +7,8 @@ using System.Reflection;
 using Cricket.Main;
 using Cricket.Main.GameObject;
 using GameEngine.Database;
-using Resources.Fonts;
-using Resources.Sprites;
 using Tao.Sdl;
 using Xunit;
-using OpenGL = global::Utility.Graphics.OpenGL;
 using SDL = global::Utility.Input.SDL;
 
 namespace Cricket.Tests
@@ -24,66 +21,9 @@ namespace Cricket.Tests
     [Collection("Game singletons")]
     public class ScreenJobsTests
     {
-        static GameInstance game;
         const string PROFILE = "Screen Jobs";
 
-        /// <summary>The game's own start (Game.Main) up to its first screen, without the loop.</summary>
-        static GameInstance Start()
-        {
-            if (game != null)
-                return game;
-            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            foreach (string folder in new[] { "data", "textures", "saves", "reports", "commentary", "replays", "snaps", "squads", "lineups" })
-                Directory.CreateDirectory(Game.APPFOLDER + "\\" + folder);
-            if (Game.APPFOLDER != ".")
-                foreach (string file in new[] { "data\\options.ini", "data\\players.bdb", "data\\teams.bdb", "textures\\set_pitch.ss", "textures\\pitch.png" })
-                    File.Copy(".\\" + file, Game.APPFOLDER + "\\" + file, true);
-            OptionsManager options = OptionsManager.Instance;
-            options.Load(Game.APPFOLDER + "\\data\\options.ini");
-            // Another test class may have opened the window already; one window serves all.
-            if (!SpritesheetManager.Instance.FindSpriteSheet("gui"))
-            {
-                OpenGL.Start(options.Width, options.Height, 32, false, false);
-                OpenGL.Init2D();
-                SDL.Start();
-                foreach (string font in new[] { "font_default.png", "headerfont.png", "header.png", "simulatefont_" + options.Theme + ".bmp", "clockfont_" + options.Theme + ".bmp" })
-                    FontManager.Instance.AddFont(".\\textures\\" + font, ".\\textures\\" + Path.GetFileNameWithoutExtension(font) + ".dat");
-                foreach (string sheet in new[] { "logo", "logo2", "gui_" + options.Theme, "flags", "ball", "overhead", "indicators", "pitch2", "pitch3", "weather_wind", "weather_temp", "weather_rain", "weather_cloud", "umpire", "batsman", "bowler", "fielder", "keeper" })
-                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\set_" + sheet + ".ss");
-                foreach (string sheet in Directory.GetFiles(".\\textures", "set_ads_*.ss"))
-                    SpritesheetManager.Instance.AddSpriteSheet(".\\textures\\" + Path.GetFileName(sheet));
-                SpritesheetManager.Instance.AddSpriteSheet(Game.APPFOLDER + "\\textures\\set_pitch.ss");
-            }
-            Sdl.SDL_WM_SetCaption("Cricket", "Cricket");
-            DatabaseManager.Instance.OpenConnection("main", Game.APPFOLDER + "\\data\\cricket.db", !File.Exists(Game.APPFOLDER + "\\data\\cricket.db"), true, false);
-            foreach (string table in new[] {
-                "achievements(id integer, profile text, title text, code text, level integer, points integer)",
-                "batting_history(id integer primary key, player text, team text, mode integer, runs integer, balls integer, fours integer, sixes integer, not_out integer)",
-                "bowling_history(id integer primary key, player text, team text, mode integer, balls integer, runs integer, wickets integer)",
-                "innings_history(id integer primary key, team1 text, team2 text, mode integer, runs integer, wickets integer, team text)",
-                "team_ranking(id integer primary key, profile text, team text, score integer, mode integer)",
-                "prev_team_ranking(id integer primary key, profile text, team text, rank integer, mode integer)" })
-                DatabaseManager.Instance.ExecuteCommand("main", "create table if not exists " + table);
-            ShotDescriptionManager.Instance.Load(".\\data\\shots.bdb");
-            CommentaryManager.Instance.Load(".\\data\\commentary.bdb");
-            BallDescriptionManager.Instance.Load(".\\data\\balls.bdb");
-            InjuryDescriptionManager.Instance.Load(".\\data\\injuries.bdb");
-            EquipmentDescriptionManager.Instance.Load(".\\data\\equipment.bdb");
-            RegionalDescriptionManager.Instance.Load(".\\data\\regional.bdb");
-            NameManager.Instance.Load(".\\data\\names.bdb");
-            SurnameManager.Instance.Load(".\\data\\surnames.bdb");
-            SelectionPolicyManager.Instance.Load(".\\data\\selection.bdb");
-            PitchDescriptionManager.Instance.Load(".\\data\\pitches.bdb");
-            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
-            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
-            UmpireManager.Instance.Load(".\\data\\umpires.bdb");
-            game = new GameInstance();
-            game.LoadCameraConfig(".\\data\\cameras.ini");
-            // A new local profile, as the profile screen's PLAY leaves it.
-            ProfileManager.Instance.Recreate(PROFILE);
-            ProfileManager.Instance.ActiveProfile = ProfileManager.Instance.ProfileList.First(p => p.Name == PROFILE);
-            return game;
-        }
+        static GameInstance Start() { return MatchJobsTests.Start(PROFILE); }
 
         static readonly BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 

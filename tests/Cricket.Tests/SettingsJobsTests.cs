@@ -131,20 +131,13 @@ namespace Cricket.Tests
             });
         }
 
-        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string name);
-        [DllImport("libX11.so.6")] static extern int XFlush(IntPtr dpy);
-        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr dpy);
-        [DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr dpy, IntPtr keysym);
-        [DllImport("libX11.so.6")] static extern IntPtr XStringToKeysym(string s);
-        [DllImport("libXtst.so.6")] static extern int XTestFakeKeyEvent(IntPtr dpy, uint keycode, bool down, ulong delay);
-
         /// <summary>Holds a real key (XTest, as xdotool does) over one frame: SDL.Update reads it from X.</summary>
         static void HoldKey(GameInstance gi, string keysym)
         {
-            IntPtr dpy = XOpenDisplay(null); uint code = XKeysymToKeycode(dpy, XStringToKeysym(keysym));
-            XTestFakeKeyEvent(dpy, code, true, 0); XFlush(dpy); Thread.Sleep(300);
+            IntPtr dpy = GameStartTests.XOpenDisplay(null); uint code = GameStartTests.XKeysymToKeycode(dpy, GameStartTests.XStringToKeysym(keysym));
+            GameStartTests.XTestFakeKeyEvent(dpy, code, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(300);
             Frame(gi);
-            XTestFakeKeyEvent(dpy, code, false, 0); XCloseDisplay(dpy);
+            GameStartTests.XTestFakeKeyEvent(dpy, code, false, 0); GameStartTests.XCloseDisplay(dpy);
             Thread.Sleep(300); SDL.Update();
         }
 
