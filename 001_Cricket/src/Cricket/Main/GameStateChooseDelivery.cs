@@ -329,10 +329,11 @@ namespace Cricket.Main
 				CreateMenu2();
 				BuildBallList();
 				ax = parent.Bowler.LastApproach != 0 ? parent.Bowler.LastApproach : parent.Stumps[0].Position.X - 8;
-				// The ball is bowled at the batsman on strike; a side the CPU does not bat for is
-				// put at the crease here, as the run-up does for the CPU.
+				// The ball is bowled at the batsman on strike; a side the CPU does not bat for, or any
+				// side in quick simulation (whose run-up is skipped), is put at the crease here, as the
+				// run-up does for the CPU.
 				PlayerDescriptionManager.Instance.ActiveBatsman = parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name;
-				if (!TeamManager.Instance.IsCPUBatting())
+				if (!TeamManager.Instance.IsCPUBatting() || parent.QuickSim)
 					parent.ResetBatsman();
 				land = AimFor(parent.line, parent.length);
 

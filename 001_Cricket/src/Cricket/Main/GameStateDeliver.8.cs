@@ -304,13 +304,10 @@ namespace Cricket.Main {
             if (ao)
             {
                 ao = false;
-                // Quick simulation leaves the run-up at once: the batsmen are put at the crease and
-                // the ball in the bowler's hand (20 ahead, at his height) here.
+                // Quick simulation leaves the run-up at once: the ball is put in the bowler's hand
+                // (20 ahead, at his height) here.
                 if (parent.QuickSim)
-                {
-                    parent.ResetBatsman();
                     Ball.Instance.Position = parent.Bowler.Position.Copy().Add(new Vector3D(0f, 20f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.Height));
-                }
                 facing1 = parent.InningStatistics[parent.InningNumber].Facing;
                 facing2 = (facing1 + 1) % 2;
                 ofacing = facing1;
