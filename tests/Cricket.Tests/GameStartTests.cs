@@ -78,7 +78,8 @@ namespace Cricket.Tests
             Assert.True(ProfileManager.Instance.Find("tester"));
             string[] reports = Directory.GetFiles(Path.Combine(dir, "commentary"), "*.txt");
             Assert.NotEmpty(reports);
-            Assert.Contains("T20", File.ReadAllText(reports[0]));
+            // The first innings report names the format (the order of the listing is not fixed).
+            Assert.Contains(reports, r => File.ReadAllText(r).Contains("FORMAT: T20"));
         }
 
         private void Drive(List<string> seen)
