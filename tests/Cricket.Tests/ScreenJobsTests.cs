@@ -134,6 +134,22 @@ namespace Cricket.Tests
                 string report = File.ReadAllText(Directory.GetFiles(Game.APPFOLDER + "\\commentary", "*.txt").Single());
                 Assert.Contains("BATTING SCORECARD", report);
                 Assert.Contains(gi.InningStatistics[0].Team1.ToUpper() + " 1st INNING", report);
+
+                // Profile -> RECORDINGS -> COMMENTARY hands the folder holding the report to the
+                // desktop's opener, here a script on PATH that writes down what it was given.
+                string bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "opener")).FullName, opened = Path.Combine(bin, "opened");
+                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+                File.Delete(opened);
+                Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+                gi.RemoveAllStates();
+                gi.AddState(new GameStateProfileMenu(), true);
+                Frame(gi);
+                Click(gi, "RECORDINGS");
+                Frame(gi);
+                Click(gi, "COMMENTARY");
+                for (int i = 0; i < 50 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
+                Assert.Single(Directory.GetFiles(File.ReadAllText(opened).Trim(), "*.txt"));
             }
             finally
             {

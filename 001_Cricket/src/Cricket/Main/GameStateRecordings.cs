@@ -49,6 +49,20 @@ namespace Cricket.Main
             option.Add(new MenuOption(OpenGL.Width / 2 - 100, y, OpenGL.Width / 2 + 100, y + 30, "REPORTS", 6, false));
         }
 
+        /// <summary>
+        /// Opens a folder under the application folder in the desktop's file manager. Mono from 6.6
+        /// no longer hands a folder given to Process.Start to xdg-open (mono/mono#19836) and throws
+        /// instead, so on Unix the folder is given to xdg-open itself.
+        /// </summary>
+        static void OpenFolder(string folder)
+        {
+            string path = (Game.APPFOLDER + "\\" + folder).Replace('\\', System.IO.Path.DirectorySeparatorChar);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start("xdg-open", "\"" + path + "\"");
+            else
+                System.Diagnostics.Process.Start(path);
+        }
+
         public void ProcessNone()
         {
         }
@@ -98,7 +112,7 @@ namespace Cricket.Main
                 switch (value)
                 {
                     case 9: break;
-                    case 7: System.Diagnostics.Process.Start((Game.APPFOLDER + "\\snaps").Replace('\\', System.IO.Path.DirectorySeparatorChar)); break;
+                    case 7: OpenFolder("snaps"); break;
                     case 30: AnimateOut(this.option, ProcessVisual); parent.RemoveState();
                         parent.AddState(new GameStateKeyHelp(), false); break;
                     case 8: AnimateOut(this.option, ProcessVisual); parent.RemoveState();
@@ -116,8 +130,8 @@ namespace Cricket.Main
                     case 10: AnimateOut(this.option, ProcessVisual); parent.RemoveState();
                         parent.AddState(new GameStateNetPractice(), false); break;
                     case 40: System.Diagnostics.Process.Start(@"http://game-site.example/Downloads.html"); break;
-                    case 5: System.Diagnostics.Process.Start((Game.APPFOLDER + "\\commentary").Replace('\\', System.IO.Path.DirectorySeparatorChar)); break;
-                    case 6: System.Diagnostics.Process.Start((Game.APPFOLDER + "\\reports").Replace('\\', System.IO.Path.DirectorySeparatorChar)); break;
+                    case 5: OpenFolder("commentary"); break;
+                    case 6: OpenFolder("reports"); break;
                     case 4: AnimateOut(this.option, ProcessVisual); parent.RemoveAllStates();
                         parent.Mode = GameInstance.GameMode.None; break;
                 }
