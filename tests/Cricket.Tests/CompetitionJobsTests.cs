@@ -207,5 +207,110 @@ namespace Cricket.Tests
                 gi.RemoveAllStates();
             }
         }
+
+        /// <summary>
+        /// Plays the hub's fixtures as a user does until the series is done: SKIP when it may,
+        /// else PLAY, and in the match the run-up's "Simulate inning" (career), after which the
+        /// match is stepped as GameInstance.Loop steps a career match away from live action.
+        /// </summary>
+        static void PlaySeries(GameInstance gi)
+        {
+            for (int i = 0; i < 2000000 && !(gi.State.Peek() is GameStateTournamentView && gi.IsTouramentDone); i++)
+            {
+                GameState s = gi.State.Peek();
+                bool play = s is GameStateChooseBowler || s is GameStateChooseBatsman || s is GameStateChooseDelivery || s is GameStateRunUp || s is GameStateDeliver || s is GameStateFallOfWicket;
+                if (s is GameStateDialog)
+                    Click(gi, o => o.Text == "YES");
+                else if (s is GameStateTournamentView && !gi.SimulateUntilGame)
+                {
+                    MatchJobsTests.Frame(gi);
+                    if (gi.State.Peek() == s && !gi.SimulateUntilGame && !gi.IsTouramentDone)
+                        Click(gi, o => o.Text == (((IEnumerable)MatchJobsTests.Field(s, "option")).Cast<MenuOption>().First(m => m.Text == "SKIP").Disabled ? "PLAY" : "SKIP"));
+                }
+                else if ((s is GameStateMatchState || s is GameStateEndOfMatch) && !gi.QuickSim && ((ICollection)MatchJobsTests.Field(s, "option")).Count > 0)
+                    Click(gi, o => o.Index == 0);
+                else if (s is GameStateRunUp && gi.liveAction && ((IEnumerable)MatchJobsTests.Field(s, "option")).Cast<MenuOption>().Any(o => o.Index == 5))
+                    Click(gi, o => o.Index == 5);
+                else if ((gi.QuickSim || (play && !gi.liveAction)) && !(s is GameStateMenu) && !(s is GameStateEndOfMatch))
+                {
+                    bool q = gi.QuickSim;
+                    gi.QuickSim = true;
+                    gi.UpdateOnly(2f);
+                    s.ProcessInput(2f);
+                    gi.Simulation.ProcessInput(2f);
+                    SDL.Update();
+                    gi.QuickSim = q && gi.QuickSim;
+                }
+                else
+                {
+                    MatchJobsTests.SetInput("leftButton", s is GameStateMatchState && !gi.QuickSim);
+                    SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
+                    MatchJobsTests.Frame(gi);
+                }
+            }
+        }
+
+        [Fact]
+        public void CareerSeasonEndsInATransferAndTheNextSeries()
+        {
+            GameInstance gi = Start();
+            GameInstance._isRegistered = true;
+            bool done = false, offering = false;
+            // Modal notices get a click; the transfer offer screen (its own loop) gets a real
+            // click on the middle offer row, then on ACCEPT.
+            Thread clicker = new Thread(() => { IntPtr dpy = GameStartTests.XOpenDisplay(null); while (!done) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); else if (offering) foreach (int[] at in new[] { new[] { OpenGL.Width / 2, OpenGL.Height / 2 - 25 }, new[] { OpenGL.Width / 2 - 52, OpenGL.Height - 15 } }) { GameStartTests.XTestFakeMotionEvent(dpy, -1, at[0], at[1], 0); GameStartTests.XTestFakeButtonEvent(dpy, 1, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); GameStartTests.XTestFakeButtonEvent(dpy, 1, false, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); } } catch (InvalidOperationException) { } Thread.Sleep(50); } GameStartTests.XCloseDisplay(dpy); });
+            clicker.IsBackground = true;
+            clicker.Start();
+            try
+            {
+                gi.RemoveAllStates();
+                GameStateCareerMenu menu = new GameStateCareerMenu();
+                gi.AddState(menu, true);
+                // A shorter season: the academy's league is it and one club.
+                TeamManager.Instance.TeamList.Remove("Borealis Rovers");
+                MatchJobsTests.Frame(gi);
+                typeof(GameStateCareerMenu).GetField("n", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, "Zed Hero");
+                typeof(GameStateCareerMenu).GetMethod("CreateMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, null);
+                Click(gi, o => o.Text == "START");
+                PlayerDescription me = PlayerDescriptionManager.Instance.List["Zed Hero"];
+                me.Timing = 100;
+
+                // T20 series to its end; RETURN brings the Pro45 series.
+                PlaySeries(gi);
+                Assert.Equal(GameInstance.GameMode.T20, gi.Mode);
+                Assert.NotEmpty(gi.careerSponsorship);
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "RETURN");
+                Assert.Equal(45, gi.MaximumOvers);
+                Assert.False(gi.IsTouramentDone);
+
+                // The Pro45 series, then the four-day series its one-day mode leads to, are too
+                // slow to play here: the season is put at the four-day series' end, and RETURN
+                // ages the squads and offers moves to clubs a level up (the player beats every
+                // baseline); one is accepted and the next T20 series starts at the new club.
+                gi.Mode = GameInstance.GameMode.Test;
+                gi.IsTouramentDone = true;
+                me.Popularity = 1000; me.OriginalTiming = 99;
+                MatchJobsTests.Frame(gi);
+                offering = true;
+                Click(gi, o => o.Text == "RETURN");
+                offering = false;
+                string club = gi.FindPlayerTeam();
+                Assert.NotEqual("Avalon Academy", club);
+                Assert.Equal(club, me.History.Last());
+                Assert.Equal(GameInstance.GameMode.T20, gi.Mode);
+                Assert.Contains(gi.TournamentFixtures["A"], f => f.Team1 == club || f.Team2 == club);
+                MatchJobsTests.Frame(gi);
+            }
+            finally
+            {
+                done = true;
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+                // The install's players and teams back for the other tests in this host.
+                PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+                TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            }
+        }
     }
 }

@@ -5,5 +5,6 @@
 		</texture>
 		<animation name="avalon"><frame><x>0</x><y>0</y><w>64</w><h>40</h></frame></animation>
 		<animation name="borealis"><frame><x>64</x><y>0</y><w>64</w><h>40</h></frame></animation>
+		<animation name="rsa"><frame><x>0</x><y>0</y><w>64</w><h>40</h></frame></animation>
 	</sprite>
 </spritesheet>

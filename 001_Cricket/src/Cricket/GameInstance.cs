@@ -500,12 +500,17 @@ namespace Cricket {
             if (gso.Action == 1) {
               string player_name = FindCareerPlayer();
               string db_team = FindPlayerTeam(player_name);
-              // The team list is cleared before the flag names are collected, so animations stays
-              // empty and the suffix check below never triggers.
-              GameObject.TeamManager.Instance.TeamList.Clear();
+              // The flag names in use are collected, then the old domestic clubs give way to the
+              // new level's; the national sides stay for selection and the FTP.
               List<string> animations = new List<string>();
               foreach (string s in GameObject.TeamManager.Instance.TeamList.Keys) {
                 animations.Add(GameObject.TeamManager.Instance.TeamList[s].Animation);
+              }
+
+              foreach (string s in new List<string>(GameObject.TeamManager.Instance.TeamList.Keys)) {
+                if (GameObject.TeamManager.Instance.TeamList[s].Type == GameObject.Team.TeamType.Domestic) {
+                  GameObject.TeamManager.Instance.TeamList.Remove(s);
+                }
               }
 
               foreach (string teamKey in teams.Keys) {

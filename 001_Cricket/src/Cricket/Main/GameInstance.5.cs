@@ -281,10 +281,12 @@ namespace Cricket.Main
 
                             }
 
-                            // Half of the ranked teams move on, rounded down to an even number.
+                            // Half of the ranked teams move on, rounded down to an even number,
+                            // and at least the top two, who meet in the final.
                             int teamCount = toptt.Length / 2;
                             if ((teamCount % 2) != 0)
                                 teamCount--;
+                            teamCount = Math.Max(2, teamCount);
 
                             foreach (string p in teams.Keys)
                             {

@@ -765,7 +765,7 @@ namespace Cricket.Main
 				{
 					ldy = (isOffSide ? -10f * (1 + v2 * 0.125f) : -(30 - 10f * a) * (1 + v2 * 0.5f));
 					ldy *= (float)(0.5f + 0.5f * r.NextDouble());
-					ldy = (ldy + (r.Next() % (int)((isOffSide ? ldy : ldy) * a))) / 10;
+					ldy = (ldy + (r.Next() % Math.Min(-1, (int)((isOffSide ? ldy : ldy) * a)))) / 10;
 					ldy *= 1 + (1 - parent.Bowler.Stamina / 10f);
 					// The scatter is halved when the CPU bowls unmanaged.
 					if (TeamManager.Instance.IsCPUBowling() && !TeamManager.Instance.IsManagedBowling())
@@ -775,7 +775,7 @@ namespace Cricket.Main
 				}
 				else
 				{
-					ldy = (5 - r.Next() % (int)(5 * a)) / 10f;
+					ldy = (5 - r.Next() % Math.Max(1, (int)(5 * a))) / 10f;
 					ldy *= 1 + (1 - parent.Bowler.Stamina / 10f);
 				}
 			}

@@ -2397,9 +2397,9 @@ namespace Cricket.Main.GameObject
             if (role == Player.PlayerRole.Batsman)
                 m2 = ModelCache.FetchModel("batsman");
 
-            // Uses the model for the current role. Umpires have no branch here, so m2 stays null
-            // for them.
-            return m2.GetCenter(this.animation, this.frame);
+            // Uses the model for the current role. With no model (an umpire, or 3D display off)
+            // the offset is zero, so the centre is the player's position.
+            return m2 == null ? new Vector3D() : m2.GetCenter(this.animation, this.frame);
         }
 
         public Vector3D[] GetSBoundingBox()

@@ -566,6 +566,8 @@ namespace Cricket.Main.GameObject
             team.Abbrev += "A";
             team.Animation = team.Abbrev;
             team.Spritesheet = "flags";
+            if (!SpritesheetManager.Instance.GetSpriteSheet("flags").Sprites["flags"].Animations.ContainsKey(team.Animation))
+                UpdateFlags(GenerateRandomFlag(), team.Animation);
             foreach (string key in RegionalDescriptionManager.Instance.NamedList.Keys)
             {
                 RegionalDescription rd = RegionalDescriptionManager.Instance.NamedList[key];
