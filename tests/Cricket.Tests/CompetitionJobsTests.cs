@@ -127,21 +127,11 @@ namespace Cricket.Tests
         {
             GameInstance gi = Start();
             GameInstance._isRegistered = true;
-            // The game's modal notices (GameInstance.ModalMessage) wait for a click; this gives it.
-            bool done = false;
-            Thread clicker = new Thread(() => { while (!done) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); } catch (InvalidOperationException) { } Thread.Sleep(50); } });
-            clicker.IsBackground = true;
-            clicker.Start();
+            bool done = false, offering = false;
+            Clicker(gi, () => offering, () => done);
             try
             {
-                // Career menu: a name typed in, then START, to the career hub.
-                gi.RemoveAllStates();
-                GameStateCareerMenu menu = new GameStateCareerMenu();
-                gi.AddState(menu, true);
-                MatchJobsTests.Frame(gi);
-                typeof(GameStateCareerMenu).GetField("n", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, "Zed Hero");
-                typeof(GameStateCareerMenu).GetMethod("CreateMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, null);
-                Click(gi, o => o.Text == "START");
+                StartCareer(gi);
                 Assert.IsType<GameStateTournamentView>(gi.State.Peek());
                 PlayerDescription me = PlayerDescriptionManager.Instance.List["Zed Hero"];
 
@@ -208,6 +198,68 @@ namespace Cricket.Tests
             }
         }
 
+        [Fact]
+        public void CareerSeasonEndShortOfAMoveUpOffersAClubOfTheLeague()
+        {
+            GameInstance gi = Start();
+            GameInstance._isRegistered = true;
+            bool done = false, offering = false;
+            Clicker(gi, () => offering, () => done);
+            try
+            {
+                // The season put at its end with the player short of a move up but above the
+                // other sides' batting: RETURN offers him the league's clubs, not the national
+                // sides; he takes one and the next series has him in its fixtures.
+                StartCareer(gi);
+                PlayerDescription me = PlayerDescriptionManager.Instance.List["Zed Hero"];
+                gi.Mode = GameInstance.GameMode.Test;
+                gi.IsTouramentDone = true;
+                me.Popularity = 1000; me.OriginalTiming = 69;
+                MatchJobsTests.Frame(gi);
+                offering = true;
+                Click(gi, o => o.Text == "RETURN");
+                offering = false;
+                string club = gi.FindPlayerTeam();
+                Assert.Equal(club, me.History.Last());
+                Assert.Equal(Team.TeamType.Domestic, TeamManager.Instance.TeamList[club].Type);
+                Assert.Contains(gi.TournamentFixtures["A"], f => f.Team1 == club || f.Team2 == club);
+            }
+            finally
+            {
+                done = true;
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+                PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+                TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            }
+        }
+
+        /// <summary>Career menu: a name typed in, then START, to the career hub of a league without the clubs given.</summary>
+        static void StartCareer(GameInstance gi, params string[] without)
+        {
+            gi.RemoveAllStates();
+            GameStateCareerMenu menu = new GameStateCareerMenu();
+            gi.AddState(menu, true);
+            foreach (string club in without)
+                TeamManager.Instance.TeamList.Remove(club);
+            MatchJobsTests.Frame(gi);
+            typeof(GameStateCareerMenu).GetField("n", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, "Zed Hero");
+            typeof(GameStateCareerMenu).GetMethod("CreateMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, null);
+            Click(gi, o => o.Text == "START");
+        }
+
+        /// <summary>
+        /// The game's modal notices (GameInstance.ModalMessage) wait for a click, which this gives;
+        /// while offering, the transfer offer screen (its own loop) gets a real click on the middle
+        /// offer row, then on ACCEPT.
+        /// </summary>
+        static void Clicker(GameInstance gi, Func<bool> offering, Func<bool> done)
+        {
+            Thread clicker = new Thread(() => { IntPtr dpy = GameStartTests.XOpenDisplay(null); while (!done()) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); else if (offering()) foreach (int[] at in new[] { new[] { OpenGL.Width / 2, OpenGL.Height / 2 - 25 }, new[] { OpenGL.Width / 2 - 52, OpenGL.Height - 15 } }) { GameStartTests.XTestFakeMotionEvent(dpy, -1, at[0], at[1], 0); GameStartTests.XTestFakeButtonEvent(dpy, 1, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); GameStartTests.XTestFakeButtonEvent(dpy, 1, false, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); } } catch (InvalidOperationException) { } Thread.Sleep(50); } GameStartTests.XCloseDisplay(dpy); });
+            clicker.IsBackground = true;
+            clicker.Start();
+        }
+
         /// <summary>
         /// Plays the hub's fixtures as a user does until the series is done: SKIP when it may,
         /// else PLAY, and in the match the run-up's "Simulate inning" (career), after which the
@@ -256,22 +308,11 @@ namespace Cricket.Tests
             GameInstance gi = Start();
             GameInstance._isRegistered = true;
             bool done = false, offering = false;
-            // Modal notices get a click; the transfer offer screen (its own loop) gets a real
-            // click on the middle offer row, then on ACCEPT.
-            Thread clicker = new Thread(() => { IntPtr dpy = GameStartTests.XOpenDisplay(null); while (!done) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); else if (offering) foreach (int[] at in new[] { new[] { OpenGL.Width / 2, OpenGL.Height / 2 - 25 }, new[] { OpenGL.Width / 2 - 52, OpenGL.Height - 15 } }) { GameStartTests.XTestFakeMotionEvent(dpy, -1, at[0], at[1], 0); GameStartTests.XTestFakeButtonEvent(dpy, 1, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); GameStartTests.XTestFakeButtonEvent(dpy, 1, false, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); } } catch (InvalidOperationException) { } Thread.Sleep(50); } GameStartTests.XCloseDisplay(dpy); });
-            clicker.IsBackground = true;
-            clicker.Start();
+            Clicker(gi, () => offering, () => done);
             try
             {
-                gi.RemoveAllStates();
-                GameStateCareerMenu menu = new GameStateCareerMenu();
-                gi.AddState(menu, true);
                 // A shorter season: the academy's league is it and one club.
-                TeamManager.Instance.TeamList.Remove("Borealis Rovers");
-                MatchJobsTests.Frame(gi);
-                typeof(GameStateCareerMenu).GetField("n", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(menu, "Zed Hero");
-                typeof(GameStateCareerMenu).GetMethod("CreateMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, null);
-                Click(gi, o => o.Text == "START");
+                StartCareer(gi, "Borealis Rovers");
                 PlayerDescription me = PlayerDescriptionManager.Instance.List["Zed Hero"];
                 me.Timing = 100;
 

@@ -5,7 +5,7 @@ namespace Cricket {
   namespace Main {
     public partial class GameInstance {
       /// <summary>
-      /// Rates the career player's club and every other club on the mean of their top six bowlers
+      /// Rates the career player's club and every other domestic club on the mean of their top six bowlers
       /// (OriginalSkill over 39) and top six batsmen (OriginalTiming over 39), offers moves to
       /// clubs the player outclasses in either skill, and either transfers the player or announces
       /// a renewal.
@@ -76,7 +76,8 @@ namespace Cricket {
         batsmanScore /= batsmen.Count;
         playerTeamScored = new float[] { bowlerScore, batsmanScore, (bowlerScore + batsmanScore) / 2, player.Salary(team) };
         foreach (string t in GameObject.TeamManager.Instance.TeamList.Keys) {
-          if (t != FindPlayerTeam(FindCareerPlayer())) {
+          // Only the domestic clubs play the league's series; the national sides stay for selection.
+          if (t != FindPlayerTeam(FindCareerPlayer()) && GameObject.TeamManager.Instance.TeamList[t].Type == GameObject.Team.TeamType.Domestic) {
             List<int> tBowlers = new List<int>();
             List<int> tBatsmen = new List<int>();
             for (int j = 0; j < GameObject.TeamManager.Instance.TeamList[t].Squad.Count; j++) {
