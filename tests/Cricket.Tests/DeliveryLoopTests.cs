@@ -106,5 +106,29 @@ namespace Cricket.Tests
             Assert.Equal(2 + inning.Wickets, inning.BattingOrder.Count);
             Assert.True(inning.Wickets == 0 || chosen > 0, "the user chose the next batsman");
         }
+
+        [Fact]
+        public void AQuickSimulatedTestDayEndsAtTheClose()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi, GameInstance.GameMode.Test);
+            Assert.Equal(1, gi.Day);
+            // Simulated from five minutes before the 18:00 close, the day's breaks taken, stepped
+            // as GameInstance.Loop steps a quick simulation (update only, no drawing): the balls
+            // move the clock on, and stumps brings the second day.
+            TimeManager.Instance.Time = 18 * 3600 - 300;
+            gi.InningBreak = gi.lastInningBreak = 3;
+            for (int i = 0; i < 20000 && gi.Day < 2; i++)
+            {
+                GameState s = gi.State.Peek();
+                gi.QuickSim = true;
+                gi.UpdateOnly(2f);
+                s.ProcessInput(2f);
+                gi.Simulation.ProcessInput(2f);
+                global::Utility.Input.SDL.Update();
+            }
+            Assert.Equal(2, gi.Day);
+            Assert.Contains(gi.InningStatistics[gi.InningNumber].Notes, n => n.StartsWith("At stumps: "));
+        }
     }
 }

@@ -88,7 +88,7 @@ namespace Cricket.Tests
         }
 
         /// <summary>A quick match as GameStateQuickMatch sets it up, played by the CPU up to the first delivery.</summary>
-        internal static void StartMatch(GameInstance gi)
+        internal static void StartMatch(GameInstance gi, GameInstance.GameMode mode = GameInstance.GameMode.T20)
         {
             TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
             TeamManager.Instance.ClearSquads();
@@ -98,7 +98,7 @@ namespace Cricket.Tests
             gi.QuickSim = false; gi.SimulateFromStart = false; gi.SimulateUntilGame = false;
             gi.IsPracticing = GameInstance.PracticeMode.None;
             OptionsManager.Instance.QuickSimulation = false;
-            GameStateFormatMenu format = new GameStateFormatMenu(); format.Parent = gi; format.Process(0, (int)GameInstance.GameMode.T20);
+            GameStateFormatMenu format = new GameStateFormatMenu(); format.Parent = gi; format.Process(0, (int)mode);
             GameStateTimeMenu time = new GameStateTimeMenu(); time.Parent = gi; time.Process(0, 0);
             GameStateTeamSelection teams = new GameStateTeamSelection(); teams.Parent = gi; teams.ChooseRandom(); teams.ChooseRandom();
             TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Squad = null;

@@ -180,32 +180,7 @@ namespace Cricket.Main
 
             // The clock is scaled by ms2 relative to the frame time against ODiff, so the match
             // time follows the simulation rate and not the render rate.
-            if (parent.Mode != GameInstance.GameMode.Test)
-            {
-                TimeManager.Instance.Time += GameInstance.TIME_UPDATE * GameInstance.TIME_UPDATE2 * ms2/1000.0f/(ms/parent.ODiff);
-                parent.InningStatistics[parent.InningNumber].UpdateTime(1.33f * GameInstance.TIME_UPDATE2 * ms2/1000.0f/(ms/parent.ODiff));
-            }
-            else
-            {
-                TimeManager.Instance.Time += GameInstance.TIME_UPDATE * GameInstance.TIME_UPDATE2 * ms2/1000.0f/(ms/parent.ODiff);
-                parent.InningStatistics[parent.InningNumber].UpdateTime(1.33f * GameInstance.TIME_UPDATE2 * ms2/1000.0f/(ms/parent.ODiff));
-                float progTime = TimeManager.Instance.Time;
-                // In Test mode the session breaks advance through three thresholds on the game
-                // clock. The break counter only steps forward one stage per frame and never goes
-                // back.
-                if (parent.InningBreak < 1 && progTime >= 45000f)
-                {
-                    parent.InningBreak = 1;
-                }
-                else if (parent.InningBreak == 1 && progTime >= 54000f)
-                {
-                    parent.InningBreak = 2;
-                }
-                else if (parent.InningBreak == 2 && progTime >= 63000f)
-                {
-                    parent.InningBreak = 3; 
-                }
-            }
+            MoveClock(GameInstance.TIME_UPDATE2 * ms2/1000.0f/(ms/parent.ODiff));
 
 
 
@@ -711,5 +686,35 @@ namespace Cricket.Main
                 }
             }
         }
+
+        /// <summary>
+        /// Moves the match clock on by TIME_UPDATE times t and the batsmen's time in by 1.33 t; in
+        /// Test mode the session breaks follow the clock.
+        /// </summary>
+        private void MoveClock(float t)
+        {
+            TimeManager.Instance.Time += GameInstance.TIME_UPDATE * t;
+            parent.InningStatistics[parent.InningNumber].UpdateTime(1.33f * t);
+            if (parent.Mode == GameInstance.GameMode.Test)
+            {
+                float progTime = TimeManager.Instance.Time;
+                // In Test mode the session breaks advance through three thresholds on the game
+                // clock. The break counter only steps forward one stage per frame and never goes
+                // back.
+                if (parent.InningBreak < 1 && progTime >= 45000f)
+                {
+                    parent.InningBreak = 1;
+                }
+                else if (parent.InningBreak == 1 && progTime >= 54000f)
+                {
+                    parent.InningBreak = 2;
+                }
+                else if (parent.InningBreak == 2 && progTime >= 63000f)
+                {
+                    parent.InningBreak = 3; 
+                }
+            }
+        }
+
     }
 }

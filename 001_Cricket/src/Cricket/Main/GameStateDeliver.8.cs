@@ -326,6 +326,11 @@ namespace Cricket.Main {
                 Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim ? desc.VZ : (steps > 0 ? -Ball.Instance.Position.Z / steps : 0f));
                 Ball.Instance.State = Ball.BallState.Bowled;
                 initVel = Ball.Instance.Velocity.Copy();
+
+                // Quick simulation draws nothing, so ProcessVisual's clock stands still: each ball
+                // takes its share of the day's 90 overs between the 9:30 start and the 18:00 close.
+                if (parent.QuickSim)
+                    MoveClock((18 * 3600 - (9 * 3600 + 30 * 60)) / (90 * 6f) / GameInstance.TIME_UPDATE);
             }
 
             if (parent.State.Count == 0 || parent.State.Peek() != this)
