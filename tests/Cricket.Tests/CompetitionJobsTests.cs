@@ -261,13 +261,14 @@ namespace Cricket.Tests
         }
 
         /// <summary>
-        /// Plays the hub's fixtures as a user does until the series is done: SKIP when it may,
-        /// else PLAY, and in the match the run-up's "Simulate inning" (career), after which the
-        /// match is stepped as GameInstance.Loop steps a career match away from live action.
+        /// Plays the hub's fixtures as a user does until the series is done (or until the given
+        /// point): SKIP when it may, else PLAY, and in the match the run-up's "Simulate inning"
+        /// (career), after which the match is stepped as GameInstance.Loop steps a career match
+        /// away from live action.
         /// </summary>
-        static void PlaySeries(GameInstance gi)
+        static void PlaySeries(GameInstance gi, Func<bool> until = null)
         {
-            for (int i = 0; i < 2000000 && !(gi.State.Peek() is GameStateTournamentView && gi.IsTouramentDone); i++)
+            for (int i = 0; i < 2000000 && !(until != null ? until() : gi.State.Peek() is GameStateTournamentView && gi.IsTouramentDone); i++)
             {
                 GameState s = gi.State.Peek();
                 bool play = s is GameStateChooseBowler || s is GameStateChooseBatsman || s is GameStateChooseDelivery || s is GameStateRunUp || s is GameStateDeliver || s is GameStateFallOfWicket;
@@ -325,11 +326,24 @@ namespace Cricket.Tests
                 Assert.Equal(45, gi.MaximumOvers);
                 Assert.False(gi.IsTouramentDone);
 
-                // The Pro45 series, then the four-day series its one-day mode leads to, are too
-                // slow to play here: the season is put at the four-day series' end, and RETURN
-                // ages the squads and offers moves to clubs a level up (the player beats every
-                // baseline); one is accepted and the next T20 series starts at the new club.
-                gi.Mode = GameInstance.GameMode.Test;
+                // The Pro45 series is put at its end: RETURN brings the four-day series. Its first
+                // match, played from the hub and simulated from the close of its last day, is
+                // drawn, and the hub records the result.
+                gi.IsTouramentDone = true;
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "RETURN");
+                Assert.Equal(GameInstance.GameMode.Test, gi.Mode);
+                PlaySeries(gi, () => gi.State.Peek() is GameStateChooseDelivery);
+                gi.Day = gi.MaxDays;
+                TimeManager.Instance.Time = 18 * 3600 - 300;
+                gi.InningBreak = gi.lastInningBreak = 3;
+                PlaySeries(gi, () => gi.State.Peek() is GameStateTournamentView && gi.TournamentResult.Count > 0);
+                Assert.EndsWith("Match drawn", gi.TournamentResult.Single());
+                Assert.Equal(1, gi.TeamList["A"][gi.FindPlayerTeam()].Draws);
+
+                // The four-day series is put at its end, and RETURN ages the squads and offers
+                // moves to clubs a level up (the player beats every baseline); one is accepted and
+                // the next T20 series starts at the new club.
                 gi.IsTouramentDone = true;
                 me.Popularity = 1000; me.OriginalTiming = 99;
                 MatchJobsTests.Frame(gi);

@@ -1001,7 +1001,7 @@ namespace Cricket.Main
                     }
                 }
                 
-                // Test matches skip the limited-overs result block and only reset the stack.
+                // Test matches record their result through UpdateTest in the branch below.
                 if (parent.Mode != GameInstance.GameMode.Test )
                 {
                     done = true;
@@ -1367,10 +1367,11 @@ namespace Cricket.Main
                 }
                 else
                 {
-                    // The Test branch repeats the limited-overs exit without recording a
-                    // TournamentResult here.
+                    // The Test branch records the result, then repeats the limited-overs exit.
                     if (parent.IsTournament == true || parent.IsSeries == true)
                     {
+                        string won = TestWinner();
+                        UpdateTest(won ?? "", won != null ? won + " wins" : "Match drawn");
                         parent.InningNumber = 0;
                         parent.RemoveAllStates();
 

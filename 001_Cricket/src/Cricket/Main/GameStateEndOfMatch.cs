@@ -234,6 +234,28 @@ namespace Cricket.Main
             }
         }
 
+        /// <summary>
+        /// The side that won a Test, or null for a draw: the side batting last wins once its runs
+        /// pass both innings of the other side, and loses when it is all out still behind.
+        /// </summary>
+        private string TestWinner()
+        {
+            Dictionary<string, int> runs = new Dictionary<string, int>(), innings = new Dictionary<string, int>();
+            InningStatistics last = null;
+            for (int i = 0; i <= parent.InningNumber; i++)
+            {
+                last = parent.InningStatistics[i];
+                runs[last.Team1] = (runs.ContainsKey(last.Team1) ? runs[last.Team1] : 0) + last.Runs;
+                innings[last.Team1] = (innings.ContainsKey(last.Team1) ? innings[last.Team1] : 0) + 1;
+            }
+            int behind = runs.ContainsKey(last.Team2) ? runs[last.Team2] : 0;
+            if (runs[last.Team1] > behind && innings.ContainsKey(last.Team2) && innings[last.Team2] == 2)
+                return last.Team1;
+            if (runs[last.Team1] < behind && last.Wickets >= parent.Wickets)
+                return last.Team2;
+            return null;
+        }
+
         private void UpdateTest(string wStatus, string msg)
         {
             if (GameInstance.VERBOSE) { GameInstance.NOPLn("HERE - UPDATE TEST"); }
