@@ -82,8 +82,9 @@ namespace Cricket.Tests
                 if (s is GameStateDeliver && bat.SubState == Player.PlayerSubState.ShotStraightDrive && (bool)MatchJobsTests.Field(s, "playedShot") && strokes < deliveries)
                     strokes++;
                 last = s;
-                // The front-foot key with "up" held as the ball comes within reach: a straight drive.
-                bool near = s is GameStateDeliver && Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y - bat.Position.Y < 60;
+                // The front-foot key with "up" held as the ball comes within reach (in a 16 ms frame
+                // the ball moves 0.4 times the bowler's ActualSpeed): a straight drive.
+                bool near = s is GameStateDeliver && Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y - bat.Position.Y < 120;
                 global::Utility.Input.SDL.SetKey(o.KeyB1, near);
                 global::Utility.Input.SDL.SetKey(o.KeyW, near);
                 global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseBatsman) && frames % 2 == 0);
