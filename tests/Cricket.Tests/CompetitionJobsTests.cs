@@ -127,8 +127,8 @@ namespace Cricket.Tests
         {
             GameInstance gi = Start();
             GameInstance._isRegistered = true;
-            bool done = false, offering = false;
-            Clicker(gi, () => offering, () => done);
+            bool done = false;
+            Clicker(gi, () => done);
             try
             {
                 StartCareer(gi);
@@ -203,8 +203,8 @@ namespace Cricket.Tests
         {
             GameInstance gi = Start();
             GameInstance._isRegistered = true;
-            bool done = false, offering = false;
-            Clicker(gi, () => offering, () => done);
+            bool done = false;
+            Clicker(gi, () => done);
             try
             {
                 // The season put at its end with the player short of a move up but above the
@@ -215,11 +215,7 @@ namespace Cricket.Tests
                 gi.Mode = GameInstance.GameMode.Test;
                 gi.IsTouramentDone = true;
                 me.Popularity = 1000; me.OriginalTiming = 69;
-                MatchJobsTests.Frame(gi);
-                offering = true;
-                Click(gi, o => o.Text == "RETURN");
-                offering = false;
-                string club = gi.FindPlayerTeam();
+                string club = TakeOffer(gi);
                 Assert.Equal(club, me.History.Last());
                 Assert.Equal(Team.TeamType.Domestic, TeamManager.Instance.TeamList[club].Type);
                 Assert.Contains(gi.TournamentFixtures["A"], f => f.Team1 == club || f.Team2 == club);
@@ -248,14 +244,26 @@ namespace Cricket.Tests
             Click(gi, o => o.Text == "START");
         }
 
+        static volatile bool offering;
+
+        /// <summary>RETURN at a career season's end with the offer screen's middle offer taken; the player's club after it.</summary>
+        static string TakeOffer(GameInstance gi)
+        {
+            MatchJobsTests.Frame(gi);
+            offering = true;
+            Click(gi, o => o.Text == "RETURN");
+            offering = false;
+            return gi.FindPlayerTeam();
+        }
+
         /// <summary>
         /// The game's modal notices (GameInstance.ModalMessage) wait for a click, which this gives;
         /// while offering, the transfer offer screen (its own loop) gets a real click on the middle
         /// offer row, then on ACCEPT.
         /// </summary>
-        static void Clicker(GameInstance gi, Func<bool> offering, Func<bool> done)
+        static void Clicker(GameInstance gi, Func<bool> done)
         {
-            Thread clicker = new Thread(() => { IntPtr dpy = GameStartTests.XOpenDisplay(null); while (!done()) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); else if (offering()) foreach (int[] at in new[] { new[] { OpenGL.Width / 2, OpenGL.Height / 2 - 25 }, new[] { OpenGL.Width / 2 - 52, OpenGL.Height - 15 } }) { GameStartTests.XTestFakeMotionEvent(dpy, -1, at[0], at[1], 0); GameStartTests.XTestFakeButtonEvent(dpy, 1, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); GameStartTests.XTestFakeButtonEvent(dpy, 1, false, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); } } catch (InvalidOperationException) { } Thread.Sleep(50); } GameStartTests.XCloseDisplay(dpy); });
+            Thread clicker = new Thread(() => { IntPtr dpy = GameStartTests.XOpenDisplay(null); while (!done()) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); else if (offering) foreach (int[] at in new[] { new[] { OpenGL.Width / 2, OpenGL.Height / 2 - 25 }, new[] { OpenGL.Width / 2 - 52, OpenGL.Height - 15 } }) { GameStartTests.XTestFakeMotionEvent(dpy, -1, at[0], at[1], 0); GameStartTests.XTestFakeButtonEvent(dpy, 1, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); GameStartTests.XTestFakeButtonEvent(dpy, 1, false, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); } } catch (InvalidOperationException) { } Thread.Sleep(50); } GameStartTests.XCloseDisplay(dpy); });
             clicker.IsBackground = true;
             clicker.Start();
         }
@@ -308,8 +316,8 @@ namespace Cricket.Tests
         {
             GameInstance gi = Start();
             GameInstance._isRegistered = true;
-            bool done = false, offering = false;
-            Clicker(gi, () => offering, () => done);
+            bool done = false;
+            Clicker(gi, () => done);
             try
             {
                 // A shorter season: the academy's league is it and one club.
@@ -346,11 +354,7 @@ namespace Cricket.Tests
                 // the next T20 series starts at the new club.
                 gi.IsTouramentDone = true;
                 me.Popularity = 1000; me.OriginalTiming = 99;
-                MatchJobsTests.Frame(gi);
-                offering = true;
-                Click(gi, o => o.Text == "RETURN");
-                offering = false;
-                string club = gi.FindPlayerTeam();
+                string club = TakeOffer(gi);
                 Assert.NotEqual("Avalon Academy", club);
                 Assert.Equal(club, me.History.Last());
                 Assert.Equal(GameInstance.GameMode.T20, gi.Mode);
