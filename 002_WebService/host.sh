@@ -6,7 +6,7 @@ PORT=${1:-8080}
 SITE=$(cd "${2:-$(dirname "$0")/site}" && pwd)
 FCGI=$((PORT + 1))
 RUN=$(mktemp -d)
-[ -f "$SITE/App_Data/service.db" ] || sqlite3 "$SITE/App_Data/service.db" < "$SITE/App_Data/schema.sql"
+[ -f "$SITE/App_Data/service.db" ] || [ ! -f "$SITE/App_Data/schema.sql" ] || sqlite3 "$SITE/App_Data/service.db" < "$SITE/App_Data/schema.sql"
 cat > "$RUN/nginx.conf" <<CONF
 daemon off;
 pid $RUN/nginx.pid;
