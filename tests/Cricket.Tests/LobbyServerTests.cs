@@ -122,6 +122,14 @@ namespace Cricket.Tests
                 bob.DirectInfo("ready", "ann");
                 Assert.Contains("<info>ready</info>", a.Next("info"));
 
+                // ann hosts again, then cancels: the game leaves the list.
+                ann.UpdateGame("ann", game);
+                Assert.Contains("<info>ack</info>", a.Next("info"));
+                bob.ListGames();
+                Assert.Contains("<game>ann []</game>", b.Next("games"));
+                ann.CancelGame("ann");
+                Assert.DoesNotContain("<game>", b.Next("games"));
+
                 await Task.WhenAll(Task.Run(() => ann.Stop()), Task.Run(() => bob.Stop()));
             }
             finally

@@ -656,6 +656,12 @@ namespace Cricket.Main.Server
 
 								this.server.JoinGame(this.client, username1, username2);
 							}
+							else if (message.IndexOf("<command>cancel</command>") != -1)
+							{
+								String username = ServerConnection.ExtractValue(message, "<username>");
+
+								this.server.CancelGame(username);
+							}
 							else if (message.IndexOf("<command>info</command>") != -1)
 							{
 								String info = ServerConnection.ExtractValue(message, "<info>");
