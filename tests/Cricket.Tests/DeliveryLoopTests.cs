@@ -131,5 +131,29 @@ namespace Cricket.Tests
             Assert.Equal(2, gi.Day);
             Assert.Contains(gi.InningStatistics[gi.InningNumber].Notes, n => n.StartsWith("At stumps: "));
         }
+
+        [Fact]
+        public void AQuickSimulatedOddRunChangesTheStrike()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            InningStatistics inning = gi.InningStatistics[gi.InningNumber];
+            // S5 as the match screens set it, stepped as GameInstance.Loop steps a quick simulation.
+            gi.QuickSim = true;
+            gi.QuickSimEnd = 5;
+            for (int i = 0; i < 20000 && inning.Over.Count < 5; i++)
+            {
+                GameState s = gi.State.Peek();
+                gi.UpdateOnly(2f);
+                s.ProcessInput(2f);
+                gi.Simulation.ProcessInput(2f);
+                global::Utility.Input.SDL.Update();
+            }
+            // Within an over, the ball after an odd number of runs (not out) is faced by the other batsman.
+            var pairs = inning.Over.SelectMany(o => o.Ball.Take(o.Ball.Count - 1).Select((b, k) => new { b, next = o.Ball[k + 1] }))
+                .Where(p => p.b.Runs % 2 == 1 && (p.b.Result == BallStatistics.BallResult.Default || p.b.Result == BallStatistics.BallResult.Bye || p.b.Result == BallStatistics.BallResult.LegBye)).ToList();
+            Assert.NotEmpty(pairs);
+            Assert.All(pairs, p => Assert.NotEqual(p.b.Batsman, p.next.Batsman));
+        }
     }
 }

@@ -284,7 +284,9 @@ namespace Cricket.Main {
                 Vector3D o = b0.OriginalPosition;
                 b0.OriginalPosition = b1.OriginalPosition;
                 b1.OriginalPosition = o;
-                parent.InningStatistics[parent.InningNumber].Facing = (parent.InningStatistics[parent.InningNumber].Facing + 1) % 2;
+                // A quick simulation's strike changes once for the ball's odd runs, in InningStatistics.AddBall.
+                if (!parent.QuickSim)
+                    parent.InningStatistics[parent.InningNumber].Facing = (parent.InningStatistics[parent.InningNumber].Facing + 1) % 2;
             }
         }
 
