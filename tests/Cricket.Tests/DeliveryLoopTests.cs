@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Cricket.Main;
 using Cricket.Main.GameObject;
@@ -154,6 +155,40 @@ namespace Cricket.Tests
                 .Where(p => p.b.Runs % 2 == 1 && (p.b.Result == BallStatistics.BallResult.Default || p.b.Result == BallStatistics.BallResult.Bye || p.b.Result == BallStatistics.BallResult.LegBye)).ToList();
             Assert.NotEmpty(pairs);
             Assert.All(pairs, p => Assert.NotEqual(p.b.Batsman, p.next.Batsman));
+        }
+
+        /// <summary>Moves the pointer to x, y and presses the left button, as SDL.Update leaves a click.</summary>
+        static void ClickAt(GameInstance gi, int x, int y)
+        {
+            global::Utility.Input.SDL.Update();
+            MatchJobsTests.SetInput("mouseX", x);
+            MatchJobsTests.SetInput("mouseY", y);
+            gi.State.Peek().ProcessInput(16f);
+            MatchJobsTests.SetInput("leftButton", true);
+            MatchJobsTests.SetInput("oldLeftButton", false);
+            MatchJobsTests.Frame(gi);
+        }
+
+        [Fact]
+        public void UmpiresPickedByHandOfficiateTheMatch()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = TeamManager.Control.HumanKeyboard;
+            gi.OfficiatingUmpires[0] = gi.OfficiatingUmpires[1] = null;
+            gi.State.Clear();
+            GameStateUmpireSelection screen = new GameStateUmpireSelection(false);
+            gi.AddState(screen, true);
+            MatchJobsTests.Frame(gi);
+            // The user clicks the second and third umpires of the list, then OK.
+            List<MenuList> rows = (List<MenuList>)MatchJobsTests.Field(screen, "list");
+            string[] picks = { rows[1].Text, rows[2].Text };
+            ClickAt(gi, rows[1].x1 + 10, (rows[1].y1 + rows[1].y2) / 2);
+            ClickAt(gi, rows[2].x1 + 10, (rows[2].y1 + rows[2].y2) / 2);
+            MenuOption ok = ((List<MenuOption>)MatchJobsTests.Field(screen, "option")).First(o => o.Text == "OK");
+            ClickAt(gi, (ok.x1 + ok.x2) / 2, (ok.y1 + ok.y2) / 2);
+            Assert.IsType<GameStateVenueSelection>(gi.State.Peek());
+            Assert.Equal(picks, gi.OfficiatingUmpires);
         }
     }
 }

@@ -404,6 +404,10 @@ namespace Cricket.Main
 						break;
                     case 3:
 						{
+							// The two picks officiate, as RANDOM's do.
+							parent.OfficiatingUmpires[0] = selected[0];
+							parent.OfficiatingUmpires[1] = selected[1];
+
 							try
 							{
 								// Any exception from the transition is only logged when debug
