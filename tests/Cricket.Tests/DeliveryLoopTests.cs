@@ -190,5 +190,22 @@ namespace Cricket.Tests
             Assert.IsType<GameStateVenueSelection>(gi.State.Peek());
             Assert.Equal(picks, gi.OfficiatingUmpires);
         }
+
+        [Fact]
+        public void TheControlScreenLabelsTheUsersAndTheComputersSide()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = TeamManager.Control.HumanKeyboard;
+            gi.State.Clear();
+            GameStateControlSelection screen = new GameStateControlSelection();
+            gi.AddState(screen, true);
+            MatchJobsTests.Frame(gi);
+            // Each side's row shows the icon and hover label its control picks.
+            List<MenuOptionImageList> rows = ((List<MenuOption>)MatchJobsTests.Field(screen, "option")).OfType<MenuOptionImageList>().ToList();
+            Func<MenuOptionImageList, string> label = r => ((string[])MatchJobsTests.Field(r, "animation"))[r.Current] + " " + ((string[])MatchJobsTests.Field(r, "tooltip"))[r.Current];
+            Assert.Equal("humankeyboard Keyboard", label(rows.Single(r => r.Text == TeamManager.Instance.BattingTeam)));
+            Assert.Equal("cpu Computer", label(rows.Single(r => r.Text == TeamManager.Instance.BowlingTeam)));
+        }
     }
 }

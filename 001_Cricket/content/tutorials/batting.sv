@@ -3682,9 +3682,9 @@ Borealis
 Avalon
 2
 Avalon
-0
+2
 Borealis
-1
+0
 1
 Borealis
 Paul Barlow

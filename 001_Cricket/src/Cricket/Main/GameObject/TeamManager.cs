@@ -26,9 +26,9 @@ namespace Cricket.Main.GameObject
     {
         public enum Control
         {
-            CPU,
             HumanKeyboard,
             Manage,
+            CPU,
             Play
         }
 
