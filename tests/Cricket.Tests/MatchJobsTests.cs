@@ -150,6 +150,7 @@ namespace Cricket.Tests
             Click(gi, "LOAD");
             Assert.Equal(0, (int)Field(resume, "error"));
             Assert.True(gi.State.Peek() is GameStateChooseDelivery || gi.State.Peek() is GameStateChooseBowler);
+            Frame(gi); // the resumed match draws its pitch
             Assert.Equal(bat, TeamManager.Instance.BattingTeam);
             Assert.Equal(bowl, TeamManager.Instance.BowlingTeam);
         }

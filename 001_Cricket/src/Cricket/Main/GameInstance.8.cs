@@ -470,10 +470,9 @@ namespace Cricket.Main {
             // from the loaded state.
             sr.Close();
 
-            // In practice, outside test loads, the pitch texture deleted at the top is
-            // regenerated. The spritesheet is reloaded and the field is rebuilt only after that
-            // new texture exists.
-            if (pmode != PracticeMode.None && !test && InningNumber > -1 && this.InningStatistics != null && this.InningStatistics[InningNumber] != null) {
+            // Outside test loads, the pitch texture deleted at the top is regenerated. The
+            // spritesheet is reloaded and the field is rebuilt only after that new texture exists.
+            if (!test && InningNumber > -1 && this.InningStatistics != null && this.InningStatistics[InningNumber] != null) {
                 PitchDescription.GeneratePitch(APPFOLDER + "\\textures\\pitch.png", false, isPracticing == PracticeMode.Batting, OptionsManager.Instance.QuickSimulation, Mode);
                 Resources.Sprites.SpritesheetManager.Instance.ReloadSpritesheet(APPFOLDER + "\\textures\\set_pitch.ss");
                 Field.Instance.Generate(PitchDescription, false, Mode);
