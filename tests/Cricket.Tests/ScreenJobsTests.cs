@@ -289,6 +289,9 @@ namespace Cricket.Tests
                 Click(gi, "YES");
                 Assert.Empty(Directory.GetFiles(Game.APPFOLDER + "\\replays", "*.rep"));
                 Assert.Empty(Directory.GetFiles(Game.APPFOLDER + "\\replays", "*.idx"));
+                // Nothing is selected after the erase: LOAD does nothing.
+                Click(gi, "LOAD");
+                Assert.Same(menu, gi.State.Peek());
             }
             finally
             {

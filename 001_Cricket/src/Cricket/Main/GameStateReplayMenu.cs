@@ -61,6 +61,8 @@ namespace Cricket.Main {
             }
 
             files = null;
+            selected = "-1";
+            selectedId = null;
             CreateMenu();
         }
 
