@@ -174,6 +174,10 @@ namespace Cricket.Tests
                 string top = first.BattingOrder[0];
                 first.Batsman[top].Runs = 57; first.Batsman[top].Balls = 40; first.Batsman[top].Fours = 6;
                 first.Runs = 57;
+                // It holds no bowling either: the first bowler bowled one over.
+                BowlerStatistics bowler = new BowlerStatistics();
+                bowler.Over.Add(new OverStatistics());
+                first.Bowler[TeamManager.Instance.TeamList[first.Team2].Players[0]] = bowler;
                 // The match end records every innings, batsman and bowler of the match.
                 gi.AddState(new GameStateEndOfMatch(), true);
                 Frame(gi);
@@ -198,11 +202,17 @@ namespace Cricket.Tests
                 Assert.Equal(first.Batsman[top].Runs, cumulative.batData[valid.IndexOf(top)].runs);
 
                 // EXPORT writes the CSV; CLEAR (confirmed) empties the format's records.
-                foreach (string f in Directory.GetFiles(Game.APPFOLDER + "\\reports", "cumulative-bat-*.csv"))
+                foreach (string f in Directory.GetFiles(Game.APPFOLDER + "\\reports", "cumulative-*.csv"))
                     File.Delete(f);
                 Click(gi, "EXPORT");
                 Assert.Contains(File.ReadAllLines(Directory.GetFiles(Game.APPFOLDER + "\\reports", "cumulative-bat-*.csv").Single()), l => l.StartsWith(top + ",") || l.Contains(top.Split(' ').Last()));
                 Assert.Equal(0, (int)Field(cumulative, "error"));
+                // BOWLING > EXPORT: the header has as many fields as a row.
+                Click(gi, "BOWLING"); // the first click dismisses the export notice
+                Click(gi, "BOWLING");
+                Click(gi, "EXPORT");
+                string[] bowl = File.ReadAllLines(Directory.GetFiles(Game.APPFOLDER + "\\reports", "cumulative-bowl-*.csv").Single());
+                Assert.Equal(bowl[1].Split(',').Length, bowl[0].Split(',').Length);
                 Click(gi, "CLEAR"); // the first click dismisses the export notice
                 Click(gi, "CLEAR");
                 Click(gi, "YES");

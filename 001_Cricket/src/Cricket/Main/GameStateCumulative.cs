@@ -1050,7 +1050,7 @@ namespace Cricket.Main
                                         try
                                         {
                                             StreamWriter writer = new StreamWriter(Game.APPFOLDER + @"\reports\cumulative-bowl-" + (steam != null ? steam : "") + "-" + System.DateTime.Now.ToString().Replace("/", "-").Replace(":", ".") + ".csv");
-                                            writer.Write("Name,Wkts,BBI,Ave,Econ,SR");
+                                            writer.Write("Name,Wkts,BBI,Ave,Econ,SR,");
                                             // The last two column headers depend on parent.Mode,
                                             // not on the selected format. The per-row values below
                                             // follow the same test.
