@@ -108,6 +108,44 @@ namespace Cricket.Tests
             }
         }
 
+        /// <summary>
+        /// Puts the desktop's opener on PATH, here a script that writes down what it was given to
+        /// the file named by the returned path.
+        /// </summary>
+        static string Opener()
+        {
+            string bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "opener")).FullName, opened = Path.Combine(bin, "opened");
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            File.Delete(opened);
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            return opened;
+        }
+
+        [Fact]
+        public void PreOrderOnTheMainMenuOpensItsPage()
+        {
+            GameInstance gi = Start();
+            try
+            {
+                // FREE BETA on the registration screen puts PRE-ORDER on the main menu.
+                TimeManager.Instance.IsBeta = true;
+                string opened = Opener();
+                gi.RemoveAllStates();
+                gi.AddState(new GameStateMainMenu(), true);
+                Frame(gi);
+                Click(gi, "PRE-ORDER");
+                Assert.IsType<GameStateMainMenu>(gi.State.Peek());
+                for (int i = 0; i < 50 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
+                Assert.StartsWith("http://", File.ReadAllText(opened));
+            }
+            finally
+            {
+                TimeManager.Instance.IsBeta = false;
+                gi.RemoveAllStates();
+            }
+        }
+
         [Fact]
         public void ReportsIntervalOptionThenMatchReportIsWritten()
         {
@@ -136,12 +174,8 @@ namespace Cricket.Tests
                 Assert.Contains(gi.InningStatistics[0].Team1.ToUpper() + " 1st INNING", report);
 
                 // Profile -> RECORDINGS -> COMMENTARY hands the folder holding the report to the
-                // desktop's opener, here a script on PATH that writes down what it was given.
-                string bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "opener")).FullName, opened = Path.Combine(bin, "opened");
-                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
-                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
-                File.Delete(opened);
-                Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+                // desktop's opener.
+                string opened = Opener();
                 gi.RemoveAllStates();
                 gi.AddState(new GameStateProfileMenu(), true);
                 Frame(gi);

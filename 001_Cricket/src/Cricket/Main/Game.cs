@@ -16,8 +16,8 @@ namespace Cricket.Main
 {
     /// <summary>
     /// Entry point and shared helpers: the user data folder, the loading indicator and progress
-    /// bar, and the shared stats folder. The install files are read relative to the current
-    /// directory, which Main sets to the folder of the executable.
+    /// bar, the shared stats folder and the desktop's opener. The install files are read relative
+    /// to the current directory, which Main sets to the folder of the executable.
     /// </summary>
     public static class Game
     {
@@ -144,6 +144,19 @@ namespace Cricket.Main
         public static void GetFile(string remote)
         {
             File.Copy(SHARE + "\\" + GetFilename(remote), GetFilename(remote), true);
+        }
+
+        /// <summary>
+        /// Opens a page or a folder in the desktop's default handler. Mono from 6.6 no longer hands
+        /// what is given to Process.Start to xdg-open (mono/mono#19836) and throws instead, so on
+        /// Unix it is given to xdg-open itself.
+        /// </summary>
+        public static void Open(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start("xdg-open", "\"" + target + "\"");
+            else
+                System.Diagnostics.Process.Start(target);
         }
 
         public static List<string> GetProcessedShare()

@@ -227,7 +227,7 @@ namespace Cricket.Main
                     {
                         // Opens the page in the system's default handler. The menu itself stays in
                         // place.
-                        System.Diagnostics.Process.Start("http://game-store.example/Downloads.html");
+                        Game.Open("http://game-store.example/Downloads.html");
                         return;
                     }
             }

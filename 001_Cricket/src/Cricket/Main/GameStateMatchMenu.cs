@@ -169,7 +169,7 @@ namespace Cricket.Main
                         parent.AddState(new GameStateKeyHelp(), false);
                         break;
                     case 40: // Downloads
-                        System.Diagnostics.Process.Start("http://game-downloads.example/Downloads.html");
+                        Game.Open("http://game-downloads.example/Downloads.html");
                         break;
                     default:
                         break;

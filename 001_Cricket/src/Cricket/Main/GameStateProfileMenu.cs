@@ -143,7 +143,7 @@ namespace Cricket.Main
                         parent.AddState(new GameStateKeyHelp(), false);
                         break;
                     case 40:
-                        System.Diagnostics.Process.Start("http://www.studio.example/Downloads.html");
+                        Game.Open("http://www.studio.example/Downloads.html");
                         break;
                     case 8:
                         GameStateMenu.AnimateOut(option, new GameStateMenu.Render(this.ProcessVisual));

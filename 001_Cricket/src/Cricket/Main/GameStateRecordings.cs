@@ -50,17 +50,12 @@ namespace Cricket.Main
         }
 
         /// <summary>
-        /// Opens a folder under the application folder in the desktop's file manager. Mono from 6.6
-        /// no longer hands a folder given to Process.Start to xdg-open (mono/mono#19836) and throws
-        /// instead, so on Unix the folder is given to xdg-open itself.
+        /// Opens a folder under the application folder in the desktop's file manager.
         /// </summary>
         static void OpenFolder(string folder)
         {
             string path = (Game.APPFOLDER + "\\" + folder).Replace('\\', System.IO.Path.DirectorySeparatorChar);
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
-                System.Diagnostics.Process.Start("xdg-open", "\"" + path + "\"");
-            else
-                System.Diagnostics.Process.Start(path);
+            Game.Open(path);
         }
 
         public void ProcessNone()
@@ -129,7 +124,7 @@ namespace Cricket.Main
                         parent.AddState(new GameStateProfileMenu(), false); break;
                     case 10: AnimateOut(this.option, ProcessVisual); parent.RemoveState();
                         parent.AddState(new GameStateNetPractice(), false); break;
-                    case 40: System.Diagnostics.Process.Start(@"http://game-site.example/Downloads.html"); break;
+                    case 40: Game.Open(@"http://game-site.example/Downloads.html"); break;
                     case 5: OpenFolder("commentary"); break;
                     case 6: OpenFolder("reports"); break;
                     case 4: AnimateOut(this.option, ProcessVisual); parent.RemoveAllStates();

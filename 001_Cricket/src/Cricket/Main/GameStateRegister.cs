@@ -360,7 +360,7 @@ namespace Cricket.Main
                             }
                             break;
                         case 4:
-                            System.Diagnostics.Process.Start("http://downloads.example/Downloads.html");
+                            Game.Open("http://downloads.example/Downloads.html");
                             break;
                     }
                 }
