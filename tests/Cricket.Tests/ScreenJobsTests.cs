@@ -212,11 +212,29 @@ namespace Cricket.Tests
                 BowlerStatistics bowler = new BowlerStatistics();
                 bowler.Over.Add(new OverStatistics());
                 first.Bowler[TeamManager.Instance.TeamList[first.Team2].Players[0]] = bowler;
+                // Play on into the first delivery, so the second innings has its bowlers as at a match's end.
+                for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateDeliver); i++)
+                {
+                    SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
+                    Frame(gi);
+                }
                 // The match end records every innings, batsman and bowler of the match.
                 gi.AddState(new GameStateEndOfMatch(), true);
                 Frame(gi);
                 Assert.Equal(first.Batsman[top].Runs, PlayerDescriptionManager.Instance.GetRuns(top, gi.Mode));
                 Assert.Equal(first.Runs + "", DatabaseManager.Instance.ExecuteQuery("main", "select runs from innings_history where team1 = \"" + first.Team1 + "\"")[0][0] + "");
+                // The end screen draws under each of its buttons (it was left black), and STATISTICS opens where ProcessInput reads it.
+                global::Utility.Graphics.OpenGL.Clear();
+                gi.Display(1f);
+                gi.State.Peek().ProcessVisual(16f, 1f);
+                foreach (MenuOption o in (List<MenuOption>)Field(gi.State.Peek(), "option"))
+                {
+                    byte[] px = new byte[3];
+                    Tao.OpenGl.Gl.glReadPixels((o.x1 + o.x2) / 2, global::Utility.Graphics.OpenGL.Height - (o.y1 + o.y2) / 2, 1, 1, Tao.OpenGl.Gl.GL_RGB, Tao.OpenGl.Gl.GL_UNSIGNED_BYTE, px);
+                    Assert.NotEqual(0, px.Sum(b => b));
+                }
+                Click(gi, null, 1);
+                Assert.IsType<GameStateStatsMenu>(gi.State.Peek());
 
                 // PROFILE > ACHIEVEMENTS opens; CUMULATIVE lists the batsman for the match's format.
                 gi.RemoveAllStates();

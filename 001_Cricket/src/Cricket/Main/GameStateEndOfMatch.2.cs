@@ -10,6 +10,9 @@ using Cricket.Main.GameObject;
 using Utility;
 using Utility.Graphics;
 using Utility.Input;
+using Tao.OpenGl;
+using Resources.Fonts;
+using Resources.Sprites;
 
 namespace Cricket.Main
 {
@@ -1536,6 +1539,86 @@ namespace Cricket.Main
                         }
                     }
                 }
+            }
+        }
+
+        #endregion
+
+        #region " Visual "
+
+        /// <summary>
+        /// Draws the result and the man of the match over the menu backdrop, with the Next and
+        /// statistics buttons where ProcessInput reads them, and the connection notice while error
+        /// is set. Both are worked out on the first draw, which ProcessInput's first pass makes
+        /// before any exit reads msg2.
+        /// </summary>
+        public override void ProcessVisual(float ms, float ms2)
+        {
+            if (first)
+            {
+                first = false;
+                if (abandon == true)
+                {
+                    msg2 = "Match abandoned";
+                }
+                else if (parent.Mode != GameInstance.GameMode.Test)
+                {
+                    msg2 = GetWinner(parent);
+                }
+                else
+                {
+                    string won = TestWinner();
+                    msg2 = won != null ? won + " wins" : "Match drawn";
+                }
+                manOfMatch = abandon ? "" : CommentaryManager.Instance.GetMOM(parent);
+            }
+
+            if (parent.SimulateUntilGame)
+            {
+                Game.UpdateLoader(ms, true);
+                return;
+            }
+
+            OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Colour.White, Colour.White, Colour.White, Colour.White);
+            Gl.glColor3f(1, 1, 1);
+            SpritesheetManager.Instance.GetSpriteSheet("logo").BlitSpriteScale2D("logo", "base", 0, OpenGL.Width / 2 - 416, OpenGL.Height / 2 - 322, 833, 644);
+            OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Game.black);
+
+            Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
+            Colour colour = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
+            int gap = font.MeasureString("P")[1] + 2;
+
+            GameStateMenu.DrawHeader("END OF MATCH");
+            OpenGL.DrawButton(60, OpenGL.Height / 2 - 2 * gap, OpenGL.Width - 60, OpenGL.Height / 2 + 2 * gap, colour);
+            DrawOutline(OpenGL.Width / 2 - font.MeasureString(msg2)[0] / 2, OpenGL.Height / 2 - gap / 2, msg2, Colour.White, font);
+            if (!string.IsNullOrEmpty(manOfMatch))
+            {
+                string mom = "Man of the match: " + manOfMatch;
+                DrawOutline(OpenGL.Width / 2 - font.MeasureString(mom)[0] / 2, OpenGL.Height / 2 + gap, mom, Colour.White, font);
+            }
+
+            for (int i = 0; i < option.Count; i++)
+            {
+                option[i].Draw(lidx, ms);
+            }
+
+            if (error != 0)
+            {
+                OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, black);
+                string s = "Could not connect to Facebook.";
+                int[] size = font.MeasureString(s);
+                OpenGL.DrawButton(50, OpenGL.Height / 2 - 25, OpenGL.Width - 50, OpenGL.Height / 2 + 25, colour);
+                Gl.glColor3f(1.0f, 1.0f, 1.0f);
+                font.DrawString(OpenGL.Width / 2 - size[0] / 2, OpenGL.Height / 2 + size[1] / 2, s, 0);
+            }
+
+            Gl.glColor3f(1.0f, 1.0f, 1.0f);
+            SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, SDL.MouseX, SDL.MouseY);
+
+            if (faded)
+            {
+                faded = false;
+                ModalRenderFadeIn(120);
             }
         }
 
