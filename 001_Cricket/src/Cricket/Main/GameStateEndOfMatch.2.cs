@@ -75,6 +75,23 @@ namespace Cricket.Main
                         }
                     }
                 }
+
+                // The result (read by the challenge exits and drawn) and the man of the match (read
+                // by UpgradePlayers) are worked out from these figures.
+                if (abandon == true)
+                {
+                    msg2 = "Match abandoned";
+                }
+                else if (parent.Mode != GameInstance.GameMode.Test)
+                {
+                    msg2 = GetWinner(parent);
+                }
+                else
+                {
+                    string won = TestWinner();
+                    msg2 = won != null ? won + " wins" : "Match drawn";
+                }
+                manOfMatch = abandon ? "" : CommentaryManager.Instance.GetMOM(parent);
             }
 
             // lidx holds the index of the option under the mouse, or -1 if none. Only the first
@@ -1549,30 +1566,10 @@ namespace Cricket.Main
         /// <summary>
         /// Draws the result and the man of the match over the menu backdrop, with the Next and
         /// statistics buttons where ProcessInput reads them, and the connection notice while error
-        /// is set. Both are worked out on the first draw, which ProcessInput's first pass makes
-        /// before any exit reads msg2.
+        /// is set.
         /// </summary>
         public override void ProcessVisual(float ms, float ms2)
         {
-            if (first)
-            {
-                first = false;
-                if (abandon == true)
-                {
-                    msg2 = "Match abandoned";
-                }
-                else if (parent.Mode != GameInstance.GameMode.Test)
-                {
-                    msg2 = GetWinner(parent);
-                }
-                else
-                {
-                    string won = TestWinner();
-                    msg2 = won != null ? won + " wins" : "Match drawn";
-                }
-                manOfMatch = abandon ? "" : CommentaryManager.Instance.GetMOM(parent);
-            }
-
             if (parent.SimulateUntilGame)
             {
                 Game.UpdateLoader(ms, true);
