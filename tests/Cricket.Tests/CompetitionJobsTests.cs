@@ -140,6 +140,10 @@ namespace Cricket.Tests
                 Click(gi, o => o.Text == "CAREER");
                 Assert.IsType<GameStateCharSheet>(gi.State.Peek());
                 MatchJobsTests.Frame(gi);
+                // Its BATTING FORM and BOWLING FORM sliders read inside the range they draw.
+                List<MenuSlider> forms = ((List<MenuSlider>)MatchJobsTests.Field(gi.State.Peek(), "list")).FindAll(s => s.Min == GameStateEndOfMatch.MIN_FORM);
+                Assert.Equal(2, forms.Count);
+                Assert.All(forms, s => Assert.InRange(s.Value, s.Min, s.Max));
                 Click(gi, o => o.Text == "TRAIN");
                 int batting = me.TrainBatting;
                 Click(gi, o => o.Index == 50);

@@ -491,6 +491,8 @@ namespace Cricket.Main.GameObject
             pd.PitchSpeed = Clamp(Gaussian(ave, std) * 0.4f, 0.05f, 0.4f);
             pd.ThrowStrength = Clamp(Gaussian(ave, std) * 3f, 1f, 3f);
             pd.Fitness = 1;
+            pd.BattingForm = 1;
+            pd.BowlingForm = 1;
             pd.Height = 30 + r.Next() % 5;
             pd.Keeper = type == 4;
             pd.BattingHand = r.NextDouble() < 0.25 ? PlayerDescription.HandType.Left : PlayerDescription.HandType.Right;
