@@ -234,6 +234,44 @@ namespace Cricket.Tests
             }
         }
 
+        [Fact]
+        public void CareerPlaysTheUsersOwnFixtureFromTheHub()
+        {
+            GameInstance gi = Start();
+            GameInstance._isRegistered = true;
+            bool done = false;
+            Clicker(gi, () => done);
+            try
+            {
+                // The academy's league is it and one club, so the first fixture is the user's own:
+                // PLAY, and the match runs in the game's loop. The user presses a key (real X
+                // input, which the loop reads) for the screens before the first ball and at each
+                // ball his player faces, until an over is bowled (or two minutes have gone); then
+                // the loop is let go.
+                StartCareer(gi, "Borealis Rovers");
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "PLAY");
+                Func<bool> bowled = () => gi.InningStatistics[0] != null && gi.InningStatistics[0].Over.Count > 0;
+                Assert.False(bowled());
+                DateTime giveUp = DateTime.Now.AddMinutes(2);
+                Thread user = new Thread(() => { IntPtr dpy = GameStartTests.XOpenDisplay(null); uint space = GameStartTests.XKeysymToKeycode(dpy, GameStartTests.XStringToKeysym("space")); while (!done) { try { if (bowled() || DateTime.Now > giveUp) gi.RemoveAllStates(); else if (!(gi.State.Peek() is GameStateDeliver)) { GameStartTests.XTestFakeKeyEvent(dpy, space, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(100); GameStartTests.XTestFakeKeyEvent(dpy, space, false, 0); GameStartTests.XFlush(dpy); } } catch (InvalidOperationException) { } Thread.Sleep(100); } GameStartTests.XCloseDisplay(dpy); });
+                user.IsBackground = true;
+                user.Start();
+                // A pass of the loop may still be under way when the stack is emptied.
+                try { gi.Loop(); } catch (InvalidOperationException) when (bowled()) { }
+                Assert.True(bowled());
+                Assert.True(gi.IsPlayerInTeam(TeamManager.Instance.BattingTeam) || gi.IsPlayerInTeam(TeamManager.Instance.BowlingTeam));
+            }
+            finally
+            {
+                done = true;
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+                PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+                TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            }
+        }
+
         /// <summary>Career menu: a name typed in, then START, to the career hub of a league without the clubs given.</summary>
         static void StartCareer(GameInstance gi, params string[] without)
         {

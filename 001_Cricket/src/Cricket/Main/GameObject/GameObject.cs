@@ -41,7 +41,8 @@ namespace Cricket.Main.GameObject
         }
 
         /// <summary>
-        /// The kind of object ("Ball", "Player", "Stumps", "Pitch"), as set in its constructor.
+        /// The kind of object ("Ball", "Player", "Stumps", "Pitch"), as set in its constructor; a
+        /// player is given his own name in its place.
         /// </summary>
         public string Name
         {

@@ -373,7 +373,6 @@ namespace Cricket.Main.GameObject
         public string prevAnimation;
         public int prevFrame = -1;
         public float tweenTime;
-        public new string Name { get; set; }
         public float Alpha { get { return alpha; } set { alpha = value; } }
         /// <summary>
         /// Frame count of the current animation: from the role's 3D model when there is one,
