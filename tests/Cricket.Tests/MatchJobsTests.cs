@@ -169,6 +169,21 @@ namespace Cricket.Tests
             Assert.True(gi.State.Peek() is GameStateChooseBowler || gi.State.Peek() is GameStateChooseDelivery);
             Assert.Equal(TeamManager.Control.HumanKeyboard, TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam]);
             Assert.False(string.IsNullOrEmpty(gi.Batsman[0].Name));
+
+            // A ball batted with the stroke keys (front foot and "up" as it comes within reach)
+            // counts towards TIMED and RATING.
+            Player bat = gi.Batsman[0];
+            for (int i = 0; i < 3000 && bat.Faced == 0; i++)
+            {
+                bool near = gi.State.Peek() is GameStateDeliver && Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y - bat.Position.Y < 120;
+                SDL.SetKey(OptionsManager.Instance.KeyB1, near);
+                SDL.SetKey(OptionsManager.Instance.KeyW, near);
+                SDL.SetKey(Sdl.SDLK_SPACE, gi.State.Peek() is GameStateRunUp && i % 2 == 0);
+                Frame(gi);
+            }
+            Assert.Equal(1, bat.Faced);
+            Assert.Equal(1, bat.ScoreCount);
+            Assert.InRange(bat.Score, 0f, 1f);
         }
 
         [Fact]

@@ -226,6 +226,15 @@ namespace Cricket.Main {
                 dir = dir.Normalize();
 
             edged = timing < 0.15f;
+            // Net practice tallies the stroke for its TIMED (clean strokes of those faced) and
+            // RATING (mean timing) display.
+            if (parent.IsPracticing == GameInstance.PracticeMode.Batting)
+            {
+                bat.Faced++;
+                bat.Hit += edged ? 0 : 1;
+                bat.Score += timing;
+                bat.ScoreCount++;
+            }
             if (edged)
             {
                 // An edge carries on behind the wicket at a fraction of the ball's pace.
