@@ -58,15 +58,15 @@ namespace Cricket.Tests
             typeof(SDL).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
         }
 
-        /// <summary>One frame of the loop for the screen on top: scene, input, screen.</summary>
-        internal static void Frame(GameInstance gi)
+        /// <summary>One frame of the loop for the screen on top: scene, input, screen (ms of game time).</summary>
+        internal static void Frame(GameInstance gi, float ms = 16f)
         {
             GameState s = gi.State.Peek();
             OpenGL.Clear();
             bool done2D = gi.Display(1.0f);
-            s.ProcessInput(16f);
+            s.ProcessInput(ms);
             if (gi.State.Count > 0 && gi.State.Peek() == s)
-                s.ProcessVisual(16f, 1.1f);
+                s.ProcessVisual(ms, 1.1f);
             OpenGL.Update();
             if (done2D)
                 OpenGL.Stop2D();
@@ -170,20 +170,23 @@ namespace Cricket.Tests
             Assert.Equal(TeamManager.Control.HumanKeyboard, TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam]);
             Assert.False(string.IsNullOrEmpty(gi.Batsman[0].Name));
 
-            // A ball batted with the stroke keys (front foot and "up" as it comes within reach)
-            // counts towards TIMED and RATING.
+            // Ball after ball batted with the stroke keys (front foot and "up" as it comes within
+            // reach), stepped as the game's loop steps practice (about 1.5 ms of game time a
+            // frame): each stroke that meets the ball counts towards TIMED, RATING and the last
+            // results, and after each hit the next ball comes.
             Player bat = gi.Batsman[0];
-            for (int i = 0; i < 3000 && bat.Faced == 0; i++)
+            for (int i = 0; i < 12000 && bat.Faced < 3; i++)
             {
                 bool near = gi.State.Peek() is GameStateDeliver && Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y - bat.Position.Y < 120;
                 SDL.SetKey(OptionsManager.Instance.KeyB1, near);
                 SDL.SetKey(OptionsManager.Instance.KeyW, near);
                 SDL.SetKey(Sdl.SDLK_SPACE, gi.State.Peek() is GameStateRunUp && i % 2 == 0);
-                Frame(gi);
+                Frame(gi, 1.5f);
             }
-            Assert.Equal(1, bat.Faced);
-            Assert.Equal(1, bat.ScoreCount);
-            Assert.InRange(bat.Score, 0f, 1f);
+            Assert.Equal(3, bat.Faced);
+            Assert.Equal(3, bat.ScoreCount);
+            Assert.InRange(bat.Score, 0f, 3f);
+            Assert.Equal(3, gi.netHistory.Count);
         }
 
         [Fact]

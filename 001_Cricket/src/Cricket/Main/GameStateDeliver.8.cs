@@ -227,13 +227,14 @@ namespace Cricket.Main {
 
             edged = timing < 0.15f;
             // Net practice tallies the stroke for its TIMED (clean strokes of those faced) and
-            // RATING (mean timing) display.
+            // RATING (mean timing) display, and its timing for the last six results shown.
             if (parent.IsPracticing == GameInstance.PracticeMode.Batting)
             {
                 bat.Faced++;
                 bat.Hit += edged ? 0 : 1;
                 bat.Score += timing;
                 bat.ScoreCount++;
+                parent.netHistory.Add(timing);
             }
             if (edged)
             {
@@ -432,7 +433,9 @@ namespace Cricket.Main {
                         Ball.Instance.Stop();
                 }
 
-                if (hit)
+                // Nobody fields in practice (DoFielding) to end a run, so the batsmen stay in their
+                // ground and a hit ball is dead once it comes to rest.
+                if (hit && parent.IsPracticing == GameInstance.PracticeMode.None)
                     UpdateRunning(dt);
 
                 UpdateReplays();
