@@ -193,6 +193,8 @@ namespace Cricket.Tests
                 Assert.True(gi.IsPlayerInTeam(gi.GetNextGame("A").Team1) || gi.IsPlayerInTeam(gi.GetNextGame("A").Team2));
                 Assert.All(TeamManager.Instance.TeamList[first.Team1].Players, p => Assert.Equal(1, PlayerDescriptionManager.Instance.List[p].career[GameInstance.GameMode.T20].matches));
                 Assert.True(me.OriginalTiming > timing);
+                // The shipped and generated players of the sides not playing train too, each keeping a skill a bowler is picked by.
+                Assert.All(PlayerDescriptionManager.Instance.List, p => Assert.True(p.Value.OriginalSkill > 0 && p.Value.OriginalTiming > 0, p.Key));
             }
             finally
             {

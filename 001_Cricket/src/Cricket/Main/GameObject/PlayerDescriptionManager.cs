@@ -737,6 +737,8 @@ namespace Cricket.Main.GameObject
                     bd.Reflexes = reflexes;
                     bd.Nationality = nationality;
                     bd.Age = age;
+                    // The file holds no training state; Train divides by the career menu's 8 hours.
+                    bd.TrainTime = 8;
 
                     if (bd.SkinColour < 4)
                         bd.SkinColour = 2;

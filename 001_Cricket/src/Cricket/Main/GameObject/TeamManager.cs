@@ -493,6 +493,7 @@ namespace Cricket.Main.GameObject
             pd.Fitness = 1;
             pd.BattingForm = 1;
             pd.BowlingForm = 1;
+            pd.TrainTime = 8;
             pd.Height = 30 + r.Next() % 5;
             pd.Keeper = type == 4;
             pd.BattingHand = r.NextDouble() < 0.25 ? PlayerDescription.HandType.Left : PlayerDescription.HandType.Right;
