@@ -104,7 +104,7 @@ namespace Cricket.Tests
         }
 
         /// <summary>Points at (x, y) and presses the left button for one frame, as SDL.Update leaves it.</summary>
-        static void ClickAt(GameInstance gi, int x, int y)
+        internal static void ClickAt(GameInstance gi, int x, int y)
         {
             SDL.UseGamepad = false;
             SDL.Update();
@@ -229,10 +229,7 @@ namespace Cricket.Tests
             finally
             {
                 done = true;
-                GameInstance._isRegistered = false;
-                gi.RemoveAllStates();
-                PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
-                TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+                EndCareer(gi);
             }
         }
 
@@ -267,11 +264,17 @@ namespace Cricket.Tests
             finally
             {
                 done = true;
-                GameInstance._isRegistered = false;
-                gi.RemoveAllStates();
-                PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
-                TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+                EndCareer(gi);
             }
+        }
+
+        /// <summary>Leaves the career: the stack emptied and the install's players and teams back for the other tests in this host.</summary>
+        static void EndCareer(GameInstance gi)
+        {
+            GameInstance._isRegistered = false;
+            gi.RemoveAllStates();
+            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
         }
 
         /// <summary>Career menu: a name typed in, then START, to the career hub of a league without the clubs given.</summary>
@@ -408,11 +411,7 @@ namespace Cricket.Tests
             finally
             {
                 done = true;
-                GameInstance._isRegistered = false;
-                gi.RemoveAllStates();
-                // The install's players and teams back for the other tests in this host.
-                PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
-                TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+                EndCareer(gi);
             }
         }
     }

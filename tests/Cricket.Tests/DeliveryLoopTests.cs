@@ -157,18 +157,6 @@ namespace Cricket.Tests
             Assert.All(pairs, p => Assert.NotEqual(p.b.Batsman, p.next.Batsman));
         }
 
-        /// <summary>Moves the pointer to x, y and presses the left button, as SDL.Update leaves a click.</summary>
-        static void ClickAt(GameInstance gi, int x, int y)
-        {
-            global::Utility.Input.SDL.Update();
-            MatchJobsTests.SetInput("mouseX", x);
-            MatchJobsTests.SetInput("mouseY", y);
-            gi.State.Peek().ProcessInput(16f);
-            MatchJobsTests.SetInput("leftButton", true);
-            MatchJobsTests.SetInput("oldLeftButton", false);
-            MatchJobsTests.Frame(gi);
-        }
-
         [Fact]
         public void UmpiresPickedByHandOfficiateTheMatch()
         {
@@ -183,10 +171,10 @@ namespace Cricket.Tests
             // The user clicks the second and third umpires of the list, then OK.
             List<MenuList> rows = (List<MenuList>)MatchJobsTests.Field(screen, "list");
             string[] picks = { rows[1].Text, rows[2].Text };
-            ClickAt(gi, rows[1].x1 + 10, (rows[1].y1 + rows[1].y2) / 2);
-            ClickAt(gi, rows[2].x1 + 10, (rows[2].y1 + rows[2].y2) / 2);
+            CompetitionJobsTests.ClickAt(gi, rows[1].x1 + 10, (rows[1].y1 + rows[1].y2) / 2);
+            CompetitionJobsTests.ClickAt(gi, rows[2].x1 + 10, (rows[2].y1 + rows[2].y2) / 2);
             MenuOption ok = ((List<MenuOption>)MatchJobsTests.Field(screen, "option")).First(o => o.Text == "OK");
-            ClickAt(gi, (ok.x1 + ok.x2) / 2, (ok.y1 + ok.y2) / 2);
+            CompetitionJobsTests.ClickAt(gi, (ok.x1 + ok.x2) / 2, (ok.y1 + ok.y2) / 2);
             Assert.IsType<GameStateVenueSelection>(gi.State.Peek());
             Assert.Equal(picks, gi.OfficiatingUmpires);
         }

@@ -213,11 +213,7 @@ namespace Cricket.Tests
                 bowler.Over.Add(new OverStatistics());
                 first.Bowler[TeamManager.Instance.TeamList[first.Team2].Players[0]] = bowler;
                 // Play on into the first delivery, so the second innings has its bowlers as at a match's end.
-                for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateDeliver); i++)
-                {
-                    SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
-                    Frame(gi);
-                }
+                PlayToFirstDelivery(gi);
                 // The match end records every innings, batsman and bowler of the match.
                 gi.AddState(new GameStateEndOfMatch(), true);
                 Frame(gi);
@@ -284,6 +280,16 @@ namespace Cricket.Tests
             }
         }
 
+        /// <summary>Presses space through the screens before the first ball, up to its delivery.</summary>
+        static void PlayToFirstDelivery(GameInstance gi)
+        {
+            for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateDeliver); i++)
+            {
+                SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
+                Frame(gi);
+            }
+        }
+
         /// <summary>Moves the pointer over the screen's list row and presses the left button.</summary>
         static void ClickRow(GameInstance gi, int row, string list = "list")
         {
@@ -314,11 +320,7 @@ namespace Cricket.Tests
                 LoadChallenge(gi);
                 Assert.True(OptionsManager.Instance.SaveHighlights);
                 // Play on into the first delivery: the bowler is chosen, the keeper named, and the ball recorded.
-                for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateDeliver); i++)
-                {
-                    SDL.SetKey(Sdl.SDLK_SPACE, i % 2 == 0);
-                    Frame(gi);
-                }
+                PlayToFirstDelivery(gi);
                 gi.InningStatistics[1].Commentary.Add("0.1 Carl Avery to Paul Barlow, FOUR");
                 GameInstance.Suite.Update(gi, Cricket.Main.GameObject.ReplayBatch.Highlight.Four);
                 Assert.True(File.Exists(gi.InningStatistics[1].ReplayFile));
