@@ -110,6 +110,67 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void TheTimingBarMarkerStopsWhereTheStrokeMetTheBall()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = TeamManager.Control.HumanKeyboard;
+            OptionsManager o = OptionsManager.Instance;
+            bool bar = o.TimingBar;
+            o.TimingBar = true;
+            InningStatistics inning = gi.InningStatistics[gi.InningNumber];
+            // The red target's pixels left showing in the bar's row (the marker, drawn over it, has
+            // the bar's own colour): all of them unless the marker overlaps it, which reads PERFECT!.
+            Func<int> target = () =>
+            {
+                int w = 240, h = 60;
+                byte[] px = new byte[w * h * 3];
+                Tao.OpenGl.Gl.glReadPixels(global::Utility.Graphics.OpenGL.Width / 2 - 120, global::Utility.Graphics.OpenGL.Height - h, w, h, Tao.OpenGl.Gl.GL_RGB, Tao.OpenGl.Gl.GL_UNSIGNED_BYTE, px);
+                return Enumerable.Range(0, h).Max(y => Enumerable.Range(0, w).Count(x => px[(y * w + x) * 3] > 100 && px[(y * w + x) * 3 + 1] < 50));
+            };
+            int early = -1, met = -1;
+            float contact = 99, place = -1;
+            try
+            {
+                for (int frames = 0; frames < 20000 && met == -1; frames++)
+                {
+                    GameState s = gi.State.Peek();
+                    Player bat = gi.Batsman[inning.Facing];
+                    // A forward defence played as soon as the ball is bowled, well before it reaches the
+                    // contact height, stepped finer than the game's loop (about 2 ms a frame) as it comes on.
+                    bool bowled = s is GameStateDeliver && Ball.Instance.State == Ball.BallState.Bowled;
+                    bool played = bowled && (bool)MatchJobsTests.Field(s, "playedShot");
+                    global::Utility.Input.SDL.SetKey(o.KeyB1, bowled);
+                    global::Utility.Input.SDL.SetKey(o.KeyX, bowled);
+                    global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver) && frames % 2 == 0);
+                    MatchJobsTests.Frame(gi, bowled ? 0.5f : 16f);
+                    float height = PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Height;
+                    if (early == -1 && !played && bowled && (bool)MatchJobsTests.Field(s, "playedShot") && Ball.Instance.Position.Y - bat.Position.Y - height > 64)
+                    {
+                        early = target();
+                        place = ((GameStateDeliver)s).finalTimingIndicator;
+                    }
+                    // The frame in which the stroke meets the ball at the contact height.
+                    if (bowled && (bool)MatchJobsTests.Field(s, "hit") && Math.Abs(((GameStateDeliver)s).hitAt - bat.Position.Y - height) < 2)
+                    {
+                        met = target();
+                        contact = ((GameStateDeliver)s).hitAt - bat.Position.Y - height;
+                    }
+                }
+            }
+            finally
+            {
+                o.TimingBar = bar;
+            }
+            output.WriteLine("early " + early + " at " + place + ", met at " + contact + ": " + met);
+            // Played well before: the marker at the bar's left end, clear of the target (EARLY).
+            Assert.Equal(0f, place);
+            Assert.True(early > 0, "the target shows");
+            // Met at the contact height: the marker stops over the target (PERFECT!).
+            Assert.InRange(met, 0, early - 1);
+        }
+
+        [Fact]
         public void AQuickSimulatedTestDayEndsAtTheClose()
         {
             GameInstance gi = MatchJobsTests.Start();

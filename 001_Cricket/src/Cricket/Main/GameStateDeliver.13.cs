@@ -432,7 +432,8 @@ namespace Cricket.Main
                         int ts = (int)(((PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f) * (PitchDescription.PITCH_WIDTH / 3)) * (1 + (4.0f - (int)(parent.IsCareer ? (int)parent.careerDifficulty : (int)OptionsManager.Instance.Level)) / 3));
                         ts = Math.Max(ts, 16);
                         // Distance of the ball from the batsman's contact height in units of 16,
-                        // clamped to ±0.5 and negated, so positive means early.
+                        // clamped to ±0.5, negated and moved up by 0.5, so it runs from 0 (early)
+                        // to 1 (late) as the ball comes on; that is the marker's place on the bar.
                         float ball_x = (Ball.Instance.Position.Y - (parent.Batsman[facing1].Position.Y + PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Height));
                         ball_x = ball_x / 16.0f;
                         if (ball_x < -0.5f)
@@ -443,7 +444,7 @@ namespace Cricket.Main
                         {
                             ball_x = 0.5f;
                         }
-                        ball_x = -1f * ball_x;
+                        ball_x = 0.5f - ball_x;
 
                         late = ball_x;
 
@@ -454,6 +455,7 @@ namespace Cricket.Main
                             ball_x = lastLate;
                         }
 
+                        finalTimingIndicator = ball_x;
                         int ts_x = (int)(finalTimingIndicator * (x1 - x0 - 8));
 
                         string s = "";
