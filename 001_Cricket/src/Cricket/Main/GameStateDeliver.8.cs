@@ -147,7 +147,7 @@ namespace Cricket.Main {
             bat.Frame = 0;
             playedShot = true;
             selectShot = true;
-            backFoot = Array.IndexOf(BACK_SHOTS, shot) != -1;
+            backFoot = IsBackfoot(bat.Animation);
             toLoft = locked == 2 || locked == 3;
         }
 
