@@ -14,7 +14,7 @@ broken=0
 run() {
   for try in 1 2 3; do
     out=$(mktemp)
-    timeout 720 xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
+    timeout 720 xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
     grep -qE '^(Passed|Failed|Skipped)! |No test matches' "$out" && break
   done
   cat "$out" >> "$log"
