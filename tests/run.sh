@@ -10,13 +10,9 @@ WINDOWED="LobbyServerTests GameStartTests MatchJobsTests CompetitionJobsTests Sc
 log=$(mktemp)
 broken=0
 # A run that ends without its summary (a crash, or stopped after 12 minutes) counts as one failure.
-# A test host that dies without a summary (the SDL/GL stack under Xvfb has crashed natively) is run again, up to three runs.
 run() {
-  for try in 1 2 3; do
-    out=$(mktemp)
-    timeout 720 xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
-    grep -qE '^(Passed|Failed|Skipped)! |No test matches' "$out" && break
-  done
+  out=$(mktemp)
+  timeout 720 xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
   cat "$out" >> "$log"
   grep -qE '^(Passed|Failed|Skipped)! |No test matches' "$out" || broken=$((broken + 1))
 }
