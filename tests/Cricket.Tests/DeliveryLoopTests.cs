@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Cricket.Main;
 using Cricket.Main.GameObject;
+using Cricket.Utility.Maths;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -79,8 +80,9 @@ namespace Cricket.Tests
                 // Each ball is bowled at the striker standing at his crease.
                 if (s != last && s is GameStateDeliver && ++deliveries > 0)
                     Assert.Equal(gi.Stumps[0].Position.Y + 5, bat.Position.Y);
-                // The stroke the keys ask for, once per delivery.
-                if (s is GameStateDeliver && bat.SubState == Player.PlayerSubState.ShotStraightDrive && (bool)MatchJobsTests.Field(s, "playedShot") && strokes < deliveries)
+                // The stroke the keys ask for, once per delivery (when it meets the ball, a run can
+                // start within the frame and change the sub-state: the hit keeps its stroke).
+                if (s is GameStateDeliver && (bat.SubState == Player.PlayerSubState.ShotStraightDrive || (string)MatchJobsTests.Field(s, "sshot") == "drive_straight") && (bool)MatchJobsTests.Field(s, "playedShot") && strokes < deliveries)
                     strokes++;
                 last = s;
                 // The front-foot key with "up" held as the ball comes within reach (in a 16 ms frame
@@ -89,16 +91,8 @@ namespace Cricket.Tests
                 global::Utility.Input.SDL.SetKey(o.KeyB1, near);
                 global::Utility.Input.SDL.SetKey(o.KeyW, near);
                 global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseBatsman) && frames % 2 == 0);
-                // After a wicket the user clicks the first player who has not batted.
-                if (s is GameStateChooseBatsman && MatchJobsTests.Field(s, "list") != null)
-                {
-                    MenuList list = (MenuList)MatchJobsTests.Field(s, "list");
-                    int row = TeamManager.Instance.TeamList[team].Players.FindIndex(p => !inning.Batsman.ContainsKey(p) || inning.Batsman[p].Balls == 0 && inning.Batsman[p].HowOut.Length == 0 && p != inning.Batter1 && p != inning.Batter2);
-                    MatchJobsTests.SetInput("mouseX", (list.x1 + list.x2) / 2);
-                    MatchJobsTests.SetInput("mouseY", 80 + row * Math.Min(40, (global::Utility.Graphics.OpenGL.Height - 85) / 11) + 15);
-                    MatchJobsTests.SetInput("leftButton", frames % 2 == 0);
-                    chosen = frames % 2 == 0 ? chosen + 1 : chosen;
-                }
+                if (ClickNextBatsman(s, team, inning, frames % 2 == 0))
+                    chosen++;
                 MatchJobsTests.Frame(gi);
             }
             output.WriteLine("deliveries " + deliveries + " strokes " + strokes + " wickets " + inning.Wickets + " runs " + inning.Runs);
@@ -107,6 +101,120 @@ namespace Cricket.Tests
             Assert.Equal(deliveries, strokes);
             Assert.Equal(2 + inning.Wickets, inning.BattingOrder.Count);
             Assert.True(inning.Wickets == 0 || chosen > 0, "the user chose the next batsman");
+        }
+
+        /// <summary>After a wicket the user clicks the first player of his side who has not batted (press: the button goes down).</summary>
+        static bool ClickNextBatsman(GameState s, string team, InningStatistics inning, bool press)
+        {
+            if (!(s is GameStateChooseBatsman) || MatchJobsTests.Field(s, "list") == null)
+                return false;
+            MenuList list = (MenuList)MatchJobsTests.Field(s, "list");
+            int row = TeamManager.Instance.TeamList[team].Players.FindIndex(p => !inning.Batsman.ContainsKey(p) || inning.Batsman[p].Balls == 0 && inning.Batsman[p].HowOut.Length == 0 && p != inning.Batter1 && p != inning.Batter2);
+            MatchJobsTests.SetInput("mouseX", (list.x1 + list.x2) / 2);
+            MatchJobsTests.SetInput("mouseY", 80 + row * Math.Min(40, (global::Utility.Graphics.OpenGL.Height - 85) / 11) + 15);
+            MatchJobsTests.SetInput("leftButton", press);
+            return press;
+        }
+
+        [Fact]
+        public void EveryDeliveryOfALiveMatchBattedWithTheKeysEnds()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            OptionsManager o = OptionsManager.Instance;
+            int[] strokeKeys = { o.KeyB1, o.KeyB2, o.KeyB3, o.KeyB4 };
+            int[] dirKeys = { o.KeyA, o.KeyD, o.KeyW, o.KeyX, o.KeyZ, o.KeyC, o.KeyQ, o.KeyE };
+            Random rnd = new Random(22);
+            InningStatistics inning = null;
+            string team = null;
+            GameState ball = null;
+            int balls = 0, runs = 0, ran = 0, ranBalls = 0, start = 0, stroke = 0, dir = 0;
+            float at = 0;
+            // 60 balls of quick T20s with the user batting (a new match when his side is all out),
+            // a random stroke and direction held from a random moment of each ball, stepped as
+            // GameInstance.Loop steps a drawn live match at the default speed (2.04 ms a frame).
+            for (int frames = 0; balls < 60; frames++)
+            {
+                if (inning == null || inning.Wickets == 10)
+                {
+                    runs += inning == null ? 0 : inning.Runs;
+                    MatchJobsTests.StartMatch(gi);
+                    team = TeamManager.Instance.BattingTeam;
+                    TeamManager.Instance.Controls[team] = TeamManager.Control.HumanKeyboard;
+                    inning = gi.InningStatistics[gi.InningNumber];
+                }
+                GameState s = gi.State.Peek();
+                if (s is GameStateDeliver && s != ball)
+                {
+                    ball = s;
+                    start = frames;
+                    balls++;
+                    stroke = strokeKeys[rnd.Next(strokeKeys.Length)];
+                    dir = dirKeys[rnd.Next(dirKeys.Length)];
+                    at = 60 + (float)rnd.NextDouble() * 100;
+                }
+                // The balls on which the batsmen set off for a run.
+                if (s == ball && ((GameStateDeliver)s).running && ran < balls)
+                {
+                    ran = balls;
+                    ranBalls++;
+                }
+                // A delivery lasts seconds of game time; 15000 frames are half a minute.
+                if (s == ball && frames - start > 15000)
+                    Assert.True(false, "ball " + balls + " has not ended: the ball " + Ball.Instance.State + ", running " + ((GameStateDeliver)s).running);
+                bool near = s is GameStateDeliver && Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y - gi.Batsman[inning.Facing].Position.Y < at;
+                global::Utility.Input.SDL.SetKey(stroke, near);
+                global::Utility.Input.SDL.SetKey(dir, near);
+                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseBatsman) && frames % 2 == 0);
+                ClickNextBatsman(s, team, inning, frames % 2 == 0);
+                MatchJobsTests.Frame(gi, 2.04f);
+            }
+            runs += inning.Runs;
+            output.WriteLine("balls " + balls + " runs " + runs + " balls run on " + ranBalls);
+            Assert.True(ranBalls > 0, "the batsmen ran");
+        }
+
+        [Fact]
+        public void AThrowThatBreaksTheWicketRunsOutTheBatsmanShortOfHisGround()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            InningStatistics inning = gi.InningStatistics[gi.InningNumber];
+            ScreenJobsTests.PlayToFirstDelivery(gi);
+            GameStateDeliver d = (GameStateDeliver)gi.State.Peek();
+            MatchJobsTests.Frame(gi, 2.04f);
+            // The ball is struck to a fielder 50 in front of the striker's stumps and the run key
+            // sends the batsmen off (in a frame of one step, before turning back is weighed).
+            Player f = gi.Fielder[0];
+            f.Position = new Vector3D(20, gi.Stumps[0].Position.Y + 50, 0);
+            d.hit = true;
+            Ball.Instance.State = Ball.BallState.Hit;
+            Ball.Instance.Position = f.Position.Copy();
+            Ball.Instance.Velocity = new Vector3D();
+            d.forceRun = true;
+            MatchJobsTests.Frame(gi, 1f);
+            Assert.True(d.running);
+            // Half way, too far on to turn back, the fielder has the ball: he throws it at the
+            // stumps of the batsman with further to go, and the throw breaks the wicket.
+            Player home = gi.Batsman.First(b => b.Velocity.Y < 0);
+            home.Position.Y = -5;
+            gi.Batsman.First(b => b != home).Position.Y = 0;
+            Ball.Instance.State = Ball.BallState.Held;
+            d.heldBy = 2;
+            int runouts = PlayerDescriptionManager.Instance.List[f.Name].Runouts;
+            for (int i = 0; i < 3000 && gi.State.Contains(d); i++)
+                MatchJobsTests.Frame(gi, 2.04f);
+            Assert.Equal("broken", gi.Stumps[0].Animation);
+            Assert.Equal(runouts + 1, PlayerDescriptionManager.Instance.List[f.Name].Runouts);
+            // Past the fall of wicket the ball is recorded: the batsman short of his ground is out.
+            for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateChooseBatsman); i++)
+            {
+                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, i % 2 == 0);
+                MatchJobsTests.Frame(gi);
+            }
+            BallStatistics last = inning.CurrentOver.Ball.Last();
+            Assert.Equal(BallStatistics.BallResult.RunOut, last.Result);
+            Assert.Equal(home.Name, last.ID);
+            Assert.StartsWith("run out|(", inning.Batsman[home.Name].HowOut);
         }
 
         [Fact]

@@ -281,7 +281,7 @@ namespace Cricket.Tests
         }
 
         /// <summary>Presses space through the screens before the first ball, up to its delivery.</summary>
-        static void PlayToFirstDelivery(GameInstance gi)
+        internal static void PlayToFirstDelivery(GameInstance gi)
         {
             for (int i = 0; i < 200 && !(gi.State.Peek() is GameStateDeliver); i++)
             {

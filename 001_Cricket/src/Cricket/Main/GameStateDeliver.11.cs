@@ -17,6 +17,11 @@ namespace Cricket.Main
 	{
         public int CheckUDRS_RunOut()
         {
+        	// Without models (2D) the batsmen have no bounding boxes to review: the decision stands.
+        	if (this.parent.Batsman[0].GetBoundingBox()[0] == null)
+        	{
+        		return -1;
+        	}
         	// Prefer the end whose stumps are already broken. If neither is broken, use the end
         	// nearest the ball.
         	int end = (this.parent.Stumps[0].Animation.IndexOf("broke") != -1 ? 0 : 1);

@@ -147,8 +147,9 @@ namespace Cricket.Main
                 var height =  PlayerDescriptionManager.Instance.List[parent.Fielder[idx].Name].Height;
 
                 // A throw animation before frame 7 has not reached release yet. Returning here
-                // waits for a later call.
-                if (parent.Fielder[idx].Animation.IndexOf("throw") != -1 && parent.Fielder[idx].Frame < 7)
+                // waits for a later call. A 2D sprite's throw of 8 frames releases on frame 6:
+                // Player.Update turns a throw on its last frame back to base at once.
+                if (parent.Fielder[idx].Animation.IndexOf("throw") != -1 && parent.Fielder[idx].Frame < Math.Min(7, parent.Fielder[idx].Frames - 2))
                     return;
                 
             }
@@ -159,7 +160,7 @@ namespace Cricket.Main
                 pace = PlayerDescriptionManager.Instance.List[parent.WicketKeeper.Name].ThrowStrength;
                 var accuracy = PlayerDescriptionManager.Instance.List[parent.WicketKeeper.Name].Accuracy;
                 var height =  PlayerDescriptionManager.Instance.List[parent.WicketKeeper.Name].Height;
-                if (parent.WicketKeeper.Animation.IndexOf("throw") != -1 && parent.WicketKeeper.Frame < 7)
+                if (parent.WicketKeeper.Animation.IndexOf("throw") != -1 && parent.WicketKeeper.Frame < Math.Min(7, parent.WicketKeeper.Frames - 2))
                     return;
             }
             else if (idx == 10)
@@ -169,7 +170,7 @@ namespace Cricket.Main
                 pace =PlayerDescriptionManager.Instance.List[parent.Bowler.Name].ThrowStrength;
                 var accuracy = PlayerDescriptionManager.Instance.List[parent.Bowler.Name].Accuracy;
                 var height =  PlayerDescriptionManager.Instance.List[parent.Bowler.Name].Height;
-                if (parent.Bowler.Animation.IndexOf("throw") != -1 && parent.Bowler.Frame < 7)
+                if (parent.Bowler.Animation.IndexOf("throw") != -1 && parent.Bowler.Frame < Math.Min(7, parent.Bowler.Frames - 2))
                     return;
             }
             // While the batsmen are running or turning back, the code chooses between a run-out

@@ -259,45 +259,96 @@ namespace Cricket.Main {
             didHit = true;
             offBat = v.Length();
             sshot = bat.Animation;
+            // The boundary's commentary names the stroke by its sub-state (ShotCoverDrive ...).
+            sshot2 = bat.SubState.ToString();
             aggressiveness = oldAggro;
         }
 
         /// <summary>
-        /// A run: each batsman heads for the other's crease; when both are in, the run counts and
-        /// the strike changes. TakeRun decides whether they go again.
+        /// A run: the batsmen set off as RunBack sends them, running (a shot's sub-state would
+        /// carry a runner through his crease, Player.Update), each to the crease at the other
+        /// end. Each stops at his crease; once both are in, the run counts and the strike
+        /// changes. TakeRun decides whether they go again; a run WillRunBack finds cannot be made
+        /// sends them back (RunBack) and counts nothing.
         /// </summary>
         private void UpdateRunning(float ms)
         {
             Player b0 = parent.Batsman[0], b1 = parent.Batsman[1];
+            InningStatistics inning = parent.InningStatistics[parent.InningNumber];
             if (!running)
             {
                 if ((forceRun || TakeRun(ms)) && Ball.Instance.State != Ball.BallState.Held)
                 {
                     forceRun = false;
-                    running = true;
                     didRun = true;
-                    Vector3D end0 = b1.OriginalPosition.Copy(), end1 = b0.OriginalPosition.Copy();
-                    b0.MoveTo(ms, end0, 1f, parent.Mode);
-                    b1.MoveTo(ms, end1, 1f, parent.Mode);
-                    impact1 = end0;
-                    impact2 = end1;
+                    // RunBack sends each batsman to the crease at his own end; with the strike
+                    // turned for the call, to the crease at the other end.
+                    inning.Facing = (inning.Facing + 1) % 2;
+                    RunBack();
+                    inning.Facing = (inning.Facing + 1) % 2;
+                    runningBack = false;
                 }
                 return;
             }
 
-            if (b0.Position.Sub(impact1).Length() < 4f && b1.Position.Sub(impact2).Length() < 4f)
+            // Quick simulation keeps its path: a run once started is made (no throw, run out or
+            // turning back).
+            if (!runningBack && !parent.QuickSim && WillRunBack(ms))
+                RunBack();
+            // A step can carry a batsman past his crease: there he stops.
+            foreach (Player b in parent.Batsman)
+                if (b.Moving && (b.Target.Y - b.Position.Y) * b.Velocity.Y <= 0)
+                    b.Stop();
+            if (!b0.Moving && !b1.Moving)
             {
                 running = false;
-                runs++;
-                b0.Stop();
-                b1.Stop();
-                Vector3D o = b0.OriginalPosition;
-                b0.OriginalPosition = b1.OriginalPosition;
-                b1.OriginalPosition = o;
                 // A quick simulation's strike changes once for the ball's odd runs, in InningStatistics.AddBall.
-                if (!parent.QuickSim)
-                    parent.InningStatistics[parent.InningNumber].Facing = (parent.InningStatistics[parent.InningNumber].Facing + 1) % 2;
+                if (!runningBack && !parent.QuickSim)
+                    inning.Facing = (inning.Facing + 1) % 2;
+                runs += runningBack ? 0 : 1;
+                runningBack = false;
             }
+        }
+
+        /// <summary>
+        /// While the batsmen run, a run-out throw through the stumps it was aimed at, or the keeper
+        /// or the bowler with the ball at his stumps (where Throw sends him), breaks the wicket:
+        /// a batsman still running to that end is run out.
+        /// </summary>
+        private bool CheckRunout()
+        {
+            int end = -1;
+            string by = null;
+            // Where this step of the ball crosses the line of the stumps it was thrown at (the
+            // throw is aimed along the ground: its height is the step's end).
+            Stumps s = parent.Stumps[runoutEnd != null && runoutEnd.Y > 0 ? 1 : 0];
+            Vector3D a = Ball.Instance.PreviousPosition, b = Ball.Instance.Position;
+            Vector3D c = a.Add(b.Sub(a).Multiply(b.Y != a.Y ? (s.Position.Y - a.Y) / (b.Y - a.Y) : 0));
+            if (Ball.Instance.State == Ball.BallState.Thrown && tryRunout && Math.Sign(a.Y - s.Position.Y) != Math.Sign(b.Y - s.Position.Y) &&
+                c.X >= s.Position.X && c.X <= s.Position.X + s.Width && b.Z <= s.Height)
+            {
+                end = s == parent.Stumps[0] ? 0 : 1;
+                by = lastThrown < 9 ? parent.Fielder[lastThrown].Name : lastThrown == 9 ? parent.WicketKeeper.Name : parent.Bowler.Name;
+            }
+            else if (heldBy == 1 && keeperAtStumps && parent.WicketKeeper.Position.Sub(parent.Stumps[0].Position).Length() < 64)
+            {
+                end = 0;
+                by = parent.WicketKeeper.Name;
+            }
+            else if (heldBy == 0 && bowlerAtStumps && parent.Bowler.Position.Sub(parent.Stumps[1].Position).Length() < 64)
+            {
+                end = 1;
+                by = parent.Bowler.Name;
+            }
+            int idx = -1;
+            for (int i = 0; i < 2 && end != -1; i++)
+                if (parent.Batsman[i].Moving && (parent.Batsman[i].Velocity.Y < 0) == (end == 0))
+                    idx = i;
+            if (idx == -1)
+                return false;
+            parent.Stumps[end].Animation = "broken";
+            WicketRunout(by, idx);
+            return true;
         }
 
         /// <summary>
@@ -410,8 +461,9 @@ namespace Cricket.Main {
                     }
                 }
 
-                // Over the rope: the boundary state scores it.
-                if (hit && !IsPointInsideEllipse(Ball.Instance.Position.X, Ball.Instance.Position.Y, Field.Instance.BoundaryRadiusW, Field.Instance.BoundaryRadiusH, pp.X, pp.Y))
+                // Over the rope: the boundary state scores it. (ppr is the pitch's centre; a throw's
+                // FindEnd moves pp to the thrower.)
+                if (hit && !IsPointInsideEllipse(Ball.Instance.Position.X, Ball.Instance.Position.Y, Field.Instance.BoundaryRadiusW, Field.Instance.BoundaryRadiusH, ppr.X, ppr.Y))
                 {
                     StopAll();
                     SwitchState(true, new GameStateBoundary(hitPad, hitBody, edged, hit, ofacing, contactPoint, sshot, sshot2, isWide, isNoBall, offBat, runs, this));
@@ -422,7 +474,9 @@ namespace Cricket.Main {
                 // hands over to the fall of wicket.
                 if (hit || hitPad || Ball.Instance.Position.Y < parent.Batsman[facing1].Position.Y - 8)
                 {
-                    bool settled = DoFielding(dt, true);
+                    // A held ball is left to its holder (the collision search would find him
+                    // touching it on every step and start his pick-up over again).
+                    bool settled = Ball.Instance.State != Ball.BallState.Held && DoFielding(dt, true);
                     if (parent.State.Count == 0 || parent.State.Peek() != this)
                         return;
                     if (settled && heldBy != -1 && Ball.Instance.State != Ball.BallState.Held)
@@ -431,6 +485,12 @@ namespace Cricket.Main {
                     // alone, so the fielding look-aheads would follow a moving held ball forever).
                     if (heldBy != -1 && Ball.Instance.State == Ball.BallState.Held)
                         Ball.Instance.Stop();
+                    // While the batsmen run, the holder (heldBy 0 the bowler, 1 the keeper, 2 + i
+                    // fielder i) throws it in; Throw waits out his pick-up and throw animations.
+                    if (running && !parent.QuickSim && heldBy != -1 && Ball.Instance.State == Ball.BallState.Held)
+                        Throw(heldBy < 2 ? 10 - heldBy : heldBy - 2);
+                    if (running && !parent.QuickSim && CheckRunout())
+                        return;
                 }
 
                 // Nobody fields in practice (DoFielding) to end a run, so the batsmen stay in their
