@@ -311,6 +311,7 @@ namespace Cricket.Tests
             // S5 as the match screens set it, stepped as GameInstance.Loop steps a quick simulation.
             gi.QuickSim = true;
             gi.QuickSimEnd = 5;
+            bool twoRuns = false;
             for (int i = 0; i < 20000 && inning.Over.Count < 5; i++)
             {
                 GameState s = gi.State.Peek();
@@ -318,7 +319,20 @@ namespace Cricket.Tests
                 s.ProcessInput(2f);
                 gi.Simulation.ProcessInput(2f);
                 global::Utility.Input.SDL.Update();
+                // The first ball hit is run twice (forceRun, as the S key calls a run): the second
+                // run takes each batsman back to his own end, the striker to the striker's.
+                if (!twoRuns && s is GameStateDeliver d && d.hit && !d.running)
+                {
+                    if (d.runs < 2)
+                        d.forceRun = true;
+                    else
+                    {
+                        twoRuns = true;
+                        Assert.True(gi.Batsman[inning.Facing].Position.Y < 0);
+                    }
+                }
             }
+            Assert.True(twoRuns);
             // Within an over, the ball after an odd number of runs (not out) is faced by the other batsman.
             var pairs = inning.Over.SelectMany(o => o.Ball.Take(o.Ball.Count - 1).Select((b, k) => new { b, next = o.Ball[k + 1] }))
                 .Where(p => p.b.Runs % 2 == 1 && (p.b.Result == BallStatistics.BallResult.Default || p.b.Result == BallStatistics.BallResult.Bye || p.b.Result == BallStatistics.BallResult.LegBye)).ToList();

@@ -282,10 +282,11 @@ namespace Cricket.Main {
                     forceRun = false;
                     didRun = true;
                     // RunBack sends each batsman to the crease at his own end; with the strike
-                    // turned for the call, to the crease at the other end.
-                    inning.Facing = (inning.Facing + 1) % 2;
+                    // turned for the call, to the crease at the other end. (A quick simulation's
+                    // strike stays put until AddBall, so its runs so far turn it as well.)
+                    inning.Facing = (inning.Facing + 1 + (parent.QuickSim ? runs : 0)) % 2;
                     RunBack();
-                    inning.Facing = (inning.Facing + 1) % 2;
+                    inning.Facing = (inning.Facing + 1 + (parent.QuickSim ? runs : 0)) % 2;
                     runningBack = false;
                 }
                 return;
