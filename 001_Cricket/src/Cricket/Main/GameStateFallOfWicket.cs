@@ -214,6 +214,8 @@ namespace Cricket.Main
 						{
 							state2 = new GameStateEndOfMatch();
 							this.parent.AddState(state2, false);
+							// AddState has pushed what comes next (the end of match, or a tie's super over).
+							return;
 						}
 						else
 						{
