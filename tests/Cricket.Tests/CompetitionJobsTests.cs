@@ -308,7 +308,7 @@ namespace Cricket.Tests
         /// while offering, the transfer offer screen (its own loop) gets a real click on the middle
         /// offer row, then on ACCEPT.
         /// </summary>
-        internal static void Clicker(GameInstance gi, Func<bool> done)
+        static void Clicker(GameInstance gi, Func<bool> done)
         {
             Thread clicker = new Thread(() => { IntPtr dpy = GameStartTests.XOpenDisplay(null); while (!done()) { try { if (gi.State.Peek() is GameStateMessage) MatchJobsTests.SetInput("leftButton", true); else if (offering) foreach (int[] at in new[] { new[] { OpenGL.Width / 2, OpenGL.Height / 2 - 25 }, new[] { OpenGL.Width / 2 - 52, OpenGL.Height - 15 } }) { GameStartTests.XTestFakeMotionEvent(dpy, -1, at[0], at[1], 0); GameStartTests.XTestFakeButtonEvent(dpy, 1, true, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); GameStartTests.XTestFakeButtonEvent(dpy, 1, false, 0); GameStartTests.XFlush(dpy); Thread.Sleep(200); } } catch (InvalidOperationException) { } Thread.Sleep(50); } GameStartTests.XCloseDisplay(dpy); });
             clicker.IsBackground = true;
@@ -321,7 +321,7 @@ namespace Cricket.Tests
         /// (career), after which the match is stepped as GameInstance.Loop steps a career match
         /// away from live action.
         /// </summary>
-        internal static void PlaySeries(GameInstance gi, Func<bool> until = null)
+        static void PlaySeries(GameInstance gi, Func<bool> until = null)
         {
             for (int i = 0; i < 2000000 && !(until != null ? until() : gi.State.Peek() is GameStateTournamentView && gi.IsTouramentDone); i++)
             {

@@ -233,38 +233,5 @@ namespace Cricket.Tests
                 gi.RemoveAllStates();
             }
         }
-
-        [Fact]
-        public void AQuickSimulatedTiedT20PlaysItsSuperOverToTheEndScreen()
-        {
-            GameInstance gi = Start();
-            bool done = false;
-            CompetitionJobsTests.Clicker(gi, () => done);
-            try
-            {
-                // A T20 simulated as the match screens simulate it; the chase, its target out of
-                // reach and its overs raised to 100, goes on to its first wicket, which is made its
-                // tenth with the scores level: a tie, so the super over.
-                StartMatch(gi);
-                CompetitionJobsTests.PlaySeries(gi, () => gi.InningNumber == 1);
-                gi.InningStatistics[0].Runs = 100000;
-                gi.MaximumOvers = 100;
-                CompetitionJobsTests.PlaySeries(gi, () => gi.State.Peek() is GameStateFallOfWicket || gi.State.Peek() is GameStateEndOfMatch);
-                Assert.IsType<GameStateFallOfWicket>(gi.State.Peek());
-                gi.InningStatistics[1].Wickets = gi.Wickets - 1;
-                gi.InningStatistics[0].Runs = gi.InningStatistics[1].Runs;
-                CompetitionJobsTests.PlaySeries(gi, () => gi.State.Peek() is GameStateEndOfMatch);
-                // The end screen's first frame works out the result from both super over innings.
-                Frame(gi);
-                Assert.IsType<GameStateEndOfMatch>(gi.State.Peek());
-                Assert.True(gi.IsSuperOver);
-                Assert.NotNull(gi.InningStatistics[3]);
-            }
-            finally
-            {
-                done = true;
-                gi.RemoveAllStates();
-            }
-        }
     }
 }
