@@ -284,9 +284,10 @@ namespace Cricket.Main {
                     // RunBack sends each batsman to the crease at his own end; with the strike
                     // turned for the call, to the crease at the other end. (A quick simulation's
                     // strike stays put until AddBall, so its runs so far turn it as well.)
-                    inning.Facing = (inning.Facing + 1 + (parent.QuickSim ? runs : 0)) % 2;
+                    int facing = inning.Facing;
+                    inning.Facing = (facing + 1 + (parent.QuickSim ? runs : 0)) % 2;
                     RunBack();
-                    inning.Facing = (inning.Facing + 1 + (parent.QuickSim ? runs : 0)) % 2;
+                    inning.Facing = facing;
                     runningBack = false;
                 }
                 return;
