@@ -148,6 +148,12 @@ namespace Cricket.Main {
             playedShot = true;
             selectShot = true;
             backFoot = IsBackfoot(bat.Animation);
+            // A stroke counts on its foot for the match-end rise of the footwork ratings.
+            if (shot != Player.PlayerSubState.ShotLeave && shot != Player.PlayerSubState.ShotDuck)
+            {
+                if (backFoot) PlayerDescriptionManager.Instance.ActiveBatsmanDescription.backFoot++;
+                else PlayerDescriptionManager.Instance.ActiveBatsmanDescription.frontFoot++;
+            }
             toLoft = locked == 2 || locked == 3;
         }
 
