@@ -564,7 +564,7 @@ namespace Cricket.Main
                             ts_x = x1 - x0 - 4 - ts;
                         }
 
-                        GameStateMenu.DrawButton6(x0 + 4 + ts_x, y0 + 4, x0 + 4 + ts_x + ts, y1 - 4);
+                        GameStateMenu.DrawButton6(x0 + 4 + ts_x, y0 + 4, x0 + 4 + ts_x + ts, y1 - 4, ballColour);
 
                         // After a recording, lockTime ramps up to 1 at ms/30 per frame. Then
                         // fadeTime counts down from 10, and when it reaches zero the bar is hidden
