@@ -103,6 +103,33 @@ namespace Cricket.Tests
             Assert.True(inning.Wickets == 0 || chosen > 0, "the user chose the next batsman");
         }
 
+        [Fact]
+        public void ABackFootStrokeWithTheKeysCountsOnTheStrikersBackFoot()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = TeamManager.Control.HumanKeyboard;
+            ScreenJobsTests.PlayToFirstDelivery(gi);
+            global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, false);
+            GameStateDeliver d = (GameStateDeliver)gi.State.Peek();
+            Player bat = gi.Batsman[gi.InningStatistics[gi.InningNumber].Facing];
+            PlayerDescription striker = PlayerDescriptionManager.Instance.List[bat.Name];
+            int front = striker.frontFoot, back = striker.backFoot;
+            // The back-foot key with "up" held as the ball comes within reach: a back-foot straight drive.
+            for (int i = 0; i < 2000 && !d.playedShot; i++)
+            {
+                bool near = Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y - bat.Position.Y < 120;
+                global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyB2, near);
+                global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyW, near);
+                MatchJobsTests.Frame(gi);
+            }
+            global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyB2, false);
+            global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyW, false);
+            Assert.Equal(Player.PlayerSubState.ShotStraightDriveBack, bat.SubState);
+            Assert.Equal(back + 1, striker.backFoot);
+            Assert.Equal(front, striker.frontFoot);
+        }
+
         /// <summary>After a wicket the user clicks the first player of his side who has not batted (press: the button goes down).</summary>
         static bool ClickNextBatsman(GameState s, string team, InningStatistics inning, bool press)
         {
