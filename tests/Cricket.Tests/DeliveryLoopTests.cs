@@ -254,12 +254,13 @@ namespace Cricket.Tests
             bool bar = o.TimingBar;
             o.TimingBar = true;
             InningStatistics inning = gi.InningStatistics[gi.InningNumber];
-            // The red target's pixels left showing in the bar's row (the marker, drawn over it, has
-            // the bar's own colour): all of them unless the marker overlaps it, which reads PERFECT!.
+            // The red target's pixels left showing in the bar's row (the marker is drawn over it):
+            // all of them unless the marker overlaps it, which reads PERFECT!.
+            int w = 240, h = 60;
+            byte[] px = new byte[w * h * 3];
+            string marker = null, plain = null;
             Func<int> target = () =>
             {
-                int w = 240, h = 60;
-                byte[] px = new byte[w * h * 3];
                 Tao.OpenGl.Gl.glReadPixels(global::Utility.Graphics.OpenGL.Width / 2 - 120, global::Utility.Graphics.OpenGL.Height - h, w, h, Tao.OpenGl.Gl.GL_RGB, Tao.OpenGl.Gl.GL_UNSIGNED_BYTE, px);
                 return Enumerable.Range(0, h).Max(y => Enumerable.Range(0, w).Count(x => px[(y * w + x) * 3] > 100 && px[(y * w + x) * 3 + 1] < 50));
             };
@@ -284,6 +285,10 @@ namespace Cricket.Tests
                     {
                         early = target();
                         place = ((GameStateDeliver)s).finalTimingIndicator;
+                        // In the bar's row through the target: the marker's place and the bar right of the target.
+                        int y = Enumerable.Range(0, h).First(r => px[(r * w + w / 2) * 3 + 1] < 50);
+                        marker = BitConverter.ToString(px, (y * w + 6) * 3, 3);
+                        plain = BitConverter.ToString(px, (y * w + w - 4) * 3, 3);
                     }
                     // The frame in which the stroke meets the ball at the contact height.
                     if (bowled && (bool)MatchJobsTests.Field(s, "hit") && Math.Abs(((GameStateDeliver)s).hitAt - bat.Position.Y - height) < 2)
@@ -297,10 +302,12 @@ namespace Cricket.Tests
             {
                 o.TimingBar = bar;
             }
-            output.WriteLine("early " + early + " at " + place + ", met at " + contact + ": " + met);
-            // Played well before: the marker at the bar's left end, clear of the target (EARLY).
+            output.WriteLine("early " + early + " at " + place + " (marker " + marker + ", bar " + plain + "), met at " + contact + ": " + met);
+            // Played well before: the marker at the bar's left end, clear of the target (EARLY), in
+            // its own colour, not the bar's.
             Assert.Equal(0f, place);
             Assert.True(early > 0, "the target shows");
+            Assert.NotEqual(plain, marker);
             // Met at the contact height: the marker stops over the target (PERFECT!).
             Assert.InRange(met, 0, early - 1);
         }
