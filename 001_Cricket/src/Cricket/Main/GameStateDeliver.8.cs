@@ -389,12 +389,13 @@ namespace Cricket.Main {
                 CreateMenu2();
 
                 // Release: the pace the run-up used (ActualSpeed / 40 towards the batsman), across
-                // to the aimed spot, and the upward speed the run-up's landing search found (quick
-                // simulation has no search: straight down to the spot).
+                // to the aimed spot, and the upward speed the run-up's landing search found for a
+                // computer bowler (a user's ball, which the search skips, and quick simulation, which
+                // has none: straight down to the spot).
                 PlayerDescription desc = PlayerDescriptionManager.Instance.ActiveBowlerDescription;
                 float vy = -desc.ActualSpeed / 40f;
                 float steps = vy != 0 ? (desc.ActualPosition.Y - Ball.Instance.Position.Y) / vy : 0;
-                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim ? desc.VZ : (steps > 0 ? -Ball.Instance.Position.Z / steps : 0f));
+                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim && TeamManager.Instance.IsCPUBowling() ? desc.VZ : (steps > 0 ? -Ball.Instance.Position.Z / steps : 0f));
                 Ball.Instance.State = Ball.BallState.Bowled;
                 initVel = Ball.Instance.Velocity.Copy();
 
