@@ -412,5 +412,38 @@ namespace Cricket.Tests
             Assert.Equal("humankeyboard Keyboard", label(rows.Single(r => r.Text == TeamManager.Instance.BattingTeam)));
             Assert.Equal("cpu Computer", label(rows.Single(r => r.Text == TeamManager.Instance.BowlingTeam)));
         }
+
+        [Fact]
+        public void TheComputerMeetsTheBallTheUserBowls()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            TeamManager.Instance.Controls[TeamManager.Instance.BowlingTeam] = TeamManager.Control.HumanKeyboard;
+            InningStatistics inning = gi.InningStatistics[gi.InningNumber];
+            Func<string, bool> seam = p => !PlayerDescriptionManager.Instance.List[p].Type.ToString().Contains("Spin");
+            GameState met = null;
+            int contacts = 0;
+            // Two overs stepped as GameInstance.Loop steps a drawn live match: S locks in each of a
+            // ball's five choices, a key starts the run-up, and at the over the pointer runs down the
+            // bowler list to click a seam bowler (a spinner's ball drops onto the stroke either way).
+            for (int frames = 0; frames < 30000 && inning.Over.Count < 2; frames++)
+            {
+                GameState s = gi.State.Peek();
+                if (s is GameStateDeliver d && d.hit && s != met && seam(PlayerDescriptionManager.Instance.ActiveBowler))
+                {
+                    met = s;
+                    contacts++;
+                }
+                global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyS, s is GameStateChooseDelivery && frames % 2 == 0);
+                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseDelivery) && frames % 2 == 0);
+                MatchJobsTests.SetInput("mouseX", global::Utility.Graphics.OpenGL.Width / 2);
+                MatchJobsTests.SetInput("mouseY", 80 + frames / 2 % 400);
+                MatchJobsTests.SetInput("leftButton", s is GameStateChooseBowler && frames % 2 == 1 && (int)MatchJobsTests.Field(s, "idx") > -1 && seam((string)MatchJobsTests.Field(s, "player")));
+                MatchJobsTests.Frame(gi, 2.04f);
+            }
+            output.WriteLine("overs " + inning.Over.Count + " seam balls met " + contacts + " runs " + inning.Runs);
+            Assert.Equal(2, inning.Over.Count);
+            Assert.True(contacts > 0, "the computer's batsman met a seam bowler's ball");
+        }
     }
 }
