@@ -391,11 +391,12 @@ namespace Cricket.Main {
                 // Release: the pace the run-up used (ActualSpeed / 40 towards the batsman), across
                 // to the aimed spot, and the upward speed the run-up's landing search found for a
                 // computer bowler (a user's ball, which the search skips, and quick simulation, which
-                // has none: straight down to the spot).
+                // has none: straight down to the spot, a spinner's raised for the dip Ball.Update
+                // gives his flight).
                 PlayerDescription desc = PlayerDescriptionManager.Instance.ActiveBowlerDescription;
                 float vy = -desc.ActualSpeed / 40f;
                 float steps = vy != 0 ? (desc.ActualPosition.Y - Ball.Instance.Position.Y) / vy : 0;
-                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim && TeamManager.Instance.IsCPUBowling() ? desc.VZ : (steps > 0 ? -Ball.Instance.Position.Z / steps : 0f));
+                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim && TeamManager.Instance.IsCPUBowling() ? desc.VZ : (steps > 0 ? -Ball.Instance.Position.Z / steps + (desc.Type == PlayerDescription.BowlerType.LegSpin || desc.Type == PlayerDescription.BowlerType.OffSpin ? 0.00491f * Ball.Instance.CalculateDip() * steps : 0f) : 0f));
                 Ball.Instance.State = Ball.BallState.Bowled;
                 initVel = Ball.Instance.Velocity.Copy();
 
