@@ -445,5 +445,32 @@ namespace Cricket.Tests
             Assert.Equal(2, inning.Over.Count);
             Assert.True(contacts > 0, "the computer's batsman met a seam bowler's ball");
         }
+
+        [Fact]
+        public void TheUsersSpinnerPitchesTheBallWhereHeAimsIt()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi);
+            TeamManager.Instance.Controls[TeamManager.Instance.BowlingTeam] = TeamManager.Control.HumanKeyboard;
+            Func<string, bool> spin = p => PlayerDescriptionManager.Instance.List[p].Type.ToString().Contains("Spin");
+            PlayerDescription bowler = null;
+            // An over bowled with the chosen defaults (S locks each choice in), a spinner clicked at
+            // the over, and the first ball he bowls, up to its bounce.
+            for (int frames = 0; frames < 30000 && !(bowler != null && Ball.Instance.Bounced && gi.State.Peek() is GameStateDeliver); frames++)
+            {
+                GameState s = gi.State.Peek();
+                if (s is GameStateRunUp && spin(PlayerDescriptionManager.Instance.ActiveBowler))
+                    bowler = PlayerDescriptionManager.Instance.ActiveBowlerDescription;
+                global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyS, s is GameStateChooseDelivery && frames % 2 == 0);
+                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseDelivery) && frames % 2 == 0);
+                MatchJobsTests.SetInput("mouseX", global::Utility.Graphics.OpenGL.Width / 2);
+                MatchJobsTests.SetInput("mouseY", 80 + frames / 2 % 400);
+                MatchJobsTests.SetInput("leftButton", s is GameStateChooseBowler && frames % 2 == 1 && (int)MatchJobsTests.Field(s, "idx") > -1 && spin((string)MatchJobsTests.Field(s, "player")));
+                MatchJobsTests.Frame(gi, 2.04f);
+            }
+            // The ball, which drops as it flies (Ball.Update), pitches on the spot he aimed at.
+            output.WriteLine("aimed " + bowler.ActualPosition.Y + ", pitched " + Ball.Instance.BouncedAt.Y);
+            Assert.InRange(Ball.Instance.BouncedAt.Y - bowler.ActualPosition.Y, -6f, 6f);
+        }
     }
 }
