@@ -396,7 +396,9 @@ namespace Cricket.Main {
                 PlayerDescription desc = PlayerDescriptionManager.Instance.ActiveBowlerDescription;
                 float vy = -desc.ActualSpeed / 40f;
                 float steps = vy != 0 ? (desc.ActualPosition.Y - Ball.Instance.Position.Y) / vy : 0;
-                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim && TeamManager.Instance.IsCPUBowling() ? desc.VZ : (steps > 0 ? -Ball.Instance.Position.Z / steps + (desc.Type == PlayerDescription.BowlerType.LegSpin || desc.Type == PlayerDescription.BowlerType.OffSpin ? 0.00491f * Ball.Instance.CalculateDip() * steps : 0f) : 0f));
+                bool spinner = desc.Type == PlayerDescription.BowlerType.LegSpin || desc.Type == PlayerDescription.BowlerType.OffSpin;
+                float toSpot = steps > 0 ? -Ball.Instance.Position.Z / steps + (spinner ? 0.00491f * Ball.Instance.CalculateDip() * steps : 0f) : 0f;
+                Ball.Instance.Velocity = new Vector3D(steps > 0 ? (desc.ActualPosition.X - Ball.Instance.Position.X) / steps : 0f, vy, desc.VZ > -1000f && !parent.QuickSim && TeamManager.Instance.IsCPUBowling() ? desc.VZ : toSpot);
                 Ball.Instance.State = Ball.BallState.Bowled;
                 initVel = Ball.Instance.Velocity.Copy();
 
