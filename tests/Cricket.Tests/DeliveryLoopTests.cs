@@ -434,11 +434,7 @@ namespace Cricket.Tests
                     met = s;
                     contacts++;
                 }
-                global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyS, s is GameStateChooseDelivery && frames % 2 == 0);
-                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseDelivery) && frames % 2 == 0);
-                MatchJobsTests.SetInput("mouseX", global::Utility.Graphics.OpenGL.Width / 2);
-                MatchJobsTests.SetInput("mouseY", 80 + frames / 2 % 400);
-                MatchJobsTests.SetInput("leftButton", s is GameStateChooseBowler && frames % 2 == 1 && (int)MatchJobsTests.Field(s, "idx") > -1 && seam((string)MatchJobsTests.Field(s, "player")));
+                Bowl(s, frames, seam);
                 MatchJobsTests.Frame(gi, 2.04f);
             }
             output.WriteLine("overs " + inning.Over.Count + " seam balls met " + contacts + " runs " + inning.Runs);
@@ -461,16 +457,26 @@ namespace Cricket.Tests
                 GameState s = gi.State.Peek();
                 if (s is GameStateRunUp && spin(PlayerDescriptionManager.Instance.ActiveBowler))
                     bowler = PlayerDescriptionManager.Instance.ActiveBowlerDescription;
-                global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyS, s is GameStateChooseDelivery && frames % 2 == 0);
-                global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseDelivery) && frames % 2 == 0);
-                MatchJobsTests.SetInput("mouseX", global::Utility.Graphics.OpenGL.Width / 2);
-                MatchJobsTests.SetInput("mouseY", 80 + frames / 2 % 400);
-                MatchJobsTests.SetInput("leftButton", s is GameStateChooseBowler && frames % 2 == 1 && (int)MatchJobsTests.Field(s, "idx") > -1 && spin((string)MatchJobsTests.Field(s, "player")));
+                Bowl(s, frames, spin);
                 MatchJobsTests.Frame(gi, 2.04f);
             }
             // The ball, which drops as it flies (Ball.Update), pitches on the spot he aimed at.
             output.WriteLine("aimed " + bowler.ActualPosition.Y + ", pitched " + Ball.Instance.BouncedAt.Y);
             Assert.InRange(Ball.Instance.BouncedAt.Y - bowler.ActualPosition.Y, -6f, 6f);
+        }
+
+        /// <summary>
+        /// The user's bowling inputs for one frame: S locks in each of a ball's five choices, a key
+        /// starts the run-up, and at the over the pointer runs down the bowler list to click a
+        /// bowler that pick accepts.
+        /// </summary>
+        static void Bowl(GameState s, int frames, Func<string, bool> pick)
+        {
+            global::Utility.Input.SDL.SetKey(OptionsManager.Instance.KeyS, s is GameStateChooseDelivery && frames % 2 == 0);
+            global::Utility.Input.SDL.SetKey(Tao.Sdl.Sdl.SDLK_SPACE, !(s is GameStateDeliver || s is GameStateChooseDelivery) && frames % 2 == 0);
+            MatchJobsTests.SetInput("mouseX", global::Utility.Graphics.OpenGL.Width / 2);
+            MatchJobsTests.SetInput("mouseY", 80 + frames / 2 % 400);
+            MatchJobsTests.SetInput("leftButton", s is GameStateChooseBowler && frames % 2 == 1 && (int)MatchJobsTests.Field(s, "idx") > -1 && pick((string)MatchJobsTests.Field(s, "player")));
         }
     }
 }
