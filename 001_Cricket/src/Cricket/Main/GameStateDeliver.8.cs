@@ -256,7 +256,7 @@ namespace Cricket.Main {
             if (toLoft && !edged) v.Z = Math.Max(v.Z, pw * 0.35f);
 
             hitAt = Ball.Instance.Position.Y;
-            hitVec = Ball.Instance.Position.Copy();
+            hitVec = v.Copy();
             contactPoint = Ball.Instance.Position.Copy();
             Ball.Instance.Velocity = v;
             Ball.Instance.State = Ball.BallState.Hit;
