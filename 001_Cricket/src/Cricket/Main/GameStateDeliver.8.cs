@@ -223,8 +223,13 @@ namespace Cricket.Main {
             float timing = (float)Math.Min(1.0, Math.Max(0.0, skill * 0.6 + r.NextDouble() * 0.6 - ((float)bat.Frame / Math.Max(1, bat.Frames) - 0.5f) * 0.5f));
 
             // The shot table reads from the batsman's side (+X his off side, -Y towards the bowler);
-            // on the field the bowler is at +Y and a right-hander's off side at -X (AimFor).
+            // on the field the bowler is at +Y and a right-hander's off side at -X (AimFor). The
+            // stroke leaves at an angle drawn from the shot's range (degrees from behind the bat:
+            // 90 his off side, 180 the bowler), which holds the table's direction.
             Vector3D dir = desc.Direction.Copy();
+            double angle = (desc.minAngle + r.NextDouble() * (desc.maxAngle - desc.minAngle)) * Math.PI / 180;
+            dir.X = (float)Math.Sin(angle);
+            dir.Y = (float)Math.Cos(angle);
             dir.Y = -dir.Y;
             if (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand != PlayerDescription.HandType.Left)
                 dir.X = -dir.X;
