@@ -268,6 +268,37 @@ namespace Cricket.Tests
             }
         }
 
+        [Fact]
+        public void ACareerAcademySimulatedForTwentyOversRunsOnTenBalls()
+        {
+            GameInstance gi = Start();
+            GameInstance._isRegistered = true;
+            bool done = false;
+            Clicker(gi, () => done);
+            try
+            {
+                // The user's own fixture, simulated from the run-up, until it ends or the academy's
+                // generated batsmen have run on ten balls: a ball is run when its GameStateDeliver
+                // counts a run (runs, as they reach their creases); a boundary is scored by
+                // GameStateBoundary and counts none there.
+                StartCareer(gi, "Borealis Rovers");
+                string academy = gi.FindPlayerTeam();
+                HashSet<GameStateDeliver> run = new HashSet<GameStateDeliver>();
+                PlaySeries(gi, () =>
+                {
+                    if (gi.State.Peek() is GameStateDeliver d && d.runs > 0 && TeamManager.Instance.BattingTeam == academy)
+                        run.Add(d);
+                    return run.Count >= 10 || gi.State.Peek() is GameStateTournamentView && gi.TournamentResult.Count > 0;
+                });
+                Assert.True(run.Count >= 10, academy + " ran on " + run.Count + " balls");
+            }
+            finally
+            {
+                done = true;
+                EndCareer(gi);
+            }
+        }
+
         /// <summary>Leaves the career: the stack emptied and the install's players and teams back for the other tests in this host.</summary>
         static void EndCareer(GameInstance gi)
         {
