@@ -229,8 +229,7 @@ namespace Cricket.Main {
             Vector3D dir = desc.Direction.Copy();
             double angle = (desc.minAngle + r.NextDouble() * (desc.maxAngle - desc.minAngle)) * Math.PI / 180;
             dir.X = (float)Math.Sin(angle);
-            dir.Y = (float)Math.Cos(angle);
-            dir.Y = -dir.Y;
+            dir.Y = -(float)Math.Cos(angle);
             if (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand != PlayerDescription.HandType.Left)
                 dir.X = -dir.X;
             if (dir.Length() > 0)
