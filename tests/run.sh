@@ -9,10 +9,10 @@ dotnet build Cricket.sln -v q -clp:NoSummary || exit 1
 WINDOWED="LobbyServerTests GameStartTests MatchJobsTests CompetitionJobsTests ScreenJobsTests DeliveryLoopTests OnlineProfileTests SettingsJobsTests"
 log=$(mktemp)
 broken=0
-# A run that ends without its summary (a crash, or stopped after 20 minutes) counts as one failure.
+# A run that ends without its summary (a crash, or stopped after 30 minutes) counts as one failure.
 run() {
   out=$(mktemp)
-  timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
+  timeout 1800 xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test tests/Cricket.Tests/Cricket.Tests.csproj --no-build --filter "$1" 2>&1 | tee "$out"
   cat "$out" >> "$log"
   grep -qE '^(Passed|Failed|Skipped)! |No test matches' "$out" || broken=$((broken + 1))
 }

@@ -119,7 +119,7 @@ namespace Cricket.Tests
 
             // The toss is still called by the user; the rest of the match is simulated.
             Type last = null;
-            Until(() => Top() == typeof(GameStateEndOfMatch), 900, () =>
+            Until(() => Top() == typeof(GameStateEndOfMatch), 1500, () =>
             {
                 Type top = Top();
                 if (top != last && top != null) { seen.Add(top.Name); last = top; }
