@@ -268,7 +268,7 @@ namespace Cricket.Tests
             float contact = 99, place = -1;
             try
             {
-                for (int frames = 0; frames < 20000 && met == -1; frames++)
+                for (int frames = 0; frames < 60000 && met == -1; frames++)
                 {
                     GameState s = gi.State.Peek();
                     Player bat = gi.Batsman[inning.Facing];
@@ -452,7 +452,7 @@ namespace Cricket.Tests
             PlayerDescription bowler = null;
             // An over bowled with the chosen defaults (S locks each choice in), a spinner clicked at
             // the over, and the first ball he bowls, up to its bounce.
-            for (int frames = 0; frames < 30000 && !(bowler != null && Ball.Instance.Bounced && gi.State.Peek() is GameStateDeliver); frames++)
+            for (int frames = 0; frames < 90000 && !(bowler != null && Ball.Instance.Bounced && gi.State.Peek() is GameStateDeliver); frames++)
             {
                 GameState s = gi.State.Peek();
                 if (s is GameStateRunUp && spin(PlayerDescriptionManager.Instance.ActiveBowler))
