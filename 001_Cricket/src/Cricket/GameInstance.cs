@@ -559,16 +559,18 @@ namespace Cricket {
                   GameObject.TeamManager.Instance.UpdateFlags(image, nTeam.Animation);
                 }
 
-                foreach (KeyValuePair<string, GameObject.PlayerDescription> uugh in teams[teamKey]) {
-                  if (!nTeam.squad.Contains(uugh.Key)) {
-                    nTeam.squad.Add(uugh.Key);
-                    nTeam.Players.Add(uugh.Key);
-                    nTeam.StartingLineup.Add(uugh.Key);
+                foreach (string uugh in playerNames[teamKey]) {
+                  if (uugh != player_name && !nTeam.squad.Contains(uugh)) {
+                    nTeam.squad.Add(uugh);
+                    nTeam.Players.Add(uugh);
+                    nTeam.StartingLineup.Add(uugh);
                   }
 
-                  // Generated players are added to the global list; Add throws if a name is
-                  // already present.
-                  GameObject.PlayerDescriptionManager.Instance.List.Add(uugh.Key, uugh.Value);
+                  // Generated players are added to the global list; existing players are already
+                  // present in it.
+                  if (!GameObject.PlayerDescriptionManager.Instance.List.ContainsKey(uugh)) {
+                    GameObject.PlayerDescriptionManager.Instance.List.Add(uugh, teams[teamKey][uugh]);
+                  }
                 }
 
                 GameObject.TeamManager.Instance.TeamList.Add(teamKey, nTeam);
