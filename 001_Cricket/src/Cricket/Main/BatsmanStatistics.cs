@@ -282,10 +282,9 @@ namespace Cricket.Main
 
             for (var i = 0; i < probabilities.Count; i++)
             {
-                // The test is on shotList[i] as a key of shotHits and shotBalls, which are keyed
-                // by bowler; the scaling only applies when that test passes, and then the bowler's
-                // entry for the shot must exist in both tables.
-                if (shotHits.ContainsKey(shotList[i]) && shotBalls.ContainsKey(shotList[i]))
+                // The scaling only applies when the bowler's entry for the shot exists in both
+                // shotHits and shotBalls.
+                if (shotHits.ContainsKey(bowler) && shotBalls.ContainsKey(bowler) && shotHits[bowler].ContainsKey(shotList[i]) && shotBalls[bowler].ContainsKey(shotList[i]))
                 {
                     float ratio = (float)shotHits[bowler][shotList[i]] / (float)shotBalls[bowler][shotList[i]];
 
@@ -453,7 +452,7 @@ namespace Cricket.Main
 
             for (var i = 0; i < probabilities.Count; i++)
             {
-                if (shotHits.ContainsKey(shotList[i]) && shotBalls.ContainsKey(shotList[i]) && shotBalls[bowler][shotList[i]] > 0)
+                if (shotHits.ContainsKey(bowler) && shotBalls.ContainsKey(bowler) && shotHits[bowler].ContainsKey(shotList[i]) && shotBalls[bowler].ContainsKey(shotList[i]) && shotBalls[bowler][shotList[i]] > 0)
                 {
                     float ratio = (float)shotHits[bowler][shotList[i]] / (float)shotBalls[bowler][shotList[i]];
 
@@ -519,6 +518,7 @@ namespace Cricket.Main
             }
 
             var defc = 0;
+            var live = false;
 
             for (var t = 0; t < probabilities.Count; t++)
             {
@@ -526,9 +526,12 @@ namespace Cricket.Main
 
                 if (shots[t].ToLower().StartsWith("defense"))
                     defc++;
+
+                if (!shots[t].StartsWith("defense") && probabilities[t] > 0)
+                    live = true;
             }
 
-            if (probabilities.Count > 1 && defc != probabilities.Count)
+            if (probabilities.Count > 1 && defc != probabilities.Count && live)
             {
                 while (true)
                 {
@@ -841,7 +844,7 @@ namespace Cricket.Main
             int i = 0;
 
             //Get the last N
-            for (int x = movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler].Count - 1; x >= Math.Max(1, movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler].Count - 7); x--)
+            for (int x = movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler].Count - 1; x >= Math.Max(0, movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler].Count - 7); x--)
             {
                 s += movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler][x];
                 i++;
