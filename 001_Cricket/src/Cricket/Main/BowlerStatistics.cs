@@ -374,22 +374,24 @@ namespace Cricket.Main
                 statLine.Add(Ball.Instance.LastLine, 0.0f);
             if (!statLength.ContainsKey(Ball.Instance.LastLength))
                 statLength.Add(Ball.Instance.LastLength, 0.0f);
-            // The null check guards only the statType entry; the lines after it read DeliveryType
-            // without that check.
+            // Every use of DeliveryType is guarded by a null check; without an active bowler
+            // description only the line, length and landing tables are updated.
             if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null && !statType.ContainsKey(PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType))
                 statType.Add(PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType, 0.0f);
             if (!statLand.ContainsKey(Ball.Instance.Approach))
                 statLand.Add(Ball.Instance.Approach, 0.0f);
-            if (!statSpecial.ContainsKey(PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType))
+            if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null && !statSpecial.ContainsKey(PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType))
                 statSpecial.Add(PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType, new Dictionary<int, float>());
-            if (!statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType].ContainsKey(Ball.Instance.Special))
+            if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null && !statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType].ContainsKey(Ball.Instance.Special))
                 statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType].Add(Ball.Instance.Special, 0.0f);
 
             statLine[Ball.Instance.LastLine] += ball.Runs;
             statLength[Ball.Instance.LastLength] += ball.Runs;
-            statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] += ball.Runs;
+            if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] += ball.Runs;
             statLand[Ball.Instance.Approach] += ball.Runs;
-            statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] += ball.Runs;
+            if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] += ball.Runs;
 
             // The runs added above are always applied; the switch adds a result-based penalty or
             // bonus on top.
@@ -401,24 +403,30 @@ namespace Cricket.Main
                 case BallStatistics.BallResult.NoBall:
                     statLine[Ball.Instance.LastLine] += 10.0f;
                     statLength[Ball.Instance.LastLength] += 10.0f;
-                    statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] += 10.0f;
+                    if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                        statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] += 10.0f;
                     statLand[Ball.Instance.Approach] += 10.0f;
-                    statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] += 10.0f;
+                    if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                        statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] += 10.0f;
                     break;
                 case BallStatistics.BallResult.Bye:
                 case BallStatistics.BallResult.LegBye:
                     statLine[Ball.Instance.LastLine] += 1.0f;
                     statLength[Ball.Instance.LastLength] += 1.0f;
-                    statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] += 1.0f;
+                    if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                        statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] += 1.0f;
                     statLand[Ball.Instance.Approach] += 1.0f;
-                    statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] += 1.0f;
+                    if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                        statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] += 1.0f;
                     break;
                 case BallStatistics.BallResult.Wicket:
                     statLine[Ball.Instance.LastLine] -= 5.0f;
                     statLength[Ball.Instance.LastLength] -= 5.0f;
-                    statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] -= 5.0f;
+                    if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                        statType[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType] -= 5.0f;
                     statLand[Ball.Instance.Approach] -= 5.0f;
-                    statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] -= 5.0f;
+                    if (PlayerDescriptionManager.Instance.ActiveBowlerDescription != null)
+                        statSpecial[PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType][Ball.Instance.Special] -= 5.0f;
                     break;
             }
         }
@@ -569,11 +577,13 @@ namespace Cricket.Main
                             runs += over[i].Ball[j].Runs + 1;
                             break;
                         case BallStatistics.BallResult.FourNoBalls:
-                            // These results count as five wides or no-balls each and add no runs.
+                            // These results count as five wides or no-balls each and add five runs.
                             noballs += 5;
+                            runs += 5;
                             break;
                         case BallStatistics.BallResult.FourWides:
                             wides += 5;
+                            runs += 5;
                             break;
                         case BallStatistics.BallResult.Default:
                             runs += over[i].Ball[j].Runs;
