@@ -2,6 +2,7 @@ using Cricket.Main.GameObject;
 using Cricket.Utility.Maths;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -59,24 +60,24 @@ namespace Cricket.Main
 			dat.AppendLine("" + fielder.Length);
             for(int i = 0; i < fielder.Length; i++) {
                 dat.AppendLine(fielder[i].Name);
-                dat.AppendLine(fielder[i].Position.X + "," + fielder[i].Position.Y + "," + fielder[i].Position.Z);
-                dat.AppendLine(fielder[i].OriginalPosition.X + "," + fielder[i].OriginalPosition.Y + "," + fielder[i].OriginalPosition.Z);
+                dat.AppendLine(fielder[i].Position.X.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].Position.Z.ToString(CultureInfo.InvariantCulture));
+                dat.AppendLine(fielder[i].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
             }
             // A 1/0 flag line says whether a player block follows, so the reader can tell an
             // absent player from a present one.
             if(wicketKeeper != null) {
                 dat.AppendLine("" + 1);
                 dat.AppendLine(wicketKeeper.Name);
-                dat.AppendLine(wicketKeeper.Position.X + "," + wicketKeeper.Position.Y + "," + wicketKeeper.Position.Z);
-                dat.AppendLine(wicketKeeper.OriginalPosition.X + "," + wicketKeeper.OriginalPosition.Y + "," + wicketKeeper.OriginalPosition.Z);
+                dat.AppendLine(wicketKeeper.Position.X.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.Position.Y.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.Position.Z.ToString(CultureInfo.InvariantCulture));
+                dat.AppendLine(wicketKeeper.OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
             } else {
                 dat.AppendLine("" + 0);
             }
             if(bowler != null) {
                 dat.AppendLine("" + 1);
                 dat.AppendLine(bowler.Name);
-                dat.AppendLine(bowler.Position.X + "," + bowler.Position.Y + "," + bowler.Position.Z);
-                dat.AppendLine(bowler.OriginalPosition.X + "," + bowler.OriginalPosition.Y + "," + bowler.OriginalPosition.Z);
+                dat.AppendLine(bowler.Position.X.ToString(CultureInfo.InvariantCulture) + "," + bowler.Position.Y.ToString(CultureInfo.InvariantCulture) + "," + bowler.Position.Z.ToString(CultureInfo.InvariantCulture));
+                dat.AppendLine(bowler.OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + bowler.OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + bowler.OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
             } else {
                 dat.AppendLine("" + 0);
             }
@@ -84,11 +85,11 @@ namespace Cricket.Main
             if(batsman != null) {
                 dat.AppendLine("" + 1);
                 dat.AppendLine(batsman[0].Name);
-                dat.AppendLine(batsman[0].Position.X + "," + batsman[0].Position.Y + "," + batsman[0].Position.Z);
-                dat.AppendLine(batsman[0].OriginalPosition.X + "," + batsman[0].OriginalPosition.Y + "," + batsman[0].OriginalPosition.Z);
+                dat.AppendLine(batsman[0].Position.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].Position.Z.ToString(CultureInfo.InvariantCulture));
+                dat.AppendLine(batsman[0].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
                 dat.AppendLine(batsman[1].Name);
-                dat.AppendLine(batsman[1].Position.X + "," + batsman[1].Position.Y + "," + batsman[1].Position.Z);
-                dat.AppendLine(batsman[1].OriginalPosition.X + "," + batsman[1].OriginalPosition.Y + "," + batsman[1].OriginalPosition.Z);
+                dat.AppendLine(batsman[1].Position.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].Position.Z.ToString(CultureInfo.InvariantCulture));
+                dat.AppendLine(batsman[1].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
             } else {
                 dat.AppendLine("" + 0);
             }
@@ -100,7 +101,7 @@ namespace Cricket.Main
                 dat.AppendLine("" + Pitch.Instance.Description.Humidity);
                 if (Pitch.Instance.Description.Wind != null) {
                     // Only X and Y of the wind are kept. The readers rebuild it with Z = 0.
-                    dat.AppendLine(Pitch.Instance.Description.Wind.X + "," + Pitch.Instance.Description.Wind.Y);
+                    dat.AppendLine(Pitch.Instance.Description.Wind.X.ToString(CultureInfo.InvariantCulture) + "," + Pitch.Instance.Description.Wind.Y.ToString(CultureInfo.InvariantCulture));
                 } else {
                     dat.AppendLine("0,0");
                 }
@@ -414,10 +415,10 @@ namespace Cricket.Main
                     fielder[i].Name = dat.ReadLine();
                     string txt = dat.ReadLine();
                     string[] values = txt.Split(',');
-                    fielder[i].Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                    fielder[i].Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                     txt = dat.ReadLine();
                     values = txt.Split(',');
-                    fielder[i].OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                    fielder[i].OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 }
             }
             length = int.Parse(dat.ReadLine());
@@ -428,10 +429,10 @@ namespace Cricket.Main
                 wicketKeeper.Name = dat.ReadLine();
                 string txt = dat.ReadLine();
                 string[] values = txt.Split(',');
-                wicketKeeper.Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                wicketKeeper.Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                wicketKeeper.OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                wicketKeeper.OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
             }
 
             length = int.Parse(dat.ReadLine());
@@ -442,10 +443,10 @@ namespace Cricket.Main
                 bowler.Name = dat.ReadLine();
                 string txt = dat.ReadLine();
                 string[] values = txt.Split(',');
-                bowler.Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                bowler.Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                bowler.OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                bowler.OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 PlayerDescriptionManager.Instance.ActiveBowler = bowler.Name;
             }
             length = int.Parse(dat.ReadLine());
@@ -458,17 +459,17 @@ namespace Cricket.Main
                 batsman[0].Name = dat.ReadLine();
                 string txt = dat.ReadLine();
                 string[] values = txt.Split(',');
-                batsman[0].Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[0].Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                batsman[0].OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[0].OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 batsman[1].Name = dat.ReadLine();
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                batsman[1].Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[1].Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                batsman[1].OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[1].OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
             }
 
             string pdStr = dat.ReadLine();
@@ -479,7 +480,7 @@ namespace Cricket.Main
                 Pitch.Instance.Description.Humidity = float.Parse(dat.ReadLine());
                 pdStr = dat.ReadLine();
                 string[] wind = pdStr.Split(',');
-                Pitch.Instance.Description.Wind = new Vector3D(float.Parse(wind[0]), float.Parse(wind[1]), 0);
+                Pitch.Instance.Description.Wind = new Vector3D(float.Parse(wind[0], CultureInfo.InvariantCulture), float.Parse(wind[1], CultureInfo.InvariantCulture), 0);
                 // The cloud locals are never read in this method, so a created Clouds object
                 // always starts with zero times and probabilities.
                 if (Pitch.Instance.Description != null && !IsTournament) {
