@@ -182,11 +182,11 @@ namespace Cricket.Main{
             if (inningStatistics[inningNumber] == null) {
                 inningStatistics[inningNumber] = new InningStatistics();
             }
-            // The current MaximumOvers overrides mode. A previous 40 or 45 over setup is
+            // When mode is OneDay, the current MaximumOvers overrides it. A previous 40 or 45 over setup is
             // reselected as its own variant rather than kept as OneDay.
-            if (MaximumOvers == 40) { // 40 over oneday
+            if (mode == GameMode.OneDay && MaximumOvers == 40) { // 40 over oneday
                 mode = GameMode.Pro40;
-            }else if (MaximumOvers == 45){
+            }else if (mode == GameMode.OneDay && MaximumOvers == 45){
                 // IsSplit must be read before isSplit is cleared just below. Only the Split case
                 // sets it back.
                 if (!IsSplit) {//45 over b12
