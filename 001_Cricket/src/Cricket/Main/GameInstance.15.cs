@@ -172,7 +172,7 @@ namespace Cricket.Main
             }
             // Declaring is only allowed in Test mode, and only while the batting side is still in
             // its first or second innings by the counts above.
-            return (this.mode == GameMode.Test && ((inningStatistics[inningNumber].Team1.CompareTo(a) == 0 && q < 2) || (inningStatistics[inningNumber].Team1.CompareTo(b) == 0 && w < 2)));
+            return (this.mode == GameMode.Test && ((inningStatistics[inningNumber].Team1.CompareTo(a) == 0 && q <= 2) || (inningStatistics[inningNumber].Team1.CompareTo(b) == 0 && w <= 2)));
             
         }
 
