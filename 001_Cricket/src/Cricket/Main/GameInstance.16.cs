@@ -246,8 +246,8 @@ namespace Cricket.Main
                             if (inningStatistics[inningNumber].OverEnd)
                             {
                                 // This check uses the field maximumOvers directly, not
-                                // MaximumOvers, and has no guard for a value of zero.
-                                if (inningStatistics[inningNumber].Over.Count >= maximumOvers)
+                                // MaximumOvers, and a value of zero means no limit.
+                                if (inningStatistics[inningNumber].Over.Count >= maximumOvers && maximumOvers > 0)
                                     willStartPartnership = true;
                             }                                
                         }
@@ -679,7 +679,6 @@ namespace Cricket.Main
                                     NOPLn("NEWSTATE: " + newState.GetType());
 
                                 inningStatistics[inningNumber].OverEnd = false;
-                                isFlipped = !isFlipped;
                             }
                             // if this is the first state and the new state is choose delivery
                             else if (state.Count == 0 && inningStatistics[inningNumber].OverEnd == true
@@ -1747,9 +1746,9 @@ namespace Cricket.Main
 
                         // Declaring replaces the pending state and returns before the state below
                         // would be pushed.
-                        if (newState == null || newState.GetType().ToString().CompareTo("GameStateEndOfMatch") != 0)
+                        if (newState == null || newState.GetType().ToString().CompareTo(typeof(GameStateEndOfMatch).ToString()) != 0)
                         {
-                            if (shouldDeclare == true)
+                            if (shouldDeclare == true && !isAllOut && !endOfMatch)
                             {
                                 Declare();
                                 return;
