@@ -154,15 +154,14 @@ namespace Cricket.Main
 		// Update only, update game and physics
 		public void UpdateOnly(float ratio)
 		{
-			// Peek runs before the Count check below, so this throws InvalidOperationException on
-			// an empty state stack; the Count test that follows never guards it.
-			Type type = state.Peek().GetType();
+			// On an empty state stack there is no top state, so the type is null.
+			Type type = state.Count > 0 ? state.Peek().GetType() : null;
 			if (state.Count > 0 && type == typeof(GameStateMessage))
 				return;
 
 			// if Not Summary and (not quick sim and not simulate or autobatting)
 			if (!IsSummary && (!OptionsManager.Instance.QuickSimulation || ratio < 0) &&
-			    ((type != typeof (GameStateEndOfMatch) &&
+			    ((type != null && type != typeof (GameStateEndOfMatch) &&
 			      !type.IsSubclassOf (typeof (GameStateMenu)))) || type == typeof (GameStateReplay))
 			{
 				// Only while the ball is delivered and has not passed the stumps
@@ -461,7 +460,7 @@ namespace Cricket.Main
 					int cam = OptionsManager.Instance.Camera;
 					float DynZoom = cameras[cam].Dynamic ? Math.Sign(cameras[cam].From1) * Ball.Instance.Position.Y : 0;
 
-                    if (state.Peek().GetType() == typeof(GameStateRunUp) || Ball.Instance.State == Ball.BallState.None ||
+                    if ((state.Count > 0 && state.Peek().GetType() == typeof(GameStateRunUp)) || Ball.Instance.State == Ball.BallState.None ||
                         (Ball.Instance.State == Ball.BallState.Bowled && Ball.Instance.Position.Y > WicketKeeper.Position.Y - 32))
                     {
                         LookAt(0, cameras[cam].From1 + DynZoom, cameras[cam].Height1,
