@@ -39,7 +39,7 @@ namespace Cricket.Main {
 				}
 			}
 			foreach (string key in TeamManager.Instance.TeamList.Keys) {
-				for (int i = 0; i < TeamManager.Instance.TeamList[key].Squad.Count; i++) {
+				for (int i = 0; TeamManager.Instance.TeamList[key].Squad != null && i < TeamManager.Instance.TeamList[key].Squad.Count; i++) {
 					if (PlayerDescriptionManager.Instance.List.ContainsKey(TeamManager.Instance.TeamList[key].Squad[i]) &&
 						PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[key].Squad[i]].IsPlayer)
 						return key;
@@ -59,7 +59,7 @@ namespace Cricket.Main {
 				}
 			}
 			foreach (string key in TeamManager.Instance.TeamList.Keys) {
-				for (int i = 0; i < TeamManager.Instance.TeamList[key].Squad.Count; i++) {
+				for (int i = 0; TeamManager.Instance.TeamList[key].Squad != null && i < TeamManager.Instance.TeamList[key].Squad.Count; i++) {
 					if (TeamManager.Instance.TeamList[key].Squad[i]==(player))
 						return key;
 				}
@@ -122,7 +122,7 @@ namespace Cricket.Main {
 					return false;
 				if (state.Count <= 0)
 					return false;
-				if ((this.InningStatistics != null) && (InningNumber < this.InningStatistics.Length) && (this.InningStatistics[InningNumber] != null)) {
+				if ((this.InningStatistics != null) && (InningNumber < this.InningStatistics.Length) && (InningNumber > -1) && (this.InningStatistics[InningNumber] != null)) {
 					for (int i = 0; i < TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Count; i++) {
 						if (PlayerDescriptionManager.Instance.List.ContainsKey(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[i]) && PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[i]].IsPlayer)
 							return true;
