@@ -364,6 +364,8 @@ namespace Cricket.Main
 						}
 					}
 				}
+				// The value the handling above chose; a change made later in the pass is kept.
+				bool handledQuickSim = quickSim;
 				bool iswireframe = true;
 				int loops = 0;
 				if (!IsCareer)
@@ -560,7 +562,8 @@ namespace Cricket.Main
 							}
 						}
 					}
-					originalQuickSim = quickSim;
+					if (quickSim != handledQuickSim)
+						originalQuickSim = quickSim;
 					// Quick simulation draws its own overlay. render is forced on so the version
 					// tag and the 2D end still run.
 					if (quickSim && ignoreAnimation)
@@ -606,7 +609,7 @@ namespace Cricket.Main
 
 				// Puts back the controls saved before this pass, for teams that still have an
 				// entry.
-				if (ShouldPlay)
+				if (ShouldPlay || shouldCaptain)
 				{
 					if (TeamManager.Instance.Controls.ContainsKey(TeamManager.Instance.BattingTeam))
 						TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = tcBat;
