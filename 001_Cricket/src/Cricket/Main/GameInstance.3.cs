@@ -295,7 +295,7 @@ namespace Cricket.Main
                     {
                         baseIntensity = float.Parse(value);
                     }
-                    else if (key == "blurKernelSize")
+                    else if (key == "kernelSize" || key == "blurKernelSize")
                     {
                         blurKernelSize = int.Parse(value);
                     }
