@@ -119,6 +119,14 @@ namespace Cricket.Main
                                 canPlay.Add(pool2);
                             }
 
+                            foreach (string k in teams.Keys)
+                            {
+                                int v = k[0] - 'A';
+                                if (v + 1 > counter2)
+                                    counter2 = v + 1;
+                            }
+                            counter = counter2;
+
                             for (int p = 0; p < pools / 2; p++)
                             {
                                 string pool1 = t[p * 2];
@@ -634,10 +642,10 @@ namespace Cricket.Main
                         // remaining game.
                         float totalLeftAmount = leftAmount + ((domesticLeague != null && domesticLeague.Length > 0? DomesticManager.Instance.DomesticList[domesticLeague].PointsForWin : 4) * remainingTimes);
                         float totalRightAmount = rightAmount + ((domesticLeague != null && domesticLeague.Length > 0 ? DomesticManager.Instance.DomesticList[domesticLeague].PointsForWin : 4) * remainingTimes);
-                        // The final is settled when it is a single game, no games remain, or the
+                        // The final is settled when it is a single game, this is its last game, or the
                         // trailing side cannot catch the leader even by winning every remaining
                         // game. Equal points never settle it early.
-                        isTournamentDone = (bestOf == 1 || remainingTimes < 1) || ((leftAmount > rightAmount && totalRightAmount < leftAmount) || ((rightAmount > leftAmount &&  totalLeftAmount < rightAmount)));
+                        isTournamentDone = (bestOf == 1 || remainingTimes <= 1) || ((leftAmount > rightAmount && totalRightAmount < leftAmount) || ((rightAmount > leftAmount &&  totalLeftAmount < rightAmount)));
                     }
                     else
                     {
@@ -799,13 +807,14 @@ namespace Cricket.Main
                     int duration = (int)(s.MinDuration + ((s.MaxDuration - s.MinDuration) * v));
                     int amount = (int)(s.Amount * Math.Max(0.5f, v));
 
-                    careerSponsorship.Add(new CareerSponsorship() { Amount = amount, Duration = duration, Name = p, Start = new DateTime(calendarYear, calendarMonth, calendarDay) });
+                    CareerSponsorship offered = new CareerSponsorship() { Amount = amount, Duration = duration, Name = p, Start = new DateTime(calendarYear, calendarMonth, calendarDay) };
+                    careerSponsorship.Add(offered);
                     // Higher-rated players are more likely to see the offer. When it is not shown,
                     // the entry added above is removed again at once.
                     if (rnd.NextDouble() < v)
                     {
                         // The quoted total is the monthly amount times the duration in months.
-                        GameState g = new GameStateDialog("NOTICE!", p + " would like to offer you a " + duration + " month sponsorship for a total of R" + Split(amount * duration)+". Do you accept?", new GameStateDialog.ProcessFunction(ProcessSponsor), new GameStateDialog.ProcessFunction(ProcessNone));
+                        GameState g = new GameStateDialog("NOTICE!", p + " would like to offer you a " + duration + " month sponsorship for a total of R" + Split(amount * duration)+". Do you accept?", new GameStateDialog.ProcessFunction(ProcessSponsor), new GameStateDialog.ProcessFunction(() => { careerSponsorship.Remove(offered); }));
                         g.Parent = this;
                         State.Push(g);
                     }
