@@ -247,12 +247,12 @@ namespace Cricket.Main
                 if (!dates.ContainsKey(away)) { dates.Add(away, new int[] { calender_point, calendarYear, 1 }); }
                 /* compare dates to see who is more important to play */
                 var backToBackGame = false;
-                // Only a side outside the chosen hemisphere is checked. If its last date is in the
-                // same or a later year than the other side's, the entry is marked back to back and
+                // Only a side outside the chosen hemisphere is checked. If its last date is not
+                // earlier than the other side's, the entry is marked back to back and
                 // gets no date.
                 if (home_hemisphere != hemisphere)
                 {
-                    if (dates[home][1] >= dates[away][1])
+                    if (dates[home][1] > dates[away][1])
                     {
                         backToBackGame = true;
                     }
@@ -267,7 +267,7 @@ namespace Cricket.Main
                 }
                 else if (away_hemisphere != hemisphere)
                 {
-                    if (dates[away][1] >= dates[home][1])
+                    if (dates[away][1] > dates[home][1])
                     {
                         backToBackGame = true;
                     }
@@ -365,10 +365,12 @@ namespace Cricket.Main
             }
 
             var gm = Mode;
-            // ftpIndex advances while entries share the current Mode and stops on the first entry
-            // with a different mode. If every remaining entry matches, it ends on the last index.
+            // ftpIndex advances over scheduled entries that share the current Mode and stops on the
+            // first scheduled entry with a different mode. If every remaining one matches, it ends
+            // on the last scheduled index.
             for (var n = Math.Max(0, ftpIndex); n < careerFTPTeams.Count; n++)
             {
+                if (careerFTPTeams[n] == null) { continue; }
                 ftpIndex = n;
                 if (careerFTPMode[n] != gm) { break; }
             }
@@ -431,6 +433,10 @@ namespace Cricket.Main
                 if (careerFTPMode[i] != careerFTPMode[ftpIndex])
                 {
                     break;
+                }
+                if (careerFTPTeams[i] == null)
+                {
+                    continue;
                 }
 
                 List<String> venues = new List<String>();
@@ -845,11 +851,11 @@ namespace Cricket.Main
                     /* step 3, save the location of the match by toggling the location between
                      * each of the teams place, as they play each other twice in the regular season */
                     String location = "";
-                    // The flag of the team whose ground is used is toggled. When home's flag is
+                    // The home team's flag is toggled after each of its matches. When home's flag is
                     // set, that match goes to home's ground and clears the flag. This alternates
                     // venues between two teams that meet twice.
                     if (saveHome[home]) { location = TeamManager.Instance.TeamList[home].HomeGround; saveHome[home] = !saveHome[home]; }
-                    else { location = TeamManager.Instance.TeamList[away].HomeGround; saveHome[away] = !saveHome[away]; }                    
+                    else { location = TeamManager.Instance.TeamList[away].HomeGround; saveHome[home] = !saveHome[home]; }                    
                     /* step 4, mold the data in the TournamentFixture */
                     TournamentFixture f = new TournamentFixture(k, home, away, location, this);
                     /* add this teams fixture to the teams fixture list */
