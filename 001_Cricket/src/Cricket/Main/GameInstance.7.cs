@@ -134,8 +134,16 @@ namespace Cricket.Main
             // Expected lines in total.
             for (var t = 0; t < Expected; t++)
             {
-                str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t]].Stamina);
-                str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t]].Stamina);
+                if (TeamManager.Instance.BattingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam) && TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
+                {
+                    str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t]].Stamina);
+                    str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t]].Stamina);
+                }
+                else
+                {
+                    str.AppendLine(",0");
+                    str.AppendLine(",0");
+                }
             }
 
             // The active batsman and bowler come last, so they are the final two lines of the
@@ -317,7 +325,7 @@ namespace Cricket.Main
 
                     // A blank line stands in for a missing team's keeper, so the line count stays
                     // the same either way.
-                    if (TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam))
+                    if (TeamManager.Instance.BattingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam))
                     {
                         stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Keeper);
                     }
@@ -325,7 +333,7 @@ namespace Cricket.Main
                     {
                         stream.WriteLine();
                     }
-                    if (TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
+                    if (TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
                     {
                         stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Keeper);
                     }
@@ -386,7 +394,7 @@ namespace Cricket.Main
                     {
                         // When either team is unknown, ",0" placeholders still fill 2 * Expected
                         // lines, so the positions of the lines after them do not move.
-                        if (TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam) && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
+                        if (TeamManager.Instance.BattingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam) && TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
                         {
                             stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t]].Stamina);
                             stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t]].Stamina);
