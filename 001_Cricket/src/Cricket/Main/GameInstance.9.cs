@@ -188,8 +188,8 @@ namespace Cricket.Main
 				{
 					tournamentResult.Add(reader.ReadLine());
 				}
-				// Stats for unknown players are skipped without consuming their 23 lines. Any name
-				// not in the list therefore shifts every following read.
+				// Stats for unknown players are skipped by consuming their 23 lines, so following
+				// reads stay aligned.
 				count = int.Parse(reader.ReadLine());
 				for (int i = 0; i < count; i++)
 				{
@@ -221,6 +221,13 @@ namespace Cricket.Main
 						stats.Stumpings = int.Parse(reader.ReadLine());
 						stats.BattingForm = float.Parse(reader.ReadLine());
 						stats.BowlingForm = float.Parse(reader.ReadLine());
+					}
+					else
+					{
+						for (int k = 0; k < 23; k++)
+						{
+							reader.ReadLine();
+						}
 					}
 				}
 			}
