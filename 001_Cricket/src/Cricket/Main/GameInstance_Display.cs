@@ -1747,10 +1747,14 @@ namespace Cricket.Main
                                             name = name.Substring(0, 7) + "...";
                                         }
                                         //Wickets / Runs Conceded
-                                        this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Over.Add(this.inningStatistics[this.inningNumber].CurrentOver);
-                                        this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Recalculate();
-                                        string score = this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Wickets + " / " + this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Runs;
-                                        this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Over.Remove(this.inningStatistics[this.inningNumber].CurrentOver);
+                                        string score = "";
+                                        if (this.inningStatistics[InningNumber].Bowler.ContainsKey(this.Bowler.Name))
+                                        {
+                                            this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Over.Add(this.inningStatistics[this.inningNumber].CurrentOver);
+                                            this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Recalculate();
+                                            score = this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Wickets + " / " + this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Runs;
+                                            this.inningStatistics[InningNumber].Bowler[this.Bowler.Name].Over.Remove(this.inningStatistics[this.inningNumber].CurrentOver);
+                                        }
 
                                         bbx2 = global::Utility.Graphics.OpenGL.Width - 10 - 17;
                                         bbx = bbx2 - 140;
