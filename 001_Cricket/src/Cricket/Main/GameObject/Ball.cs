@@ -882,6 +882,8 @@ namespace Cricket.Main.GameObject
                 try
                 {
                     visited.Add(current[0]);
+                    if (current[1] >= depth)
+                        continue;
                     for (int f = 0; f < model.Tris.Count; f++)
                     {
                         if (model.Tris[f][0] == current[0])
