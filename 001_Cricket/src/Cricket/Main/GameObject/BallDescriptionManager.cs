@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 namespace Cricket.Main.GameObject
 {
@@ -75,8 +76,8 @@ namespace Cricket.Main.GameObject
         string[] data = line.Split(',');
 
         String name = data[0];
-        float radius = float.Parse(data[1]);
-        float mass = float.Parse(data[2]);
+        float radius = float.Parse(data[1], CultureInfo.InvariantCulture);
+        float mass = float.Parse(data[2], CultureInfo.InvariantCulture);
         String spritesheet = data[3];
         BallDescription bd = new BallDescription();
         bd.Mass = mass;
@@ -95,8 +96,8 @@ namespace Cricket.Main.GameObject
       sr.WriteLine(ballList.Keys.Count);
       foreach (string key in ballList.Keys)
       {
-        sr.WriteLine(key + "," + ballList[key].Radius + ","
-          + ballList[key].Mass + "," + ballList[key].Spritesheet);
+        sr.WriteLine(key + "," + ballList[key].Radius.ToString(CultureInfo.InvariantCulture) + ","
+          + ballList[key].Mass.ToString(CultureInfo.InvariantCulture) + "," + ballList[key].Spritesheet);
       }
       sr.Close();
     }
