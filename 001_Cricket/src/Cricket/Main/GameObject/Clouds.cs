@@ -620,7 +620,7 @@ namespace Cricket.Main.GameObject {
             // One cycle is 10000 units of time. At rollover the finished next map becomes the
             // current one and the strip-built map becomes the next one. Row building restarts at
             // 0, so map3 is refilled before it is used again.
-            if (time > 10000) {
+            if (time >= 10000) {
                 y = 0;
                 this.noise.Reinit();
 
