@@ -593,12 +593,14 @@ namespace Cricket.Main.GameObject
                         int temp = id1[i];
                         id1[i] = id1[j];
                         id1[j] = temp;
+                        id1x = TeamManager.Instance.TeamList[bowlTeam].Players[id1[i]];
                     }
                     if (PlayerDescriptionManager.Instance.List[id2y].Skill > PlayerDescriptionManager.Instance.List[id2x].Skill)
                     {
                         int temp = id2[i];
                         id2[i] = id2[j];
                         id2[j] = temp;
+                        id2x = TeamManager.Instance.TeamList[bowlTeam].Players[id2[i]];
                     }
                 }
             }
@@ -656,12 +658,14 @@ namespace Cricket.Main.GameObject
                         int temp = id1[i];
                         id1[i] = id1[j];
                         id1[j] = temp;
+                        id1x = TeamManager.Instance.TeamList[batTeam].Players[id1[i]];
                     }
                     if (PlayerDescriptionManager.Instance.List[id2y].Skill > PlayerDescriptionManager.Instance.List[id2x].Skill)
                     {
                         int temp = id2[i];
                         id2[i] = id2[j];
                         id2[j] = temp;
+                        id2x = TeamManager.Instance.TeamList[batTeam].Players[id2[i]];
                     }
                 }
             }
