@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Diagnostics;
 using System.Drawing.Imaging;
+using System.Globalization;
 using Resources.Logs;
 
 namespace Cricket.Main.GameObject
@@ -166,8 +167,8 @@ namespace Cricket.Main.GameObject
         /// <summary>
         /// Deletes triangles whose centroid lies inside the ellipse with half-axes radiusW and
         /// radiusH around center, ignoring Z. For example, a centroid offset of (3,0) with radiusW
-        /// 4 gives r = 0.5625 and is removed. Vertices are left in place, and texCoord is not
-        /// trimmed to match.
+        /// 4 gives r = 0.5625 and is removed. Vertices are left in place, and the matching
+        /// texCoord entry is removed as well.
         /// </summary>
         public void RemoveCenter(Vector3D center, float radiusW, float radiusH)
         {
@@ -190,13 +191,14 @@ namespace Cricket.Main.GameObject
                 if ( r <= 1)
                 {
                     tris.RemoveAt(i);
+                    if (i < texCoord.Count) texCoord.RemoveAt(i);
                 }
             }
         }
 
         /// <summary>
         /// Removes only triangles lying entirely at or below threshold. Triangles that cross it are
-        /// kept. As in RemoveCenter, texCoord entries are not removed with them.
+        /// kept. As in RemoveCenter, texCoord entries are removed with them.
         /// </summary>
         public void RemoveGround(float threshold)
         {
@@ -215,6 +217,7 @@ namespace Cricket.Main.GameObject
                     z3 <= threshold)
                 {
                     tris.RemoveAt(i);
+                    if (i < texCoord.Count) texCoord.RemoveAt(i);
                 }
             }
         }
@@ -313,9 +316,9 @@ namespace Cricket.Main.GameObject
                             if (i + 2 >= values.Length)
                                 break;
                             vertex.Add(new Vector3D(
-                                float.Parse(values[i]),
-                                float.Parse(values[i + 1]),
-                                float.Parse(values[i + 2])));
+                                float.Parse(values[i], CultureInfo.InvariantCulture),
+                                float.Parse(values[i + 1], CultureInfo.InvariantCulture),
+                                float.Parse(values[i + 2], CultureInfo.InvariantCulture)));
                         }
 
                         line = r.ReadLine();
@@ -496,7 +499,7 @@ namespace Cricket.Main.GameObject
             // Calculate the maximum size of the vertex buffer before the creation
             // of the sphere. This is done in order to speed up the insertion of
             // a vertex inside the buffer
-            int nNbVertices = (int)(360f / fTheta * (90f / fPhi) * 4f);
+            int nNbVertices = ((int)((double)(90f - fPhi) / (int)fPhi) + 1) * ((int)((double)(360f - fTheta) / (int)fTheta) + 1) * 4;
 
             // Vertex buffer corresponding to a partial sphere (for the symetry)
             float[] m_pVertices = new float[nNbVertices * 3];
@@ -2011,6 +2014,10 @@ namespace Cricket.Main.GameObject
                 if (this.originalVertex == null)
                 {
                     this.Backup();
+                }
+                while (this.originalVertex.Count < this.vertex.Count)
+                {
+                    this.originalVertex.Add(this.vertex[this.originalVertex.Count].Copy());
                 }
                 vcount.Clear();
 
