@@ -20,7 +20,7 @@ namespace Cricket.Main.GameObject
 
 		public PerlinNoise(int w, int h)
 		{
-			r = new MersenneTwister((int)DateTime.Now.Ticks);
+			r = new MersenneTwister((int)DateTime.Now.Ticks ^ r.Next(0, int.MaxValue));
 			width = w; height = h;
 			// The table is h+1 rows of w+1 values, indexed [row][column], so it also holds the
 			// samples at x == w and y == h.
@@ -40,6 +40,13 @@ namespace Cricket.Main.GameObject
 			r1 = r.Next(1000,10000);
 			r2 = r.Next(100000, 1000000);
 			r3 = r.Next(1000000000, 2000000000);
+			for (int i = 0; i < height+1; i++)
+			{
+				for (int j = 0; j < width+1; j++)
+				{
+					table[i][j] = Noise2D(j, i);
+				}
+			}
 		}
 
 		public float Noise1D(int x)
@@ -103,11 +110,11 @@ namespace Cricket.Main.GameObject
 			while (yint < 0)
 				yint += height;
 			float v0, v1, v2, v3, i1, i2;
-			// The first index is reduced by width and the second by height.
-			v0 = table[xint % width][yint % height];
-			v1 = table[(xint + 1) % width][yint % height];
-			v2 = table[xint % width][(yint + 1) % height];
-			v3 = table[(xint + 1) % width][(yint + 1) % height];
+			// The first index is reduced by height and the second by width.
+			v0 = table[yint % height][xint % width];
+			v1 = table[yint % height][(xint + 1) % width];
+			v2 = table[(yint + 1) % height][xint % width];
+			v3 = table[(yint + 1) % height][(xint + 1) % width];
 			i1 = Interpolate2D(v0, v1, x - (int)x);
 			i2 = Interpolate2D(v2, v3, x - (int)x);
 			return Interpolate2D(i1, i2, y - (int)y);
