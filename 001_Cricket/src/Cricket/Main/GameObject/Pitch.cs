@@ -390,8 +390,8 @@ namespace Cricket.Main.GameObject
 
             float windAngle = (float)(r.NextDouble() * Math.PI * 2);
             // The float remainder keeps speed between minWind and maxWind; dividing by 20 scales
-            // it, so 10 to 30 gives 0.5 to 1.5. If maxWind equals minWind the remainder is NaN.
-            float windSpeed = (minWind + (r.Next() % (maxWind - minWind))) / 20f;
+            // it, so 10 to 30 gives 0.5 to 1.5. If maxWind equals minWind the speed is minWind / 20.
+            float windSpeed = (minWind + (maxWind > minWind ? (r.Next() % (maxWind - minWind)) : 0f)) / 20f;
             this.wind = new Vector3D((float)Math.Cos(windAngle) * windSpeed, (float)Math.Sin(windAngle) * windSpeed, 0);
 
         }
@@ -406,7 +406,7 @@ namespace Cricket.Main.GameObject
             humidity = (float)Math.Min(maxHumid, Math.Max(minHumid, prev.Humidity * (0.95f + r.NextDouble() * 0.1f)));
 
             float windAngle = (float)(r.NextDouble() * Math.PI * 2);
-            float windSpeed = (minWind + (r.Next() % (maxWind - minWind))) / 20f;
+            float windSpeed = (minWind + (maxWind > minWind ? (r.Next() % (maxWind - minWind)) : 0f)) / 20f;
             this.wind = new Vector3D((float)Math.Cos(windAngle) * windSpeed, (float)Math.Sin(windAngle) * windSpeed, 0);
         }
 
@@ -784,8 +784,8 @@ namespace Cricket.Main.GameObject
             sw.WriteLine("\t\t\t\t<x>0</x>");
             sw.WriteLine("\t\t\t\t<y>0</y>");
             sw.WriteLine("\t\t\t\t<w>" + PITCH_WIDTH + "</w>");
-            // Both sizes are written as <w>, so the loader sees no <h>.
-            sw.WriteLine("\t\t\t\t<w>" + PITCH_LENGTH + "</w>");
+            // The width is written as <w> and the length as <h>.
+            sw.WriteLine("\t\t\t\t<h>" + PITCH_LENGTH + "</h>");
             sw.WriteLine("\t\t\t</frame>");
             sw.WriteLine("\t\t</animation>");
             sw.WriteLine("\t</sprite>");
