@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace Cricket.Main.GameObject
 {
@@ -184,24 +185,24 @@ namespace Cricket.Main.GameObject
 
 				string name = attributes[0];
 				string location = attributes[1];
-				float bounce = float.Parse(attributes[2]);
-				float seam = float.Parse(attributes[3]);
-				float swing = float.Parse(attributes[4]);
-				float spin = float.Parse(attributes[5]);
+				float bounce = float.Parse(attributes[2], CultureInfo.InvariantCulture);
+				float seam = float.Parse(attributes[3], CultureInfo.InvariantCulture);
+				float swing = float.Parse(attributes[4], CultureInfo.InvariantCulture);
+				float spin = float.Parse(attributes[5], CultureInfo.InvariantCulture);
 				string spritesheet = attributes[6];
-				float width = float.Parse(attributes[7]);
-				float height = float.Parse(attributes[8]);
+				float width = float.Parse(attributes[7], CultureInfo.InvariantCulture);
+				float height = float.Parse(attributes[8], CultureInfo.InvariantCulture);
 				// Temperature and wind are capped at 50 and humidity at 80; only the upper end is
 				// limited.
-				float mintemperature = Math.Min(50, float.Parse(attributes[9]));
-				float maxtemperature = Math.Min(50, float.Parse(attributes[10]));
-				float minhumidity = Math.Min(80, float.Parse(attributes[11]));
-				float maxhumidity = Math.Min(80, float.Parse(attributes[12]));
-				float minwind = Math.Min(50, float.Parse(attributes[13]));
-				float maxwind = Math.Min(50, float.Parse(attributes[14]));
-				float friction = float.Parse(attributes[15]);
+				float mintemperature = Math.Min(50, float.Parse(attributes[9], CultureInfo.InvariantCulture));
+				float maxtemperature = Math.Min(50, float.Parse(attributes[10], CultureInfo.InvariantCulture));
+				float minhumidity = Math.Min(80, float.Parse(attributes[11], CultureInfo.InvariantCulture));
+				float maxhumidity = Math.Min(80, float.Parse(attributes[12], CultureInfo.InvariantCulture));
+				float minwind = Math.Min(50, float.Parse(attributes[13], CultureInfo.InvariantCulture));
+				float maxwind = Math.Min(50, float.Parse(attributes[14], CultureInfo.InvariantCulture));
+				float friction = float.Parse(attributes[15], CultureInfo.InvariantCulture);
 				int layout = int.Parse(attributes[16]);
-				float deteriorate = float.Parse(attributes[17]);
+				float deteriorate = float.Parse(attributes[17], CultureInfo.InvariantCulture);
 				bool lockable = attributes[18].CompareTo("1") == 0;
 				int type = attributes.Length > 19 ? int.Parse(attributes[19]) : 0;
 				
@@ -353,22 +354,22 @@ namespace Cricket.Main.GameObject
 					writer.Write(
 						name + "," +
 						pitchList[name].Location + "," +
-						pitchList[name].Bounce + "," +
-						pitchList[name].Seam + "," + 
-						pitchList[name].Swing + "," + 
-						pitchList[name].Spin + "," +
+						pitchList[name].Bounce.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].Seam.ToString(CultureInfo.InvariantCulture) + "," + 
+						pitchList[name].Swing.ToString(CultureInfo.InvariantCulture) + "," + 
+						pitchList[name].Spin.ToString(CultureInfo.InvariantCulture) + "," +
 						pitchList[name].Spritesheet + "," +
-						pitchList[name].OBW + "," +
-						pitchList[name].OBH + "," +
-						pitchList[name].MinTemperature + "," +
-						pitchList[name].MaxTemperature + "," +
-						pitchList[name].MinHumidity + "," +
-						pitchList[name].MaxHumidity + "," +
-						pitchList[name].MinWind + "," +
-						pitchList[name].MaxWind + "," +
-						pitchList[name].Friction + "," +
+						pitchList[name].OBW.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].OBH.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].MinTemperature.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].MaxTemperature.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].MinHumidity.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].MaxHumidity.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].MinWind.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].MaxWind.ToString(CultureInfo.InvariantCulture) + "," +
+						pitchList[name].Friction.ToString(CultureInfo.InvariantCulture) + "," +
 						pitchList[name].Layout  + "," +
-						pitchList[name].Deteriorate  + "," +
+						pitchList[name].Deteriorate.ToString(CultureInfo.InvariantCulture)  + "," +
 						(pitchList[name].Lockable ? 1 : 0) + "," +
 						(pitchList[name].Type)
 						);
