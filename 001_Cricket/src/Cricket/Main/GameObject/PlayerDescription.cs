@@ -265,8 +265,8 @@ namespace Cricket.Main.GameObject
                     }
                 }
 
-                avgBat /= nBat;
-                avgBowl /= nBowl;
+                if (nBat > 0) avgBat /= nBat;
+                if (nBowl > 0) avgBowl /= nBowl;
 
                 if (avgBat < lowAvgBat) lowAvgBat = avgBat;
                 if (avgBowl < lowAvgBowl) lowAvgBowl = avgBowl;
@@ -606,8 +606,11 @@ namespace Cricket.Main.GameObject
             n.MinSpeed = minSpeed;
             n.MaxSpeed = maxSpeed;
             n.MaxSwingOff = maxSwingOff;
+            n.MaxSwingLeg = maxSwingLeg;
             n.MaxSeamOff = maxSeamOff;
+            n.MaxSeamLeg = maxSeamLeg;
             n.MaxSpinOff = maxSpinOff;
+            n.MaxSpinLeg = maxSpinLeg;
             n.Skill = skill;
 
             n.Height = height;
