@@ -523,18 +523,19 @@ namespace Cricket.Main.GameObject
                     bd.History.Add(history.Split(';')[i]);
                 for (int i = 0; i < equipment.Split(';').Length; i++)
                     bd.Equipment.Add(equipment.Split(';')[i]);
-                // An empty field splits into one empty item, and int.Parse throws on it. These two
-                // lists therefore need at least one value each. History and Equipment instead get
-                // a single empty entry.
-                for (int i = 0; i < durability.Split(';').Length; i++)
-                    bd.Durability.Add(int.Parse(durability.Split(';')[i]));
-                for (int i = 0; i < maxDurability.Split(';').Length; i++)
-                    bd.MaxDurability.Add(int.Parse(maxDurability.Split(';')[i]));
+                // An empty field splits into one empty item, which int.Parse cannot read, so an
+                // empty field loads no values into these two lists. History and Equipment instead
+                // get a single empty entry.
+                if (durability.Length > 0)
+                    for (int i = 0; i < durability.Split(';').Length; i++)
+                        bd.Durability.Add(int.Parse(durability.Split(';')[i]));
+                if (maxDurability.Length > 0)
+                    for (int i = 0; i < maxDurability.Split(';').Length; i++)
+                        bd.MaxDurability.Add(int.Parse(maxDurability.Split(';')[i]));
 
-                // With fewer than two ';' items nothing is loaded, so a single recorded injury is
-                // dropped on load. Otherwise the date and duration strings must have at least as
-                // many items as the history, or the parse or index throws.
-                if (injuryHistory.Split(';').Length > 1)
+                // An empty field loads no injuries. Otherwise the date and duration strings must
+                // have at least as many items as the history, or the parse or index throws.
+                if (injuryHistory.Length > 0)
                 {
                     for (int i = 0; i < injuryHistory.Split(';').Length; i++)
                     {
