@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 namespace Cricket.Main.GameObject
 {
@@ -81,7 +82,8 @@ namespace Cricket.Main.GameObject
 
 		public void Load(string filename)
 		{
-			// currency is not cleared, so it keeps entries across reloads.
+			// currency is cleared too, so a reload starts fresh.
+			currency.Clear();
 			modifiers.Clear();
 			list.Clear();
 			namedList.Clear();
@@ -104,7 +106,7 @@ namespace Cricket.Main.GameObject
 					string country = sr.ReadLine();
 
 					string symbol = sr.ReadLine();
-					float value = float.Parse(sr.ReadLine());
+					float value = float.Parse(sr.ReadLine(), CultureInfo.InvariantCulture);
 
 					int lines = int.Parse(sr.ReadLine());
 
