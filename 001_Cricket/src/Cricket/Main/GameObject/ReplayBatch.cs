@@ -71,10 +71,14 @@ namespace Cricket.Main.GameObject {
         }
 
         /// <summary>
-        /// Right-pads with spaces to the fixed field width. Longer text is not cut, so the record
-        /// grows and later fields shift on read.
+        /// Right-pads with spaces to the fixed field width. Longer text is cut to the width, so the
+        /// record keeps its fixed size.
         /// </summary>
         public static char[] Pad(string txt, int width) {
+            if (txt.Length > width) {
+                txt = txt.Substring(0, width);
+            }
+
             while (txt.Length < width) {
                 txt += " ";
             }
