@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using global::Cricket.Utility;
 using global::Cricket.Utility.Maths;
@@ -367,20 +368,19 @@ namespace Cricket.Main.GameObject
 		/// </summary>
 		public void Serialize(System.Text.StringBuilder dat)
 		{
-			dat.AppendLine(ar.X + "," + ar.Y + "," + ar.Z);
+			dat.AppendLine(ar.X.ToString(CultureInfo.InvariantCulture) + "," + ar.Y.ToString(CultureInfo.InvariantCulture) + "," + ar.Z.ToString(CultureInfo.InvariantCulture));
 			dat.AppendLine(animation);
 			dat.AppendLine("" + frame);
 		}
 
 		public void Deserialize(System.IO.StringReader dat)
 		{
-			// float.Parse and int.Parse use the current culture, so text written under one decimal
-			// separator may not parse under another; a missing line makes ReadLine return null and
-			// the Split throw.
+			// The coordinates are parsed with the invariant culture, matching Serialize; a missing
+			// line makes ReadLine return null and the Split throw.
 			string [] sa = dat.ReadLine().Split(',');
-			ar.X = float.Parse(sa[0]);
-			ar.Y = float.Parse(sa[1]);
-			ar.Z = float.Parse(sa[2]);
+			ar.X = float.Parse(sa[0], CultureInfo.InvariantCulture);
+			ar.Y = float.Parse(sa[1], CultureInfo.InvariantCulture);
+			ar.Z = float.Parse(sa[2], CultureInfo.InvariantCulture);
 			animation = dat.ReadLine();
 			frame = int.Parse(dat.ReadLine());
 		}
