@@ -131,9 +131,9 @@ namespace Cricket.Main
         {
             DoFadeIn();
             ProcessVisual(1, 1);
-            // DoFadeIn may have set direction 0 with no parent, yet fadeDone is cleared again
-            // here; the loop then ends only when GameInstance.Ignore becomes true.
-            fadeDone = false;
+            // DoFadeIn may have set direction 0 with no parent; that fade counts as already done,
+            // so the loop is skipped.
+            fadeDone = fadeDirection == 0;
             // This loop blocks the caller and drives rendering itself, presenting a frame on every
             // pass until the fade completes.
             while (!fadeDone && !GameInstance.Ignore)
@@ -152,9 +152,9 @@ namespace Cricket.Main
         {
             DoFadeOut();
             ProcessVisual(1, 1);
-            // Same condition as the fade-in loop: with no parent, fade stays fixed and only
-            // GameInstance.Ignore ends the loop.
-            fadeDone = false;
+            // Same condition as the fade-in loop: with no parent, fade stays fixed and the fade
+            // counts as already done.
+            fadeDone = fadeDirection == 0;
             while (!fadeDone && !GameInstance.Ignore)
             {
                 ProcessVisual(1, 1);
