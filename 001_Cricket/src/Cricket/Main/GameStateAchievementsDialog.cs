@@ -100,9 +100,9 @@ namespace Cricket.Main
                             newLevel = 2;
                         else if ((newLevel & 0x1) != 0 || (newLevel & 0x2) != 0)
                             newLevel = 1;
-                        // The score uses the new tier even when it is lower than the stored one.
+                        // The score uses the higher of the new tier and the stored one.
                         // For example, 30 points at silver tier 2 adds 20.
-                        totalScore += points * newLevel / 3f;
+                        totalScore += points * Math.Max(newLevel, oldLevel) / 3f;
 
                         // Only real upgrades are written and reported. Earning an achievement
                         // again at the same or a lower tier changes nothing stored.
