@@ -58,7 +58,7 @@ namespace Cricket.Main
                        "gui", "gui", "inc"));
             option.Add(new MenuOption(global::Utility.Graphics.OpenGL.Width / 2 - 115, y,
                             global::Utility.Graphics.OpenGL.Width / 2 - 5, y + 30,
-                        "SOUND", 0, true));
+                        "SOUND", 3000, true));
             // The slider reads the volume once, when it is built. This is why every volume change
             // rebuilds the whole menu through CreateMenu.
             option.Add(new MenuSlider(global::Utility.Graphics.OpenGL.Width / 2, y,
