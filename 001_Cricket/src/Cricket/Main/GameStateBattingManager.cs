@@ -193,7 +193,7 @@ namespace Cricket.Main
                 foreach (String shot in ShotDescriptionManager.Instance.ShotList.Keys)
                 {
                     ct++;
-                    pr += b.GetShotProbability(PlayerDescriptionManager.Instance.ActiveBowler, shot);
+                    pr += b.GetShotProbability(bowl, shot);
                 }
                 pr /= ct;
                 // Weighted by balls faced from this bowler. For example, 0.6 over 10 balls and 0.8
