@@ -474,23 +474,8 @@ namespace Cricket.Main
             Ball.Instance.WasBoundary = true;
             Ball.Instance.WasSix = !bounceInside;
 
-            if (GameObjectReplay.DoUpdate)
-            {
-                parent.Offset.Add(new Vector2D(parent.Camera.Offset.X, parent.Camera.Offset.Y));
-                parent.WaitTimes.Add(parent.waitTime);
-            }
-
-            Ball.Instance.AddReplay();
-            parent.Bowler.AddReplay();
-            parent.WicketKeeper.AddReplay();
-            parent.Batsman[0].AddReplay();
-            parent.Batsman[1].AddReplay();
-            parent.Stumps[0].AddReplay();
-            parent.Stumps[1].AddReplay();
             parent.Umpires[0].Update(ms, false);
             parent.Umpires[1].Update(ms, false);
-            for (int i = 0; i < parent.Fielders; i++)
-                parent.Fielder[i].AddReplay();
 
             Vector3D centre = Pitch.Instance.Position.Copy();
             centre.X += PitchDescription.PITCH_WIDTH / 2;
