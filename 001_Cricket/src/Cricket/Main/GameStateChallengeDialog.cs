@@ -52,6 +52,7 @@ namespace Cricket.Main
 
 				DirectoryInfo dir = new DirectoryInfo( ".\\challenges" );
 				FileInfo[] files = dir.GetFiles();
+				bool inserted = false;
 		
 				for( int i = 0; i < files.Length; i++ )
 				{	
@@ -84,6 +85,11 @@ namespace Cricket.Main
 						if( !pre )
 						{
 							DatabaseManager.Instance.ExecuteCommand( "main", "insert into challenge_history values(null, " + Quote( name ) + ")" );
+							inserted = true;
+						}
+						else if( inserted )
+						{
+							pre = false;
 						}
 						
 						// A challenge is listed only when this completion is new and the file's
