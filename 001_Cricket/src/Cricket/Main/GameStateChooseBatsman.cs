@@ -204,9 +204,9 @@ namespace Cricket.Main
 					global::Utility.Input.SDL.ResetMouse();
 					// Clicking a row past index 10 in a squad larger than 11 runs in stages. The
 					// first such click (stage 1) sends the player in as batsman and stays on this
-					// screen. A later one (stage 2 or more) removes the clicked player from the
-					// squad and leaves the screen.
-					bool flag2 = this.idx > 10 && TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Count > 11;
+					// screen. A later click on any row (stage 2 or more) removes the clicked player
+					// from the squad and leaves the screen.
+					bool flag2 = (this.idx > 10 || this.stage > 0) && TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Count > 11;
 					if (flag2)
 					{
 						this.stage++;
@@ -556,17 +556,34 @@ namespace Cricket.Main
 					int num13 = 2147483647;
 					for (int num14 = 0; num14 < team.Players.Count; num14++)
 					{
-						if (!this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Contains(team.Players[num14]) && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill >= 50f && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill < (float)num13)
+						if (!this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Contains(team.Players[num14]) && team.Players[num14].CompareTo(this.player) != 0 && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill >= 50f && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill < (float)num13)
 						{
 							num13 = (int)PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill;
 							num12 = num14;
 						}
 					}
-					GameInstance.NOPLn(new object[]
+					if (num12 > -1)
 					{
-						"REMOVED: " + team.Players[num12]
-					});
-					team.Players.Remove(team.Players[num12]);
+						GameInstance.NOPLn(new object[]
+						{
+							"REMOVED: " + team.Players[num12]
+						});
+						team.Players.Remove(team.Players[num12]);
+					}
+				}
+				// At the last wicket in Hong Kong Sixes with no fresh player, the first batsman in
+				// the order who was dismissed, and not just retired, is sent back in as the runner.
+				if (num5 == -1 && this.parent.Mode == GameInstance.GameMode.HongKongSixes && this.parent.InningStatistics[this.parent.InningNumber].Wickets == this.parent.Wickets - 1)
+				{
+					for (int num18 = 0; num18 < this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Count; num18++)
+					{
+						if (this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num18]].HowOut.Length > 0 && this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num18]].HowOut.CompareTo("retired") != 0)
+						{
+							num5 = num18;
+							this.player = this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num18];
+							break;
+						}
+					}
 				}
 				// No player with a known description was found, so the innings is treated as over
 				// and the break screen is pushed.
