@@ -1096,7 +1096,7 @@ namespace Cricket.Main
                                                             
                                                             PlayerDescriptionManager.Instance.List[bowlingTeam.Players[k]].Stamina > count3) &&
                                                             
-                                                            (idx < parent.Expected || boost))
+                                                            (k < parent.Expected || boost))
                                                         {
                                                             bestExec = exec;
                                                             
@@ -1581,7 +1581,10 @@ namespace Cricket.Main
                         {
                             int i = parent.InningStatistics[parent.InningNumber].Over.Count - 2;
 
-                            prevBowler2 = parent.InningStatistics[parent.InningNumber].Over[i].Ball[0].Intro.Remove(parent.InningStatistics[parent.InningNumber].Over[i].Ball[0].Intro.IndexOf(" to "));
+                            if (parent.InningStatistics[parent.InningNumber].Over[i].Ball[0].Intro.IndexOf(" to ") != -1)
+                            {
+                                prevBowler2 = parent.InningStatistics[parent.InningNumber].Over[i].Ball[0].Intro.Remove(parent.InningStatistics[parent.InningNumber].Over[i].Ball[0].Intro.IndexOf(" to "));
+                            }
                         }
                         
                         if (!parent.InningStatistics[parent.InningNumber].BowlingOrder.Contains(player))
@@ -1706,7 +1709,7 @@ namespace Cricket.Main
             if (parent.InningStatistics[parent.InningNumber].Batter1.Length == 0 ||
                 parent.InningStatistics[parent.InningNumber].Batter2.Length == 0 ||
                 ((TeamManager.Instance.IsCPUBowling() || OptionsManager.Instance.Simulate) && !TeamManager.Instance.IsManagedBowling()) ||
-                (TeamManager.Instance.IsManagedBowling() && parent.InningStatistics[parent.InningNumber].AutoBowlingLineup))
+                (TeamManager.Instance.IsManagedBowling() && parent.InningStatistics[parent.InningNumber].AutoBowlingLineup && (!parent.IsCareer || !parent.ShouldCaptainBowl)))
             {
                 Game.UpdateLoader(ms, true, 500, true);
                 
@@ -1721,8 +1724,8 @@ namespace Cricket.Main
                 return;
             }
 
-            // Unlike ProcessInput, this test ignores the career captain rule.
-            bool auto = (TeamManager.Instance.IsManagedBowling() && parent.InningStatistics[parent.InningNumber].AutoBowlingLineup) ||
+            // Unlike ProcessInput, this test applies the career captain rule only to the managed lineup.
+            bool auto = (TeamManager.Instance.IsManagedBowling() && parent.InningStatistics[parent.InningNumber].AutoBowlingLineup && (!parent.IsCareer || !parent.ShouldCaptainBowl)) ||
                     ((parent.QuickSim || (TeamManager.Instance.IsCPUBowling() && !TeamManager.Instance.IsManagedBowling())));
             
             if (auto)
