@@ -70,7 +70,7 @@ namespace Cricket.Main
 			option.Add(new MenuOptionImage(OpenGL.Width / 2 - 145, y, OpenGL.Width / 2 - 120, y + 30, 600, !OptionsManager.Instance.SaveGraphs, "gui", "gui", "prev"));
 			option.Add(new MenuOptionImage(OpenGL.Width / 2 + 120, y, OpenGL.Width / 2 + 145, y + 30, 601, OptionsManager.Instance.SaveGraphs, "gui", "gui", "next"));
 			option.Add(new MenuOption(OpenGL.Width / 2 - 115, y, OpenGL.Width / 2 - 5, y + 30, "GRAPHS", 100, true));
-			option.Add(new MenuOption(OpenGL.Width / 2, y, OpenGL.Width / 2 + 115, y + 30, OptionsManager.Instance.SaveGraphs ? "ON" : "OFF", 10000, false));
+			option.Add(new MenuOption(OpenGL.Width / 2, y, OpenGL.Width / 2 + 115, y + 30, OptionsManager.Instance.SaveGraphs ? "ON" : "OFF", 100, false));
 			y += 35;
 
 			// pcpl format
