@@ -367,14 +367,16 @@ namespace Cricket.Main
 				
 				foreach(string shot in ShotDescriptionManager.Instance.ShotList.Keys)
 				{
+					// Every shot probability here is taken against the looped bowler s, and
+					// negative values are skipped.
+					float vp = stats.GetShotProbability(s, shot);
+					if (vp < 0) continue;
 					vl++;
-					// Every shot probability here is taken against the active bowler rather than
-					// the looped bowler s, and negative values are not filtered out.
-					vbowlShotAverage += stats.GetShotProbability(PlayerDescriptionManager.Instance.ActiveBowler, shot);
+					vbowlShotAverage += vp;
 				}
 				
-				// vl is never zero while the shot list has entries; an empty list would divide 0
-				// by 0.
+				// A bowler with no usable shot values is left out of the weighting.
+				if (vl == 0) continue;
 				vbowlShotAverage /= vl;
 				vAverage += (vbowlShotAverage*stats.GetShotBalls(s));
 				vn+= stats.GetShotBalls(s);
@@ -383,7 +385,7 @@ namespace Cricket.Main
 			if (vn > 0)
 				vAverage /= vn;
 			
-			float diff = PlayerDescriptionManager.Instance.ActiveBatsmanDescription.DefaultStrikeRate(parent.Mode) - 100;
+			float diff = desc.DefaultStrikeRate(parent.Mode) - 100;
 			
 			if (diff < -30)
 				diff = -30;
