@@ -225,7 +225,11 @@ namespace Cricket.Main
 
 					// Fall back to the bounce position
 					if (p != null && p.Z < bounce.Z)
+					{
+						float bestIdx = p.Z;
 						p = bounce.Copy();
+						p.Z = bestIdx;
+					}
 				}
 				else
 					p = Ball.Instance.FindBestPosition(ms, this.parent.InningStatistics[this.parent.InningNumber].Over.Count, Ball.Instance.Position.Copy(), fp, fs, fh, fi, false, fn);
@@ -262,7 +266,7 @@ namespace Cricket.Main
 			if (!thrownToBowler && !thrownToKeeper)
 				for (int i = 0; i < parent.Fielders; i++)
 					if (tIdx == i)
-						if (parent.Fielder[i].FieldPosition.ToLower().IndexOf("slip") == -1 || edged)
+						if (parent.Fielder[i].FieldPosition == null || parent.Fielder[i].FieldPosition.ToLower().IndexOf("slip") == -1 || edged)
 						{
 							fp.Add(parent.Fielder[i].Position.Copy());
 							fs.Add(PlayerDescriptionManager.Instance.List[parent.Fielder[i].Name].FieldSpeed * (1.0f + GetSpeed));
@@ -319,6 +323,8 @@ namespace Cricket.Main
 				// When no intercept is found, the boundary position is used so the dive still has
 				// a target.
 				p = Ball.Instance.FindBoundaryPosition(ms);
+				if (p != null)
+					p.Z = k;
 			}
 
 			int idx = -1;
@@ -349,7 +355,8 @@ namespace Cricket.Main
 					// 1000 checks.
 					divs = (100) * (ms / 1.5f);
 					// Compute ball movement
-					ballPosition.Sub(ballPreviousPosition).Multiply(1.0f / divs);
+					float stepX = (ballPosition.X - ballPreviousPosition.X) / divs;
+					float stepY = (ballPosition.Y - ballPreviousPosition.Y) / divs;
 					// Reset intersection point
 					intersection = ballPreviousPosition.Copy();
 					// Reset dropped catch
@@ -410,6 +417,9 @@ namespace Cricket.Main
 							// fielder reached the ball.
 							return i;
 						}
+
+						intersection.X += stepX;
+						intersection.Y += stepY;
 					}
 				}
 			return -1;
