@@ -106,7 +106,7 @@ namespace Cricket.Main
         {
             // Handles a not-out lbw review by the bowling side, which uses referral index 1. A
             // successful review turns the ball into WicketLBW and skips the normal ball recording.
-            if (allowLBW && (lbwProb > 0))
+            if (allowLBW && (lbwProb > 0) && parent.InningStatistics[parent.InningNumber].ReferralsLeft[(Int32)1] > 0)
             {
                 if (TeamManager.Instance.IsCPUBowling())
                 {
@@ -591,17 +591,19 @@ namespace Cricket.Main
                                 gsmd.Parent = Parent;
                                 gsmd.Show();
                                 
-                                // On this CPU-batting path a false CheckUDRS_Caught costs a
-                                // referral and overturns the catch. A true result keeps the out
-                                // and counts the review as successful.
+                                // On this CPU-batting path a false CheckUDRS_Caught overturns the
+                                // catch and counts the review as successful. A true result keeps
+                                // the out and costs a referral.
                                 if (!CheckUDRS_Caught())
                                 {
-                                    parent.InningStatistics[parent.InningNumber].ReferralsLeft[0]--;
-                                    parent.InningStatistics[parent.InningNumber].ReferralsFailed[0]++;
+                                    parent.InningStatistics[parent.InningNumber].ReferralsSuccessful[0]++;
                                     caught = false;
                                 }
                                 else
-                                    parent.InningStatistics[parent.InningNumber].ReferralsSuccessful[0]++;
+                                {
+                                    parent.InningStatistics[parent.InningNumber].ReferralsLeft[0]--;
+                                    parent.InningStatistics[parent.InningNumber].ReferralsFailed[0]++;
+                                }
                             }
                         }
                         else if ((!TeamManager.Instance.IsCPUBatting() || TeamManager.Instance.IsManagedBatting()) && parent.InningStatistics[parent.InningNumber].ReferralsLeft[0] > 0)
@@ -610,7 +612,7 @@ namespace Cricket.Main
                                 "", "The umpire has adjudged " + parent.Batsman[facing1].Name + " to be out caught. " + TeamManager.Instance.BattingTeam + " has " + parent.InningStatistics[parent.InningNumber].ReferralsLeft[0] + " referrals left. Would you like to review it?", true);
                             gsmd.Parent = Parent;
 
-                            // The outcomes are the reverse of the other review paths here. A false
+                            // The outcomes are the reverse of the bowling-side review paths here. A false
                             // CheckUDRS_Caught counts as a successful review and overturns the
                             // catch, and a true result costs the batting side a referral.
                             if (gsmd.Show())
