@@ -212,7 +212,7 @@ namespace Cricket.Main
 
         /// <summary>
         /// Folds an angle in radians toward the range -PI to PI. Inputs above PI first lose whole
-        /// turns, then lose PI once more if still above PI. Inputs below -PI gain one whole turn
+        /// turns, then lose one more whole turn if still above PI. Inputs below -PI gain one whole turn
         /// only, so a value below -3PI stays below -PI.
         /// </summary>
         public float To180(float a)
@@ -224,7 +224,7 @@ namespace Cricket.Main
 
             if (a > Math.PI)
             {
-                a -= (float)Math.PI;
+                a -= (float)(Math.PI * 2);
             }
 
             if (a < -Math.PI)
@@ -498,7 +498,7 @@ namespace Cricket.Main
                 {
                     pos = "on middle";
                 }
-                else if (d.X >= (x1 + w + 2) && d.X <= (x1 + w))
+                else if (d.X >= (x1 + w + 2) && d.X <= x2)
                 {
                     pos = "on leg";
                 }
@@ -551,25 +551,25 @@ namespace Cricket.Main
                 {
                     pos = "on middle";
                 }
-                else if (d.X >= (x1 + w + 2) && d.X <= (x1 + w))
+                else if (d.X >= (x1 + w + 2) && d.X <= x2)
                 {
                     pos = "on off";
                 }
                 else if (d.X < x2 - 2)
                 {
-                    if (d.X <= x2 - 5)
+                    if (d.X >= x1 - 5)
                     {
                         pos = "just outside leg";
                     }
-                    else if (d.X <= x2 - 8)
+                    else if (d.X >= x1 - 8)
                     {
                         pos = "outside leg stump";
                     }
-                    else if (d.X <= x2 - 5)
+                    else if (d.X >= x1 - 11)
                     {
                         pos = "wide of leg";
                     }
-                    else if (d.X <= x2 - 11)
+                    else if (d.X >= x1 - 14)
                     {
                         pos = "well wide of leg";
                     }
