@@ -192,8 +192,8 @@ namespace Cricket.Main
                         if (iIdx < idx)
                         {
                             iIdx++;
-                            iIdx2 = 0;
-                            iIdx3 = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1;
+                            iIdx2 = parent.InningStatistics[iIdx].BowlingOrder.Count > 0 ? 0 : -1;
+                            iIdx3 = iIdx2 == -1 ? -1 : parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1;
                             CreateMenu();
                         }
                         break;
