@@ -264,10 +264,10 @@ namespace Cricket.Main
                                     int earned = (int)(player.Salary(parent.FindPlayerTeam(name)) * (1f - player.QualityOfLife));
 
                                     // The loop runs backwards so that RemoveAt does not skip the
-                                    // next sponsorship. It sits inside the per-player loop, so
-                                    // every player is credited with every sponsorship, and one
-                                    // that expires is removed during the first player's pass.
-                                    for (int k = parent.careerSponsorship.Count - 1; k >= 0; k--)
+                                    // next sponsorship. Only the human player is credited with
+                                    // sponsorships, and one that expires is removed during that
+                                    // player's pass.
+                                    for (int k = parent.careerSponsorship.Count - 1; k >= 0 && player.IsPlayer == true; k--)
                                     {
                                         CareerSponsorship sponsorship = parent.careerSponsorship[k];
                                         DateTime today = new DateTime(parent.calendarYear, parent.calendarMonth, parent.calendarDay);
@@ -391,11 +391,12 @@ namespace Cricket.Main
                                             {
                                                 player.AddEquipment(best, types[k]);
                                                 player.Money -= cost;
+                                                durability[k] = 1f;
                                                 // After a purchase the scan restarts from k = 0,
                                                 // because money has dropped and other slots may need
-                                                // a fresh check. The new item raises that slot's
-                                                // durability, which is what stops the restart from
-                                                // looping forever.
+                                                // a fresh check. The bought slot is marked as new,
+                                                // which is what stops the restart from buying it
+                                                // again (new pads or gloves still weigh below 0.125).
                                                 k = -1;
                                             }
                                         }
@@ -621,7 +622,7 @@ namespace Cricket.Main
                                             // Without a wicket, a skill above 50 lowers the
                                             // change. Below 50 it raises it, so a weak bowler is
                                             // not penalised for going wicketless.
-                                            change -= 0.1f * (1f - player.OriginalSkill / 50f);
+                                            change += 0.1f * (1f - player.OriginalSkill / 50f);
                                         }
 
                                         // This uses the wicket-driven change only, before the
