@@ -301,9 +301,18 @@ namespace Cricket.Main
         /// </summary>
         private void ThreadUpdateChallenge()
         {
-            service.UpdateChallenge((int)param[0], 1);
-
-            running = false;
+            try
+            {
+                service.UpdateChallenge((int)param[0], 1);
+            }
+            catch (Exception)
+            {
+                error = 1;
+            }
+            finally
+            {
+                running = false;
+            }
         }
 
         /// <summary>
@@ -411,6 +420,7 @@ namespace Cricket.Main
                         int temp = ti[i];
                         ti[i] = ti[j];
                         ti[j] = temp;
+                        pt = npt;
                     }
 
                     if (PlayerDescriptionManager.Instance.List[npb].Skill > PlayerDescriptionManager.Instance.List[pb].Skill)
@@ -418,6 +428,7 @@ namespace Cricket.Main
                         int temp = bw[i];
                         bw[i] = bw[j];
                         bw[j] = temp;
+                        pb = npb;
                     }
                 }
             }
@@ -473,6 +484,7 @@ namespace Cricket.Main
                         int temp = ti[i];
                         ti[i] = ti[j];
                         ti[j] = temp;
+                        pt = npt;
                     }
 
                     if (PlayerDescriptionManager.Instance.List[npb].Skill > PlayerDescriptionManager.Instance.List[pb].Skill)
@@ -480,6 +492,7 @@ namespace Cricket.Main
                         int temp = bw[i];
                         bw[i] = bw[j];
                         bw[j] = temp;
+                        pb = npb;
                     }
                 }
             }
