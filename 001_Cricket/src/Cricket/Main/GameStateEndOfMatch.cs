@@ -433,7 +433,7 @@ namespace Cricket.Main
         private void UpdateTeamScore(string team, float score)
         {
             if (TeamManager.Instance.TeamList[team].Type == Team.TeamType.Professional)
-                DatabaseManager.Instance.ExecuteCommand("main", "update team_ranking set score = " + score + " where team=\"" + EscapeSql(team) + "\" and mode = " + (int)parent.Mode + " and profile=\"" + EscapeSql(ProfileManager.Instance.ActiveProfile.Name) + "\"");
+                DatabaseManager.Instance.ExecuteCommand("main", "update team_ranking set score = " + score.ToString(System.Globalization.CultureInfo.InvariantCulture) + " where team=\"" + EscapeSql(team) + "\" and mode = " + (int)parent.Mode + " and profile=\"" + EscapeSql(ProfileManager.Instance.ActiveProfile.Name) + "\"");
         }
 
         /// <summary>
@@ -464,12 +464,11 @@ namespace Cricket.Main
                 }
 
                 s1 += 1f * Math.Max(0f, 20 + n + (s2 - s1) * 0.05f);
-                // Only the winner is adjusted by Math.Max; this line keeps the loser's score
-                // unchanged, because Math.Min(0, x) is zero whenever x is positive and subtracting
-                // a negative raises s2. Example: s1 = 1000, s2 = 1200, away winner gives s1 += 20
-                // + 4 + 10 = 1034.
+                // The loser drops by the same Math.Max formula, taken from the winner's new score
+                // and without the home adjustment, so its score never rises. Example: s1 = 1000,
+                // s2 = 1200, away winner gives s1 += 20 + 4 + 10 = 1034.
                 n = 0;
-                s2 -= 1f * Math.Min(0f, 20 + n + (s2 - s1) * 0.05f);
+                s2 -= 1f * Math.Max(0f, 20 + n + (s2 - s1) * 0.05f);
                 if (s1 < 0f) s1 = 0f;
                 if (s2 < 0f) s2 = 0f;
             }
