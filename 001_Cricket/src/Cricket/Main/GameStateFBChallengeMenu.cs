@@ -44,8 +44,18 @@ namespace Cricket.Main
         object[] param;
 
         void ThreadGetChallenges() {
-            result = service.GetChallenges(param[0].ToString());
-            running = false;
+            try
+            {
+                result = service.GetChallenges(param[0].ToString());
+            }
+            catch (Exception)
+            {
+                result = null;
+            }
+            finally
+            {
+                running = false;
+            }
         }
 
         public GameStateFBChallengeMenu()
