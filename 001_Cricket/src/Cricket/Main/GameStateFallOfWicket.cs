@@ -206,9 +206,9 @@ namespace Cricket.Main
 					{
 						GameInstance.NOPLn("" + parent.InningStatistics[inning].CountValidBalls + " >= " + (parent.MaximumOvers * 6));
 					}
-					// The innings ends on overs used up or ten wickets; after the first innings
-					// the match ends, otherwise there is an innings break.
-					if (parent.InningStatistics[inning].CountValidBalls >= parent.MaximumOvers * 6 || parent.InningStatistics[inning].Wickets == 10)
+					// The innings ends on overs used up or at the game's wicket limit; after the
+					// first innings the match ends, otherwise there is an innings break.
+					if (parent.InningStatistics[inning].CountValidBalls >= parent.MaximumOvers * 6 || parent.InningStatistics[inning].Wickets == parent.Wickets)
 					{
 						if (parent.InningNumber != 0)
 						{
