@@ -505,7 +505,7 @@ namespace Cricket.Main
 						if (parent.LastHand != PlayerDescriptionManager.Instance.List[parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name].BattingHand)
 						{
 							float num24 = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[k].Position.X;
-							parent.Fielder[k].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - num24;
+							parent.Fielder[k].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + num24;
 						}
 					}
 					ModalRenderFadeOut(120f);
@@ -532,7 +532,7 @@ namespace Cricket.Main
 						if (parent.LastHand != PlayerDescriptionManager.Instance.List[parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name].BattingHand)
 						{
 							float num25 = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[l].Position.X;
-							parent.Fielder[l].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - num25;
+							parent.Fielder[l].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + num25;
 						}
 					}
 					return;
@@ -617,6 +617,21 @@ namespace Cricket.Main
 					gameStateChooseDelivery.SetField();
 					fidx = -1;
 					n = "CUSTOM";
+					if (parent.InningStatistics[parent.InningNumber].CloneField == 0)
+					{
+						if (!parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field.ContainsKey(parent.Batsman[facing].Name))
+						{
+							parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field.Add(parent.Batsman[facing].Name, new List<Vector3D>());
+						}
+						parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name] = new List<Vector3D>();
+						for (int num53 = 0; num53 < parent.Fielders; num53++)
+						{
+							parent.Fielder[num53].OriginalPosition = parent.Fielder[num53].Position.Copy();
+							parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name].Add(parent.Fielder[num53].Position.Copy());
+						}
+						CreateMenu();
+						break;
+					}
 					if (parent.InningStatistics[parent.InningNumber].CloneField == 1)
 					{
 						parent.InningStatistics[parent.InningNumber].SimpleField = new List<Vector3D>();
