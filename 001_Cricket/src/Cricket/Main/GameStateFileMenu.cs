@@ -205,7 +205,7 @@ namespace Cricket.Main
 						StreamReader sr = new StreamReader( name );
 						// Erased slots show "EMPTY" from their first line, and other saves show
 						// their second line as the label.
-						string data = sr.ReadLine();
+						string data = sr.ReadLine() ?? "EMPTY";
 						if ( data.IndexOf( "EMPTY" ) == -1 )
 							data = sr.ReadLine();
 						sr.Close();
