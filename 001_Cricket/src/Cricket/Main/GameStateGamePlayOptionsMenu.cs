@@ -72,7 +72,7 @@ namespace Cricket.Main
             option.Add(new MenuOption(OpenGL.Width / 2 - 115, step, OpenGL.Width / 2 - 5, step + 30, "SPEED", 1, true));
             // Speed is stored as a float and is cast to an int here to index SPEED. This relies on
             // the value always being a whole number from 0 to 4.
-            option.Add(new MenuOption(OpenGL.Width / 2, step, OpenGL.Width / 2 + 115, step + 30, SPEED[(int)OptionsManager.Instance.Speed], 10000, false));
+            option.Add(new MenuOption(OpenGL.Width / 2, step, OpenGL.Width / 2 + 115, step + 30, SPEED[(int)OptionsManager.Instance.Speed], 10001, false));
             step += 35;
 
             //VARIATION
