@@ -52,9 +52,9 @@ namespace Cricket.Main
             catch (Exception)
             {
             }
-            // comments is cleared before the rebuild, and CreateMenu reads comments.Keys, so that
-            // rebuild depends on comments being set again before it runs.
-            comments = null;
+            // comments is cleared to an empty dictionary before the rebuild, which CreateMenu reads
+            // through comments.Keys.
+            comments = new Dictionary<string, ReplayBatch>();
             CreateMenu();
         }
 
@@ -118,9 +118,8 @@ namespace Cricket.Main
                         c
                         );
                     mlst.Center = false;
-                    // selected holds a row index within the visible window, set from the clicked
-                    // row, but it is compared here against i, the index in the whole filtered
-                    // list, so the two agree only while start is 0.
+                    // selected holds the index of the clicked row in the whole filtered list, the
+                    // same numbering as i.
                     if (i == int.Parse(selected))
                         mlst.Selected = true;
                     list.Add(mlst);
@@ -195,9 +194,10 @@ namespace Cricket.Main
                     }
                 }
                 // "..." is always appended, even when the whole comment fits. The shortened text
-                // becomes the dictionary key, so two batches whose shortened texts match would
-                // make Add throw.
+                // becomes the dictionary key, so spaces are appended until it is unique.
                 out2 += "...";
+                while (comments.ContainsKey(out2))
+                    out2 += " ";
                 comments.Add(out2, rb);
             }
             
@@ -239,7 +239,7 @@ namespace Cricket.Main
                 // Clicking the row that is already selected clears the selection, which disables
                 // VIEW again.
                 if (list[lidx].Selected)
-                    selected = "" + lidx;
+                    selected = "" + (start + lidx);
                 else
                     selected = "-1";
                 CreateMenu();
@@ -281,10 +281,15 @@ namespace Cricket.Main
                                 Parent.NewGame();
                             }
 
-                            // Team names are captured after any recreation so that RETURN restores
-                            // these values, not the ones loaded from the batch below.
-                            team1 = TeamManager.Instance.BattingTeam;
-                            team2 = TeamManager.Instance.BowlingTeam;
+                            // Team names are captured after any recreation, on the first replay
+                            // only, so that RETURN restores these values, not the ones loaded from
+                            // a batch below.
+                            bool save = fielder == null;
+                            if (save)
+                            {
+                                team1 = TeamManager.Instance.BattingTeam;
+                                team2 = TeamManager.Instance.BowlingTeam;
+                            }
 
                             TeamManager.Instance.BattingTeam = batch.BattingTeam;
                             TeamManager.Instance.BowlingTeam = batch.BowlingTeam;
@@ -309,30 +314,35 @@ namespace Cricket.Main
                                     Parent.Umpires[i].Replay.Add(batch.Umpire[i][j]);
                             }
 
-                            // Each player's current name is saved before being overwritten with
-                            // the recorded name. RETURN writes these saved names back, which is
-                            // how the original names come back after the replay.
-                            fielder = new string[Parent.Fielders];
+                            // Each player's current name is saved, on the first replay only, before
+                            // being overwritten with the recorded name. RETURN writes these saved
+                            // names back, which is how the original names come back after the replay.
+                            if (save)
+                                fielder = new string[Parent.Fielders];
                             for (int i = 0; i < Parent.Fielders; i++)
                             {
-                                fielder[i] = Parent.Fielder[i].Name;
+                                if (save)
+                                    fielder[i] = Parent.Fielder[i].Name;
                                 Parent.Fielder[i].Name = batch.FielderName[i];
                                 Parent.Fielder[i].Role = Player.PlayerRole.Fielder;
                                 Parent.Fielder[i].Replay = new List<GameObjectReplay>();
                                 for (int j = 0; j < batch.Fielder[i].Count; j++)
                                     Parent.Fielder[i].Replay.Add(batch.Fielder[i][j]);
                             }
-                            batsman = new string[2];
+                            if (save)
+                                batsman = new string[2];
                             for (int s = 0; s < 2; s++)
                             {
-                                batsman[s] = Parent.Batsman[s].Name;
+                                if (save)
+                                    batsman[s] = Parent.Batsman[s].Name;
                                 Parent.Batsman[s].Name = batch.BatsmanName[s];
                                 Parent.Batsman[s].Role = Player.PlayerRole.Batsman;
                                 Parent.Batsman[s].Replay = new List<GameObjectReplay>();
                                 for (int j = 0; j < batch.Batsman[s].Count; j++)
                                     Parent.Batsman[s].Replay.Add(batch.Batsman[s][j]);
                             }
-                            bowler = Parent.Bowler.Name;
+                            if (save)
+                                bowler = Parent.Bowler.Name;
                             // The active bowler description is switched along with the name so
                             // that the replay shows the recorded bowler.
                             PlayerDescriptionManager.Instance.ActiveBowler = batch.BowlerName;
@@ -342,7 +352,8 @@ namespace Cricket.Main
                             for (int i = 0; i < batch.Bowler.Count; i++)
                                 Parent.Bowler.Replay.Add(batch.Bowler[i]);
 
-                            keeper = Parent.WicketKeeper.Name;
+                            if (save)
+                                keeper = Parent.WicketKeeper.Name;
                             Parent.WicketKeeper.Name = batch.KeeperName;
                             Parent.WicketKeeper.Role = Player.PlayerRole.Keeper;
                             Parent.WicketKeeper.Replay = new List<GameObjectReplay>();
@@ -391,6 +402,9 @@ namespace Cricket.Main
                                 TeamManager.Instance.BowlingTeam = lst[0].BowlingTeam;
 
                                 TimeManager.Instance.Time = lst[0].Time;
+                                // As in VIEW, the match mode is set before the pitch and field
+                                // are generated.
+                                Parent.Mode = suite.Mode;
     
                                 Parent.PitchDescription = PitchDescriptionManager.Instance.PitchList[suite.Location];
                                 Parent.PitchDescription.GeneratePitch(Game.APPFOLDER + "\\textures\\pitch.png", false, false, false, Parent.Mode);
@@ -398,10 +412,6 @@ namespace Cricket.Main
 
                                 Pitch.Instance.Description = Parent.PitchDescription;
                                 Field.Instance.Generate(Parent.PitchDescription, false, Parent.Mode);
-                                // Here the match mode is assigned only after the pitch and field
-                                // are generated, so those use the previous Parent.Mode. In VIEW
-                                // the mode is set before generation.
-                                Parent.Mode = suite.Mode;
                                 Parent.NewGame();
                             }
 
