@@ -66,6 +66,11 @@ namespace Cricket.Main
             }
             // Setting this flag tells LoadHighlights that the saved state is valid and should be
             // put back.
+            if (this.loaded)
+            {
+                return;
+            }
+
             this.loaded = true;
             this.team1 = TeamManager.Instance.BattingTeam;
             this.team2 = TeamManager.Instance.BowlingTeam;
@@ -179,6 +184,11 @@ namespace Cricket.Main
 
                 if (SDL.Key(8))
                 {
+                    if (this.loaded)
+                    {
+                        LoadHighlights(this.parent.InningNumber);
+                    }
+
                     GameStateMenu.AnimateOut(this.option, new GameStateMenu.Render(ProcessVisual));
                     parent.RemoveState();
                     if (this.parent.State.Count == 0)
