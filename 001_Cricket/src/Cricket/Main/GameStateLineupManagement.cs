@@ -125,9 +125,8 @@ namespace Cricket.Main
         {
             try
             {
-                // The file name uses the row index, not the name of the file shown in that row.
-                // The two match only when the rows come from lineup0..lineupN in listing order.
-                StreamWriter sw = new StreamWriter(Game.APPFOLDER + "\\lineups\\" + ProfileManager.Instance.ActiveProfile.Name.Replace(' ', '_') + "\\lineup" + selected + ".sv");
+                // Writes to the file shown in the selected row.
+                StreamWriter sw = new StreamWriter(names[int.Parse(selected)]);
 
                 // The header starts with the team name followed by " - "; CreateMenu takes the
                 // text before the first '-' as the team filter. A team name that contains '-'
@@ -228,17 +227,22 @@ namespace Cricket.Main
                 FileInfo[] fi = di.GetFiles();
 
                 // Tops up the folder to 20 files by writing EMPTY slots named lineup0, lineup1 and
-                // so on. If slot files are already present, these names can overwrite existing
-                // slots. For example, with 5 files present, lineup0 through lineup14 are
-                // rewritten.
+                // so on. Names that already exist are skipped, so existing slots are kept.
                 if (fi.Length < 20)
                 {
-                    for (int i = 0; i < 20 - fi.Length; i++)
+                    for (int i = 0, n = fi.Length; n < 20; i++)
                     {
-                        StreamWriter sw = new StreamWriter(Game.APPFOLDER + "\\lineups\\" + ProfileManager.Instance.ActiveProfile.Name.Replace(' ', '_') + "\\lineup" + i + ".sv");
+                        String path = Game.APPFOLDER + "\\lineups\\" + ProfileManager.Instance.ActiveProfile.Name.Replace(' ', '_') + "\\lineup" + i + ".sv";
+                        if (File.Exists(path))
+                        {
+                            continue;
+                        }
+
+                        StreamWriter sw = new StreamWriter(path);
 
                         sw.WriteLine("EMPTY");
                         sw.Close();
+                        n++;
                     }
 
                     fi = di.GetFiles();
