@@ -394,7 +394,7 @@ namespace Cricket.Main
 
                     if (parent.IsSplit && parent.SplitCount > 0) maxInning = 1;
 
-                    if (parent.InningStatistics[maxInning].Slog != null)
+                    if (parent.InningStatistics[maxInning].Slog != null && parent.InningStatistics[iIdx].Slog != null)
                     {
                         // Slog entry 0 is skipped. Each later entry is an over range, starting at
                         // [0] and ending before [1].
