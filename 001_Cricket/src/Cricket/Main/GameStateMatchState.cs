@@ -656,7 +656,7 @@ namespace Cricket.Main
 				Gl.glColor4f(1, 1, 1, 1);
 				
 				// Second-innings performers are drawn only once that innings has started.
-				if (parent.InningNumber > 1)
+				if (parent.InningNumber > 0)
 				{
 					posy += 20;
 					n = 0;
