@@ -312,7 +312,7 @@ namespace Cricket.Main
             yn += 5;
 
             // The slider is made once, covering 0 to 50, and starts at half the stored
-            // FieldAggression. Later values from Update are stored unscaled.
+            // FieldAggression. Later values from Update are doubled before they are stored.
             if (barAggro1 == null)
                 barAggro1 = new MenuTrackBar(xx, yn, OpenGL.Width / 2 - 10, yn + 20, 0, 50, parent.InningStatistics[parent.InningNumber].FieldAggression / 2, 1);
 
@@ -324,7 +324,7 @@ namespace Cricket.Main
             int prev = barAggro1.Update();
             if (prev != -1)
             {
-                parent.InningStatistics[parent.InningNumber].FieldAggression = prev;
+                parent.InningStatistics[parent.InningNumber].FieldAggression = prev * 2;
             }
 
             #endregion
