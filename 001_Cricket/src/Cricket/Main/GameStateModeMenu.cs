@@ -177,7 +177,7 @@ namespace Cricket.Main
 						this.parent.IsPracticing = GameInstance.PracticeMode.None;
 						this.parent.IsTournament = false;
 						this.parent.IsSeries = false;
-						this.parent.IsChallenge = false;
+						this.parent.IsChallenge = true;
 
 						this.parent.RemoveState();
 						this.parent.AddState(new GameStateChallengeMenu(), false);
