@@ -132,6 +132,7 @@ namespace Cricket.Main
                             if(iIdx > 0)
                             {
                                 iIdx--;
+                                start = 0;
                                 ao = true;
                                 // Clearing bar makes the drawing pass build a new trackbar sized
                                 // to the newly selected inning's over count.
@@ -147,6 +148,7 @@ namespace Cricket.Main
                             if(iIdx < over)
                             {
                                 iIdx++;
+                                start = 0;
                                 ao = true;
                                 bar = null;
                                 CreateMenu();
