@@ -375,14 +375,14 @@ namespace Cricket.Main
                     {
                         // Batting needs at least one innings, bowling at least one ball, and
                         // fielding any catch, stumping or runout. Team 0 skips the team test.
-                        if (PlayerDescriptionManager.Instance.List[key].Innings > 0 && (team == 0 || FindTeam(key).CompareTo(GetTeam(team)) == 0))
+                        if (PlayerDescriptionManager.Instance.List[key].Innings > 0 && (team == 0 || GetTeam(team).CompareTo(FindTeam(key)) == 0))
                         {
                             this.valid.Add(key);
                         }
                     }
                     else if (mode == 1)
                     {
-                        if (PlayerDescriptionManager.Instance.List[key].Balls > 0 && (team == 0 || FindTeam(key).CompareTo(GetTeam(team)) == 0))
+                        if (PlayerDescriptionManager.Instance.List[key].Balls > 0 && (team == 0 || GetTeam(team).CompareTo(FindTeam(key)) == 0))
                         {
                             this.valid.Add(key);
                         }
@@ -393,7 +393,7 @@ namespace Cricket.Main
                         // runs for players who have fielding records.
                         if (PlayerDescriptionManager.Instance.List[key].Catches > 0 || PlayerDescriptionManager.Instance.List[key].Stumpings > 0 || PlayerDescriptionManager.Instance.List[key].Runouts > 0)
                         {
-                            if (team == 0 || FindTeam(key).CompareTo(GetTeam(team)) == 0)
+                            if (team == 0 || GetTeam(team).CompareTo(FindTeam(key)) == 0)
                             {
                                 this.valid.Add(key);
                             }
@@ -781,10 +781,16 @@ namespace Cricket.Main
             // shown.
             StreamWriter sw = new StreamWriter(Game.APPFOLDER + "\\reports\\" + "player_records-" + ((team == 0) ? ("ALL") : (GetTeam(team).Replace(" ", "_"))) + "-" + DateTime.Now.ToShortDateString().Replace("/", "-") + ".csv");
 
-            // This loop variable hides the mode field. Each section still lists this.valid, which
-            // holds the records filtered and sorted for the mode currently shown.
+            // This loop variable hides the mode field. Each section rebuilds this.valid for its
+            // own mode, and the shown mode is restored afterwards.
+            int shownMode = this.mode;
+            try
+            {
             for (int mode = 0; mode < 3; mode++)
             {
+                this.mode = mode;
+                this.CreateMenu();
+
                 if (mode == 0)
                 {
                     sw.WriteLine("BATTING=" + valid.Count);
@@ -873,6 +879,12 @@ namespace Cricket.Main
                         }
                     }
                 }
+            }
+            }
+            finally
+            {
+                this.mode = shownMode;
+                this.CreateMenu();
             }
 
             sw.Close();
