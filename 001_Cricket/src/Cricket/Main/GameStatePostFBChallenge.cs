@@ -19,7 +19,8 @@ namespace Cricket.Main {
 
 		/// <summary>
 		/// Keys are "last, first" display names sorted alphabetically; values are friend ids. Two
-		/// friends with the same full name would make the Add in CreateMenu throw.
+		/// friends with the same full name each keep a row; the later one's key gets trailing
+		/// spaces, which are trimmed off the name that is sent.
 		/// </summary>
 		private SortedDictionary<string, long> files = new SortedDictionary<string, long>();
 		private IList<long> friends;
@@ -59,10 +60,15 @@ namespace Cricket.Main {
 		}
 
 		private void ThreadPostChallenge() {
-			// Runs on a worker thread. The UI loop spins until running is cleared here, so if
-			// PostChallenge throws, running stays true and the wait loop never exits.
-			service.PostChallenge (param [0].ToString (), param [1].ToString (), param [2].ToString ());
-			running = false;
+			// Runs on a worker thread. The UI loop spins until running is cleared here; if
+			// PostChallenge throws, the error overlay is raised and running is still cleared.
+			try {
+				service.PostChallenge (param [0].ToString (), param [1].ToString (), param [2].ToString ());
+			} catch(Exception) {
+				error = 1;
+			} finally {
+				running = false;
+			}
 		}
 
 		public override void ProcessInput(float ms) {
@@ -219,6 +225,10 @@ namespace Cricket.Main {
 									// responsive during the blocking upload.
 									System.Windows.Forms.Application.DoEvents();
 								}
+
+								if(error != 0) {
+									return;
+								}
 							}
 							catch(Exception ex) {
 								error = 1;
@@ -231,9 +241,11 @@ namespace Cricket.Main {
 						Social.PostWall(me + " has challenged you to beat his score of " + parent.InningStatistics[0].Runs + " / " + parent.InningStatistics[0].Wickets + " in " + parent.InningStatistics[0].Summary(parent.MaximumOvers * 6) + " overs as " + parent.InningStatistics[0].Team2 + " vs " + parent.InningStatistics[0].Team1 + "!", fbids);
 					}
 					catch(Exception ex) {
-						// Failures here are only logged; the success message below is shown
-						// regardless.
+						// Failures here are logged and the error overlay is shown instead of the
+						// success message.
 						if(GameInstance.VERBOSE) GameInstance.NOPLn(ex.Message);
+						error = 1;
+						return;
 					}
 
 					parent.RemoveState();
@@ -283,7 +295,9 @@ namespace Cricket.Main {
 				files = new SortedDictionary<string, long>();
 				foreach(long key in f.Keys) {
 					// Display key "last, first"; its sorted order sets the order of the list.
-					files.Add(f[key].last_name + ", " + f[key].first_name, key);
+					string name = f[key].last_name + ", " + f[key].first_name;
+					while(files.ContainsKey(name)) name += " ";
+					files.Add(name, key);
 				}
 			}
 
