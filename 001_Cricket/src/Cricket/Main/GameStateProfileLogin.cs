@@ -401,7 +401,8 @@ namespace Cricket.Main
 						parent.AddState(new GameStateProfile(false), false);
 						break;
 					case 3:
-                        password = n;
+                        if (edit && editIdx == 1)
+                            password = n;
 
                         if (register && password.Length < 8)
                         {
