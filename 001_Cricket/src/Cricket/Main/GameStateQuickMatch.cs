@@ -305,10 +305,9 @@ namespace Cricket.Main
                             parent.UsedSim = true;
                             parent.QuickSim = true;
                             parent.QuickSimEnd = 1000;
-                            // This reads parent.Mode, not the mode selected on this screen.
-                            // Parent.Mode is set only later, by the format menu, so this line sees
-                            // the value that was current before that.
-                            parent.QuickSimInn = (parent.Mode == GameInstance.GameMode.Test ? 4 : 2);
+                            // This reads the mode selected on this screen, because parent.Mode is
+                            // set only later, by the format menu.
+                            parent.QuickSimInn = (mode == GameInstance.GameMode.Test ? 4 : 2);
                             parent.LastSimTime = -1;
                             parent.LastSimOver = -1;
                             parent.Simulation.CreateMenu();
