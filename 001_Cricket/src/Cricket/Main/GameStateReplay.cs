@@ -556,6 +556,14 @@ namespace Cricket.Main
                     countdown = 0;
                     counting = false;
                     SetBatch(batchIdx + 1);
+                    startIdx = 0;
+                    for (int i = 0; i < parent.Bowler.Replay.Count; i++)
+                    {
+                        if (parent.Bowler.Replay[i] != null && (((PlayerReplay)(parent.Bowler.Replay[i]))).Animation.IndexOf("bowl") != -1)
+                        {
+                            startIdx = Math.Max(0, i - 10);
+                        }
+                    }
                     timeStep = startIdx;
                 }
             }
