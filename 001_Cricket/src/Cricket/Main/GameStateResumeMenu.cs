@@ -116,10 +116,10 @@ namespace Cricket.Main
 					if ( fi[ i ].Extension.CompareTo( ".sv" ) == 0 ) {
 						string name = fi[ i ].FullName;
 						StreamReader sr = new StreamReader( name );
-						string data = sr.ReadLine();
+						string data = sr.ReadLine() ?? "EMPTY";
 						// Only the first line is shown for an erased save, which holds "EMPTY".
 						// For any other save the second line is used as the label. A file with no
-						// lines gives null here and IndexOf then throws.
+						// lines is shown as "EMPTY" too.
 						if ( data.IndexOf( "EMPTY" ) == -1 )
 							data = sr.ReadLine();
 						sr.Close();
