@@ -354,7 +354,7 @@ namespace Cricket.Main
                     // Reverse swing
                     VD = spin ? -10f * (1f + dTg * 0.125f) : (-(30f - 10f * Skil) * (1f + dTg * 0.50f));
                     VD *= 0.5f + (float)r.NextDouble() * 0.5f;
-                    VD = (VD + (r.Next() % (int)(((spin ? VD : VD) * Skil)))) / 10f;
+                    VD = (VD + (r.Next() % Math.Max(1, Math.Abs((int)(((spin ? VD : VD) * Skil)))))) / 10f;
                     VD *= 1f + (1f - (parent.Bowler.Stamina / 10f));
                     if (TeamManager.Instance.IsCPUBowling() && !TeamManager.Instance.IsManagedBowling())
                     {
@@ -364,7 +364,7 @@ namespace Cricket.Main
                 else
                 {
                     // Normal swing
-                    VD = (5 - r.Next() % ((int)(5 * Skil))) / 10f;
+                    VD = (5 - r.Next() % Math.Max(1, (int)(5 * Skil))) / 10f;
                     VD *= 1f + (1f - (parent.Bowler.Stamina / 10f));
                 }
             }
@@ -523,6 +523,7 @@ namespace Cricket.Main
 
             // Seven 25-high icons with 5 of padding make 205. The right panel starts centred by
             // this height.
+            option = new List<MenuOption>();
             w = 25 * 7 + 5 * 6; // 7 items, 6 pads
             int y2 = OpenGL.Height / 2 - w / 2;
 
