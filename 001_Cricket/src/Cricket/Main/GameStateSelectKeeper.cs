@@ -97,6 +97,8 @@ namespace Cricket.Main
                 c++;
             }
 
+            if (list.Count == 0) return;
+
             int w = ((MenuListValueColumns)list[0]).ColumnWidth;
             int left = ((MenuListValueColumns)list[0]).ColumnStart;
             option.Add(new MenuOption(left, 60, left + w, 85, "KEEPING", -1, true));
