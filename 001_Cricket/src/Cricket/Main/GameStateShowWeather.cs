@@ -175,9 +175,10 @@ namespace Cricket.Main
                 // once every wicket has fallen.
                 if (parent.InningNumber == 3)
                 {
-                    // This compares score2 against score1 whichever side is batting fourth. Every
+                    // This compares the total of the side batting fourth against the other side's. Every
                     // wicket falling ends the match whatever the scores are.
-                    if (score2 > score1 || parent.InningStatistics[3].Wickets == parent.Wickets) done = true;
+                    bool firstChasing = parent.InningStatistics[3].Team1.CompareTo(team1) == 0;
+                    if ((firstChasing ? score1 > score2 : score2 > score1) || parent.InningStatistics[3].Wickets == parent.Wickets) done = true;
                 }
                 else if (parent.InningNumber == 2 && parent.InningStatistics[2].Team1.CompareTo(team1) == 0 && parent.InningStatistics[2].Wickets == parent.Wickets)
                 {
