@@ -110,9 +110,8 @@ namespace Cricket.Main
         {
             try
             {
-                // The file name uses the row index, which matches the shown file only when the
-                // rows are squad0..squadN in order.
-                StreamWriter sw = new StreamWriter(Game.APPFOLDER + "\\squads\\" + ProfileManager.Instance.ActiveProfile.Name.Replace(' ', '_') + "\\squad" + selected + ".sv");
+                // The file is the one shown in the selected row.
+                StreamWriter sw = new StreamWriter(names[int.Parse(selected)]);
 
                 // The text before the first '-' in this header is what CreateMenu filters on in
                 // load mode.
@@ -194,13 +193,20 @@ namespace Cricket.Main
                 DirectoryInfo di = new DirectoryInfo(Game.APPFOLDER + "\\squads\\" + ProfileManager.Instance.ActiveProfile.Name.Replace(' ', '_'));
                 FileInfo[] fi = di.GetFiles();
 
-                // Creates EMPTY files named squad0 onward to reach 20 files. This can overwrite
-                // existing slots with the same names.
+                // Creates EMPTY files named squad0 onward to reach 20 files, skipping names that
+                // already exist.
                 if (fi.Length < 20)
                 {
-                    for (int i = 0; i < 20 - fi.Length; i++)
+                    int count = fi.Length;
+                    for (int i = 0; count < 20; i++)
                     {
-                        StreamWriter sw = new StreamWriter(Game.APPFOLDER + "\\squads\\" + ProfileManager.Instance.ActiveProfile.Name.Replace(' ', '_') + "\\squad" + i + ".sv");
+                        String path = Game.APPFOLDER + "\\squads\\" + ProfileManager.Instance.ActiveProfile.Name.Replace(' ', '_') + "\\squad" + i + ".sv";
+                        if (File.Exists(path))
+                        {
+                            continue;
+                        }
+                        count++;
+                        StreamWriter sw = new StreamWriter(path);
 
                         sw.WriteLine("EMPTY");
                         sw.Close();
@@ -220,6 +226,10 @@ namespace Cricket.Main
                         StreamReader sr = new StreamReader(name);
                         String entry = sr.ReadLine();
                         sr.Close();
+                        if (entry == null)
+                        {
+                            entry = "EMPTY";
+                        }
 
                         // The team prefix of the header; EMPTY slots match no team and are shown
                         // in save mode only.
