@@ -112,7 +112,7 @@ namespace Cricket.Main
 		
 		protected void ThreadSynch()
 		{
-			foreach(string select in selected)
+			foreach(string select in selected.ToArray())
 			{
 				try
 				{
