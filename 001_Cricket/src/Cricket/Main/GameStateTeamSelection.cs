@@ -55,6 +55,9 @@ namespace Cricket.Main
 
 			this.selected = new List<string>();
 
+			if (this.list.Count < 2)
+				return;
+
 			// Draws until two different team names are held; duplicates are skipped rather than
 			// added twice.
 			while (this.selected.Count < 2)
