@@ -193,6 +193,7 @@ namespace Cricket.Main
                         // The track bar is sized to the old pool's fixture count. Clearing it
                         // makes ProcessVisual rebuild it for the new pool.
                         bar = null;
+                        start = 0;
                         CreateMenu();
                         return;
 
@@ -203,6 +204,7 @@ namespace Cricket.Main
                         }
 
                         bar = null;
+                        start = 0;
                         CreateMenu();
                         return;
 
