@@ -85,8 +85,8 @@ namespace Cricket.Main
                         if (idx >= this.start && idx < this.start + bmax)
                         {
                             int hw = 250;
-                            // The "name : pool" text is parsed back by the shuffle and move
-                            // handlers. A team name that contains ':' would split wrongly there.
+                            // The "name : pool" text is parsed back by the move handler. A team
+                            // name that contains ':' would split wrongly there.
                             MenuList ml = new MenuListValue(OpenGL.Width / 2 - (hw / 2), yoff, OpenGL.Width / 2 + (hw / 2), yoff + (m[1] + 10), teamname + " : " + pool, idx);
                             this.list.Add(ml);
                             yoff += m[1] + 10;
@@ -133,7 +133,7 @@ namespace Cricket.Main
                         int off = OpenGL.Width / 2 - 102;
                         this.option.Add(new MenuOption(off, OpenGL.Height - 30, off + 100, OpenGL.Height - 1, "RANDOM", 5, false));
                         off += 105;
-                        this.option.Add(new MenuOption(OpenGL.Width / 2 - 100, OpenGL.Height - 30, OpenGL.Width / 2 + 100, OpenGL.Height - 1, "RETURN", 2, false));
+                        this.option.Add(new MenuOption(off, OpenGL.Height - 30, off + 100, OpenGL.Height - 1, "RETURN", 2, false));
                     }
                     // Scroll arrows use option indexes 0 (up) and 1 (down), handled in
                     // ProcessInput.
@@ -250,14 +250,12 @@ namespace Cricket.Main
                         break;
                     case 5:
                         //shuffle teams
+                        List<string> names = this.parent.TeamList.Values.SelectMany(d => d.Keys).ToList();
                         this.parent.TeamList.Clear();
 
-                        for (int i = 0; i < this.list.Count; i++)
+                        for (int i = 0; i < names.Count; i++)
                         {
-                            string[] item = this.list[i].Text.Split(':');
-
-                            string tn = item[0].Trim();
-                            string pool = item[1].Trim();
+                            string tn = names[i];
 
                             int k;
                             string key;
@@ -265,7 +263,7 @@ namespace Cricket.Main
                             do
                             {
                                 // Redraws a random pool until it finds one below TournamentTeams /
-                                // TournamentPools. If the rows outnumber pools times that quota,
+                                // TournamentPools. If the teams outnumber pools times that quota,
                                 // no pool ever qualifies and the loop never ends.
                                 k = r.Next() % this.parent.TournamentPools;
                                 key = "" + (char)(k + 65);
