@@ -221,7 +221,7 @@ namespace Cricket.Main
 					case 10:
 						List<string> posz = new List<string>();
 						Dictionary<string,Team> teamlist = TeamManager.Instance.UnlockedTeamList;
-						foreach(string key in TeamManager.Instance.TeamList.Keys)
+						foreach(string key in teamlist.Keys)
 						{
 							if(!selected.Contains(key))
 							{
