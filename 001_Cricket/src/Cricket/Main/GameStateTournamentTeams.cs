@@ -374,6 +374,7 @@ namespace Cricket.Main
             }
 
 			// Column headers
+			if (list.Count == 0) return;
 			int x2 = (list[0] as MenuListValueColumns).ColumnWidth;
 			int x1 = (list[0] as MenuListValueColumns).ColumnStart;
 
