@@ -130,6 +130,8 @@ namespace Cricket.Main
                 {
                     if (TeamManager.Instance.TeamList[desc.Nationality].Players.Contains(parent.FindCareerPlayer()))
                         TeamManager.Instance.TeamList[desc.Nationality].Players.Remove(parent.FindCareerPlayer());
+                    if (TeamManager.Instance.TeamList[desc.Nationality].Squad != null && TeamManager.Instance.TeamList[desc.Nationality].Squad.Contains(parent.FindCareerPlayer()))
+                        TeamManager.Instance.TeamList[desc.Nationality].Squad.Remove(parent.FindCareerPlayer());
                     parent.IsTouramentDone = false;
                     parent.toNational = false;
                     parent.backup.Restore(parent);
@@ -284,6 +286,8 @@ namespace Cricket.Main
 
                 if (TeamManager.Instance.TeamList[desc.Nationality].Players.Contains(player))
                     TeamManager.Instance.TeamList[desc.Nationality].Players.Remove(player);
+                if (TeamManager.Instance.TeamList[desc.Nationality].Squad != null && TeamManager.Instance.TeamList[desc.Nationality].Squad.Contains(player))
+                    TeamManager.Instance.TeamList[desc.Nationality].Squad.Remove(player);
                 parent.IsTouramentDone = false;
                 parent.toNational = false;
                 parent.backup.Restore(parent);
@@ -1216,13 +1220,13 @@ namespace Cricket.Main
                     // placeholder, not a real team. The first letter picks the winner ('w') or the
                     // loser ('l') of an earlier fixture in this pool. The digit says how many
                     // games back that fixture is.
-                    if ((Team1.Length == 2 && char.IsDigit(Team1[1])) || (Team2.Length == 2 && char.IsDigit(Team2[1])))
+                    if ((Team1 != null && Team1.Length == 2 && char.IsDigit(Team1[1])) || (Team2 != null && Team2.Length == 2 && char.IsDigit(Team2[1])))
                     {
                         // A side that is not a placeholder gets int.MaxValue. The >= test below
                         // then fails whenever only one side is a placeholder and the other is a
                         // real name.
-                        int num1 = char.IsDigit(Team1[1]) ? int.Parse("" + Team1[1]) : int.MaxValue;
-                        int num2 = char.IsDigit(Team2[1]) ? int.Parse("" + Team2[1]) : int.MaxValue;
+                        int num1 = Team1 != null && char.IsDigit(Team1[1]) ? int.Parse("" + Team1[1]) : int.MaxValue;
+                        int num2 = Team2 != null && char.IsDigit(Team2[1]) ? int.Parse("" + Team2[1]) : int.MaxValue;
                         // Both referenced fixtures must already exist. Example: with
                         // Game(currPool) = 7, "w2" reads fixture[currPool][5].Winner. The same
                         // lookup with Game = 1 would index below zero, so both teams fall back to
