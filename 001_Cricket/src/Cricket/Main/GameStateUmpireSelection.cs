@@ -383,9 +383,9 @@ namespace Cricket.Main
 							
 							int[] ch = f2.MeasureString( "P" );
 							
-							// This row count differs from Max, so the down arrow's stop point is
-							// not the same as the rows actually drawn.
-							int limit = ( OpenGL.Height - 58 - 50 ) / ( ch[1] + 10 );
+							// Uses the same row count as the list, so the down arrow stops where
+							// the rows actually drawn end.
+							int limit = Max;
 							
 							if ( start + limit < UmpireManager.Instance.UmpireList.Keys.Count )
 							{
@@ -509,13 +509,13 @@ namespace Cricket.Main
 			int[] dc = def.MeasureString( "P" );
 			int limit = Max;
 
-			float startPos = (float)Math.Min( start, TeamManager.Instance.TeamList[team].UnlockedPlayers.Count ) / TeamManager.Instance.TeamList[team].Players.Count;
-			float endPos = (float)Math.Min( start + limit, TeamManager.Instance.TeamList[team].UnlockedPlayers.Count ) / TeamManager.Instance.TeamList[team].Players.Count;
+			float startPos = (float)Math.Min( start, UmpireManager.Instance.UmpireList.Keys.Count ) / UmpireManager.Instance.UmpireList.Keys.Count;
+			float endPos = (float)Math.Min( start + limit, UmpireManager.Instance.UmpireList.Keys.Count ) / UmpireManager.Instance.UmpireList.Keys.Count;
 
 			// The track bar is made once, on first draw, so scrolling through it before the first
 			// frame would hit a null bar.
 			if ( bar == null )
-				bar = new MenuTrackBar( OpenGL.Width - 50, 90,  OpenGL.Width - 25, OpenGL.Height - 85, 0, TeamManager.Instance.TeamList[team].UnlockedPlayers.Count, 0, limit );
+				bar = new MenuTrackBar( OpenGL.Width - 50, 90,  OpenGL.Width - 25, OpenGL.Height - 85, 0, UmpireManager.Instance.UmpireList.Keys.Count, 0, limit );
 			
 			int ret = bar.Update();
 
