@@ -55,7 +55,7 @@ namespace Cricket.Main
                     if (PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[team1].Players[i]].Lockable == true)
                     {
                         bool isUnlocked = false;
-                        List<List<object>> results = GameEngine.Database.DatabaseManager.Instance.ExecuteQuery("main", "select * from unlocked where title = \"" + Escape(TeamManager.Instance.TeamList[team1].Players[i]) + "\" and type == 0");
+                        List<List<object>> results = GameEngine.Database.DatabaseManager.Instance.ExecuteQuery("main", "select * from unlocked where title = \"" + Escape(TeamManager.Instance.TeamList[team1].Players[i]) + "\" and type == 0 and profile=\"" + Escape(ProfileManager.Instance.ActiveProfile.Name) + "\"");
                         // Any returned row counts as already unlocked, and then no insert is made.
                         if (results != null && results.Count > 0 && results[0].Count > 0) { isUnlocked = true; }
                         if (!isUnlocked)
