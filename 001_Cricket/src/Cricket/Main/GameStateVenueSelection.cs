@@ -414,7 +414,7 @@ namespace Cricket.Main
                     DrawOutline(x + 5+100, y + m[1] * 3 + 5, label[Math.Min(label.Length-1,(int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Swing - 0.8f)*(label.Length / 0.41f))))] ?? "", Colour.White, f);
                     DrawOutline(x + 5+100, y + m[1] * 4 + 5, label[Math.Min(label.Length-1, (int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Seam - 0.8f)*(label.Length / 0.41f))))] ?? "", Colour.White, f);
                     DrawOutline(x + 5+100, y + m[1] * 5 + 5, label[Math.Min(label.Length-1, (int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Spin - 0.8f)*(label.Length / 0.41f))))] ?? "", Colour.White, f);
-                    DrawOutline(x + 5+100, y + m[1] * 6 + 5, label2[Math.Min(label2.Length-1, (int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.8f)*(label.Length / 0.41f))))] ?? "", Colour.White, f);
+                    DrawOutline(x + 5+100, y + m[1] * 6 + 5, label2[Math.Min(label2.Length-1, (int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.9f) * 30))] ?? "", Colour.White, f);
 
                 }
 
