@@ -444,12 +444,14 @@ namespace Cricket.Main
                                 int temp = battingOrder[i];
                                 battingOrder[i] = battingOrder[j];
                                 battingOrder[j] = temp;
+                                p1 = TeamManager.Instance.TeamList[battingTeam].Players[battingOrder[i]];
                             }
                             if (PlayerDescriptionManager.Instance.List[p2R].Skill > PlayerDescriptionManager.Instance.List[p2].Skill)
                             {
                                 int temp = bowlingOrder[i];
                                 bowlingOrder[i] = bowlingOrder[j];
                                 bowlingOrder[j] = temp;
+                                p2 = TeamManager.Instance.TeamList[battingTeam].Players[bowlingOrder[i]];
                             }
                         }
                     }
@@ -520,12 +522,14 @@ namespace Cricket.Main
                                     int temp = battingOrder[i];
                                     battingOrder[i] = battingOrder[j];
                                     battingOrder[j] = temp;
+                                    p1 = TeamManager.Instance.TeamList[bowlingTeam].Players[battingOrder[i]];
                                 }
                                 if (PlayerDescriptionManager.Instance.List[p2R].Skill > PlayerDescriptionManager.Instance.List[p2].Skill)
                                 {
                                     int temp = bowlingOrder[i];
                                     bowlingOrder[i] = bowlingOrder[j];
                                     bowlingOrder[j] = temp;
+                                    p2 = TeamManager.Instance.TeamList[bowlingTeam].Players[bowlingOrder[i]];
                                 }
                             }
                         }
