@@ -116,7 +116,7 @@ namespace Cricket.Main
 			this.option.Add(new MenuOptionImage(OpenGL.Width / 2 - 145, startY, OpenGL.Width / 2 - 120, startY + 30, 103, this.resIdx == 0, "gui", "gui", "prev"));
 			this.option.Add(new MenuOptionImage(OpenGL.Width / 2 + 120, startY, OpenGL.Width / 2 + 145, startY + 30, 104, this.resIdx == this.resolution.Count - 1, "gui", "gui", "next"));
 			this.option.Add(new MenuOption(OpenGL.Width / 2 - 115, startY, OpenGL.Width / 2 - 5, startY + 30, "RESOLUTION", 2, true));
-			this.option.Add(new MenuOption(OpenGL.Width / 2, startY, OpenGL.Width / 2 + 115, startY + 30, this.resolution[this.resIdx][0] + " x " + this.resolution[this.resIdx][1], 200, false));
+			this.option.Add(new MenuOption(OpenGL.Width / 2, startY, OpenGL.Width / 2 + 115, startY + 30, this.resolution[this.resIdx][0] + " x " + this.resolution[this.resIdx][1], 105, false));
 		}
 		public override void ProcessInput(float ms)
 		{
