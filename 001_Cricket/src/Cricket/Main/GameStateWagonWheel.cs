@@ -138,10 +138,11 @@ namespace Cricket.Main
                     // 10) can be viewed.
                     case 3: if (iIdx2 < 10) { iIdx2++; CreateMenu(); } break;
                 }
+                return;
             }
             
             // Any key or click that reaches this point leaves the screen. The arrow handling above
-            // does not return early, so the click that moved an arrow can fall through here too.
+            // returns early, so the click that moved an arrow does not reach this point.
             if (!SDL.KeyPressed && !SDL.MouseClicked) { return; }
             while (SDL.KeyPressed || SDL.MouseDown) { SDL.Update(); }
 
