@@ -349,7 +349,7 @@ namespace Cricket.Main{
                     }
                 }
                 if(!found){
-                    for(int i = over.Count - 1; i >= 0; i--){
+                    for(int i = over.Count - 1; i >= 0 && !found; i--){
                         for(int j = over[i].Ball.Count - 1; j >= 0; j--){
                             if(over[i].Ball[j].Result == BallStatistics.BallResult.Dot || 
                                 over[i].Ball[j].Result == BallStatistics.BallResult.Wicket ||
@@ -1511,7 +1511,7 @@ namespace Cricket.Main{
             batsman2 = dat.ReadLine();
             bowler1 = dat.ReadLine();
             lastBowler = dat.ReadLine();
-            overEnd = (int.Parse(dat.ReadLine()) != 0);
+            overEnd = (int.Parse(dat.ReadLine()) == 0);
 
             count = int.Parse(dat.ReadLine());
             for(int i = 0; i < count; i++){
@@ -1676,7 +1676,7 @@ namespace Cricket.Main{
             lastBowler = dat.ReadLine();
 
             count = int.Parse(dat.ReadLine());
-            overEnd = (count != 0);
+            overEnd = (count == 0);
 
             count = int.Parse(dat.ReadLine());
             for(int i = 0; i < count; i++){
