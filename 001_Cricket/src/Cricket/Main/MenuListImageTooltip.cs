@@ -244,10 +244,15 @@ namespace Cricket.Main
                     }
                 }
 
-                // An empty tip yields no lines, and lines[0] below would then throw.
+                // An empty tip yields no lines, and then no tooltip is drawn.
                 if (line.Length > 0)
                 {
                     lines.Add(line);
+                }
+
+                if (lines.Count == 0)
+                {
+                    return;
                 }
 
                 // The first line's height is used as the height for every line.
