@@ -248,9 +248,13 @@ namespace Cricket.Main
                 GameStateMenu.DrawButton5(r1, r2,
                     r3, r4, disable);
                 GameState.DrawOutline(r1 + 5, r2 + 5 + extent[1], popOver, global::Utility.Graphics.Colour.White, font);
-                // Only one matrix is popped even when both shifts above pushed one, so the two
-                // pushes and pops are not balanced in that case.
-                if (r3 > GameObject.OptionsManager.Instance.Width - 1 || r1 < 0)
+                // One matrix is popped for each shift above that pushed one, so the pushes and
+                // pops stay balanced.
+                if (r3 > GameObject.OptionsManager.Instance.Width - 1)
+                {
+                    Gl.glPopMatrix();
+                }
+                if (r1 < 0)
                 {
                     Gl.glPopMatrix();
                 }
