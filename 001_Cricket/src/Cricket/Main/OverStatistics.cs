@@ -17,7 +17,7 @@ namespace Cricket.Main
         public List<BallStatistics> Ball
         {
             get { return ball; }
-            set { ball = new List<BallStatistics>(); }
+            set { ball = value; }
         }
 
         public int ValidBalls
