@@ -68,7 +68,10 @@ namespace Cricket.Main.Server
 		 */
 		public TcpClient GetClientByUsername(String username)
 		{
-			return this.connections[username];
+			lock (this)
+			{
+				return this.connections[username];
+			}
 		}
 
 		private static String EscapeSql(String value)
@@ -337,6 +340,12 @@ namespace Cricket.Main.Server
 
 		public void SynchGame(TcpClient handler, String username)
 		{
+			if (!this.games.ContainsKey(username))
+			{
+				this.Send(handler, "<server-message><command>error</command><data>Game is no longer available</data></command></server-message>");
+				return;
+			}
+
 			String message = "<server-message><command>synch</command><data>";
 
 			message += Client.Compress(this.games[username]);
@@ -398,7 +407,7 @@ namespace Cricket.Main.Server
 		{
 			String message = "";
 
-			if (!this.gameOpen.ContainsKey(username) || !this.gameOpen[username])
+			if (!this.gameOpen.ContainsKey(username) || !this.gameOpen[username] || !this.connections.ContainsKey(username))
 			{
 				message = "<server-message><command>error</command><data>Game is no longer available</data></command></server-message>";
 				this.Send(handler, message);
@@ -471,7 +480,7 @@ namespace Cricket.Main.Server
 				return;
 			}
 
-			if (!this.connections.ContainsKey(username))
+			if (!this.connections.ContainsKey(username) || this.connections[username] != handler)
 			{
 				command = "<server-message><command>error</command><data>User is not logged in</data></command></server-message>";
 				this.Send(handler, command);
@@ -561,7 +570,10 @@ namespace Cricket.Main.Server
 					// The client closed the connection without a disconnect command.
 					if (part == null)
 					{
-						this.server.DisconnectUser(this.client);
+						lock (this.server)
+						{
+							this.server.DisconnectUser(this.client);
+						}
 						break;
 					}
 
@@ -572,6 +584,8 @@ namespace Cricket.Main.Server
 						if (message.EndsWith("</message>"))
 						{
 							// Try parsing
+							lock (this.server)
+							{
 							if (message.IndexOf("<command>register</command>") != -1)
 							{
 								String username = ServerConnection.ExtractValue(message, "<username>");
@@ -676,6 +690,7 @@ namespace Cricket.Main.Server
 								
 								this.server.Wait(info, username, this.client);
 							}
+							}
 
 							message = "";
 						}
@@ -684,7 +699,10 @@ namespace Cricket.Main.Server
 			}
 			catch (Exception e)
 			{
-				this.server.DisconnectUser(this.client);
+				lock (this.server)
+				{
+					this.server.DisconnectUser(this.client);
+				}
 				Resources.Logs.LogManager.Instance.AddMessage(2, "Error receiving data: " + e.Message);
 				Resources.Logs.LogManager.Instance.AddMessage(2, "Stack trace: " + e.StackTrace);
 			}
