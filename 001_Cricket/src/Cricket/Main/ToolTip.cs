@@ -133,7 +133,7 @@ namespace Cricket.Main
                         build = split[i];
                     }
                 }
-                if (build.Length > 0)
+                if (build.Length > 0 || segs.Count == 0)
                     segs.Add(build);
 
                 // All lines are spaced by the height of the first line plus 5 px; for example, 3
