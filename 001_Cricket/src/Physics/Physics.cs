@@ -57,7 +57,7 @@ namespace Physics
 
 
             // Set paused to after the collision (add over extended time)
-            dt = (r1 + r2 - distance) / (costheta1 + costheta2) * ms;
+            dt = (r1 + r2 - distance) / (costheta1 - costheta2) * ms;
 
 
             // Refresh object velocity after collision
