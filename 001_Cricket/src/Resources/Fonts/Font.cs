@@ -316,8 +316,7 @@ namespace Resources.Fonts
 
         /// <summary>
         /// Derives each glyph's width from the target height nh, keeping its aspect ratio. The
-        /// vertex width then applies a further factor of glyph width / cell width, while the
-        /// advance uses only the nh ratio.
+        /// quad is nh tall, and the advance uses the same nh ratio.
         /// </summary>
         public void DrawStringScale(int x, int y, float nh, string str, int dummy)
         {
@@ -349,13 +348,13 @@ namespace Resources.Fonts
                 Gl.glVertex2f(x, y);
 
                 Gl.glTexCoord2f(fu + U2, 1.0f - fv);
-                Gl.glVertex2f(x + (dim[_frameNumber][0] / (float)sw) * nw, y);
+                Gl.glVertex2f(x + nw, y);
 
                 Gl.glTexCoord2f(fu + U2, 1.0f - (fv + V2));
-                Gl.glVertex2f(x + (dim[_frameNumber][0] / (float)sw) * nw, y + dim[_frameNumber][1]);
+                Gl.glVertex2f(x + nw, y + nh);
 
                 Gl.glTexCoord2f(fu, 1.0f - (fv + V2));
-                Gl.glVertex2f(x, y + dim[_frameNumber][1]);
+                Gl.glVertex2f(x, y + nh);
 
                 x += (int)((dim[_frameNumber][0] + 2) * (nh / dim[_frameNumber][1]));
             }
