@@ -17,6 +17,7 @@ namespace Resources.Logs
 
         private static LogManager manager = null;
         private StreamWriter logFile;
+        private readonly object logLock = new object();
 
         /// <summary>
         /// Written to a fixed file under Game.APPFOLDER, and the file is recreated on every run.
@@ -27,8 +28,7 @@ namespace Resources.Logs
         private LogManager()
         {
             // The constructor truncates the log and writes a header. The writer is closed
-            // afterwards, but the closed object stays in the field so that AddMessage has an
-            // object to lock on.
+            // afterwards, and AddMessage reopens the file for each message.
             logFile = new StreamWriter(NAME);
             logFile.WriteLine("LOG MANAGER");
             logFile.WriteLine("-----------");
@@ -60,9 +60,9 @@ namespace Resources.Logs
 
         public void AddMessage(int type, string message)
         {
-            // The lock is taken on the current writer, but the field is then replaced inside it.
-            // Two callers can therefore end up locking different objects.
-            lock (logFile)
+            // The lock is taken on a dedicated object, so all callers share the same lock
+            // while the field is replaced inside it.
+            lock (logLock)
             {
                 logFile = new StreamWriter(NAME, true);
                 // type must be 0, 1 or 2, because it indexes LOG_PREFIX.
