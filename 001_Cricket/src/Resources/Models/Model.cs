@@ -227,9 +227,6 @@ namespace Resources.Models
                 Gl.glRotatef(rotate.X, 1, 0, 0);
                 Gl.glRotatef(rotate.Y, 0, 1, 0);
                 Gl.glRotatef(rotate.Z, 0, 0, 1);
-                // Overwrites the X rotation after it has been applied, so every later draw uses
-                // 180 degrees about X, whatever was set through Rotate.
-                rotate.X = 180;
                 Gl.glEnableClientState(Gl.GL_COLOR_ARRAY);
                 Gl.glColorPointer(4, Gl.GL_FLOAT, 0, this.colourList);
                 Gl.glEnableClientState(Gl.GL_VERTEX_ARRAY);
@@ -252,9 +249,6 @@ namespace Resources.Models
                 Gl.glRotatef(rotate.X, 1, 0, 0);
                 Gl.glRotatef(rotate.Y, 0, 1, 0);
                 Gl.glRotatef(rotate.Z, 0, 0, 1);
-                // As in Render, these assignments affect the next call, not this one.
-                rotate.X = 90;
-                rotate.Z = 180;
 
                 Vector3D point = new Vector3D();
                 Vector3D normal = new Vector3D();
