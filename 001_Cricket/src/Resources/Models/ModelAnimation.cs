@@ -34,6 +34,7 @@ namespace Resources.Models
             ModelAnimation anim = new ModelAnimation();
             // A null newName keeps the current name.
             anim.Name = (newName != null ? newName : Name);
+            anim.DefaultRotation = DefaultRotation;
             anim.Frames = new List<ModelFrame>();
             foreach (ModelFrame frame in Frames)
             {
