@@ -17,12 +17,13 @@ namespace Resources.Models
         /// </summary>
         public static void Clear()
         {
-            // Models are closed but stay in the dictionary, so their keys can still be fetched
+            // Models are closed and removed from the dictionary, so their keys load afresh
             // afterwards.
             foreach (string key in cache.Keys)
             {
                 cache[key].Close();
             }
+            cache.Clear();
         }
 
         /// <summary>
