@@ -104,7 +104,7 @@ namespace Resources.Models
                 }
             }
 
-            for (int i = 0; i < ColourCount; i++)
+            for (int i = 0; colourList != null && i < ColourCount; i++)
             {
                 for (int k = 0; k < 4; k++)
                 {
@@ -112,7 +112,7 @@ namespace Resources.Models
                 }
             }
 
-            for (int i = 0; i < FaceNormalCount; i++)
+            for (int i = 0; faceNormalList != null && i < FaceNormalCount; i++)
             {
                 for (int k = 0; k < 3; k++)
                 {
@@ -120,7 +120,7 @@ namespace Resources.Models
                 }
             }
 
-            for (int i = 0; i < VertexNormalCount; i++)
+            for (int i = 0; vertexNormalList != null && i < VertexNormalCount; i++)
             {
                 for (int k = 0; k < 3; k++)
                 {
@@ -156,24 +156,27 @@ namespace Resources.Models
 
         private void RotateX(int idx, float angle)
         {
+            float y = projectedList[idx, 1];
             projectedList[idx, 0] = projectedList[idx, 0];
-            projectedList[idx, 1] = (float)Math.Cos(angle) * projectedList[idx, 1] - (float)Math.Sin(angle) * projectedList[idx, 2];
-            projectedList[idx, 2] = (float)Math.Sin(angle) * projectedList[idx, 1] + (float)Math.Cos(angle) * projectedList[idx, 2];
+            projectedList[idx, 1] = (float)Math.Cos(angle) * y - (float)Math.Sin(angle) * projectedList[idx, 2];
+            projectedList[idx, 2] = (float)Math.Sin(angle) * y + (float)Math.Cos(angle) * projectedList[idx, 2];
             return;
         }
 
         private void RotateY(int idx, float angle)
         {
-            projectedList[idx, 0] = (float)Math.Cos(angle) * projectedList[idx, 0] + (float)Math.Sin(angle) * projectedList[idx, 2];
+            float x = projectedList[idx, 0];
+            projectedList[idx, 0] = (float)Math.Cos(angle) * x + (float)Math.Sin(angle) * projectedList[idx, 2];
             projectedList[idx, 1] = projectedList[idx, 1];
-            projectedList[idx, 2] = -(float)Math.Sin(angle) * projectedList[idx, 0] + (float)Math.Cos(angle) * projectedList[idx, 2];
+            projectedList[idx, 2] = -(float)Math.Sin(angle) * x + (float)Math.Cos(angle) * projectedList[idx, 2];
             return;
         }
 
         private void RotateZ(int idx, float angle)
         {
-            projectedList[idx, 0] = (float)Math.Cos(angle) * projectedList[idx, 0] - (float)Math.Sin(angle) * projectedList[idx, 1];
-            projectedList[idx, 1] = (float)Math.Sin(angle) * projectedList[idx, 0] + (float)Math.Cos(angle) * projectedList[idx, 1];
+            float x = projectedList[idx, 0];
+            projectedList[idx, 0] = (float)Math.Cos(angle) * x - (float)Math.Sin(angle) * projectedList[idx, 1];
+            projectedList[idx, 1] = (float)Math.Sin(angle) * x + (float)Math.Cos(angle) * projectedList[idx, 1];
             projectedList[idx, 2] = projectedList[idx, 2];
             return;
         }
@@ -562,6 +565,8 @@ namespace Resources.Models
                 colourList = new float[VertexCount, 4];
             if (tmpColourList == null)
                 tmpColourList = new float[VertexCount, 4];
+            if (rotatedList == null)
+                rotatedList = new float[VertexCount, 3];
 
             float[,] cached = GetCachedValue(rotate, flipX);
             // The cache lookup still uses the unsnapped rotate, so it is bucketed by truncation
@@ -581,6 +586,14 @@ namespace Resources.Models
                     if (rotX != 0) RotateX(i, rotX);
                     if (rotY != 0) RotateY(i, rotY);
                     if (rotZ != 0) RotateZ(i, rotZ);
+
+                    rotatedList[i, 0] = projectedList[i, 0];
+                    rotatedList[i, 1] = projectedList[i, 1];
+                    rotatedList[i, 2] = projectedList[i, 2];
+
+                    projectedList[i, 0] = translate.X + rotatedList[i, 0];
+                    projectedList[i, 1] = translate.Y + rotatedList[i, 1] - translate.Z;
+                    projectedList[i, 2] = rotatedList[i, 2];
                 }
                 UpdateCache(rotate, flipX);
             }
