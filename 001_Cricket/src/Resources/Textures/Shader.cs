@@ -27,7 +27,7 @@ namespace Resources.Textures
 			else
 				Gl.glGetProgramiv(id, Gl.GL_INFO_LOG_LENGTH, success);
 
-			System.Text.StringBuilder log = new System.Text.StringBuilder();
+			System.Text.StringBuilder log = new System.Text.StringBuilder(success[0]);
 			int[] len = new int[1];
 
 			if(Gl.glIsShader(id))
