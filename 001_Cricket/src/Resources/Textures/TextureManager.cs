@@ -96,7 +96,13 @@ namespace Resources.Textures
 
         public void RemoveTexture(string key)
         {
-            // Only removes the cache entry; the GL texture name is not deleted here.
+            // Deletes the GL texture name before removing the cache entry.
+            if (cache.GetItem(key) != null)
+            {
+                Texture tex = (Texture)cache.GetItem(key).Value;
+                if (tex != null && tex.IDPtr != null)
+                    Gl.glDeleteTextures(1, tex.IDPtr);
+            }
             cache.RemoveItem(key);
         }
     }
