@@ -548,9 +548,6 @@ namespace Resources.Voxels
             Gl.glRotatef(rotate.X, 1.0f, 0.0f, 0.0f);
             Gl.glRotatef(rotate.Y, 0.0f, 1.0f, 0.0f);
             Gl.glRotatef(rotate.Z, 0.0f, 0.0f, 1.0f);
-            // Runs after the rotations above have been applied. From then on, rotate.X stays 270
-            // for every later Render, RenderShadows and Copy.
-            rotate.X = 270;
             switch (method)
             {
                 case VoxelRenderMethod.Cubes:
