@@ -160,10 +160,10 @@ namespace Utility.Graphics
         /// <returns>Hexadecimal string.</returns>
         public string GetHex()
         {
-            // Each channel is scaled by 200, not 255, so 1.0f becomes 200, which is "C8", and 0.5f
-            // becomes 100, which is "64". Values are truncated toward zero. Alpha is not included,
+            // Each channel is scaled by 255, so 1.0f becomes 255, which is "FF", and 0.5f
+            // becomes 127, which is "7F". Values are truncated toward zero. Alpha is not included,
             // so the result is six characters for channels in range.
-            return Pad(((int)(red*200)).ToString("X"), 2) + Pad(((int)(green*200)).ToString("X"), 2) + Pad(((int)(blue*200)).ToString("X"), 2);
+            return Pad(((int)(red*255)).ToString("X"), 2) + Pad(((int)(green*255)).ToString("X"), 2) + Pad(((int)(blue*255)).ToString("X"), 2);
         }
 
         public float Red { get { return red; } set { red = value; } }
