@@ -88,7 +88,7 @@ namespace Utility.Graphics
         {
             for (int i = 0; i < 16; i++)
             {
-                prevModelviewProjection[i] = modelview[i];
+                prevModelviewProjection[i] = modelviewprojection[i];
             }
         }
 
@@ -144,6 +144,8 @@ namespace Utility.Graphics
                 Gl.glDeleteTextures(1, hiresColourBuffer);
             if (depthBuffer != null)
                 Gl.glDeleteTextures(1, depthBuffer);
+
+            surfaceFbo = renderBuffer = colourBuffer = lowresColourBuffer = hiresColourBuffer = depthBuffer = null;
         }
 
         /// <summary>
