@@ -525,20 +525,20 @@ namespace Utility.Input
                     cy = Sdl.SDL_JoystickGetAxis(mJoy, 1);
                 }
 
-                // Axis values are offset by the rest reading, so x minus cx is the raw axis; moves
+                // Axis values have the rest reading removed, so x is the offset from rest; moves
                 // of 16 or less are ignored as drift.
-                int x = cx + Sdl.SDL_JoystickGetAxis(mJoy, 0);
-                int y = cy + Sdl.SDL_JoystickGetAxis(mJoy, 1);
+                int x = Sdl.SDL_JoystickGetAxis(mJoy, 0) - cx;
+                int y = Sdl.SDL_JoystickGetAxis(mJoy, 1) - cy;
 
-                if (Math.Abs(x - cx) > 16)
+                if (Math.Abs(x) > 16)
                 {
                     // Sensitivity is cast to int as the divisor, so a value below 1 divides by
                     // zero and lands in no catch here.
-                    mouseX += (x - cx) / (int)OptionsManager.Instance.Sensitivity;
+                    mouseX += x / (int)OptionsManager.Instance.Sensitivity;
                 }
-                if (Math.Abs(y - cy) > 16)
+                if (Math.Abs(y) > 16)
                 {
-                    mouseY += (y - cy) / (int)OptionsManager.Instance.Sensitivity;
+                    mouseY += y / (int)OptionsManager.Instance.Sensitivity;
                 }
 
                 // Clamped to the inclusive range 0 to Width and 0 to Height.
@@ -551,8 +551,10 @@ namespace Utility.Input
                 if (mouseY > OptionsManager.Instance.Height)
                     mouseY = OptionsManager.Instance.Height;
 
-                deltaX = mouseX - cx;
-                deltaY = mouseY - cy;
+                deltaX = mouseX - oldMouseX;
+                deltaY = mouseY - oldMouseY;
+                oldMouseX = mouseX;
+                oldMouseY = mouseY;
 
                 // Check navigation keys
 
@@ -597,7 +599,7 @@ namespace Utility.Input
 
                 // Check mouse clicks
 
-                for (int i = 0; i < Sdl.SDL_JoystickNumButtons(mJoy); i++)
+                for (int i = 0; i < Sdl.SDL_JoystickNumButtons(mJoy) && i < gamepadButtons.Length; i++)
                 {
                     gamepadButtons[i] = Sdl.SDL_JoystickGetButton(mJoy, i) > 0;
 
