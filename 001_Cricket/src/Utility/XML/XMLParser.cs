@@ -118,11 +118,11 @@ namespace Utility.XML
                             }
                             catch (Exception e)
                             {
-                                // Only writes the failing token to parse-log.txt. After that, attr
-                                // is still null, so the next line throws.
+                                // Only writes the failing token to parse-log.txt, then skips it.
                                 StreamWriter w = new StreamWriter("parse-log.txt");
                                 w.WriteLine(str);
                                 w.Close();
+                                continue;
                             }
 
                             // gets rid of the '"' around the value.
@@ -145,6 +145,8 @@ namespace Utility.XML
                         // child of currentNode, which then moves down to it.
                         if (root != null)
                         {
+                            if (currentNode == null)
+                                currentNode = root;
                             // add a node to the current node.
                             int nodepos = currentNode.Child.Count;
                             XMLNode node = new XMLNode();
@@ -242,7 +244,7 @@ namespace Utility.XML
                     recordattr = false;
                 }
                 // special case '/' in tag e.g. <texture/>
-                else if (c == '/' && recordtag != false )
+                else if (c == '/' && recordtag != false && !recordattr )
                 {
                     recordtag = false;
                     recordopen = true;
@@ -457,7 +459,7 @@ namespace Utility.XML
                     recordattr = false;
                 }
                 // special case '/' in tag e.g. <texture/>
-                else if( c == '/' && recordtag != false ) 
+                else if( c == '/' && recordtag != false && !recordattr ) 
                 {
                     recordtag = false;
                     recordopen = true;
