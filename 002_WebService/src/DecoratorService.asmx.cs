@@ -7,6 +7,7 @@ using System.Linq;
 using System.Web;
 using System.Web.Services;
 using System.Configuration;
+using System.Globalization;
 
 namespace WebService
 {
@@ -34,7 +35,10 @@ namespace WebService
         [WebMethod]
         public bool ValidateProfilePassword(string name, string password)
         {
-            string hashedPassword = MD5.GenerateText(password, context.ExecuteScalar("select salt from profiles where name=@name", new SQLiteParameter("@name", name)).ToString());
+            string salt = context.ExecuteScalar("select salt from profiles where name=@name", new SQLiteParameter("@name", name));
+            if (salt == null)
+                return false;
+            string hashedPassword = MD5.GenerateText(password, salt);
             string result = context.ExecuteScalar("select count(*) from profiles where name=@name and password=@password", new SQLiteParameter("@name", name), new SQLiteParameter("@password", hashedPassword));
             return result != null && int.Parse(result) == 1;
         }
@@ -66,7 +70,7 @@ namespace WebService
         public bool PostMatchScore(string name, int runs, int wickets, int mode, string battingTeam, string bowlingTeam, float battingStrength, float bowlingStrength, int difficulty)
         {
             int profile = int.Parse(context.ExecuteScalar("select id from profiles where name=@name", new SQLiteParameter("@name", name)));
-            return context.ExecuteNonQuery("insert into matchScores(profile, runs, wickets, mode, bat, bowl, batStrength, bowlStrength, level) values(" + profile + ", " + runs + ", " + wickets + ", " + mode + ", @bat, @bowl, " + battingStrength + ", " + bowlingStrength + ", " + difficulty + ")",
+            return context.ExecuteNonQuery("insert into matchScores(profile, runs, wickets, mode, bat, bowl, batStrength, bowlStrength, level) values(" + profile + ", " + runs + ", " + wickets + ", " + mode + ", @bat, @bowl, " + battingStrength.ToString(CultureInfo.InvariantCulture) + ", " + bowlingStrength.ToString(CultureInfo.InvariantCulture) + ", " + difficulty + ")",
                 new SQLiteParameter("@bat", battingTeam), new SQLiteParameter("@bowl", bowlingTeam)) == 1;
         }
 
@@ -96,7 +100,7 @@ namespace WebService
         public bool PostEffort(string name, string player, float value1, float value2, string description, int type, float strength, int mode, string team1, string team2)
         {
             int profile = int.Parse(context.ExecuteScalar("select id from profiles where name=@name", new SQLiteParameter("@name", name)));
-            return context.ExecuteNonQuery("insert into efforts(value1, value2, profile, player, type, description, strength, mode, team1, team2) values(" + value1 + ", " + value2 + ", " + profile + ", @player, " + type + ", @description, " + strength + ", " + mode + ", @team1, @team2)",
+            return context.ExecuteNonQuery("insert into efforts(value1, value2, profile, player, type, description, strength, mode, team1, team2) values(" + value1.ToString(CultureInfo.InvariantCulture) + ", " + value2.ToString(CultureInfo.InvariantCulture) + ", " + profile + ", @player, " + type + ", @description, " + strength.ToString(CultureInfo.InvariantCulture) + ", " + mode + ", @team1, @team2)",
                 new SQLiteParameter("@player", player), new SQLiteParameter("@description", description), new SQLiteParameter("@team1", team1), new SQLiteParameter("@team2", team2)) == 1;
         }
 
@@ -178,7 +182,7 @@ namespace WebService
         public bool UpdateCareer(string profile, string player, string data, int level)
         {
             int id = int.Parse(context.ExecuteScalar("select id from profiles where name=@name", new SQLiteParameter("@name", profile)));
-            context.ExecuteNonQuery("update efforts set value = 0 where profile=" + id + " and player=@player", new SQLiteParameter("@player", player));
+            context.ExecuteNonQuery("update efforts set value1 = 0 where profile=" + id + " and player=@player and value2 = -999", new SQLiteParameter("@player", player));
             return context.ExecuteNonQuery("insert into efforts(profile, player, description, value1, value2, mode) values(" + id + ", @player, @data, 1, -999, " + (-2 - level) + ")",
                 new SQLiteParameter("@player", player), new SQLiteParameter("@data", data)) == 1;
         }
