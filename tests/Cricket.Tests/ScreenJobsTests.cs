@@ -365,5 +365,28 @@ namespace Cricket.Tests
                 gi.RemoveAllStates();
             }
         }
+
+        [Fact]
+        public void OverSummaryPagesBackAndOnToAnInningsWithNoBallBowled()
+        {
+            GameInstance gi = Start();
+            try
+            {
+                LoadChallenge(gi);
+                // The chase as it stands before its first bowler is chosen.
+                gi.InningStatistics[1].BowlingOrder.Clear();
+                gi.AddState(new GameStateDeliverySummary(), true);
+                Frame(gi);
+                Click(gi, null, 0);
+                Click(gi, null, 1);
+                Assert.Equal(1, (int)Field(gi.State.Peek(), "iIdx"));
+                Frame(gi);
+            }
+            finally
+            {
+                GameInstance._isRegistered = false;
+                gi.RemoveAllStates();
+            }
+        }
     }
 }
