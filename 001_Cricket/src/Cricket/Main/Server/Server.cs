@@ -356,6 +356,12 @@ namespace Cricket.Main.Server
 
 		public void SynchUpdates(TcpClient handler, String username)
 		{
+			if (!this.updates.ContainsKey(username))
+			{
+				this.Send(handler, "<server-message><command>error</command><data>Game is no longer available</data></command></server-message>");
+				return;
+			}
+
 			String message = "<server-message><command>synch-update</command><data>";
 			
 			message += Client.Compress(this.updates[username]);
