@@ -190,6 +190,17 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void RandomTeamsOfATypeWithNoTeamsChooseNone()
+        {
+            GameInstance gi = Start();
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            // The game's data has no IPL team, so the page of that type is empty.
+            GameStateTeamSelection teams = new GameStateTeamSelection(); teams.Parent = gi; teams.Type = Team.TeamType.IPL;
+            teams.ChooseRandom();
+            Assert.Empty((List<string>)Field(teams, "selected"));
+        }
+
+        [Fact]
         public void ChallengesListPlayAndUnlock()
         {
             GameInstance gi = Start();
