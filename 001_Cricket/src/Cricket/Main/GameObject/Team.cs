@@ -151,7 +151,8 @@ namespace Cricket.Main.GameObject
                         // Double quotes are doubled because the name is placed inside a
                         // double-quoted string in the SQL text.
                         string escapedName = players[i] == null ? players[i] : players[i].Replace("\"", "\"\"");
-                        List<List<object>> results = GameEngine.Database.DatabaseManager.Instance.ExecuteQuery("main", "select * from unlocked where description=\"" + escapedName + "\" and type==0");
+                        string profile = ProfileManager.Instance.ActiveProfile == null ? "" : ProfileManager.Instance.ActiveProfile.Name.Replace("\"", "\"\"");
+                        List<List<object>> results = GameEngine.Database.DatabaseManager.Instance.ExecuteQuery("main", "select * from unlocked where description=\"" + escapedName + "\" and type==0 and profile=\"" + profile + "\"");
 
                         // Any returned row counts as unlocked; a null or empty result leaves the
                         // player out.
