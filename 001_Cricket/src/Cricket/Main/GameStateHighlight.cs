@@ -387,7 +387,7 @@ namespace Cricket.Main
 
                             // VIEW ALL plays every batch in dictionary order and ignores the
                             // current filter. Batch data and names are handed over unchanged; only
-                            // the current names are saved for RETURN.
+                            // the current names are saved for RETURN, on the first replay only.
                             List<ReplayBatch> lst = new List<ReplayBatch>();
                             foreach (string s in comments.Keys)
                             {
@@ -415,21 +415,24 @@ namespace Cricket.Main
                                 Parent.NewGame();
                             }
 
-                            team1 = TeamManager.Instance.BattingTeam;
-                            team2 = TeamManager.Instance.BowlingTeam;
+                            if (fielder == null)
+                            {
+                                team1 = TeamManager.Instance.BattingTeam;
+                                team2 = TeamManager.Instance.BowlingTeam;
 
-                            fielder = new string[Parent.Fielders];
-                            for (int i = 0; i < Parent.Fielders; i++)
-                            {
-                                fielder[i] = Parent.Fielder[i].Name;
+                                fielder = new string[Parent.Fielders];
+                                for (int i = 0; i < Parent.Fielders; i++)
+                                {
+                                    fielder[i] = Parent.Fielder[i].Name;
+                                }
+                                batsman = new string[2];
+                                for (int s = 0; s < 2; s++)
+                                {
+                                    batsman[s] = Parent.Batsman[s].Name;
+                                }
+                                bowler = Parent.Bowler.Name;
+                                keeper = Parent.WicketKeeper.Name;
                             }
-                            batsman = new string[2];
-                            for (int s = 0; s < 2; s++)
-                            {
-                                batsman[s] = Parent.Batsman[s].Name;
-                            }
-                            bowler = Parent.Bowler.Name;
-                            keeper = Parent.WicketKeeper.Name;
                             GameStateReplay grs = new GameStateReplay(lst, this.suite);
                             //Using the parents reference !
                             grs.Parent = this.Parent;
