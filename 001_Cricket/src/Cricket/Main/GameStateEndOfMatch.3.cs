@@ -379,9 +379,18 @@ namespace Cricket.Main
         /// </summary>
         private void ThreadAddScore()
         {
-            service.AddScore(param[0].ToString(), param[1].ToString(), param[2].ToString(), (int)param[3], (int)param[4], (int)param[5], (int)param[6]);
-
-            running = false;
+            try
+            {
+                service.AddScore(param[0].ToString(), param[1].ToString(), param[2].ToString(), (int)param[3], (int)param[4], (int)param[5], (int)param[6]);
+            }
+            catch (Exception)
+            {
+                error = 1;
+            }
+            finally
+            {
+                running = false;
+            }
         }
 
         /// <summary>
