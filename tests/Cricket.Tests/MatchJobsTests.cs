@@ -244,5 +244,19 @@ namespace Cricket.Tests
                 gi.RemoveAllStates();
             }
         }
+
+        [Fact]
+        public void LineupSlotsAreToppedUpWithoutLosingASavedLineup()
+        {
+            Start();
+            string slots = Game.APPFOLDER + "\\lineups\\" + PROFILE.Replace(' ', '_');
+            Directory.CreateDirectory(slots);
+            foreach (string f in Directory.GetFiles(slots))
+                File.Delete(f);
+            File.WriteAllLines(slots + "\\lineup0.sv", new[] { "A - T20 @ 1/1/2020 - 10:00", "P1" });
+            new GameStateLineupManagement(0, new List<string>(), "A");
+            Assert.Equal("A - T20 @ 1/1/2020 - 10:00", File.ReadAllLines(slots + "\\lineup0.sv")[0]);
+            Assert.Equal(20, Directory.GetFiles(slots, "*.sv").Length);
+        }
     }
 }
