@@ -258,5 +258,22 @@ namespace Cricket.Tests
             Assert.Equal("A - T20 @ 1/1/2020 - 10:00", File.ReadAllLines(slots + "\\lineup0.sv")[0]);
             Assert.Equal(20, Directory.GetFiles(slots, "*.sv").Length);
         }
+
+        [Fact]
+        public void FileMenuListsAnEmptySaveFileAsEmpty()
+        {
+            Start();
+            string empty = Game.APPFOLDER + "\\saves\\" + PROFILE.Replace(' ', '_') + "\\interrupted.sv";
+            File.WriteAllText(empty, "");
+            try
+            {
+                GameStateFileMenu file = new GameStateFileMenu();
+                Assert.Contains((Dictionary<string, string>)Field(file, "files"), f => f.Key.EndsWith("interrupted.sv") && f.Value == "EMPTY");
+            }
+            finally
+            {
+                File.Delete(empty);
+            }
+        }
     }
 }
