@@ -308,7 +308,7 @@ namespace Utility.XML
         /// Same state machine as the file version. Each byte is cast to one char, so multi-byte
         /// text arrives split into several characters. Line numbers are not recorded, and the root
         /// gets an empty attribute list instead of its own attributes. An attribute with no '='
-        /// throws here instead of being logged.
+        /// is skipped here without being logged.
         /// </summary>
         public int Parse(byte[] stream)
         {
@@ -357,6 +357,8 @@ namespace Utility.XML
                         for(int i = 0; i < attribute.Count; i++)
                         {
                             String str = (String)attribute[i];
+                            if(str.IndexOf('=') < 0)
+                                continue;
                             XMLAttribute attr = new XMLAttribute(str.Substring(0, str.IndexOf('=')), str.Substring(str.IndexOf('=') + 1));
                             for(int j = attr.Value.Length - 1; j >= 0; j--)
                                 if(attr.Value[j] == '"')
@@ -373,6 +375,8 @@ namespace Utility.XML
                         stack.Add(tag);
                         if(root != null)
                         {
+                            if(currentNode == null)
+                                currentNode = root;
                             // add a node to the current node.
                             int nodepos = currentNode.Child.Count;
                             XMLNode node = new XMLNode();
