@@ -1,6 +1,9 @@
 using System;
 using System.Data.SQLite;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using WebService;
 using Xunit;
 
@@ -26,6 +29,32 @@ namespace Cricket.Tests
                 Assert.Equal(-1, context.ExecuteNonQuery("insert into nowhere values(1)"));
             }
             finally { File.Delete(file); }
+        }
+
+        // The service's field initializer needs a hosted HttpContext, so the case sets its DataContext itself.
+        static WebService.Service ServiceOn(string file)
+        {
+            var context = new DataContext(file);
+            context.ExecuteNonQuery(File.ReadAllText(Path.Combine(TestPaths.Root, "002_WebService/site/App_Data/schema.sql")));
+            context.ExecuteNonQuery("insert into profiles(name, status) values('ann', 0)");
+            var service = (WebService.Service)FormatterServices.GetUninitializedObject(typeof(WebService.Service));
+            typeof(WebService.Service).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(service, context);
+            return service;
+        }
+
+        [Fact]
+        public void EffortWithFractionsIsStoredOnAServerWithCommaDecimals()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                var service = ServiceOn(file);
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.True(service.PostEffort("ann", "Player One", 80.5f, 60, "80 (60)", 0, 0.5f, 1, "North", "South"));
+                Assert.Single(service.GetEfforts(1, 0, 0, 10));
+            }
+            finally { CultureInfo.CurrentCulture = culture; File.Delete(file); }
         }
     }
 
