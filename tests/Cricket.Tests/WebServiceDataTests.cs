@@ -56,6 +56,20 @@ namespace Cricket.Tests
             }
             finally { CultureInfo.CurrentCulture = culture; File.Delete(file); }
         }
+
+        [Fact]
+        public void LatestCareerIsTheLastOneUpdated()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+            try
+            {
+                var service = ServiceOn(file);
+                Assert.True(service.UpdateCareer("ann", "Player One", "career 1", 0));
+                Assert.True(service.UpdateCareer("ann", "Player One", "career 2", 0));
+                Assert.Equal(new[] { "career 2" }, service.GetLatestCareer("ann", "Player One", 0));
+            }
+            finally { File.Delete(file); }
+        }
     }
 
     static class TestPaths
