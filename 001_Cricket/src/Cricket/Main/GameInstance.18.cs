@@ -19,7 +19,7 @@ namespace Cricket.Main {
 				if (PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[team].Players[i]].IsPlayer)
 					return true;
 			}
-			for (int i = 0; i < TeamManager.Instance.TeamList[team].Squad.Count; i++) {
+			for (int i = 0; TeamManager.Instance.TeamList[team].Squad != null && i < TeamManager.Instance.TeamList[team].Squad.Count; i++) {
 				if (PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[team].Squad[i]].IsPlayer)
 					return true;
 			}
