@@ -226,10 +226,10 @@ namespace Cricket.Main
                     fielder[i].Name = dat.ReadLine();
                     string txt = dat.ReadLine();
                     string[] values = txt.Split(',');
-                    fielder[i].Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                    fielder[i].Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                     txt = dat.ReadLine();
                     values = txt.Split(',');
-                    fielder[i].OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                    fielder[i].OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 }
 			}
             length = int.Parse(dat.ReadLine());            
@@ -242,10 +242,10 @@ namespace Cricket.Main
                 wicketKeeper.Name = dat.ReadLine();
                 string txt = dat.ReadLine();
                 string[] values = txt.Split(',');
-                wicketKeeper.Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                wicketKeeper.Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                wicketKeeper.OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                wicketKeeper.OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
             }
 
             length = int.Parse(dat.ReadLine());
@@ -256,10 +256,10 @@ namespace Cricket.Main
 				bowler.Name = dat.ReadLine();
 				string txt = dat.ReadLine();
 				string[] values = txt.Split(',');
-				bowler.Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+				bowler.Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
 				txt = dat.ReadLine();
 				values = txt.Split(',');
-				bowler.OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+				bowler.OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 // Keeps the description manager's active bowler in step with the restored bowler.
                 PlayerDescriptionManager.Instance.ActiveBowler = bowler.Name;
             }
@@ -273,17 +273,17 @@ namespace Cricket.Main
                 batsman[0].Name = dat.ReadLine();
                 string txt = dat.ReadLine();
                 string[] values = txt.Split(',');
-                batsman[0].Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[0].Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                batsman[0].OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[0].OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 batsman[1].Name = dat.ReadLine();
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                batsman[1].Position = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[1].Position = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
                 txt = dat.ReadLine();
                 values = txt.Split(',');
-                batsman[1].OriginalPosition = new Vector3D(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+                batsman[1].OriginalPosition = new Vector3D(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
             }
 
 			// In this format, time and the batting and bowling teams are read only when a pitch
@@ -299,7 +299,7 @@ namespace Cricket.Main
                 Pitch.Instance.Description.Humidity = float.Parse(dat.ReadLine());
                 pdStr = dat.ReadLine();
                 string[] wind = pdStr.Split(',');
-                Pitch.Instance.Description.Wind = new Vector3D(float.Parse(wind[0]), float.Parse(wind[1]), 0);
+                Pitch.Instance.Description.Wind = new Vector3D(float.Parse(wind[0], CultureInfo.InvariantCulture), float.Parse(wind[1], CultureInfo.InvariantCulture), 0);
                 TimeManager.Instance.Time = float.Parse(dat.ReadLine());
                 TeamManager.Instance.BattingTeam = dat.ReadLine();
                 TeamManager.Instance.BowlingTeam = dat.ReadLine();
