@@ -74,5 +74,20 @@ namespace Cricket.Tests
                 Assert.Equal("next record", reader.ReadLine());
             }
         }
+
+        [Fact]
+        public void BowlerRunsCountAFiveRunWide()
+        {
+            BowlerStatistics bowler = new BowlerStatistics();
+            OverStatistics over = new OverStatistics();
+            over.Ball.Add(new BallStatistics { ID = "1.1", Result = BallStatistics.BallResult.Runs, Runs = 2 });
+            over.Ball.Add(new BallStatistics { ID = "1.2", Result = BallStatistics.BallResult.FourWides, Runs = 0 });
+            bowler.Over.Add(over);
+
+            bowler.Recalculate();
+
+            Assert.Equal(over.Runs, bowler.Runs);
+            Assert.Equal(7, bowler.Runs);
+        }
     }
 }
