@@ -388,9 +388,9 @@ namespace Cricket.Main.GameObject
 
 
                 vertex.Add(new Vector3D(
-                    float.Parse(coord[0]),
-                    float.Parse(coord[1]),
-                    float.Parse(coord[2])
+                    float.Parse(coord[0], CultureInfo.InvariantCulture),
+                    float.Parse(coord[1], CultureInfo.InvariantCulture),
+                    float.Parse(coord[2], CultureInfo.InvariantCulture)
                     ));
             }
 
@@ -404,8 +404,8 @@ namespace Cricket.Main.GameObject
                 string line = r.ReadLine();
                 string[] coord = line.Split(';');
                 tc.Add(new Vector2D(
-                    float.Parse(coord[0]),
-                    float.Parse(coord[1])
+                    float.Parse(coord[0], CultureInfo.InvariantCulture),
+                    float.Parse(coord[1], CultureInfo.InvariantCulture)
                     ));
             }
 
@@ -796,9 +796,9 @@ namespace Cricket.Main.GameObject
                                 string[] coord = line.Split(' ');
 
                                 vert.Add(new float[3] {
-                                    float.Parse(coord[0]),
-                                    float.Parse(coord[1]),
-                                    float.Parse(coord[2])
+                                    float.Parse(coord[0], CultureInfo.InvariantCulture),
+                                    float.Parse(coord[1], CultureInfo.InvariantCulture),
+                                    float.Parse(coord[2], CultureInfo.InvariantCulture)
                                 });
 
 
@@ -818,9 +818,9 @@ namespace Cricket.Main.GameObject
                                 string[] coord = line.Split(' ');
 
                                 float[] tc = new float[] {
-                                    float.Parse(coord[0]),
+                                    float.Parse(coord[0], CultureInfo.InvariantCulture),
                                     //Texture coordinates in .obj are fliped
-                                    1-float.Parse(coord[1])};
+                                    1-float.Parse(coord[1], CultureInfo.InvariantCulture)};
 
                                 //Remove duplicates
                                 int tN = -1;
