@@ -257,23 +257,23 @@ namespace Cricket.Main.GameObject
 
 				string name = attributes[0];
 				string location = attributes[1];
-				float bounce = float.Parse(attributes[2]);
-				float seam = float.Parse(attributes[3]);
-				float swing = float.Parse(attributes[4]);
-				float spin = float.Parse(attributes[5]);
-				float width = float.Parse(attributes[6]);
-				float height = float.Parse(attributes[7]);
+				float bounce = float.Parse(attributes[2], CultureInfo.InvariantCulture);
+				float seam = float.Parse(attributes[3], CultureInfo.InvariantCulture);
+				float swing = float.Parse(attributes[4], CultureInfo.InvariantCulture);
+				float spin = float.Parse(attributes[5], CultureInfo.InvariantCulture);
+				float width = float.Parse(attributes[6], CultureInfo.InvariantCulture);
+				float height = float.Parse(attributes[7], CultureInfo.InvariantCulture);
 				// The Temperature, Humidity and Wind columns hold "min-max" ranges, such as
 				// "15-30", giving 15 and 30.
-				float mintemperature = float.Parse(attributes[8].Split(new char[] { '-' })[0].Trim());
-				float maxtemperature = float.Parse(attributes[8].Split(new char[] { '-' })[1].Trim());
-				float minhumidity = float.Parse(attributes[9].Split(new char[] { '-' })[0].Trim());
-				float maxhumidity = float.Parse(attributes[9].Split(new char[] { '-' })[1].Trim());
-				float minwind = float.Parse(attributes[10].Split(new char[] { '-' })[0].Trim());
-				float maxwind = float.Parse(attributes[10].Split(new char[] { '-' })[1].Trim());
+				float mintemperature = float.Parse(attributes[8].Split(new char[] { '-' })[0].Trim(), CultureInfo.InvariantCulture);
+				float maxtemperature = float.Parse(attributes[8].Split(new char[] { '-' })[1].Trim(), CultureInfo.InvariantCulture);
+				float minhumidity = float.Parse(attributes[9].Split(new char[] { '-' })[0].Trim(), CultureInfo.InvariantCulture);
+				float maxhumidity = float.Parse(attributes[9].Split(new char[] { '-' })[1].Trim(), CultureInfo.InvariantCulture);
+				float minwind = float.Parse(attributes[10].Split(new char[] { '-' })[0].Trim(), CultureInfo.InvariantCulture);
+				float maxwind = float.Parse(attributes[10].Split(new char[] { '-' })[1].Trim(), CultureInfo.InvariantCulture);
 				// Imported friction is raised by 2.5%, so 0.8 becomes 0.82.
-				float friction = float.Parse(attributes[11]) * 1.025f;
-				float deteriorate = float.Parse(attributes[12]);
+				float friction = float.Parse(attributes[11], CultureInfo.InvariantCulture) * 1.025f;
+				float deteriorate = float.Parse(attributes[12], CultureInfo.InvariantCulture);
 				// Layout is read by enum name, matching the text that Export writes.
 				Field.FieldLayout layout = (Field.FieldLayout)Enum.Parse(typeof(Field.FieldLayout),attributes[13]);
 
@@ -332,7 +332,7 @@ namespace Cricket.Main.GameObject
 			writer.WriteLine("Name,Location,Bounce,Seam,Swing,Spin,Width(m),Height(m),Temperature,Humidity,Wind,Friction,Deterioration,Layout(Solid/Horizontal/Vertical/Checkered)");
 			foreach (string name in pitchList.Keys)
 			{
-				writer.WriteLine(name + "," + pitchList[name].Location + "," + pitchList[name].Bounce + "," + pitchList[name].Seam + "," + pitchList[name].Swing + "," + pitchList[name].Spin + "," + pitchList[name].OBW + "," + pitchList[name].OBH + "," + pitchList[name].MinTemperature + "-" + pitchList[name].MaxTemperature + "," + pitchList[name].MinHumidity + "-" + pitchList[name].MaxHumidity + "," + pitchList[name].MinWind + "-" + pitchList[name].MaxWind + "," + pitchList[name].Friction + "," + pitchList[name].Deteriorate + "," + (Field.FieldLayout)pitchList[name].Layout);
+				writer.WriteLine(name + "," + pitchList[name].Location + "," + pitchList[name].Bounce.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].Seam.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].Swing.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].Spin.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].OBW.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].OBH.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].MinTemperature.ToString(CultureInfo.InvariantCulture) + "-" + pitchList[name].MaxTemperature.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].MinHumidity.ToString(CultureInfo.InvariantCulture) + "-" + pitchList[name].MaxHumidity.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].MinWind.ToString(CultureInfo.InvariantCulture) + "-" + pitchList[name].MaxWind.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].Friction.ToString(CultureInfo.InvariantCulture) + "," + pitchList[name].Deteriorate.ToString(CultureInfo.InvariantCulture) + "," + (Field.FieldLayout)pitchList[name].Layout);
 			}
 
 			writer.Close();
