@@ -156,6 +156,35 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void ASavedPlayerWithOneInjuryAndNoDurabilityLoadsBack()
+        {
+            Start();
+            PlayerDescriptionManager players = PlayerDescriptionManager.Instance;
+            players.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            string name = players.List.Keys.First();
+            PlayerDescription p = players.List[name];
+            p.Durability.Clear();
+            p.MaxDurability.Clear();
+            p.InjuryHistory.Add("Hamstring");
+            p.InjuryDate.Add(new DateTime(2020, 3, 14));
+            p.InjuryDuration.Add(21);
+
+            MemoryStream saved = new MemoryStream();
+            StreamWriter w = new StreamWriter(saved);
+            players.Save(w, name);
+            w.Flush();
+            players.List.Remove(name);
+            saved.Position = 0;
+            players.LoadSingle(new StreamReader(saved));
+
+            PlayerDescription back = players.List[name];
+            Assert.Equal(new[] { "Hamstring" }, back.InjuryHistory);
+            Assert.Equal(new[] { new DateTime(2020, 3, 14) }, back.InjuryDate);
+            Assert.Equal(new[] { 21 }, back.InjuryDuration);
+            Assert.Empty(back.Durability);
+        }
+
+        [Fact]
         public void NetPracticeLoadsTheBattingTutorial()
         {
             GameInstance gi = Start();
