@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 using Tao.OpenGl;
 
@@ -326,14 +327,14 @@ namespace Cricket.Main.GameObject
         }
 
         /// <summary>
-        /// One value per line. The order must match Deserialize exactly. Numbers are written and
-        /// parsed with the current culture, so the same culture must be used to save and load. A
-        /// null position is written as 0,0,0.
+        /// One value per line. The order must match Deserialize exactly. The comma-joined values are
+        /// written and parsed with the invariant culture; the other numbers use the current culture,
+        /// so the same culture must be used to save and load. A null position is written as 0,0,0.
         /// </summary>
         public void Serialize(StringBuilder dat)
         {            
-            dat.AppendLine(angle + "," + angle2 + "," + angle3 );
-            dat.AppendLine(angleInc + "," + angleInc2 + "," + angleInc3 );
+            dat.AppendLine(angle.ToString(CultureInfo.InvariantCulture) + "," + angle2.ToString(CultureInfo.InvariantCulture) + "," + angle3.ToString(CultureInfo.InvariantCulture));
+            dat.AppendLine(angleInc.ToString(CultureInfo.InvariantCulture) + "," + angleInc2.ToString(CultureInfo.InvariantCulture) + "," + angleInc3.ToString(CultureInfo.InvariantCulture));
             dat.AppendLine(bounced ? "1" : "0");
             dat.AppendLine(thrown ? "1" : "0");
             dat.AppendLine("" + direction);
@@ -346,12 +347,12 @@ namespace Cricket.Main.GameObject
             dat.AppendLine(oneForOver + "");
 
             if (ar != null)
-                dat.AppendLine(ar.X + "," + ar.Y + "," + ar.Z);
+                dat.AppendLine(ar.X.ToString(CultureInfo.InvariantCulture) + "," + ar.Y.ToString(CultureInfo.InvariantCulture) + "," + ar.Z.ToString(CultureInfo.InvariantCulture));
             else
                 dat.AppendLine("0,0,0");
 
             if (prevPosition != null)
-                dat.AppendLine(prevPosition.X + "," + prevPosition.Y + "," + prevPosition.Z);
+                dat.AppendLine(prevPosition.X.ToString(CultureInfo.InvariantCulture) + "," + prevPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + prevPosition.Z.ToString(CultureInfo.InvariantCulture));
             else
                 dat.AppendLine("0,0,0");
 
@@ -366,14 +367,14 @@ namespace Cricket.Main.GameObject
         public void Deserialize(StringReader dat)
         {
             string[] vals = dat.ReadLine().Split(',');
-            this.angle = float.Parse(vals[0]);
-            this.angle2 = float.Parse(vals[1]);
-            this.angle3 = float.Parse(vals[2]);
+            this.angle = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            this.angle2 = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            this.angle3 = float.Parse(vals[2], CultureInfo.InvariantCulture);
 
             vals = dat.ReadLine().Split(',');
-            this.angleInc = float.Parse(vals[0]);
-            this.angleInc2 = float.Parse(vals[1]);
-            this.angleInc3 = float.Parse(vals[2]);
+            this.angleInc = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            this.angleInc2 = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            this.angleInc3 = float.Parse(vals[2], CultureInfo.InvariantCulture);
 
             this.bounced = dat.ReadLine().CompareTo("1") == 0;
             this.thrown = dat.ReadLine().CompareTo("1") == 0;
@@ -393,14 +394,14 @@ namespace Cricket.Main.GameObject
             this.oneForOver = int.Parse(dat.ReadLine());
 
             vals = dat.ReadLine().Split(',');
-            ar.X = float.Parse(vals[0]);
-            ar.Y = float.Parse(vals[1]);
-            ar.Z = float.Parse(vals[2]);
+            ar.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            ar.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            ar.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
 
             vals = dat.ReadLine().Split(',');
-            prevPosition.X = float.Parse(vals[0]);
-            prevPosition.Y = float.Parse(vals[1]);
-            prevPosition.Z = float.Parse(vals[2]);
+            prevPosition.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            prevPosition.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            prevPosition.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
 
             this.animation = dat.ReadLine();
             this.frame = int.Parse(dat.ReadLine());
