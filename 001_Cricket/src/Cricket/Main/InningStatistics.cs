@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 
 using global::Utility.Input;
 using global::Utility.Graphics;
@@ -1108,14 +1109,14 @@ namespace Cricket.Main{
 
             dat.WriteLine(simpleField.Count);
             for(int i = 0; i < simpleField.Count; i++)
-                dat.WriteLine(simpleField[i].X + "," + simpleField[i].Y);
+                dat.WriteLine(simpleField[i].X.ToString(CultureInfo.InvariantCulture) + "," + simpleField[i].Y.ToString(CultureInfo.InvariantCulture));
 
             dat.WriteLine(intermField.Keys.Count);
             foreach(string s in intermField.Keys){
                 dat.WriteLine(s);
                 dat.WriteLine(intermField[s].Count);
                 for(int i = 0; i < intermField[s].Count; i++)
-                    dat.WriteLine(intermField[s][i].X + "," + intermField[s][i].Y);
+                    dat.WriteLine(intermField[s][i].X.ToString(CultureInfo.InvariantCulture) + "," + intermField[s][i].Y.ToString(CultureInfo.InvariantCulture));
             }
 
             // Per side: left, failed, successful, then appeals. Read takes them back in this same
@@ -1540,7 +1541,7 @@ namespace Cricket.Main{
                 string s = dat.ReadLine();
                 string[] parts = s.Split(',');
                 // Fielding positions are saved as x,y only, so z is set to 0.
-                Vector3D v = new Vector3D(float.Parse(parts[0]), float.Parse(parts[1]), 0);
+                Vector3D v = new Vector3D(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), 0);
                 
                 simpleField.Add(v);
             }
@@ -1554,7 +1555,7 @@ namespace Cricket.Main{
                 for(int j = 0; j < count2; j++){
                     string ss = dat.ReadLine();
                     string[] parts = ss.Split(',');
-                    Vector3D v = new Vector3D(float.Parse(parts[0]), float.Parse(parts[1]), 0);
+                    Vector3D v = new Vector3D(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), 0);
                     intermField[s].Add(v);
                 }
             }
