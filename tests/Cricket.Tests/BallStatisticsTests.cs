@@ -89,5 +89,19 @@ namespace Cricket.Tests
             Assert.Equal(over.Runs, bowler.Runs);
             Assert.Equal(7, bowler.Runs);
         }
+
+        [Fact]
+        public void AnInningsSerializedAtAnOversEndComesBackAtAnOversEnd()
+        {
+            InningStatistics inning = new InningStatistics();
+            inning.OverEnd = true;
+            StringBuilder text = new StringBuilder();
+            inning.Serialize(text);
+
+            InningStatistics copy = new InningStatistics();
+            copy.Deserialize(new StringReader(text.ToString()));
+
+            Assert.True(copy.OverEnd);
+        }
     }
 }
