@@ -185,6 +185,24 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void ResumeMenuListsAZeroLengthSaveAsEmpty()
+        {
+            Start();
+            string slot = Game.APPFOLDER + "\\saves\\" + PROFILE.Replace(' ', '_') + "\\interrupted.sv";
+            File.WriteAllText(slot, "");
+            try
+            {
+                GameStateResumeMenu resume = new GameStateResumeMenu();
+                Dictionary<string, string> files = (Dictionary<string, string>)Field(resume, "files");
+                Assert.Equal("EMPTY", files.Single(f => f.Key.EndsWith("interrupted.sv")).Value);
+            }
+            finally
+            {
+                File.Delete(slot);
+            }
+        }
+
+        [Fact]
         public void NetPracticeLoadsTheBattingTutorial()
         {
             GameInstance gi = Start();
