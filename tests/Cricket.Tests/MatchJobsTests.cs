@@ -203,6 +203,20 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void SquadSlotsAreFilledWithoutOverwritingASavedSquad()
+        {
+            Start();
+            string folder = Game.APPFOLDER + "\\squads\\" + PROFILE.Replace(' ', '_');
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + "\\squad0.sv", "India - T20 @ 1/1/2020 - 10:00\r\n");
+            new GameStateSquadManagement(0, new List<string>(), "India");
+            Assert.Equal("India - T20 @ 1/1/2020 - 10:00", File.ReadAllLines(folder + "\\squad0.sv")[0]);
+            Assert.Equal(20, Directory.GetFiles(folder, "*.sv").Length);
+        }
+
+        [Fact]
         public void NetPracticeLoadsTheBattingTutorial()
         {
             GameInstance gi = Start();
