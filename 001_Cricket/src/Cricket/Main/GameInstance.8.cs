@@ -426,8 +426,8 @@ namespace Cricket.Main {
                 for (numCount = 0; numCount < num; numCount++) {
                     String id = sr.ReadLine();
 
-                    // Statistics for unknown ids are not read. Their 23 lines stay in the stream
-                    // and get parsed as the next ids, so every saved id must be known here.
+                    // Statistics for unknown ids are skipped by consuming their 23 lines, so the
+                    // following reads stay aligned.
                     if (PlayerDescriptionManager.Instance.List.ContainsKey(id)) {
                         PlayerDescriptionManager.Instance.List[id].Runs = Int32.Parse(sr.ReadLine());
                         PlayerDescriptionManager.Instance.List[id].BallsFaced = Int32.Parse(sr.ReadLine());
@@ -456,6 +456,10 @@ namespace Cricket.Main {
 
                         PlayerDescriptionManager.Instance.List[id].BattingForm = Single.Parse(sr.ReadLine());
                         PlayerDescriptionManager.Instance.List[id].BowlingForm = Single.Parse(sr.ReadLine());
+                    } else {
+                        for (int k = 0; k < 23; k++) {
+                            sr.ReadLine();
+                        }
                     }
                 }
             }
