@@ -359,6 +359,7 @@ namespace Cricket.Main
 
             for (int i = 0; i < careerFTPTeams.Count; i++)
             {
+                if (careerFTPTeams[i] == null) { continue; }
                 DateTime ftp = new DateTime(careerFTPYear[i], careerFTPMonth[i], careerFTPDay[i]);
                 if (ftp.CompareTo(dt) < 0 && ftp.CompareTo(now) >= 0)
                 {
@@ -392,6 +393,7 @@ namespace Cricket.Main
             // involving the player's nation count.
             for (int i = ftpIndex + 1; i < careerFTPTeams.Count; i++)
             {
+                if (careerFTPTeams[i] == null) { continue; }
                 DateTime ftp = new DateTime(careerFTPYear[i], careerFTPMonth[i], careerFTPDay[i]);
                 if (ftp.CompareTo(dt) < 0 && ftp.CompareTo(now) >= 0)
                 {
@@ -419,6 +421,7 @@ namespace Cricket.Main
 
             for (int i = 0; i < careerFTPTeams.Count; i++)
             {
+                if (careerFTPTeams[i] == null || (i > 0 && careerFTPTeams[i - 1] == null)) { continue; }
                 DateTime ftp = new DateTime(careerFTPYear[i], careerFTPMonth[i], careerFTPDay[i]);
                 DateTime last = i > 0 ? new DateTime(careerFTPYear[i - 1], careerFTPMonth[i - 1], careerFTPDay[i - 1]) : ftp;
                 // A tour has already started when a game in the window directly follows an
@@ -453,6 +456,7 @@ namespace Cricket.Main
 
             for (int i = Math.Max(0, ftpIndex); i < careerFTPTeams.Count; i++)
             {
+                if (careerFTPTeams[i] == null) { continue; }
                 DateTime ftp = new DateTime(careerFTPYear[i], careerFTPMonth[i], careerFTPDay[i]);
                 if (ftp.CompareTo(dt) < 0 && ftp.CompareTo(now) >= 0)
                 {
@@ -475,15 +479,16 @@ namespace Cricket.Main
 
             String nat = p.Nationality;
 
-            int ind = careerFTPYear.Count - 1;
+            int ind = careerFTPTeams.FindLastIndex(t => t != null);
 
-            // The window runs to the last entry in the tour lists, so any game from today on
+            // The window runs to the last scheduled entry in the tour lists, so any game from today on
             // counts. This expects the lists to be ordered by date and not empty.
             DateTime dt = new DateTime(careerFTPYear[ind], careerFTPMonth[ind], careerFTPDay[ind]).AddDays(1);
             DateTime now = new DateTime(calendarYear, calendarMonth, calendarDay);
 
             for (int i = 0; i < careerFTPTeams.Count; i++)
             {
+                if (careerFTPTeams[i] == null) { continue; }
                 DateTime ftp = new DateTime(careerFTPYear[i], careerFTPMonth[i], careerFTPDay[i]);
                 if (ftp.CompareTo(dt) < 0 && ftp.CompareTo(now) >= 0)
                 {
