@@ -230,11 +230,10 @@ namespace Cricket.Main
 				
 				for(int i=0; i<parent.InningStatistics[parent.InningNumber].Over[id].Ball.Count; i++)
 				{
-					if(parent.InningStatistics[parent.InningNumber].Over[id].Ball[i].Intro.Length > 0)
+					if(parent.InningStatistics[parent.InningNumber].Over[id].Ball[i].Intro.IndexOf(" to ") != -1)
 					{
 						// The previous bowler's name is taken as the text before " to " in the
-						// first ball of the last completed over that has intro text; if that intro
-						// lacks " to ", IndexOf returns -1 and Remove throws.
+						// first ball of the last completed over whose intro holds " to ".
 						prevbowler = parent.InningStatistics[parent.InningNumber].Over[id].Ball[i].Intro.Remove(parent.InningStatistics[parent.InningNumber].Over[id].Ball[i].Intro.IndexOf(" to "));
 						parent.InningStatistics[parent.InningNumber].prevBowler = prevbowler;
 						break;

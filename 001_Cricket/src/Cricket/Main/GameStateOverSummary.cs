@@ -336,9 +336,9 @@ namespace Cricket.Main
                             if(temppoints[0] > overWidth)
                                 overWidth = temppoints[0];
 
-                            // The bowler name is the part of the first ball's intro before " to ".
-                            // IndexOf returns -1 if that text is missing, and Remove(-1) throws.
-                            string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Remove(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.IndexOf(" to ")));
+                            // The bowler name is the part of the first ball's intro before " to ",
+                            // or the whole intro if that text is missing.
+                            string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
 
                             temppoints = f.MeasureString(outpout2);
 
@@ -401,7 +401,7 @@ namespace Cricket.Main
                     if(this.start + i < parent.InningStatistics[iIdx].Over.Count)
                     {
                         string outP = (start + i + 1).ToString();
-                        string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Remove(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.IndexOf(" to ")));
+                        string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
                         string outpout3 = parent.InningStatistics[iIdx].CountRuns(start + i + 1) + " / " + parent.InningStatistics[iIdx].CountWickets(start + i + 1);
 
                         int tempWidth = overWidth + 50 + bowlerWidth + 50 + resultWidth + 50 + f.MeasureString(outpout3)[0];
@@ -440,7 +440,7 @@ namespace Cricket.Main
                         y += 5;
 
                         string outP = (start + i + 1).ToString();
-                        string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Remove(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.IndexOf(" to ")));
+                        string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
                         string outpout3 = parent.InningStatistics[iIdx].CountRuns(start + i + 1) + " / " + parent.InningStatistics[iIdx].CountWickets(start + i + 1);
 
                         x = (OpenGL.Width / 2 - width / 2);

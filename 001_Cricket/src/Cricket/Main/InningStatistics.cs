@@ -152,9 +152,9 @@ namespace Cricket.Main{
         public int GetSpell(string name){
             int count = 0;
             // Steps back two overs at a time, because a bowler bowls every other over. Stops at an
-            // empty intro or a different bowler. Intro reads "bowler to batter".
+            // intro without " to " or a different bowler. Intro reads "bowler to batter".
             for(int i = over.Count - 2; i >= 0; i -= 2){
-                if(Over[i].Ball[0].Intro.Length == 0) break;
+                if(Over[i].Ball[0].Intro.IndexOf(" to ") == -1) break;
                 string bowler = Over[i].Ball[0].Intro.Remove(Over[i].Ball[0].Intro.IndexOf(" to "));
             
                 if(bowler != name) break;
