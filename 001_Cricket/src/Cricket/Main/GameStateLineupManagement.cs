@@ -262,6 +262,10 @@ namespace Cricket.Main
                         StreamReader sr = new StreamReader(name);
                         String entry = sr.ReadLine();
                         sr.Close();
+                        if (entry == null)
+                        {
+                            entry = "EMPTY";
+                        }
 
                         // An EMPTY slot gives "EMPTY" here, so it is listed in save mode only.
                         String t = entry.Split('-')[0].Trim();
