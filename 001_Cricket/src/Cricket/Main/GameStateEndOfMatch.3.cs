@@ -48,34 +48,34 @@ namespace Cricket.Main
 
             for (int res = 0; res < results.Count; res++)
             {
-                string dat = results[res][3].ToString();
-                if (dat.Length == 0) continue;
+                string code = results[res][3].ToString();
+                if (code.Length == 0) continue;
 
                 // Digit codes apply only when that single digit equals the current mode's numeric
                 // value, so only modes 0 to 9 can carry them.
-                if (Char.IsDigit(dat[0]) && (int)this.parent.Mode == int.Parse("" + dat[0]))
+                if (Char.IsDigit(code[0]) && (int)this.parent.Mode == int.Parse("" + code[0]))
                 {
-                    if (dat[1] == 'W' && !simmed)
+                    if (code[1] == 'W' && !simmed)
                     {
                         if (TeamManager.Instance.HumanTeam.CompareTo(w) == 0)
                         {
-                            if (dat[2] == 'W')
+                            if (code[2] == 'W')
                             {
-                                int num = int.Parse(dat.Remove(0, 3));
+                                int target = int.Parse(code.Remove(0, 3));
                                 if (mt == 0)
                                 {
-                                    if (v >= num) this.update.Add(res);
+                                    if (v >= target) this.update.Add(res);
                                 }
                             }
-                            else if (dat[2] == 'R')
+                            else if (code[2] == 'R')
                             {
-                                int num = int.Parse(dat.Remove(0, 3));
+                                int target = int.Parse(code.Remove(0, 3));
                                 if (mt == 1)
                                 {
-                                    if (v >= num) this.update.Add(res);
+                                    if (v >= target) this.update.Add(res);
                                 }
                             }
-                            else if (dat[2] == 'I')
+                            else if (code[2] == 'I')
                             {
                                 if (mt == 2)
                                 {
@@ -84,20 +84,20 @@ namespace Cricket.Main
                             }
                         }
                     }
-                    else if (dat[1] == 'T' && !simmed)
+                    else if (code[1] == 'T' && !simmed)
                     {
                         // "<mode>T<n>" is met when any played innings batted by the human team
                         // reached n runs.
-                        int num = int.Parse(dat.Remove(0, 2));
+                        int target = int.Parse(code.Remove(0, 2));
                         for (int i = 0; i < Math.Min(this.parent.InningStatistics.Length, this.parent.InningNumber); i++)
                         {
-                            bool flag = false;
+                            bool reached = false;
                             if (TeamManager.Instance.HumanTeam.CompareTo(this.parent.InningStatistics[i].Team1) == 0)
                             {
-                                if (this.parent.InningStatistics[i].Runs >= num) flag = true;
+                                if (this.parent.InningStatistics[i].Runs >= target) reached = true;
                             }
 
-                            if (flag)
+                            if (reached)
                             {
                                 this.update.Add(res);
                                 break;
@@ -105,30 +105,30 @@ namespace Cricket.Main
                         }
                     }
                 }
-                else if (dat[0] == 'O')
+                else if (code[0] == 'O')
                 {
                     // "Ob<digits>" asks for the given run values on consecutive balls from the
                     // start of a single over while the human team bats. E.g. "Ob466" needs a 4,
                     // then a 6, then a 6.
-                    if (dat[1] == 'b')
+                    if (code[1] == 'b')
                     {
                         for (int i = 0; i < Math.Min(this.parent.InningStatistics.Length, this.parent.InningNumber); i++)
                         {
                             if (TeamManager.Instance.HumanTeam.CompareTo(this.parent.InningStatistics[i].Team1) == 0)
                             {
-                                bool flag = false;
+                                bool overMatched = false;
                                 for (int j = 0; j < this.parent.InningStatistics[i].Over.Count; j++)
                                 {
                                     int k = 0, c = 0;
                                     // k walks the over's balls and rn the wanted digits; they
                                     // advance together, so each ball is tested against the next
                                     // digit, and the walk stops at the end of the over.
-                                    for (int rn = 2; rn < dat.Length; rn++)
+                                    for (int rn = 2; rn < code.Length; rn++)
                                     {
                                         // A ball counts when its runs match and it is not a wide
                                         // or a bye of either kind. A no-ball with the right runs
                                         // still counts.
-                                        if (int.Parse("" + dat[rn]) == this.parent.InningStatistics[i].Over[j].Ball[k].Runs &&
+                                        if (int.Parse("" + code[rn]) == this.parent.InningStatistics[i].Over[j].Ball[k].Runs &&
                                             this.parent.InningStatistics[i].Over[j].Ball[k].Result != BallStatistics.BallResult.FourWides &&
                                             this.parent.InningStatistics[i].Over[j].Ball[k].Result != BallStatistics.BallResult.Wide &&
                                             this.parent.InningStatistics[i].Over[j].Ball[k].Result != BallStatistics.BallResult.LegBye &&
@@ -149,14 +149,14 @@ namespace Cricket.Main
 
                                     // Success only when every character after the two-letter
                                     // prefix matched a ball.
-                                    if (c == dat.Length - 2)
+                                    if (c == code.Length - 2)
                                     {
-                                        flag = true;
+                                        overMatched = true;
                                         break;
                                     }
                                 }
 
-                                if (flag)
+                                if (overMatched)
                                 {
                                     this.update.Add(res);
                                     break;
@@ -173,16 +173,16 @@ namespace Cricket.Main
                         {
                             if (TeamManager.Instance.HumanTeam.CompareTo(this.parent.InningStatistics[i].Team2) == 0)
                             {
-                                bool flag = false;
+                                bool overMatched = false;
                                 for (int j = 0; j < this.parent.InningStatistics[i].Over.Count; j++)
                                 {
                                     int k = 0, c = 0;
-                                    for (int rn = 2; rn < dat.Length; rn++)
+                                    for (int rn = 2; rn < code.Length; rn++)
                                     {
-                                        BallStatistics.BallResult t = BallStatistics.BallResult.Default;
-                                        if (dat[rn] == 'W') t = BallStatistics.BallResult.Wicket;
+                                        BallStatistics.BallResult wanted = BallStatistics.BallResult.Default;
+                                        if (code[rn] == 'W') wanted = BallStatistics.BallResult.Wicket;
 
-                                        if (t == this.parent.InningStatistics[i].Over[j].Ball[k].Result &&
+                                        if (wanted == this.parent.InningStatistics[i].Over[j].Ball[k].Result &&
                                             this.parent.InningStatistics[i].Over[j].Ball[k].Aux.ToLower().IndexOf("run out") == -1)
                                         {
                                             c++;
@@ -198,14 +198,14 @@ namespace Cricket.Main
                                         if (k > this.parent.InningStatistics[i].Over[j].Ball.Count - 1) break;
                                     }
 
-                                    if (c == dat.Length - 2)
+                                    if (c == code.Length - 2)
                                     {
-                                        flag = true;
+                                        overMatched = true;
                                         break;
                                     }
                                 }
 
-                                if (flag)
+                                if (overMatched)
                                 {
                                     this.update.Add(res);
                                     break;
@@ -214,53 +214,53 @@ namespace Cricket.Main
                         }
                     }
                 }
-                else if (dat[0] == 'I')
+                else if (code[0] == 'I')
                 {
                     // "IR<n>" is met when any human batsman in one innings scored at least n runs.
-                    if (dat[1] == 'R')
+                    if (code[1] == 'R')
                     {
-                        int num = int.Parse(dat.Remove(0, 2));
+                        int target = int.Parse(code.Remove(0, 2));
                         for (int i = 0; i < Math.Min(this.parent.InningStatistics.Length, this.parent.InningNumber); i++)
                         {
-                            bool flag = false;
+                            bool reached = false;
                             if (TeamManager.Instance.HumanTeam.CompareTo(this.parent.InningStatistics[i].Team1) == 0)
                             {
                                 foreach (string key in this.parent.InningStatistics[i].Batsman.Keys)
                                 {
-                                    if (this.parent.InningStatistics[i].Batsman[key].Runs >= num)
+                                    if (this.parent.InningStatistics[i].Batsman[key].Runs >= target)
                                     {
-                                        flag = true;
+                                        reached = true;
                                         break;
                                     }
                                 }
                             }
 
-                            if (flag)
+                            if (reached)
                             {
                                 this.update.Add(res);
                                 break;
                             }
                         }
                     }
-                    else if (dat[1] == 'W')
+                    else if (code[1] == 'W')
                     {
-                        int num = int.Parse(dat.Remove(0, 2));
+                        int target = int.Parse(code.Remove(0, 2));
                         for (int i = 0; i < Math.Min(this.parent.InningStatistics.Length, this.parent.InningNumber); i++)
                         {
-                            bool flag = false;
+                            bool reached = false;
                             if (TeamManager.Instance.HumanTeam.CompareTo(this.parent.InningStatistics[i].Team2) == 0)
                             {
                                 foreach (string key in this.parent.InningStatistics[i].Bowler.Keys)
                                 {
-                                    if (this.parent.InningStatistics[i].Bowler[key].Wickets >= num)
+                                    if (this.parent.InningStatistics[i].Bowler[key].Wickets >= target)
                                     {
-                                        flag = true;
+                                        reached = true;
                                         break;
                                     }
                                 }
                             }
 
-                            if (flag)
+                            if (reached)
                             {
                                 this.update.Add(res);
                                 break;
@@ -274,10 +274,10 @@ namespace Cricket.Main
             for (int i = this.update.Count - 1; i >= 0; i--)
             {
                 int id = int.Parse(results[this.update[i]][0].ToString());
-                int l = int.Parse(results[this.update[i]][4].ToString());
+                int level = int.Parse(results[this.update[i]][4].ToString());
                 // Drops achievements the profile already holds at this row's level or higher, so
                 // only new ones stay in this.update.
-                List<List<object>> newresults = GameEngine.Database.DatabaseManager.Instance.ExecuteQuery("main", "select count(*) from achievements where level >= " + l + " and id = " + id + " and profile=\"" + EscapeSql(ProfileManager.Instance.ActiveProfile.Name) + "\"");
+                List<List<object>> newresults = GameEngine.Database.DatabaseManager.Instance.ExecuteQuery("main", "select count(*) from achievements where level >= " + level + " and id = " + id + " and profile=\"" + EscapeSql(ProfileManager.Instance.ActiveProfile.Name) + "\"");
                 if (newresults != null)
                 {
                     if (newresults.Count > 0)
@@ -347,9 +347,9 @@ namespace Cricket.Main
 
             // The poster reply is a comma-separated pair; the second field and then the first are
             // passed to GetFriend to find the recipient.
-            string[] a = service.GetPoster(id).Split(',');
-            string fun = a[1];
-            string result = a[0];
+            string[] poster = service.GetPoster(id).Split(',');
+            string firstName = poster[1];
+            string lastName = poster[0];
 
             user myself = null;
             user friend = null;
@@ -357,7 +357,7 @@ namespace Cricket.Main
             try
             {
                 myself = Social.GetUser();
-                friend = Social.GetFriend(fun, result);
+                friend = Social.GetFriend(firstName, lastName);
             }
             catch (Exception)
             {
@@ -402,41 +402,41 @@ namespace Cricket.Main
         {
             float strength = 0.0f;
 
-            int[] ti = new int[TeamManager.Instance.TeamList[team].Players.Count];
-            int[] bw = new int[TeamManager.Instance.TeamList[team].Players.Count];
+            int[] byTiming = new int[TeamManager.Instance.TeamList[team].Players.Count];
+            int[] bySkill = new int[TeamManager.Instance.TeamList[team].Players.Count];
 
-            // ti and bw hold indices into the player list, so sorting them leaves the team's own
+            // byTiming and bySkill hold indices into the player list, so sorting them leaves the team's own
             // order untouched.
             for (int i = 0; i < TeamManager.Instance.TeamList[team].Players.Count; i++)
             {
-                ti[i] = i;
-                bw[i] = i;
+                byTiming[i] = i;
+                bySkill[i] = i;
             }
 
-            // Selection sort, descending: ti by Timing and bw by Skill, each in its own order.
+            // Selection sort, descending: byTiming by Timing and bySkill by Skill, each on its own.
             for (int i = 0; i < TeamManager.Instance.TeamList[team].Players.Count; i++)
             {
-                string pt = TeamManager.Instance.TeamList[team].Players[ti[i]];
-                string pb = TeamManager.Instance.TeamList[team].Players[bw[i]];
+                string pt = TeamManager.Instance.TeamList[team].Players[byTiming[i]];
+                string pb = TeamManager.Instance.TeamList[team].Players[bySkill[i]];
 
                 for (int j = i + 1; j < TeamManager.Instance.TeamList[team].Players.Count; j++)
                 {
-                    string npt = TeamManager.Instance.TeamList[team].Players[ti[j]];
-                    string npb = TeamManager.Instance.TeamList[team].Players[bw[j]];
+                    string npt = TeamManager.Instance.TeamList[team].Players[byTiming[j]];
+                    string npb = TeamManager.Instance.TeamList[team].Players[bySkill[j]];
 
                     if (PlayerDescriptionManager.Instance.List[npt].Timing > PlayerDescriptionManager.Instance.List[pt].Timing)
                     {
-                        int temp = ti[i];
-                        ti[i] = ti[j];
-                        ti[j] = temp;
+                        int temp = byTiming[i];
+                        byTiming[i] = byTiming[j];
+                        byTiming[j] = temp;
                         pt = npt;
                     }
 
                     if (PlayerDescriptionManager.Instance.List[npb].Skill > PlayerDescriptionManager.Instance.List[pb].Skill)
                     {
-                        int temp = bw[i];
-                        bw[i] = bw[j];
-                        bw[j] = temp;
+                        int temp = bySkill[i];
+                        bySkill[i] = bySkill[j];
+                        bySkill[j] = temp;
                         pb = npb;
                     }
                 }
@@ -444,12 +444,11 @@ namespace Cricket.Main
 
             for (int i = 0; i < TeamManager.Instance.TeamList[team].Players.Count; i++)
             {
-                string p = TeamManager.Instance.TeamList[team].Players[bw[i]];
-                string pb = TeamManager.Instance.TeamList[team].Players[ti[i]];
+                string batsman = TeamManager.Instance.TeamList[team].Players[byTiming[i]];
 
                 if (i < 6)
                 {
-                    strength += PlayerDescriptionManager.Instance.List[pb].Timing / 100.0f;
+                    strength += PlayerDescriptionManager.Instance.List[batsman].Timing / 100.0f;
                 }
             }
 
@@ -467,40 +466,40 @@ namespace Cricket.Main
         {
             float strength = 0.0f;
 
-            int bni = 0;
+            int bowlersCounted = 0;
 
-            int[] ti = new int[TeamManager.Instance.TeamList[team].Players.Count];
-            int[] bw = new int[TeamManager.Instance.TeamList[team].Players.Count];
+            int[] byTiming = new int[TeamManager.Instance.TeamList[team].Players.Count];
+            int[] bySkill = new int[TeamManager.Instance.TeamList[team].Players.Count];
 
             for (int i = 0; i < TeamManager.Instance.TeamList[team].Players.Count; i++)
             {
-                ti[i] = i;
-                bw[i] = i;
+                byTiming[i] = i;
+                bySkill[i] = i;
             }
 
             for (int i = 0; i < TeamManager.Instance.TeamList[team].Players.Count; i++)
             {
-                string pt = TeamManager.Instance.TeamList[team].Players[ti[i]];
-                string pb = TeamManager.Instance.TeamList[team].Players[bw[i]];
+                string pt = TeamManager.Instance.TeamList[team].Players[byTiming[i]];
+                string pb = TeamManager.Instance.TeamList[team].Players[bySkill[i]];
 
                 for (int j = i + 1; j < TeamManager.Instance.TeamList[team].Players.Count; j++)
                 {
-                    string npt = TeamManager.Instance.TeamList[team].Players[ti[j]];
-                    string npb = TeamManager.Instance.TeamList[team].Players[bw[j]];
+                    string npt = TeamManager.Instance.TeamList[team].Players[byTiming[j]];
+                    string npb = TeamManager.Instance.TeamList[team].Players[bySkill[j]];
 
                     if (PlayerDescriptionManager.Instance.List[npt].Timing > PlayerDescriptionManager.Instance.List[pt].Timing)
                     {
-                        int temp = ti[i];
-                        ti[i] = ti[j];
-                        ti[j] = temp;
+                        int temp = byTiming[i];
+                        byTiming[i] = byTiming[j];
+                        byTiming[j] = temp;
                         pt = npt;
                     }
 
                     if (PlayerDescriptionManager.Instance.List[npb].Skill > PlayerDescriptionManager.Instance.List[pb].Skill)
                     {
-                        int temp = bw[i];
-                        bw[i] = bw[j];
-                        bw[j] = temp;
+                        int temp = bySkill[i];
+                        bySkill[i] = bySkill[j];
+                        bySkill[j] = temp;
                         pb = npb;
                     }
                 }
@@ -508,21 +507,20 @@ namespace Cricket.Main
 
             for (int i = 0; i < TeamManager.Instance.TeamList[team].Players.Count; i++)
             {
-                string pb = TeamManager.Instance.TeamList[team].Players[bw[i]];
-                string p = TeamManager.Instance.TeamList[team].Players[ti[i]];
+                string bowler = TeamManager.Instance.TeamList[team].Players[bySkill[i]];
 
-                if (bni < 6)
+                if (bowlersCounted < 6)
                 {
-                    // Only players reaching the 0.5 cutoff count toward bni, the divisor below.
-                    if (PlayerDescriptionManager.Instance.List[pb].Skill / 100.0f >= 0.5f)
+                    // Only players reaching the 0.5 cutoff count toward bowlersCounted, the divisor below.
+                    if (PlayerDescriptionManager.Instance.List[bowler].Skill / 100.0f >= 0.5f)
                     {
-                        strength += PlayerDescriptionManager.Instance.List[pb].Skill / 100.0f;
-                        bni++;
+                        strength += PlayerDescriptionManager.Instance.List[bowler].Skill / 100.0f;
+                        bowlersCounted++;
                     }
                 }
             }
 
-            strength /= bni;
+            strength /= bowlersCounted;
 
             return strength;
         }
