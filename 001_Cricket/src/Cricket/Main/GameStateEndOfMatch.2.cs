@@ -957,7 +957,7 @@ namespace Cricket.Main
                                             PlayerDescriptionManager.Instance.List[bowler].career[parent.Mode].innings2++;
                                         }
                                         
-                                        int w = 0;
+                                        int wicketsSoFar = 0;
 
                                         // Wickets are totalled over this innings and every earlier
                                         // one, so a ten-wicket haul can be counted again in a
@@ -968,11 +968,11 @@ namespace Cricket.Main
                                         {
                                             if (parent.InningStatistics[i].Bowler.ContainsKey(bowler))
                                             {
-                                                w += parent.InningStatistics[i].Bowler[bowler].Wickets;	                     
+                                                wicketsSoFar += parent.InningStatistics[i].Bowler[bowler].Wickets;	                     
                                             }
                                         }
 
-                                        if (w >= 10)
+                                        if (wicketsSoFar >= 10)
                                         {
                                             PlayerDescriptionManager.Instance.List[bowler].TenWicketHauls += 1;
                                             PlayerDescriptionManager.Instance.List[bowler].career[parent.Mode].twHauls++;
@@ -1133,10 +1133,10 @@ namespace Cricket.Main
                                 // most once per match.
                                 if (write == true)
                                 {
-                                    float[] tes = CalculateScores(TeamManager.Instance.BowlingTeam, TeamManager.Instance.BattingTeam, home, true);
+                                    float[] scores = CalculateScores(TeamManager.Instance.BowlingTeam, TeamManager.Instance.BattingTeam, home, true);
 
-                                    UpdateTeamScore(TeamManager.Instance.BowlingTeam, tes[0]);
-                                    UpdateTeamScore(TeamManager.Instance.BattingTeam, tes[1]);
+                                    UpdateTeamScore(TeamManager.Instance.BowlingTeam, scores[0]);
+                                    UpdateTeamScore(TeamManager.Instance.BattingTeam, scores[1]);
                                     UpdateAchievements(t1, 1, (parent.DuckworthLewisRuns != -1 ? parent.DuckworthLewisRuns : parent.InningStatistics[0].Runs) - parent.InningStatistics[1].Runs);
                                     write = false;
                                 }
@@ -1164,10 +1164,10 @@ namespace Cricket.Main
 
                                 if (write == true)
                                 {
-                                    float[] tes = CalculateScores(TeamManager.Instance.BattingTeam, TeamManager.Instance.BowlingTeam, home, true);
+                                    float[] scores = CalculateScores(TeamManager.Instance.BattingTeam, TeamManager.Instance.BowlingTeam, home, true);
 
-                                    UpdateTeamScore(TeamManager.Instance.BattingTeam, tes[0]);
-                                    UpdateTeamScore(TeamManager.Instance.BowlingTeam, tes[1]);
+                                    UpdateTeamScore(TeamManager.Instance.BattingTeam, scores[0]);
+                                    UpdateTeamScore(TeamManager.Instance.BowlingTeam, scores[1]);
                                     UpdateAchievements(t2, 0, 10 - parent.InningStatistics[1].Wickets);
                                     write = false;
                                 }
@@ -1178,10 +1178,10 @@ namespace Cricket.Main
 
                                 if (write == true)
                                 {
-                                    float[] tes = CalculateScores(TeamManager.Instance.BattingTeam, TeamManager.Instance.BowlingTeam, home, false);
+                                    float[] scores = CalculateScores(TeamManager.Instance.BattingTeam, TeamManager.Instance.BowlingTeam, home, false);
 
-                                    UpdateTeamScore(TeamManager.Instance.BattingTeam, tes[0]);
-                                    UpdateTeamScore(TeamManager.Instance.BowlingTeam, tes[1]);
+                                    UpdateTeamScore(TeamManager.Instance.BattingTeam, scores[0]);
+                                    UpdateTeamScore(TeamManager.Instance.BowlingTeam, scores[1]);
                                     UpdateAchievements("", -1, -1);
                                     write = false;
                                 }

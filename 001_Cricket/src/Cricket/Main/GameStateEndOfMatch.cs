@@ -67,14 +67,13 @@ namespace Cricket.Main
 
         public string FindPlayer(string shrt)
         {
-            string p;
             foreach (string pass in TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players)
             {
-                if (Strip(pass) == shrt || pass == shrt) { p = pass; return p; }
+                if (Strip(pass) == shrt || pass == shrt) { return pass; }
             }
             foreach (string pass in TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players)
             {
-                if (Strip(pass) == shrt || pass == shrt) { p = pass; return p; }
+                if (Strip(pass) == shrt || pass == shrt) { return pass; }
             }
             return null;
         }
@@ -329,68 +328,68 @@ namespace Cricket.Main
 
         private float GetPlayerScore(string player, int type)
         {
-            float s=0f;
+            float score=0f;
             
             if (type == 0)
             {
-                s = PlayerDescriptionManager.Instance.List[player].Timing / 100f * 1000f;
+                score = PlayerDescriptionManager.Instance.List[player].Timing / 100f * 1000f;
             }
             else if (type == 1)
             {
-                s = PlayerDescriptionManager.Instance.List[player].Skill / 100f * 1000f;
+                score = PlayerDescriptionManager.Instance.List[player].Skill / 100f * 1000f;
             }
 
-            return s;
+            return score;
         }
 
         private float CalculateBowlerScore(string t1, string t2, bool home)
         {
-            float s = GetPlayerScore(t1, 1);
+            float score = GetPlayerScore(t1, 1);
 
-            float s2 = GetPlayerScore(t2, 0);
+            float opponentScore = GetPlayerScore(t2, 0);
 
-            float d = 0;
+            float homeAdjustment = 0;
             if (home == true)
-                d = -4;
+                homeAdjustment = -4;
             else if (home == false)
-                d = 4;
+                homeAdjustment = 4;
 
-            s += 1f * Math.Max(0f, 20f + d + (s2 - s) * 0.05f);
+            score += Math.Max(0f, 20f + homeAdjustment + (opponentScore - score) * 0.05f);
 
-            return s;
+            return score;
         }
 
         private float CalculateBowlerScore2(string t1, float skill)
         {
-            float s = GetPlayerScore(t1, 1);
+            float score = GetPlayerScore(t1, 1);
 
-            float s2 = skill * 1000f;
+            float opponentScore = skill * 1000f;
 
             if (OptionsManager.Instance.OUT_DEBUG && GameInstance.VERBOSE)
             {
-                GameInstance.NOPLn(t1 + " : " + s + " vs " + s2 + " = " + (s + 1f * Math.Min(0f, (s2 - s) * 0.05f)));
+                GameInstance.NOPLn(t1 + " : " + score + " vs " + opponentScore + " = " + (score + Math.Min(0f, (opponentScore - score) * 0.05f)));
             }
 
-            s += 1f * Math.Min(0f, (s2 - s) * 0.05f);
+            score += Math.Min(0f, (opponentScore - score) * 0.05f);
 
-            return s;
+            return score;
         }
 
         private float CalculateBatsmanScore(string t1, int runs, float skill, bool home)
         {
-            float s = GetPlayerScore(t1, 0);
+            float score = GetPlayerScore(t1, 0);
             
-            float s2 = skill * 1000f;
+            float opponentScore = skill * 1000f;
 
-            float d = 0;
+            float homeAdjustment = 0;
             if (home == true)
-                d = -4;
+                homeAdjustment = -4;
             else if (home == false)
-                d = 4;
+                homeAdjustment = 4;
 
-            s += 1f * Math.Max(0f, runs + d + (s2 - s) * 0.05f);
+            score += Math.Max(0f, runs + homeAdjustment + (opponentScore - score) * 0.05f);
 
-            return s;
+            return score;
         }
 
         private float GetTeamScore(string team)
@@ -438,58 +437,58 @@ namespace Cricket.Main
 
         /// <summary>
         /// Returns the new ranking scores for t1 and t2, in that order. Reading either score
-        /// inserts a default 1000 row when none exists. g is the side that gets the -4 home
+        /// inserts a default 1000 row when none exists. homeTeam is the side that gets the -4 home
         /// adjustment and win means t1 won. The results are never negative.
         /// </summary>
-        private float[] CalculateScores(string t1, string t2, string g, bool win)
+        private float[] CalculateScores(string t1, string t2, string homeTeam, bool win)
         {
-            float s1 =  GetTeamScore(t1);
-            float s2 = GetTeamScore(t2);
+            float score1 =  GetTeamScore(t1);
+            float score2 = GetTeamScore(t2);
 
-            float os1 = s1;
-            float os2 = s2;
+            float oldScore1 = score1;
+            float oldScore2 = score2;
 
-            int n;
+            int homeAdjustment;
 
             if (win == true)
             {
-                n = 0;
-                if (t1.CompareTo(g) == 0)
+                homeAdjustment = 0;
+                if (t1.CompareTo(homeTeam) == 0)
                 {
-                    n = -4;
+                    homeAdjustment = -4;
                 }
-                else if (t2.CompareTo(g) == 0)
+                else if (t2.CompareTo(homeTeam) == 0)
                 {
-                    n = 4;
+                    homeAdjustment = 4;
                 }
 
-                s1 += 1f * Math.Max(0f, 20 + n + (s2 - s1) * 0.05f);
+                score1 += Math.Max(0f, 20 + homeAdjustment + (score2 - score1) * 0.05f);
                 // The loser drops by the same Math.Max formula, taken from the winner's new score
-                // and without the home adjustment, so its score never rises. Example: s1 = 1000,
-                // s2 = 1200, away winner gives s1 += 20 + 4 + 10 = 1034.
-                n = 0;
-                s2 -= 1f * Math.Max(0f, 20 + n + (s2 - s1) * 0.05f);
-                if (s1 < 0f) s1 = 0f;
-                if (s2 < 0f) s2 = 0f;
+                // and without the home adjustment, so its score never rises. Example: score1 = 1000,
+                // score2 = 1200, away winner gives score1 += 20 + 4 + 10 = 1034.
+                homeAdjustment = 0;
+                score2 -= Math.Max(0f, 20 + homeAdjustment + (score2 - score1) * 0.05f);
+                if (score1 < 0f) score1 = 0f;
+                if (score2 < 0f) score2 = 0f;
             }
             else
             {
-                float max = Math.Max(s1, s2);
-                float min = Math.Min(s1, s2);
+                float max = Math.Max(score1, score2);
+                float min = Math.Min(score1, score2);
 
-                float an = s1 > s2 ? -0.25f : s1 < s2 ? 0.25f : 0f;
-                float bn = s2 > s1 ? -0.25f : s2 < s1 ? 0.25f : 0f;
+                float step1 = score1 > score2 ? -0.25f : score1 < score2 ? 0.25f : 0f;
+                float step2 = score2 > score1 ? -0.25f : score2 < score1 ? 0.25f : 0f;
 
-                n = 0;
+                homeAdjustment = 0;
 
-                s1 += an * Math.Max(0f, 20 + n + (max - min) * 0.05f);
-                s2 -= bn * Math.Min(0f, 20 + n + (max - min) * 0.05f);
+                score1 += step1 * Math.Max(0f, 20 + homeAdjustment + (max - min) * 0.05f);
+                score2 -= step2 * Math.Min(0f, 20 + homeAdjustment + (max - min) * 0.05f);
 
-                if (s1 < 0f) s1 = 0f;
-                if (s2 < 0f) s2 = 0f;
+                if (score1 < 0f) score1 = 0f;
+                if (score2 < 0f) score2 = 0f;
             }
 
-            if (s1 > os1)
+            if (score1 > oldScore1)
             {
                 if (t1.CompareTo(TeamManager.Instance.BattingTeam) == 0)
                 {
@@ -501,7 +500,7 @@ namespace Cricket.Main
                 }
             }
 
-            if (s2 > os2)
+            if (score2 > oldScore2)
             {
                 if (t2.CompareTo(TeamManager.Instance.BattingTeam) == 0)
                 {
@@ -513,7 +512,7 @@ namespace Cricket.Main
                 }
             }
 
-            return new float[] { s1, s2 };
+            return new float[] { score1, score2 };
         }
 
         public void UpgradeBatsman(PlayerDescription pd, bool ignore = false)
@@ -687,22 +686,22 @@ namespace Cricket.Main
 
         public string Split(int value)
         {
-            string s = value.ToString();
-            string l = "";
-            int t = 0;
+            string digits = value.ToString();
+            string grouped = "";
+            int count = 0;
 
-            for (int i = s.Length - 1; i >= 0; i--)
+            for (int i = digits.Length - 1; i >= 0; i--)
             {
-                if (t > 0 && (t % 3) == 0)
+                if (count > 0 && (count % 3) == 0)
                 {
-                    l = "," + l;
+                    grouped = "," + grouped;
                 }
 
-                l = s[i] + l;
-                t++;
+                grouped = digits[i] + grouped;
+                count++;
             }
 
-            return l;
+            return grouped;
         }
 
         #endregion Private Functions
