@@ -31,7 +31,7 @@ namespace Cricket.Main
         List<MenuOption> option;
         List<MenuList> list;
         int start;
-        int lidx;
+        int hoveredRow;
         int error;
         String selected;
         Colour black = new Colour(0, 0, 0, 0.5f);
@@ -190,17 +190,17 @@ namespace Cricket.Main
             int index = 0;
 
             Font f = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-            int[] size2 = f.MeasureString("P");
+            int[] glyph = f.MeasureString("P");
             // Rows that fit between the 58-pixel top and the 50-pixel bottom margins, each one a
             // glyph height plus 10. For example, a 600-pixel screen with 20-pixel text gives
             // (600-108)/30 = 16 rows.
-            int size3 = (OpenGL.Height - 58 - 50) / (size2[1] + 10);
+            int rows = (OpenGL.Height - 58 - 50) / (glyph[1] + 10);
 
             foreach (String k in files.Keys)
             {
-                // Only keys from start to start+size3-1 get a row, so start is the scroll offset
+                // Only keys from start to start+rows-1 get a row, so start is the scroll offset
                 // in entries.
-                if (count >= start && count < start + size3)
+                if (count >= start && count < start + rows)
                 {
                     int[] size = f.MeasureString(k);
                     MenuList m;
@@ -208,7 +208,7 @@ namespace Cricket.Main
                         m = null;
                         // Each row is one line pitch tall, less 2 pixels, which leaves a gap
                         // between rows.
-                        m = new MenuList(35, 58 + index * (size2[1] + 10), OpenGL.Width - 60, 58 + (index + 1) * (size2[1] + 10) - 2, k, index, ids[k] == -1);
+                        m = new MenuList(35, 58 + index * (glyph[1] + 10), OpenGL.Width - 60, 58 + (index + 1) * (glyph[1] + 10) - 2, k, index, ids[k] == -1);
                         m.Center = false;
                         // The highlight is restored by matching the key, because the rows are
                         // rebuilt on every scroll or click.
@@ -247,12 +247,12 @@ namespace Cricket.Main
                     }
                 }
 
-                lidx = -1;
+                hoveredRow = -1;
                 for (int i = 0; i < list.Count; ++i)
                 {
                     if (list[i].MouseOver(SDL.MouseX, SDL.MouseY) && !list[i].Disabled)
                     {
-                        lidx = i;
+                        hoveredRow = i;
                         break;
                     }
                 }
@@ -260,17 +260,17 @@ namespace Cricket.Main
 
             // A row click waits for the button to be released so one press toggles the row only
             // once.
-            if (SDL.LeftButton && lidx != -1 && error == 0)
+            if (SDL.LeftButton && hoveredRow != -1 && error == 0)
             {
                 //to make sure the button can't be pressed again
                 while (SDL.LeftButton)
                     SDL.Update();
-                String index = list[lidx].Text;
-                list[lidx].Selected = !list[lidx].Selected;
+                String key = list[hoveredRow].Text;
+                list[hoveredRow].Selected = !list[hoveredRow].Selected;
                 // Clicking the selected row again clears selected. A hidden entry never becomes
                 // selected.
-                if (list[lidx].Selected && ids[index] != -1)
-                    selected = index;
+                if (list[hoveredRow].Selected && ids[key] != -1)
+                    selected = key;
                 else
                     selected = "";
 
@@ -296,11 +296,11 @@ namespace Cricket.Main
                     case 1://down
                         {
                             Font f = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-                            int[] size2 = f.MeasureString("P");
-                            int size3 = (OpenGL.Height - 58 - 50) / (size2[1] + 10);
+                            int[] glyph = f.MeasureString("P");
+                            int rows = (OpenGL.Height - 58 - 50) / (glyph[1] + 10);
 
                             // Scrolling down stops once the last entry is in the last visible row.
-                            if (start + size3 < files.Count)
+                            if (start + rows < files.Count)
                             {
                                 ++start;
                                 bar.SetValue(start);
@@ -396,28 +396,28 @@ namespace Cricket.Main
                 option[i].Draw(cursor, ms);
             }
 
-            int struc = -1;
+            int hovered = -1;
             if (list != null)
             {
                 // The hovered row is drawn last so it sits above its neighbours.
                 for (int i = 0; i < list.Count; ++i)
                 {
                     if (list[i].MouseOver(SDL.MouseX, SDL.MouseY))
-                        struc = i;
+                        hovered = i;
                     else
                         list[i].Draw();
                 }
 
-                if (struc != -1)
-                    list[struc].Draw();
+                if (hovered != -1)
+                    list[hovered].Draw();
             }
 
-            int[] size2 = font.MeasureString("P");
-            int size3 = (OpenGL.Height - 58 - 50) / (size2[1] + 10);
+            int[] glyph = font.MeasureString("P");
+            int rows = (OpenGL.Height - 58 - 50) / (glyph[1] + 10);
             // The track bar is built once, on first draw, sized to the number of challenges
             // fetched and the visible row count.
             if (bar == null)
-                bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height - 85, 0, files.Keys.Count, 0, size3);
+                bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height - 85, 0, files.Keys.Count, 0, rows);
             // A bar drag returns the new first row, and the list is rebuilt from there.
             int hit = bar.Update();
             if (hit != -1)
