@@ -196,21 +196,21 @@ namespace Cricket.Main
                                 CreateMenu();
                                 break;
                             case (6): // level +
-                                // 4 is the last index of LEVEL (PRO). It has to change together
-                                // with LEVEL and DifficultyLevel.
-                                OptionsManager.Instance.Level = (OptionsManager.DifficultyLevel)Math.Min((int)OptionsManager.Instance.Level + 1, 4);
+                                // LEVEL.Length - 1 is the last index of LEVEL (PRO), so LEVEL has
+                                // to list one name per DifficultyLevel.
+                                OptionsManager.Instance.Level = (OptionsManager.DifficultyLevel)Math.Min((int)OptionsManager.Instance.Level + 1, LEVEL.Length - 1);
                                 OptionsManager.Instance.Save(Game.APPFOLDER + "\\data\\options.ini");
                                 CreateMenu();
                                 break;
                             case (201):
                                 // With only two scoring styles, both arrows simply flip between 0
                                 // and 1.
-                                OptionsManager.Instance.ScoreType = (OptionsManager.Instance.ScoreType + 1) % 2;
+                                OptionsManager.Instance.ScoreType = (OptionsManager.Instance.ScoreType + 1) % SCORE.Length;
                                 OptionsManager.Instance.Save(Game.APPFOLDER + "\\data\\options.ini");
                                 CreateMenu();
                                 break;
                             case (202):
-                                OptionsManager.Instance.ScoreType = (OptionsManager.Instance.ScoreType + 1) % 2;
+                                OptionsManager.Instance.ScoreType = (OptionsManager.Instance.ScoreType + 1) % SCORE.Length;
                                 OptionsManager.Instance.Save(Game.APPFOLDER + "\\data\\options.ini");
                                 CreateMenu();
                                 break;
@@ -223,7 +223,7 @@ namespace Cricket.Main
                             case (9):
                                 // This wraps, unlike the arrow cases. Example: PRO (4) becomes (4
                                 // + 1) % 5 = 0, which is BEGINNER.
-                                OptionsManager.Instance.Level = (OptionsManager.DifficultyLevel)(((int)OptionsManager.Instance.Level + 1) % 5);
+                                OptionsManager.Instance.Level = (OptionsManager.DifficultyLevel)(((int)OptionsManager.Instance.Level + 1) % LEVEL.Length);
                                 OptionsManager.Instance.Save(Game.APPFOLDER + "\\data\\options.ini");
                                 CreateMenu();
                                 break;
