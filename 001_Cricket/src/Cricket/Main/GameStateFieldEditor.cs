@@ -53,16 +53,16 @@ namespace Cricket.Main
 		/// </summary>
 		public float Diff(float a1, float a2)
 		{
-			float num = Math.Abs(a1 - a2);
-			while (num < -(float)Math.PI)
+			float diff = Math.Abs(a1 - a2);
+			while (diff < -(float)Math.PI)
 			{
-				num += (float)Math.PI * 2f;
+				diff += (float)Math.PI * 2f;
 			}
-			while (num > (float)Math.PI)
+			while (diff > (float)Math.PI)
 			{
-				num -= (float)Math.PI * 2f;
+				diff -= (float)Math.PI * 2f;
 			}
-			return Math.Abs(num);
+			return Math.Abs(diff);
 		}
 
 		public GameStateFieldEditor()
@@ -84,8 +84,8 @@ namespace Cricket.Main
 		{
 			for (int i = 0; i < parent.Fielders; i++)
 			{
-				float num = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[i].Position.X;
-				parent.Fielder[i].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + num;
+				float offset = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[i].Position.X;
+				parent.Fielder[i].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + offset;
 				parent.Fielder[i].OriginalPosition = parent.Fielder[i].Position.Copy();
 			}
 		}
@@ -126,13 +126,13 @@ namespace Cricket.Main
 			// Buttons from index 2 on share one centred row, 70 pixels wide and 75 apart. With 11
 			// options the row spans 8·75 + 70 = 670 pixels, starting at Width/2 - 335. The prev
 			// and next arrows (indices 0 and 1) keep their own positions.
-			int num = (option.Count - 3) * 75 + 70;
-			int num2 = OpenGL.Width / 2 - num / 2;
+			int rowWidth = (option.Count - 3) * 75 + 70;
+			int left = OpenGL.Width / 2 - rowWidth / 2;
 			for (int i = 2; i < option.Count; i++)
 			{
-				option[i].x1 = num2;
-				option[i].x2 = num2 + 70;
-				num2 += 75;
+				option[i].x1 = left;
+				option[i].x2 = left + 70;
+				left += 75;
 			}
 		}
 
@@ -277,17 +277,17 @@ namespace Cricket.Main
 					{
 						for (int i = 0; i < parent.Fielders; i++)
 						{
-							float num = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i].X / 360f * (float)Math.PI * 2f;
-							float num2 = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i].Y;
-							string text = parent.InningStatistics[parent.InningNumber].FindPosition(num, num2);
+							float radians = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i].X / 360f * (float)Math.PI * 2f;
+							float radius = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i].Y;
+							string position = parent.InningStatistics[parent.InningNumber].FindPosition(radians, radius);
 							// Against a spin bowler, any position whose name contains "slip" is
 							// pulled in to a quarter of its stored radius.
-							if (text.ToLower().IndexOf("slip") != -1 && PlayerDescriptionManager.Instance.ActiveBowlerDescription.Type.ToString().ToLower().IndexOf("spin") != -1)
+							if (position.ToLower().IndexOf("slip") != -1 && PlayerDescriptionManager.Instance.ActiveBowlerDescription.Type.ToString().ToLower().IndexOf("spin") != -1)
 							{
-								num2 /= 4f;
+								radius /= 4f;
 							}
-							parent.Fielder[i].Position.X = (float)Math.Cos(num) * num2 * Pitch.Instance.Description.BoundarySizeW;
-							parent.Fielder[i].Position.Y = (float)Math.Sin(num) * num2 * Pitch.Instance.Description.BoundarySizeH;
+							parent.Fielder[i].Position.X = (float)Math.Cos(radians) * radius * Pitch.Instance.Description.BoundarySizeW;
+							parent.Fielder[i].Position.Y = (float)Math.Sin(radians) * radius * Pitch.Instance.Description.BoundarySizeH;
 						}
 						// In ADVANCED mode, layouts are applied mirrored for a left-handed batsman
 						// on strike.
@@ -325,15 +325,15 @@ namespace Cricket.Main
 					{
 						for (int m = 0; m < parent.Fielders; m++)
 						{
-							float num3 = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[m].X / 360f * (float)Math.PI * 2f;
-							float num4 = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[m].Y;
-							string text2 = parent.InningStatistics[parent.InningNumber].FindPosition(num3, num4);
-							if (text2.ToLower().IndexOf("slip") != -1 && PlayerDescriptionManager.Instance.ActiveBowlerDescription.Type.ToString().ToLower().IndexOf("spin") != -1)
+							float radians = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[m].X / 360f * (float)Math.PI * 2f;
+							float radius = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[m].Y;
+							string position = parent.InningStatistics[parent.InningNumber].FindPosition(radians, radius);
+							if (position.ToLower().IndexOf("slip") != -1 && PlayerDescriptionManager.Instance.ActiveBowlerDescription.Type.ToString().ToLower().IndexOf("spin") != -1)
 							{
-								num4 /= 4f;
+								radius /= 4f;
 							}
-							parent.Fielder[m].Position.X = (float)Math.Cos(num3) * num4 * Pitch.Instance.Description.BoundarySizeW;
-							parent.Fielder[m].Position.Y = (float)Math.Sin(num3) * num4 * Pitch.Instance.Description.BoundarySizeH;
+							parent.Fielder[m].Position.X = (float)Math.Cos(radians) * radius * Pitch.Instance.Description.BoundarySizeW;
+							parent.Fielder[m].Position.Y = (float)Math.Sin(radians) * radius * Pitch.Instance.Description.BoundarySizeH;
 						}
 						if (parent.InningStatistics[parent.InningNumber].CloneField == 0 && PlayerDescriptionManager.Instance.List[parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name].BattingHand == PlayerDescription.HandType.Left)
 						{
@@ -355,40 +355,40 @@ namespace Cricket.Main
 				// entry at the current index and the file is rewritten.
 				case 2:
 				{
-					bool flag = false;
-					for (int num5 = 0; num5 < FieldSettingManager.Instance.List.Count; num5++)
+					bool nameExists = false;
+					for (int i = 0; i < FieldSettingManager.Instance.List.Count; i++)
 					{
-						if (FieldSettingManager.Instance.List[num5].Name.CompareTo(n) == 0)
+						if (FieldSettingManager.Instance.List[i].Name.CompareTo(n) == 0)
 						{
-							flag = true;
+							nameExists = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!nameExists)
 					{
 						FieldSetting fieldSetting = new FieldSetting();
 						fieldSetting.Name = n;
-						for (int num6 = 0; num6 < parent.Fielders; num6++)
+						for (int i = 0; i < parent.Fielders; i++)
 						{
 							// Converts a fielder to stored form, measured from the pitch centre.
 							// For example, dx = 30 and dy = 40 with both boundary sizes at 100
 							// gives an angle of 53.13° and a radius of 0.5.
-							float num7 = (float)Math.Atan2(parent.Fielder[num6].Position.Y - pp.Y, parent.Fielder[num6].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
-							float num8 = (parent.Fielder[num6].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
-							float num9 = (parent.Fielder[num6].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
-							float num10 = (float)Math.Sqrt(num8 * num8 + num9 * num9);
-							fieldSetting.Position.Add(new Vector3D(num7, num10, 0f));
+							float degrees = (float)Math.Atan2(parent.Fielder[i].Position.Y - pp.Y, parent.Fielder[i].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
+							float dx = (parent.Fielder[i].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
+							float dy = (parent.Fielder[i].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
+							float radius = (float)Math.Sqrt(dx * dx + dy * dy);
+							fieldSetting.Position.Add(new Vector3D(degrees, radius, 0f));
 						}
 						FieldSettingManager.Instance.List.Add(fieldSetting);
 						FieldSettingManager.Instance.Index = FieldSettingManager.Instance.List.Count - 1;
 					}
-					for (int num11 = 0; num11 < parent.Fielders; num11++)
+					for (int i = 0; i < parent.Fielders; i++)
 					{
-						float num12 = (float)Math.Atan2(parent.Fielder[num11].Position.Y - pp.Y, parent.Fielder[num11].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
-						float num13 = (parent.Fielder[num11].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
-						float num14 = (parent.Fielder[num11].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
-						float num15 = (float)Math.Sqrt(num13 * num13 + num14 * num14);
-						FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[num11] = new Vector3D(num12, num15, 0f);
+						float degrees = (float)Math.Atan2(parent.Fielder[i].Position.Y - pp.Y, parent.Fielder[i].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
+						float dx = (parent.Fielder[i].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
+						float dy = (parent.Fielder[i].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
+						float radius = (float)Math.Sqrt(dx * dx + dy * dy);
+						FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i] = new Vector3D(degrees, radius, 0f);
 					}
 					FieldSettingManager.Instance.Save(".\\data\\fields.bdb");
 					break;
@@ -404,13 +404,13 @@ namespace Cricket.Main
 					{
 						if (fidx != -1)
 						{
-							for (int num16 = 0; num16 < parent.Fielders; num16++)
+							for (int i = 0; i < parent.Fielders; i++)
 							{
-								float num17 = (float)Math.Atan2(parent.Fielder[num16].Position.Y - pp.Y, parent.Fielder[num16].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
-								float num18 = (parent.Fielder[num16].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
-								float num19 = (parent.Fielder[num16].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
-								float num20 = (float)Math.Sqrt(num18 * num18 + num19 * num19);
-								FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[num16] = new Vector3D(num17, num20, 0f);
+								float degrees = (float)Math.Atan2(parent.Fielder[i].Position.Y - pp.Y, parent.Fielder[i].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
+								float dx = (parent.Fielder[i].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
+								float dy = (parent.Fielder[i].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
+								float radius = (float)Math.Sqrt(dx * dx + dy * dy);
+								FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i] = new Vector3D(degrees, radius, 0f);
 							}
 						}
 						if (parent.InningStatistics[parent.InningNumber].CloneField > 0)
@@ -432,36 +432,36 @@ namespace Cricket.Main
 							// right-handed orientation, while the fielders on screen keep their
 							// mirrored spots. OriginalPosition ends up mirrored twice, so it
 							// matches what is shown.
-							bool flag2 = PlayerDescriptionManager.Instance.List[parent.Batsman[facing].Name].BattingHand == PlayerDescription.HandType.Right;
-							if (flag2)
+							bool rightHanded = PlayerDescriptionManager.Instance.List[parent.Batsman[facing].Name].BattingHand == PlayerDescription.HandType.Right;
+							if (rightHanded)
 							{
-								for (int num21 = 0; num21 < parent.Fielders; num21++)
+								for (int i = 0; i < parent.Fielders; i++)
 								{
-									parent.Fielder[num21].OriginalPosition = parent.Fielder[num21].Position.Copy();
+									parent.Fielder[i].OriginalPosition = parent.Fielder[i].Position.Copy();
 									if (parent.InningStatistics[parent.InningNumber].CloneField == 1)
 									{
-										parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[num21].Position.Copy());
+										parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[i].Position.Copy());
 									}
 									else
 									{
-										parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[num21].Position.Copy());
+										parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[i].Position.Copy());
 									}
 								}
 							}
 							else
 							{
 								FixField();
-								for (int num22 = 0; num22 < parent.Fielders; num22++)
+								for (int i = 0; i < parent.Fielders; i++)
 								{
 									if (parent.InningStatistics[parent.InningNumber].CloneField == 1)
 									{
-										parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[num22].Position.Copy());
+										parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[i].Position.Copy());
 									}
 									else
 									{
-										parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[num22].Position.Copy());
+										parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[i].Position.Copy());
 									}
-									parent.Fielder[num22].OriginalPosition = parent.Fielder[num22].Position.Copy();
+									parent.Fielder[i].OriginalPosition = parent.Fielder[i].Position.Copy();
 								}
 								FixField();
 							}
@@ -475,10 +475,10 @@ namespace Cricket.Main
 								parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field.Add(parent.Batsman[facing].Name, new List<Vector3D>());
 							}
 							parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name] = new List<Vector3D>();
-							for (int num23 = 0; num23 < parent.Fielders; num23++)
+							for (int i = 0; i < parent.Fielders; i++)
 							{
-								parent.Fielder[num23].OriginalPosition = parent.Fielder[num23].Position.Copy();
-								parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name].Add(parent.Fielder[num23].Position.Copy());
+								parent.Fielder[i].OriginalPosition = parent.Fielder[i].Position.Copy();
+								parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name].Add(parent.Fielder[i].Position.Copy());
 							}
 						}
 					}
@@ -504,8 +504,8 @@ namespace Cricket.Main
 						parent.Fielder[k].Position = parent.Fielder[k].OriginalPosition.Copy();
 						if (parent.LastHand != PlayerDescriptionManager.Instance.List[parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name].BattingHand)
 						{
-							float num24 = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[k].Position.X;
-							parent.Fielder[k].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + num24;
+							float offset = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[k].Position.X;
+							parent.Fielder[k].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + offset;
 						}
 					}
 					ModalRenderFadeOut(120f);
@@ -531,8 +531,8 @@ namespace Cricket.Main
 						parent.Fielder[l].Position = parent.Fielder[l].OriginalPosition.Copy();
 						if (parent.LastHand != PlayerDescriptionManager.Instance.List[parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name].BattingHand)
 						{
-							float num25 = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[l].Position.X;
-							parent.Fielder[l].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + num25;
+							float offset = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - parent.Fielder[l].Position.X;
+							parent.Fielder[l].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + offset;
 						}
 					}
 					return;
@@ -543,25 +543,25 @@ namespace Cricket.Main
 					// USER-DEFINED7 when 7 layouts exist) and selects it.
 					FieldSetting fieldSetting = new FieldSetting();
 					fieldSetting.Name = "USER-DEFINED" + FieldSettingManager.Instance.List.Count;
-					for (int num26 = 0; num26 < parent.Fielders; num26++)
+					for (int i = 0; i < parent.Fielders; i++)
 					{
-						float num27 = (float)Math.Atan2(parent.Fielder[num26].Position.Y - pp.Y, parent.Fielder[num26].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
-						float num28 = (parent.Fielder[num26].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
-						float num29 = (parent.Fielder[num26].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
-						float num30 = (float)Math.Sqrt(num28 * num28 + num29 * num29);
-						fieldSetting.Position.Add(new Vector3D(num27, num30, 0f));
+						float degrees = (float)Math.Atan2(parent.Fielder[i].Position.Y - pp.Y, parent.Fielder[i].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
+						float dx = (parent.Fielder[i].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
+						float dy = (parent.Fielder[i].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
+						float radius = (float)Math.Sqrt(dx * dx + dy * dy);
+						fieldSetting.Position.Add(new Vector3D(degrees, radius, 0f));
 					}
 					FieldSettingManager.Instance.List.Add(fieldSetting);
 					FieldSettingManager.Instance.Index = FieldSettingManager.Instance.List.Count - 1;
 					if (FieldSettingManager.Instance.Valid)
 					{
-						for (int num31 = 0; num31 < parent.Fielders; num31++)
+						for (int i = 0; i < parent.Fielders; i++)
 						{
-							float num32 = (float)Math.Atan2(parent.Fielder[num31].Position.Y - pp.Y, parent.Fielder[num31].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
-							float num33 = (parent.Fielder[num31].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
-							float num34 = (parent.Fielder[num31].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
-							float num35 = (float)Math.Sqrt(num33 * num33 + num34 * num34);
-							FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[num31] = new Vector3D(num32, num35, 0f);
+							float degrees = (float)Math.Atan2(parent.Fielder[i].Position.Y - pp.Y, parent.Fielder[i].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
+							float dx = (parent.Fielder[i].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
+							float dy = (parent.Fielder[i].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
+							float radius = (float)Math.Sqrt(dx * dx + dy * dy);
+							FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i] = new Vector3D(degrees, radius, 0f);
 						}
 					}
 					n = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Name;
@@ -587,13 +587,13 @@ namespace Cricket.Main
 						}
 						if (FieldSettingManager.Instance.Valid)
 						{
-							for (int fi = 0; fi < parent.Fielders; fi++)
+							for (int i = 0; i < parent.Fielders; i++)
 							{
-								float num36 = (float)Math.Atan2(parent.Fielder[fi].Position.Y - pp.Y, parent.Fielder[fi].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
-								float num37 = (parent.Fielder[fi].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
-								float num38 = (parent.Fielder[fi].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
-								float num39 = (float)Math.Sqrt(num37 * num37 + num38 * num38);
-								FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[fi] = new Vector3D(num36, num39, 0f);
+								float degrees = (float)Math.Atan2(parent.Fielder[i].Position.Y - pp.Y, parent.Fielder[i].Position.X - pp.X) / ((float)Math.PI * 2f) * 360f;
+								float dx = (parent.Fielder[i].Position.X - pp.X) / Pitch.Instance.Description.BoundarySizeW;
+								float dy = (parent.Fielder[i].Position.Y - pp.Y) / Pitch.Instance.Description.BoundarySizeH;
+								float radius = (float)Math.Sqrt(dx * dx + dy * dy);
+								FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Position[i] = new Vector3D(degrees, radius, 0f);
 							}
 						}
 						n = FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Name;
@@ -624,10 +624,10 @@ namespace Cricket.Main
 							parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field.Add(parent.Batsman[facing].Name, new List<Vector3D>());
 						}
 						parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name] = new List<Vector3D>();
-						for (int num53 = 0; num53 < parent.Fielders; num53++)
+						for (int i = 0; i < parent.Fielders; i++)
 						{
-							parent.Fielder[num53].OriginalPosition = parent.Fielder[num53].Position.Copy();
-							parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name].Add(parent.Fielder[num53].Position.Copy());
+							parent.Fielder[i].OriginalPosition = parent.Fielder[i].Position.Copy();
+							parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name].Field[parent.Batsman[facing].Name].Add(parent.Fielder[i].Position.Copy());
 						}
 						CreateMenu();
 						break;
@@ -644,36 +644,36 @@ namespace Cricket.Main
 						}
 						parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name] = new List<Vector3D>();
 					}
-					bool flag3 = PlayerDescriptionManager.Instance.List[parent.Batsman[facing].Name].BattingHand == PlayerDescription.HandType.Right;
-					if (flag3)
+					bool rightHanded = PlayerDescriptionManager.Instance.List[parent.Batsman[facing].Name].BattingHand == PlayerDescription.HandType.Right;
+					if (rightHanded)
 					{
-						for (int num40 = 0; num40 < parent.Fielders; num40++)
+						for (int i = 0; i < parent.Fielders; i++)
 						{
-							parent.Fielder[num40].OriginalPosition = parent.Fielder[num40].Position.Copy();
+							parent.Fielder[i].OriginalPosition = parent.Fielder[i].Position.Copy();
 							if (parent.InningStatistics[parent.InningNumber].CloneField == 1)
 							{
-								parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[num40].Position.Copy());
+								parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[i].Position.Copy());
 							}
 							else
 							{
-								parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[num40].Position.Copy());
+								parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[i].Position.Copy());
 							}
 						}
 					}
 					else
 					{
 						FixField();
-						for (int num41 = 0; num41 < parent.Fielders; num41++)
+						for (int i = 0; i < parent.Fielders; i++)
 						{
 							if (parent.InningStatistics[parent.InningNumber].CloneField == 1)
 							{
-								parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[num41].Position.Copy());
+								parent.InningStatistics[parent.InningNumber].SimpleField.Add(parent.Fielder[i].Position.Copy());
 							}
 							else
 							{
-								parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[num41].Position.Copy());
+								parent.InningStatistics[parent.InningNumber].IntermField[parent.Bowler.Name].Add(parent.Fielder[i].Position.Copy());
 							}
-							parent.Fielder[num41].OriginalPosition = parent.Fielder[num41].Position.Copy();
+							parent.Fielder[i].OriginalPosition = parent.Fielder[i].Position.Copy();
 						}
 						FixField();
 					}
@@ -695,67 +695,68 @@ namespace Cricket.Main
 				}
 				// The grab offset (click - topLeft) keeps the marker under the same point of the
 				// cursor during the drag, instead of jumping its base to the mouse.
-				float num42 = -(OptionsManager.Instance.Width / 2 - (SDL.MouseX - (click.X - topLeft.X)));
-				float num43 = -(OptionsManager.Instance.Height / 2 - (SDL.MouseY - (click.Y - topLeft.Y)));
+				float dx = -(OptionsManager.Instance.Width / 2 - (SDL.MouseX - (click.X - topLeft.X)));
+				float dy = -(OptionsManager.Instance.Height / 2 - (SDL.MouseY - (click.Y - topLeft.Y)));
 				// Screen offset is made relative to the drawn ellipse: half-width (Width-20)/2 and
-				// half-height (Height-90)/2. num46 is the elliptical radius, and num47 and num48
-				// are the plain distance over each half-axis.
-				float num44 = num42 / ((OptionsManager.Instance.Width - 20) / 2);
-				float num45 = num43 / ((OptionsManager.Instance.Height - 90) / 2);
-				float num46 = (float)Math.Sqrt(num44 * num44 + num45 * num45);
-				float num47 = (float)Math.Sqrt(num42 * num42 + num43 * num43) / ((OptionsManager.Instance.Height - 90) / 2);
-				float num48 = (float)Math.Sqrt(num42 * num42 + num43 * num43) / ((OptionsManager.Instance.Width - 20) / 2);
-				float num49 = (float)Math.Atan2(num43, num42);
-				if (num49 < 0f)
+				// half-height (Height-90)/2. ellipseRadius is the elliptical radius, and
+				// radiusOverHalfHeight and radiusOverHalfWidth are the plain distance over each
+				// half-axis.
+				float relX = dx / ((OptionsManager.Instance.Width - 20) / 2);
+				float relY = dy / ((OptionsManager.Instance.Height - 90) / 2);
+				float ellipseRadius = (float)Math.Sqrt(relX * relX + relY * relY);
+				float radiusOverHalfHeight = (float)Math.Sqrt(dx * dx + dy * dy) / ((OptionsManager.Instance.Height - 90) / 2);
+				float radiusOverHalfWidth = (float)Math.Sqrt(dx * dx + dy * dy) / ((OptionsManager.Instance.Width - 20) / 2);
+				float radians = (float)Math.Atan2(dy, dx);
+				if (radians < 0f)
 				{
-					num49 += (float)Math.PI * 2f;
+					radians += (float)Math.PI * 2f;
 				}
-				angle = num49 / ((float)Math.PI * 2f) * 360f;
+				angle = radians / ((float)Math.PI * 2f) * 360f;
 				// Radii are capped at 0.975 so a dragged fielder stays just inside the boundary.
-				if (num46 > 0.975f)
+				if (ellipseRadius > 0.975f)
 				{
-					num46 = 0.975f;
+					ellipseRadius = 0.975f;
 				}
-				dist = num46;
-				if (num48 > 0.975f)
+				dist = ellipseRadius;
+				if (radiusOverHalfWidth > 0.975f)
 				{
-					num48 = 0.975f;
+					radiusOverHalfWidth = 0.975f;
 				}
-				if (num47 > 0.975f)
+				if (radiusOverHalfHeight > 0.975f)
 				{
-					num47 = 0.975f;
+					radiusOverHalfHeight = 0.975f;
 				}
-				float num50 = angle;
-				float num51 = pp.X + (float)Math.Cos(num50 / 180f * Math.PI) * Math.Abs(num48) * (float)Field.Instance.BoundaryRadiusW;
-				float num52 = pp.Y + (float)Math.Sin(num50 / 180f * Math.PI) * Math.Abs(num47) * (float)Field.Instance.BoundaryRadiusH;
+				float degrees = angle;
+				float x = pp.X + (float)Math.Cos(degrees / 180f * Math.PI) * Math.Abs(radiusOverHalfWidth) * (float)Field.Instance.BoundaryRadiusW;
+				float y = pp.Y + (float)Math.Sin(degrees / 180f * Math.PI) * Math.Abs(radiusOverHalfHeight) * (float)Field.Instance.BoundaryRadiusH;
 				// Moves pp to the pitch's corner for the overlap test below. It is moved back
 				// after the test.
 				pp.X -= PitchDescription.PITCH_WIDTH / 2;
 				pp.Y -= PitchDescription.PITCH_LENGTH / 2;
 				// A drop within 15 units of the pitch rectangle is pushed out to the nearest
 				// outside corner, 15 units beyond the pitch on both axes.
-				if (num51 >= pp.X - 15f && num51 <= pp.X + (float)PitchDescription.PITCH_WIDTH + 15f && num52 >= pp.Y - 15f && num52 <= pp.Y + (float)PitchDescription.PITCH_LENGTH + 15f)
+				if (x >= pp.X - 15f && x <= pp.X + (float)PitchDescription.PITCH_WIDTH + 15f && y >= pp.Y - 15f && y <= pp.Y + (float)PitchDescription.PITCH_LENGTH + 15f)
 				{
-					if (num51 > pp.X + PitchDescription.PITCH_WIDTH / 2)
+					if (x > pp.X + PitchDescription.PITCH_WIDTH / 2)
 					{
-						num51 = pp.X + (float)PitchDescription.PITCH_WIDTH + 15f;
+						x = pp.X + (float)PitchDescription.PITCH_WIDTH + 15f;
 					}
-					if (num51 <= pp.X + PitchDescription.PITCH_WIDTH / 2)
+					if (x <= pp.X + PitchDescription.PITCH_WIDTH / 2)
 					{
-						num51 = pp.X - 15f;
+						x = pp.X - 15f;
 					}
-					if (num52 > pp.Y + PitchDescription.PITCH_LENGTH / 2)
+					if (y > pp.Y + PitchDescription.PITCH_LENGTH / 2)
 					{
-						num52 = pp.Y + (float)PitchDescription.PITCH_LENGTH + 15f;
+						y = pp.Y + (float)PitchDescription.PITCH_LENGTH + 15f;
 					}
-					if (num52 <= pp.Y + PitchDescription.PITCH_LENGTH / 2)
+					if (y <= pp.Y + PitchDescription.PITCH_LENGTH / 2)
 					{
-						num52 = pp.Y - 15f;
+						y = pp.Y - 15f;
 					}
 				}
 				pp.X += PitchDescription.PITCH_WIDTH / 2;
 				pp.Y += PitchDescription.PITCH_LENGTH / 2;
-				parent.Fielder[hilight - 1].Position = new Vector3D(num51, num52, 0f);
+				parent.Fielder[hilight - 1].Position = new Vector3D(x, y, 0f);
 				// Any manual move turns the field into an unnamed CUSTOM layout.
 				fidx = -1;
 				n = "CUSTOM";
@@ -768,9 +769,9 @@ namespace Cricket.Main
 		/// </summary>
 		public bool IsPointInsideEllipse(float px, float py, float w, float h, float ex, float ey)
 		{
-			float num = px - ex;
-			float num2 = py - ey;
-			return num * num / (w * w) + num2 * num2 / (h * h) <= 1f;
+			float dx = px - ex;
+			float dy = py - ey;
+			return dx * dx / (w * w) + dy * dy / (h * h) <= 1f;
 		}
 
 		public override void ProcessVisual(float ms, float ms2)
@@ -788,45 +789,45 @@ namespace Cricket.Main
 			Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
 			Colour colour = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
 			Colour colour3 = colour;
-			int num = (OptionsManager.Instance.Height - 90) / 2;
-			int num2 = (OptionsManager.Instance.Width - 20) / 2;
+			int halfHeight = (OptionsManager.Instance.Height - 90) / 2;
+			int halfWidth = (OptionsManager.Instance.Width - 20) / 2;
 			// Keeps the field ellipse no flatter than 9:16 by narrowing its half-width. For
 			// example, a 1300x690 window gives half-axes 640 and 300. Since 300/640 < 0.5625, the
 			// half-width becomes 300·16/9 = 533.
-			if ((float)num / (float)num2 < 0.5625f)
+			if ((float)halfHeight / (float)halfWidth < 0.5625f)
 			{
-				num2 = (int)((float)(num * 16) / 9f);
+				halfWidth = (int)((float)(halfHeight * 16) / 9f);
 			}
 			Colour color = new Colour(0f, 0.25f, 0f, 0.5f);
-			OpenGL.DrawFilledCircle(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, num2, num, color, 32);
-			OpenGL.DrawFilledCircle(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, num2 / 2, num / 2, c2, 32);
+			OpenGL.DrawFilledCircle(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, halfWidth, halfHeight, color, 32);
+			OpenGL.DrawFilledCircle(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, halfWidth / 2, halfHeight / 2, c2, 32);
 			Gl.glLineWidth(2f);
-			OpenGL.DrawEllipse(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, num2, num, Colour.White, 32);
-			OpenGL.DrawEllipse(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, num2 / 2, num / 2, Colour.Grey, 32);
+			OpenGL.DrawEllipse(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, halfWidth, halfHeight, Colour.White, 32);
+			OpenGL.DrawEllipse(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, halfWidth / 2, halfHeight / 2, Colour.Grey, 32);
 			Gl.glLineWidth(1f);
-			int x2 = 0;
-			int y = 0;
-			float num3 = 0f;
-			float num4 = 0f;
+			int markerX = 0;
+			int markerY = 0;
+			float radians = 0f;
+			float radius = 0f;
 			color = new Colour(0.95f, 0.5f, 0.5f, 1f);
-			int num5 = (int)(Pitch.Instance.Position.X / (float)Field.Instance.BoundaryRadiusW * (float)num2);
-			int num6 = (int)(Pitch.Instance.Position.Y / (float)Field.Instance.BoundaryRadiusH * (float)num);
-			int num7 = (int)((Pitch.Instance.Position.X + (float)PitchDescription.PITCH_WIDTH) / (float)Field.Instance.BoundaryRadiusW * (float)num2);
-			int num8 = (int)((Pitch.Instance.Position.Y + (float)PitchDescription.PITCH_LENGTH) / (float)Field.Instance.BoundaryRadiusH * (float)num);
+			int pitchLeft = (int)(Pitch.Instance.Position.X / (float)Field.Instance.BoundaryRadiusW * (float)halfWidth);
+			int pitchTop = (int)(Pitch.Instance.Position.Y / (float)Field.Instance.BoundaryRadiusH * (float)halfHeight);
+			int pitchRight = (int)((Pitch.Instance.Position.X + (float)PitchDescription.PITCH_WIDTH) / (float)Field.Instance.BoundaryRadiusW * (float)halfWidth);
+			int pitchBottom = (int)((Pitch.Instance.Position.Y + (float)PitchDescription.PITCH_LENGTH) / (float)Field.Instance.BoundaryRadiusH * (float)halfHeight);
 			// The pitch sprite is placed in field coordinates scaled to the ellipse. The
 			// translation is undone straight after, so later drawing stays in screen space.
 			Gl.glTranslatef(OptionsManager.Instance.Width / 2, OptionsManager.Instance.Height / 2, 0f);
-			SpritesheetManager.Instance.GetSpriteSheet("pitch").BlitSpriteScale2D("pitch", "base", 0, num5, num6, num7 - num5 + 1, num8 - num6 + 1);
+			SpritesheetManager.Instance.GetSpriteSheet("pitch").BlitSpriteScale2D("pitch", "base", 0, pitchLeft, pitchTop, pitchRight - pitchLeft + 1, pitchBottom - pitchTop + 1);
 			Gl.glTranslatef(-(OptionsManager.Instance.Width / 2), -(OptionsManager.Instance.Height / 2), 0f);
 			int facing = parent.InningStatistics[parent.InningNumber].Facing;
 			string name = parent.Batsman[facing].Name;
 			BatsmanStatistics batsmanStatistics = parent.InningStatistics[parent.InningNumber].Batsman[name];
-			float num9 = 0f;
+			float mostRuns = 0f;
 			foreach (string key in batsmanStatistics.RunsScored.Keys)
 			{
-				if ((float)batsmanStatistics.RunsScored[key] > num9)
+				if ((float)batsmanStatistics.RunsScored[key] > mostRuns)
 				{
-					num9 = batsmanStatistics.RunsScored[key];
+					mostRuns = batsmanStatistics.RunsScored[key];
 				}
 			}
 			if (batsmanStatistics != null && batsmanStatistics.RunsScored != null && showScores)
@@ -835,41 +836,41 @@ namespace Cricket.Main
 				{
 					for (int i = 0; i < batsmanStatistics.ScoringShots[key2].Count; i++)
 					{
-						float num10 = batsmanStatistics.ScoringShots[key2][i][0].X - batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].X;
-						float num11 = batsmanStatistics.ScoringShots[key2][i][0].Y - batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].Y;
-						float a = (float)Math.Atan2(num11, num10);
-						bool flag = false;
+						float dx = batsmanStatistics.ScoringShots[key2][i][0].X - batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].X;
+						float dy = batsmanStatistics.ScoringShots[key2][i][0].Y - batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].Y;
+						float shotAngle = (float)Math.Atan2(dy, dx);
+						bool overlaps = false;
 						for (int j = 0; j < batsmanStatistics.ScoringShots[key2].Count; j++)
 						{
 							if (i != j)
 							{
-								float x3 = batsmanStatistics.ScoringShots[key2][j][0].X - batsmanStatistics.ScoringShots[key2][j][batsmanStatistics.ScoringShots[key2][j].Count - 1].X;
-								float y2 = batsmanStatistics.ScoringShots[key2][j][0].Y - batsmanStatistics.ScoringShots[key2][j][batsmanStatistics.ScoringShots[key2][j].Count - 1].Y;
-								float a2 = (float)Math.Atan2(y2, x3);
+								float otherDx = batsmanStatistics.ScoringShots[key2][j][0].X - batsmanStatistics.ScoringShots[key2][j][batsmanStatistics.ScoringShots[key2][j].Count - 1].X;
+								float otherDy = batsmanStatistics.ScoringShots[key2][j][0].Y - batsmanStatistics.ScoringShots[key2][j][batsmanStatistics.ScoringShots[key2][j].Count - 1].Y;
+								float otherAngle = (float)Math.Atan2(otherDy, otherDx);
 								// Diff never returns a negative value, so this test never passes
-								// and flag stays false.
-								if (Diff(a, a2) < 0.0)
+								// and overlaps stays false.
+								if (Diff(shotAngle, otherAngle) < 0.0)
 								{
-									flag = true;
+									overlaps = true;
 									break;
 								}
 							}
 						}
-						if (!flag)
+						if (!overlaps)
 						{
-							float num12 = batsmanStatistics.ScoringShots[key2][i][0].X;
-							float num13 = batsmanStatistics.ScoringShots[key2][i][0].Y;
-							float num14 = batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].X;
-							float num15 = batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].Y;
+							float startX = batsmanStatistics.ScoringShots[key2][i][0].X;
+							float startY = batsmanStatistics.ScoringShots[key2][i][0].Y;
+							float endX = batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].X;
+							float endY = batsmanStatistics.ScoringShots[key2][i][batsmanStatistics.ScoringShots[key2][i].Count - 1].Y;
 							// Shot endpoints are scaled from field units to ellipse pixels, the
 							// same way the markers are.
-							num12 = num12 / (float)Field.Instance.BoundaryRadiusW * (float)num2;
-							num13 = num13 / (float)Field.Instance.BoundaryRadiusH * (float)num;
-							num14 = num14 / (float)Field.Instance.BoundaryRadiusW * (float)num2;
-							num15 = num15 / (float)Field.Instance.BoundaryRadiusH * (float)num;
+							startX = startX / (float)Field.Instance.BoundaryRadiusW * (float)halfWidth;
+							startY = startY / (float)Field.Instance.BoundaryRadiusH * (float)halfHeight;
+							endX = endX / (float)Field.Instance.BoundaryRadiusW * (float)halfWidth;
+							endY = endY / (float)Field.Instance.BoundaryRadiusH * (float)halfHeight;
 							color = new Colour(1f, 1f, 0f, 0.75f);
 							Gl.glLineWidth(3f);
-							OpenGL.DrawLine((int)num12, (int)num13, (int)num14, (int)num15, color);
+							OpenGL.DrawLine((int)startX, (int)startY, (int)endX, (int)endY, color);
 							Gl.glLineWidth(1f);
 						}
 					}
@@ -877,19 +878,19 @@ namespace Cricket.Main
 			}
 			color = new Colour(0.95f, 0.5f, 0.5f, 1f);
 			Gl.glColor4f(1f, 1f, 1f, 1f);
-			float num16 = parent.WicketKeeper.Position.X - pp.X;
-			float num17 = parent.WicketKeeper.Position.Y - pp.Y;
-			num3 = (float)Math.Atan2(num17, num16);
-			num4 = (float)Math.Sqrt(num16 * num16 + num17 * num17);
-			x2 = OptionsManager.Instance.Width / 2 + (int)(Math.Cos((double)num3) * (double)num4 / (float)Field.Instance.BoundaryRadiusW * (double)num2);
-			y = OptionsManager.Instance.Height / 2 + (int)(Math.Sin((double)num3) * (double)num4 / (float)Field.Instance.BoundaryRadiusH * (double)num);
-			float num18 = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_red"].Frames[0].Width;
-			float num19 = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_red"].Frames[0].Height;
-			SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2DShadow("gui", "marker_red", 0, (float)x2 - num18 / 2f, (float)y - num19, TimeManager.Instance.Position.X, TimeManager.Instance.Position.Y, TimeManager.Instance.Position.Z);
-			SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "marker_red", 0, (float)x2 - num18 / 2f, (float)y - num19);
+			float keeperDx = parent.WicketKeeper.Position.X - pp.X;
+			float keeperDy = parent.WicketKeeper.Position.Y - pp.Y;
+			radians = (float)Math.Atan2(keeperDy, keeperDx);
+			radius = (float)Math.Sqrt(keeperDx * keeperDx + keeperDy * keeperDy);
+			markerX = OptionsManager.Instance.Width / 2 + (int)(Math.Cos((double)radians) * (double)radius / (float)Field.Instance.BoundaryRadiusW * (double)halfWidth);
+			markerY = OptionsManager.Instance.Height / 2 + (int)(Math.Sin((double)radians) * (double)radius / (float)Field.Instance.BoundaryRadiusH * (double)halfHeight);
+			float markerWidth = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_red"].Frames[0].Width;
+			float markerHeight = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_red"].Frames[0].Height;
+			SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2DShadow("gui", "marker_red", 0, (float)markerX - markerWidth / 2f, (float)markerY - markerHeight, TimeManager.Instance.Position.X, TimeManager.Instance.Position.Y, TimeManager.Instance.Position.Z);
+			SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "marker_red", 0, (float)markerX - markerWidth / 2f, (float)markerY - markerHeight);
 			// The keeper is hovered only while the button is up, so a drag already in progress
 			// keeps its fielder.
-			if ((float)SDL.MouseX >= (float)x2 - num18 / 2f && (float)SDL.MouseX <= (float)x2 + num18 / 2f && SDL.MouseY >= y - num19 && SDL.MouseY <= y && !SDL.LeftButton)
+			if ((float)SDL.MouseX >= (float)markerX - markerWidth / 2f && (float)SDL.MouseX <= (float)markerX + markerWidth / 2f && SDL.MouseY >= markerY - markerHeight && SDL.MouseY <= markerY && !SDL.LeftButton)
 			{
 				hilight = 0;
 			}
@@ -904,200 +905,200 @@ namespace Cricket.Main
 					val = parent.FieldRestrictions[k][2];
 				}
 			}
-			int num20 = 0;
+			int outsideCount = 0;
 			// Shadows for all fielders are drawn in a pass before any marker, so no shadow falls
 			// over another fielder's marker.
 			for (int l = 0; l < parent.Fielders; l++)
 			{
-				float num21 = parent.Fielder[l].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
-				float num22 = parent.Fielder[l].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
-				num3 = (float)Math.Atan2(num22, num21);
-				if (num3 < 0f)
+				float dx = parent.Fielder[l].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
+				float dy = parent.Fielder[l].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
+				radians = (float)Math.Atan2(dy, dx);
+				if (radians < 0f)
 				{
-					num3 += (float)Math.PI * 2f;
+					radians += (float)Math.PI * 2f;
 				}
-				num4 = (float)Math.Sqrt(num21 * num21 + num22 * num22);
-				x2 = OptionsManager.Instance.Width / 2 + (int)(Math.Cos((double)num3) * (double)num4 / (float)Field.Instance.BoundaryRadiusW * (double)num2);
-				y = OptionsManager.Instance.Height / 2 + (int)(Math.Sin((double)num3) * (double)num4 / (float)Field.Instance.BoundaryRadiusH * (double)num);
-				num18 = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Width;
-				num19 = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Height;
-				SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2DShadow("gui", "marker_gold", 0, (float)x2 - num18 / 2f, (float)y - num19, TimeManager.Instance.Position.X, TimeManager.Instance.Position.Y, TimeManager.Instance.Position.Z);
+				radius = (float)Math.Sqrt(dx * dx + dy * dy);
+				markerX = OptionsManager.Instance.Width / 2 + (int)(Math.Cos((double)radians) * (double)radius / (float)Field.Instance.BoundaryRadiusW * (double)halfWidth);
+				markerY = OptionsManager.Instance.Height / 2 + (int)(Math.Sin((double)radians) * (double)radius / (float)Field.Instance.BoundaryRadiusH * (double)halfHeight);
+				markerWidth = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Width;
+				markerHeight = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Height;
+				SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2DShadow("gui", "marker_gold", 0, (float)markerX - markerWidth / 2f, (float)markerY - markerHeight, TimeManager.Instance.Position.X, TimeManager.Instance.Position.Y, TimeManager.Instance.Position.Z);
 			}
-			int num23 = 0;
-			int num24 = 0;
+			int legSideCount = 0;
+			int offSideCount = 0;
 			// Enforces the leg-side limit. For a right-hander, positive X from the centre is
 			// counted as leg side, and the sign is reversed for a left-hander. Fielders are taken
 			// in index order, and once maxLegField have been counted, each further leg-side
 			// fielder is reflected to the off side at 45% of the boundary radius.
 			for (int m = 0; m < parent.Fielders; m++)
 			{
-				float num25 = parent.Fielder[m].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
-				float num26 = parent.Fielder[m].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
-				bool flag2 = PlayerDescriptionManager.Instance.List[parent.Batsman[facing].Name].BattingHand == PlayerDescription.HandType.Right;
-				num3 = (float)Math.Atan2(num26, num25);
-				while (num3 < 0f)
+				float dx = parent.Fielder[m].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
+				float dy = parent.Fielder[m].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
+				bool rightHanded = PlayerDescriptionManager.Instance.List[parent.Batsman[facing].Name].BattingHand == PlayerDescription.HandType.Right;
+				radians = (float)Math.Atan2(dy, dx);
+				while (radians < 0f)
 				{
-					num3 += (float)Math.PI * 2f;
+					radians += (float)Math.PI * 2f;
 				}
-				num25 /= (float)Field.Instance.BoundaryRadiusW;
-				num26 /= (float)Field.Instance.BoundaryRadiusH;
-				num4 = (float)Math.Sqrt(num25 * num25 + num26 * num26);
-				if (flag2)
+				dx /= (float)Field.Instance.BoundaryRadiusW;
+				dy /= (float)Field.Instance.BoundaryRadiusH;
+				radius = (float)Math.Sqrt(dx * dx + dy * dy);
+				if (rightHanded)
 				{
-					if (num25 > 0f)
+					if (dx > 0f)
 					{
-						if (num23 >= parent.maxLegField)
+						if (legSideCount >= parent.maxLegField)
 						{
-							parent.Fielder[m].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - (float)Math.Cos((double)num3) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusW;
-							parent.Fielder[m].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)num3) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusH;
+							parent.Fielder[m].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - (float)Math.Cos((double)radians) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusW;
+							parent.Fielder[m].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)radians) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusH;
 							parent.Fielder[m].Position.Z = 0f;
-							num24++;
+							offSideCount++;
 						}
 						else
 						{
-							num23++;
+							legSideCount++;
 						}
 					}
 					else
 					{
-						num24++;
+						offSideCount++;
 					}
 				}
-				else if (num25 > 0f)
+				else if (dx > 0f)
 				{
-					num24++;
+					offSideCount++;
 				}
-				else if (num23 >= parent.maxLegField)
+				else if (legSideCount >= parent.maxLegField)
 				{
-					parent.Fielder[m].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - (float)Math.Cos((double)num3) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusW;
-					parent.Fielder[m].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)num3) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusH;
+					parent.Fielder[m].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 - (float)Math.Cos((double)radians) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusW;
+					parent.Fielder[m].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)radians) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusH;
 					parent.Fielder[m].Position.Z = 0f;
-					num24++;
+					offSideCount++;
 				}
 				else
 				{
-					num23++;
+					legSideCount++;
 				}
 			}
 			// Enforces the ring limit in index order. A fielder outside the half-size ellipse,
 			// once more than val are already outside it, is pulled in to 45% of the boundary on
 			// the same angle. A fielder beyond the boundary is pulled to 90%.
-			for (int num27 = 0; num27 < parent.Fielders; num27++)
+			for (int i = 0; i < parent.Fielders; i++)
 			{
-				float num28 = parent.Fielder[num27].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
-				float num29 = parent.Fielder[num27].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
-				for (num3 = (float)Math.Atan2(num29, num28); num3 < 0f; num3 += (float)Math.PI * 2f)
+				float dx = parent.Fielder[i].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
+				float dy = parent.Fielder[i].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
+				for (radians = (float)Math.Atan2(dy, dx); radians < 0f; radians += (float)Math.PI * 2f)
 				{
 				}
-				num28 /= (float)Field.Instance.BoundaryRadiusW;
-				num29 /= (float)Field.Instance.BoundaryRadiusH;
-				num4 = (float)Math.Sqrt(num28 * num28 + num29 * num29);
-				bool flag3 = false;
-				if (!IsPointInsideEllipse(parent.Fielder[num27].Position.X, parent.Fielder[num27].Position.Y, (float)Field.Instance.BoundaryRadiusW * 0.5f, (float)Field.Instance.BoundaryRadiusH * 0.5f, Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2, Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2))
+				dx /= (float)Field.Instance.BoundaryRadiusW;
+				dy /= (float)Field.Instance.BoundaryRadiusH;
+				radius = (float)Math.Sqrt(dx * dx + dy * dy);
+				bool outsideRing = false;
+				if (!IsPointInsideEllipse(parent.Fielder[i].Position.X, parent.Fielder[i].Position.Y, (float)Field.Instance.BoundaryRadiusW * 0.5f, (float)Field.Instance.BoundaryRadiusH * 0.5f, Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2, Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2))
 				{
-					num20++;
-					flag3 = true;
+					outsideCount++;
+					outsideRing = true;
 				}
-				bool flag4 = false;
-				if (!IsPointInsideEllipse(parent.Fielder[num27].Position.X, parent.Fielder[num27].Position.Y, Field.Instance.BoundaryRadiusW, Field.Instance.BoundaryRadiusH, Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2, Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2))
+				bool outsideBoundary = false;
+				if (!IsPointInsideEllipse(parent.Fielder[i].Position.X, parent.Fielder[i].Position.Y, Field.Instance.BoundaryRadiusW, Field.Instance.BoundaryRadiusH, Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2, Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2))
 				{
-					flag4 = true;
+					outsideBoundary = true;
 				}
-				// num20 is counted before this test, so the first val fielders outside the ring
+				// outsideCount is counted before this test, so the first val fielders outside the ring
 				// stay where they are and only later ones are moved.
-				if (flag3 && num20 > val)
+				if (outsideRing && outsideCount > val)
 				{
-					parent.Fielder[num27].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + (float)Math.Cos((double)num3) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusW;
-					parent.Fielder[num27].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)num3) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusH;
-					parent.Fielder[num27].Position.Z = 0f;
+					parent.Fielder[i].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + (float)Math.Cos((double)radians) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusW;
+					parent.Fielder[i].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)radians) * 0.5f * 0.9f * (float)Field.Instance.BoundaryRadiusH;
+					parent.Fielder[i].Position.Z = 0f;
 					if (fidx == -1)
 					{
 						n = "CUSTOM";
 						oldN = "CUSTOM";
 					}
 				}
-				else if (flag4)
+				else if (outsideBoundary)
 				{
-					parent.Fielder[num27].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + (float)Math.Cos((double)num3) * 0.9f * (float)Field.Instance.BoundaryRadiusW;
-					parent.Fielder[num27].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)num3) * 0.9f * (float)Field.Instance.BoundaryRadiusH;
-					parent.Fielder[num27].Position.Z = 0f;
+					parent.Fielder[i].Position.X = Pitch.Instance.Position.X + PitchDescription.PITCH_WIDTH / 2 + (float)Math.Cos((double)radians) * 0.9f * (float)Field.Instance.BoundaryRadiusW;
+					parent.Fielder[i].Position.Y = Pitch.Instance.Position.Y + PitchDescription.PITCH_LENGTH / 2 + (float)Math.Sin((double)radians) * 0.9f * (float)Field.Instance.BoundaryRadiusH;
+					parent.Fielder[i].Position.Z = 0f;
 					if (fidx == -1)
 					{
 						n = "CUSTOM";
 						oldN = "CUSTOM";
 					}
 				}
-				x2 = OptionsManager.Instance.Width / 2 + (int)(num28 * (float)num2);
-				y = OptionsManager.Instance.Height / 2 + (int)(num29 * (float)num);
-				num18 = (float)SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Width;
-				num19 = (float)SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Height;
-				SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "marker_gold", 0, (float)x2 - num18 / 2f, (float)y - num19);
+				markerX = OptionsManager.Instance.Width / 2 + (int)(dx * (float)halfWidth);
+				markerY = OptionsManager.Instance.Height / 2 + (int)(dy * (float)halfHeight);
+				markerWidth = (float)SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Width;
+				markerHeight = (float)SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations["marker_gold"].Frames[0].Height;
+				SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "marker_gold", 0, (float)markerX - markerWidth / 2f, (float)markerY - markerHeight);
 				// Hovering only sets the picked fielder while the button is up. topLeft stores the
 				// marker base the drag offset is measured from.
-				if (SDL.MouseX >= x2 - num18 / 2 && SDL.MouseX <= x2 + num18 / 2 && SDL.MouseY >= y - num19 && SDL.MouseY <= y)
+				if (SDL.MouseX >= markerX - markerWidth / 2 && SDL.MouseX <= markerX + markerWidth / 2 && SDL.MouseY >= markerY - markerHeight && SDL.MouseY <= markerY)
 				{
 					if (!SDL.LeftButton)
 					{
-						hilight = 1 + num27;
-						topLeft.X = x2;
-						topLeft.Y = y;
+						hilight = 1 + i;
+						topLeft.X = markerX;
+						topLeft.Y = markerY;
 					}
-					angle = num3 / ((float)Math.PI * 2f) * 360f;
-					dist = num4;
+					angle = radians / ((float)Math.PI * 2f) * 360f;
+					dist = radius;
 				}
 			}
 			Gl.glColor4f(1f, 1f, 1f, 1f);
-			for (int num31 = 0; num31 < option.Count; num31++)
+			for (int i = 0; i < option.Count; i++)
 			{
-				option[num31].Draw(base.aq, ms);
+				option[i].Draw(base.aq, ms);
 			}
 			// While editing, an extra character is appended to the name as the text cursor.
 			string text = n + (edit ? '\u000e'.ToString() : "");
-			int[] array2 = font.MeasureString(text);
+			int[] size = font.MeasureString(text);
 			OpenGL.DrawButton(OptionsManager.Instance.Width / 2 - 100, 5, OptionsManager.Instance.Width / 2 + 100, 35, colour3);
 			Gl.glColor4f(0f, 0f, 0f, 1f);
 			// Drawing the text in black at four one-pixel offsets before drawing it in white gives
 			// it an outline.
-			font.DrawString(OpenGL.Width / 2 - array2[0] / 2 - 1, 20 + array2[1] / 2, text);
-			font.DrawString(OpenGL.Width / 2 - array2[0] / 2 + 1, 20 + array2[1] / 2, text);
-			font.DrawString(OpenGL.Width / 2 - array2[0] / 2, 20 + array2[1] / 2 - 1, text);
-			font.DrawString(OpenGL.Width / 2 - array2[0] / 2, 20 + array2[1] / 2 + 1, text);
+			font.DrawString(OpenGL.Width / 2 - size[0] / 2 - 1, 20 + size[1] / 2, text);
+			font.DrawString(OpenGL.Width / 2 - size[0] / 2 + 1, 20 + size[1] / 2, text);
+			font.DrawString(OpenGL.Width / 2 - size[0] / 2, 20 + size[1] / 2 - 1, text);
+			font.DrawString(OpenGL.Width / 2 - size[0] / 2, 20 + size[1] / 2 + 1, text);
 			Gl.glColor4f(1f, 1f, 1f, 1f);
-			font.DrawString(OpenGL.Width / 2 - array2[0] / 2, 20 + array2[1] / 2, text);
+			font.DrawString(OpenGL.Width / 2 - size[0] / 2, 20 + size[1] / 2, text);
 			Gl.glColor4f(1f, 1f, 1f, 1f);
 			SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, SDL.MouseX, SDL.MouseY);
 			if (hilight > 0)
 			{
-				float num21 = parent.Fielder[hilight - 1].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
-				float num22 = parent.Fielder[hilight - 1].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
-				for (num3 = (float)Math.Atan2(num22, num21); num3 < 0f; num3 += (float)Math.PI * 2f)
+				float dx = parent.Fielder[hilight - 1].Position.X - Pitch.Instance.Position.X - PitchDescription.PITCH_WIDTH / 2;
+				float dy = parent.Fielder[hilight - 1].Position.Y - Pitch.Instance.Position.Y - PitchDescription.PITCH_LENGTH / 2;
+				for (radians = (float)Math.Atan2(dy, dx); radians < 0f; radians += (float)Math.PI * 2f)
 				{
 				}
-				num21 /= (float)Field.Instance.BoundaryRadiusW;
-				num22 /= (float)Field.Instance.BoundaryRadiusH;
-				num4 = (float)Math.Sqrt(num21 * num21 + num22 * num22);
-				angle = num3 / ((float)Math.PI * 2f) * 360f;
-				dist = num4;
-				string text2 = parent.Fielder[hilight - 1].Name + " (" + parent.InningStatistics[parent.InningNumber].FindPosition(angle, dist) + ")";
-				int num32 = OptionsManager.Instance.Width / 2 + (int)(num21 * (float)num2);
-				int num33 = OptionsManager.Instance.Height / 2 + (int)(num22 * (float)num);
-				array2 = font.MeasureString(text2);
+				dx /= (float)Field.Instance.BoundaryRadiusW;
+				dy /= (float)Field.Instance.BoundaryRadiusH;
+				radius = (float)Math.Sqrt(dx * dx + dy * dy);
+				angle = radians / ((float)Math.PI * 2f) * 360f;
+				dist = radius;
+				string label = parent.Fielder[hilight - 1].Name + " (" + parent.InningStatistics[parent.InningNumber].FindPosition(angle, dist) + ")";
+				int labelX = OptionsManager.Instance.Width / 2 + (int)(dx * (float)halfWidth);
+				int labelY = OptionsManager.Instance.Height / 2 + (int)(dy * (float)halfHeight);
+				size = font.MeasureString(label);
 				// The hover label is shifted left or up so it stays inside the window.
-				if (num32 + array2[0] > OptionsManager.Instance.Width - 1)
+				if (labelX + size[0] > OptionsManager.Instance.Width - 1)
 				{
-					num32 = OptionsManager.Instance.Width - 1 - array2[0];
+					labelX = OptionsManager.Instance.Width - 1 - size[0];
 				}
-				if (num33 + array2[1] > OptionsManager.Instance.Height - 1)
+				if (labelY + size[1] > OptionsManager.Instance.Height - 1)
 				{
-					num33 = OptionsManager.Instance.Height - 1 - array2[1];
+					labelY = OptionsManager.Instance.Height - 1 - size[1];
 				}
 				Gl.glColor4f(0f, 0f, 0f, 1f);
-				font.DrawString(num32 - 1, num33, text2);
-				font.DrawString(num32 + 1, num33, text2);
-				font.DrawString(num32, num33 - 1, text2);
-				font.DrawString(num32, num33 + 1, text2);
+				font.DrawString(labelX - 1, labelY, label);
+				font.DrawString(labelX + 1, labelY, label);
+				font.DrawString(labelX, labelY - 1, label);
+				font.DrawString(labelX, labelY + 1, label);
 				Gl.glColor4f(1f, 1f, 1f, 1f);
-				font.DrawString(num32, num33, text2);
+				font.DrawString(labelX, labelY, label);
 			}
 			else if (hilight == 0)
 			{
