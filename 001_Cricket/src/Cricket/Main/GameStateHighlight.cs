@@ -109,7 +109,7 @@ namespace Cricket.Main
                 if (i >= start && i < start + entries)
                 {
                     int[] measure = font.MeasureString(s);
-                    MenuList mlst = new MenuList(
+                    MenuList row = new MenuList(
                         35,
                         58 + (c * (dim[1] + 10)),
                         OpenGL.Width - 60,
@@ -117,12 +117,12 @@ namespace Cricket.Main
                         s,
                         c
                         );
-                    mlst.Center = false;
+                    row.Center = false;
                     // selected holds the index of the clicked row in the whole filtered list, the
                     // same numbering as i.
                     if (i == int.Parse(selected))
-                        mlst.Selected = true;
-                    list.Add(mlst);
+                        row.Selected = true;
+                    list.Add(row);
 
                     c++;
                 }
@@ -180,25 +180,26 @@ namespace Cricket.Main
             {
                 suite.Marker = i;
                 ReplayBatch rb = suite.Load();
-                int ox = OpenGL.Width - 120 - 30;
-                string out2 = "";
-                // The comment is cut one character at a time until its measured width reaches ox,
-                // then the last character is dropped so the text stays within the available width.
+                int maxWidth = OpenGL.Width - 120 - 30;
+                string shortComment = "";
+                // The comment is cut one character at a time until its measured width reaches
+                // maxWidth, then the last character is dropped so the text stays within the
+                // available width.
                 for (int t = 0; t < rb.Comment.Length; t++)
                 {
-                    out2 += rb.Comment[t];
-                    if (font.MeasureString(out2)[0] >= ox)
+                    shortComment += rb.Comment[t];
+                    if (font.MeasureString(shortComment)[0] >= maxWidth)
                     {
-                        out2 = out2.Substring(0, out2.Length - 1);
+                        shortComment = shortComment.Substring(0, shortComment.Length - 1);
                         break;
                     }
                 }
                 // "..." is always appended, even when the whole comment fits. The shortened text
                 // becomes the dictionary key, so spaces are appended until it is unique.
-                out2 += "...";
-                while (comments.ContainsKey(out2))
-                    out2 += " ";
-                comments.Add(out2, rb);
+                shortComment += "...";
+                while (comments.ContainsKey(shortComment))
+                    shortComment += " ";
+                comments.Add(shortComment, rb);
             }
             
             // Every batch is read into memory before the suite is closed, so replays use the
@@ -373,10 +374,10 @@ namespace Cricket.Main
 
                             // The replay state shares this screen's Parent, so it works on the
                             // same players and stumps that were just loaded.
-                            GameStateReplay grs = new GameStateReplay();
+                            GameStateReplay replay = new GameStateReplay();
                             //Using the parents reference !
-                            grs.Parent = this.Parent;
-                            Parent.State.Push(grs);
+                            replay.Parent = this.Parent;
+                            Parent.State.Push(replay);
                             // The field is pointed back at Parent after the push so the replay
                             // draws against the game whose actors were just set up.
                             Field.Instance.SetInstance(this.Parent);
@@ -388,20 +389,20 @@ namespace Cricket.Main
                             // VIEW ALL plays every batch in dictionary order and ignores the
                             // current filter. Batch data and names are handed over unchanged; only
                             // the current names are saved for RETURN, on the first replay only.
-                            List<ReplayBatch> lst = new List<ReplayBatch>();
+                            List<ReplayBatch> batches = new List<ReplayBatch>();
                             foreach (string s in comments.Keys)
                             {
-                                lst.Add(comments[s]);
+                                batches.Add(comments[s]);
                             }
                             if (this.recreate)
                             {
                                 // The first batch decides teams and time for the whole sequence.
-                                // This indexes lst[0], so it needs at least one recorded
+                                // This indexes batches[0], so it needs at least one recorded
                                 // highlight.
-                                TeamManager.Instance.BattingTeam = lst[0].BattingTeam;
-                                TeamManager.Instance.BowlingTeam = lst[0].BowlingTeam;
+                                TeamManager.Instance.BattingTeam = batches[0].BattingTeam;
+                                TeamManager.Instance.BowlingTeam = batches[0].BowlingTeam;
 
-                                TimeManager.Instance.Time = lst[0].Time;
+                                TimeManager.Instance.Time = batches[0].Time;
                                 // As in VIEW, the match mode is set before the pitch and field
                                 // are generated.
                                 Parent.Mode = suite.Mode;
@@ -433,10 +434,10 @@ namespace Cricket.Main
                                 bowler = Parent.Bowler.Name;
                                 keeper = Parent.WicketKeeper.Name;
                             }
-                            GameStateReplay grs = new GameStateReplay(lst, this.suite);
+                            GameStateReplay replay = new GameStateReplay(batches, this.suite);
                             //Using the parents reference !
-                            grs.Parent = this.Parent;
-                            Parent.State.Push(grs);
+                            replay.Parent = this.Parent;
+                            Parent.State.Push(replay);
                             Field.Instance.SetInstance(this.Parent);
                             return;
 
