@@ -145,11 +145,11 @@ namespace Cricket.Main
 			{
 				if (Stat != null)
 				{
-					int sam = Math.Min(parent.ExpectedInnings, parent.InningStatistics.Length);
-					int inn = (parent.InningNumber < sam) ? parent.InningNumber : sam - 1;
+					int inningsCount = Math.Min(parent.ExpectedInnings, parent.InningStatistics.Length);
+					int shownInning = (parent.InningNumber < inningsCount) ? parent.InningNumber : inningsCount - 1;
 					BallStatistics bh = Stat;
 					string ID = bh.ID;
-					string runString = "" + parent.InningStatistics[inn].Batsman[ID].Runs;
+					string runString = "" + parent.InningStatistics[shownInning].Batsman[ID].Runs;
 					string comment = bh.Aux.Replace("|", " ");
 					if (comment.StartsWith("c ") && parent.Batsman[ofacing].Position.Y > parent.Batsman[(ofacing+1)%2].Position.Y)
 					{
@@ -348,10 +348,10 @@ namespace Cricket.Main
 				return;
 			}
 
-			int sam = Math.Min(parent.ExpectedInnings, parent.InningStatistics.Length);
-			if (parent.InningNumber >= sam || parent.InningStatistics[parent.InningNumber] != null)
+			int inningsCount = Math.Min(parent.ExpectedInnings, parent.InningStatistics.Length);
+			if (parent.InningNumber >= inningsCount || parent.InningStatistics[parent.InningNumber] != null)
 			{
-				int inn = (parent.InningNumber < sam) ? parent.InningNumber : sam - 1;
+				int shownInning = (parent.InningNumber < inningsCount) ? parent.InningNumber : inningsCount - 1;
 				
 				BallStatistics bh = Stat;
 				if (bh == null)
@@ -363,7 +363,7 @@ namespace Cricket.Main
 					return;
 				}
 
-				if (parent.InningNumber < sam)
+				if (parent.InningNumber < inningsCount)
 				{
 					if (!start)
 					{
@@ -425,12 +425,12 @@ namespace Cricket.Main
 					{
 						string ID = bh.ID;
 						
-						string runString = "" + parent.InningStatistics[inn].Batsman[ID].Runs;
+						string runString = "" + parent.InningStatistics[shownInning].Batsman[ID].Runs;
 						string comment = bh.Aux.Replace("|", " ");
 						// The out batsman is credited the current ball when he was the one facing,
 						// since it has not yet been added to his statistics.
-						string balls = "BALLS FACED " + (parent.InningStatistics[inn].Batsman[ID].Balls + ((parent.Batsman[ofacing].Name == ID) ? 1 : 0));
-						string time = "TIME " + TimeManager.Instance.GetMinutes(parent.InningStatistics[inn].Batsman[ID].TimeIn) + "min"; 
+						string balls = "BALLS FACED " + (parent.InningStatistics[shownInning].Batsman[ID].Balls + ((parent.Batsman[ofacing].Name == ID) ? 1 : 0));
+						string time = "TIME " + TimeManager.Instance.GetMinutes(parent.InningStatistics[shownInning].Batsman[ID].TimeIn) + "min"; 
 
 						int sw = 320;
 						// With the toolbar shown, the panel is shifted up 30 pixels and shifted
