@@ -371,13 +371,13 @@ namespace Cricket.Main.GameObject
             StreamReader r = new StreamReader(filename);
 
             //Texture
-            string bgt = r.ReadLine();
+            string texturePath = r.ReadLine();
 
             // Lets a caller rewrite part of the texture path, and only when both src and tgt are
             // given.
             if (src != null && tgt != null)
             {
-                bgt = bgt.Replace(src, tgt);
+                texturePath = texturePath.Replace(src, tgt);
             }
             int count = int.Parse(r.ReadLine());
 
@@ -430,8 +430,7 @@ namespace Cricket.Main.GameObject
             // if texture creation throws.
             this.Ground();
 
-            string src2 = bgt;
-            this.Texture = new Texture(src2, new TextureDescription()
+            this.Texture = new Texture(texturePath, new TextureDescription()
             {
                 BuildMipMaps = true
             });
@@ -499,10 +498,10 @@ namespace Cricket.Main.GameObject
             // Calculate the maximum size of the vertex buffer before the creation
             // of the sphere. This is done in order to speed up the insertion of
             // a vertex inside the buffer
-            int nNbVertices = ((int)((double)(90f - fPhi) / (int)fPhi) + 1) * ((int)((double)(360f - fTheta) / (int)fTheta) + 1) * 4;
+            int vertexCount = ((int)((double)(90f - fPhi) / (int)fPhi) + 1) * ((int)((double)(360f - fTheta) / (int)fTheta) + 1) * 4;
 
             // Vertex buffer corresponding to a partial sphere (for the symetry)
-            float[] m_pVertices = new float[nNbVertices * 3];
+            float[] vertices = new float[vertexCount * 3];
 
             // The loop counters are int and step by (int)fPhi and (int)fTheta, so fractional steps
             // are truncated while the trig still uses the float value. A step below 1 truncates to
@@ -513,35 +512,35 @@ namespace Cricket.Main.GameObject
                 {
                     // Computation of future vertices
 
-                    m_pVertices[iIndex * 3] = fRadius * (float)Math.Sin(Y * DEG_TO_RAD) * (float)Math.Cos(DEG_TO_RAD * X);
-                    m_pVertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin(Y * DEG_TO_RAD) * (float)Math.Sin(DEG_TO_RAD * X);
-                    m_pVertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos(Y * DEG_TO_RAD);
+                    vertices[iIndex * 3] = fRadius * (float)Math.Sin(Y * DEG_TO_RAD) * (float)Math.Cos(DEG_TO_RAD * X);
+                    vertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin(Y * DEG_TO_RAD) * (float)Math.Sin(DEG_TO_RAD * X);
+                    vertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos(Y * DEG_TO_RAD);
                     // The 0.001 epsilon welds the corners shared by neighbouring cells, and welds
                     // the pole ring to a single vertex.
                     int v1 = AddVertex(new Vector3D(
-                        m_pVertices[iIndex * 3],
-                        m_pVertices[iIndex * 3+1],
-                        m_pVertices[iIndex * 3+2]
+                        vertices[iIndex * 3],
+                        vertices[iIndex * 3+1],
+                        vertices[iIndex * 3+2]
                         ), 0.001f);
                         iIndex++;
                     
-                    m_pVertices[iIndex * 3] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Cos(X * DEG_TO_RAD);
-                    m_pVertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Sin(X * DEG_TO_RAD);
-                    m_pVertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos((Y + fPhi) * DEG_TO_RAD);
+                    vertices[iIndex * 3] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Cos(X * DEG_TO_RAD);
+                    vertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Sin(X * DEG_TO_RAD);
+                    vertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos((Y + fPhi) * DEG_TO_RAD);
                     int v2 = AddVertex(new Vector3D(
-                        m_pVertices[iIndex * 3],
-                        m_pVertices[iIndex * 3+1],
-                        m_pVertices[iIndex * 3+2]
+                        vertices[iIndex * 3],
+                        vertices[iIndex * 3+1],
+                        vertices[iIndex * 3+2]
                         ), 0.001f);
                         iIndex++;
 
-                    m_pVertices[iIndex * 3] = fRadius * (float)Math.Sin(DEG_TO_RAD * Y) * (float)Math.Cos(DEG_TO_RAD * (X + fTheta));
-                    m_pVertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin(DEG_TO_RAD * Y) * (float)Math.Sin(DEG_TO_RAD * (X + fTheta));
-                    m_pVertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos(DEG_TO_RAD * Y);
+                    vertices[iIndex * 3] = fRadius * (float)Math.Sin(DEG_TO_RAD * Y) * (float)Math.Cos(DEG_TO_RAD * (X + fTheta));
+                    vertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin(DEG_TO_RAD * Y) * (float)Math.Sin(DEG_TO_RAD * (X + fTheta));
+                    vertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos(DEG_TO_RAD * Y);
                     int v3 = AddVertex(new Vector3D(
-                        m_pVertices[iIndex * 3],
-                        m_pVertices[iIndex * 3+1],
-                        m_pVertices[iIndex * 3+2]
+                        vertices[iIndex * 3],
+                        vertices[iIndex * 3+1],
+                        vertices[iIndex * 3+2]
                         ), 0.001f);
                         iIndex++;
 
@@ -550,13 +549,13 @@ namespace Cricket.Main.GameObject
                     // added.
                     if (Y > -90 && Y < 90)
                     {
-                        m_pVertices[iIndex * 3] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Cos(DEG_TO_RAD * (X + fTheta));
-                        m_pVertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Sin(DEG_TO_RAD * (X + fTheta));
-                        m_pVertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos((Y + fPhi) * DEG_TO_RAD);
+                        vertices[iIndex * 3] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Cos(DEG_TO_RAD * (X + fTheta));
+                        vertices[iIndex * 3 + 1] = fRadius * (float)Math.Sin((Y + fPhi) * DEG_TO_RAD) * (float)Math.Sin(DEG_TO_RAD * (X + fTheta));
+                        vertices[iIndex * 3 + 2] = fRadius * (float)Math.Cos((Y + fPhi) * DEG_TO_RAD);
                         int v4 = AddVertex(new Vector3D(
-                        m_pVertices[iIndex * 3],
-                        m_pVertices[iIndex * 3+1],
-                        m_pVertices[iIndex * 3+2]
+                        vertices[iIndex * 3],
+                        vertices[iIndex * 3+1],
+                        vertices[iIndex * 3+2]
                         ), 0.001f);
                         AddPolygon(new int[3] { v2, v3, v4 });
                         iIndex++;
@@ -823,10 +822,10 @@ namespace Cricket.Main.GameObject
                                     1-float.Parse(coord[1], CultureInfo.InvariantCulture)};
 
                                 //Remove duplicates
-                                int tN = -1;
+                                int duplicateIndex = -1;
 
                                 // Looks for a duplicate UV within this group, but the next
-                                // statement resets tN. Every UV therefore gets its own slot, and
+                                // statement resets duplicateIndex. Every UV therefore gets its own slot, and
                                 // tmpTexIndex maps to itself.
                                 for (int i = texCount1; i < tex.Count; i++)
                                 {
@@ -835,12 +834,12 @@ namespace Cricket.Main.GameObject
                                     if (Math.Abs(u) < 0.001f &&
                                         Math.Abs(v) < 0.001f)
                                     {
-                                        tN = i;
+                                        duplicateIndex = i;
                                         break;
                                     }
                                 }
-                                tN = -1;
-                                if (tN == -1)
+                                duplicateIndex = -1;
+                                if (duplicateIndex == -1)
                                 {
                                     tex.Add(tc);
                                     // tmpTexIndex is keyed by a running count across all groups. A
@@ -850,7 +849,7 @@ namespace Cricket.Main.GameObject
                                 }
                                 else
                                 {
-                                    tmpTexIndex.Add(texCount, tN);
+                                    tmpTexIndex.Add(texCount, duplicateIndex);
                                 }
 
                                 texCount++;
