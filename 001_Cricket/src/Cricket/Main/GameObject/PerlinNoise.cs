@@ -9,18 +9,18 @@ namespace Cricket.Main.GameObject
 		/// One generator is shared by every instance; each constructor reseeds it from the clock,
 		/// so later instances draw from the new sequence.
 		/// </summary>
-		static MersenneTwister r = new MersenneTwister();
+		static MersenneTwister random = new MersenneTwister();
 		/// <summary>
 		/// These three terms select the hash sequence, so a different triple gives a different
 		/// noise field for the same coordinates.
 		/// </summary>
-		int r1 = r.Next(1000, 10000), r2 = r.Next(100000, 1000000), r3 = r.Next(1000000000, 2000000000);
+		int hashTerm1 = random.Next(1000, 10000), hashTerm2 = random.Next(100000, 1000000), hashTerm3 = random.Next(1000000000, 2000000000);
 		int width, height;
 		float[][] table;
 
 		public PerlinNoise(int w, int h)
 		{
-			r = new MersenneTwister((int)DateTime.Now.Ticks ^ r.Next(0, int.MaxValue));
+			random = new MersenneTwister((int)DateTime.Now.Ticks ^ random.Next(0, int.MaxValue));
 			width = w; height = h;
 			// The table is h+1 rows of w+1 values, indexed [row][column], so it also holds the
 			// samples at x == w and y == h.
@@ -37,9 +37,9 @@ namespace Cricket.Main.GameObject
 
 		public void Reinit()
 		{
-			r1 = r.Next(1000,10000);
-			r2 = r.Next(100000, 1000000);
-			r3 = r.Next(1000000000, 2000000000);
+			hashTerm1 = random.Next(1000,10000);
+			hashTerm2 = random.Next(100000, 1000000);
+			hashTerm3 = random.Next(1000000000, 2000000000);
 			for (int i = 0; i < height+1; i++)
 			{
 				for (int j = 0; j < width+1; j++)
@@ -54,7 +54,7 @@ namespace Cricket.Main.GameObject
 			int n = (x<<13) ^ x;
 			// Masking to 31 bits gives 0..2^31-1, and dividing by 2^30 maps that to 0..2, so the
 			// result lies in (-1, 1].
-			return (float)(1.0 - ((n * ((n * n * r1) + r2) + r3) & 0x7fffffff) / 1073741824.0);
+			return (float)(1.0 - ((n * ((n * n * hashTerm1) + hashTerm2) + hashTerm3) & 0x7fffffff) / 1073741824.0);
 		}
 
 		public float Noise2D(int x, int y)
@@ -62,7 +62,7 @@ namespace Cricket.Main.GameObject
 			// 57 spreads the rows apart before hashing, so (1,0) and (0,1) hash different n.
 			int n = x + y * 57;
 			n = (n << 13) ^ n;
-			return (float)(1.0 - ((n * ((n * n * r1) + r2) + r3) & 0x7fffffff) / 1073741824.0);
+			return (float)(1.0 - ((n * ((n * n * hashTerm1) + hashTerm2) + hashTerm3) & 0x7fffffff) / 1073741824.0);
 		}
 
 		public float Noise4D(int x, int y, int z, int t)
@@ -159,14 +159,14 @@ namespace Cricket.Main.GameObject
 
 		public byte[] GenerateTexture(float freq, float persist, int octaves, float amplitude)
 		{
-			byte[] ary = new byte[width * height];
+			byte[] texture = new byte[width * height];
 			int i=0;
 			for (int y = 0; y < height; y++)
 				for (int x = 0; x < width; x++)
 				{
-					ary[i++] = (byte)(PerlinNoise2D(x, y, freq, persist, octaves, amplitude)*255);
+					texture[i++] = (byte)(PerlinNoise2D(x, y, freq, persist, octaves, amplitude)*255);
 				}
-			return ary;
+			return texture;
 		}
 
 		public void GenerateTexture(ref byte[] map, float freq, float persist, int octaves, float amplitude, int y, int h)
