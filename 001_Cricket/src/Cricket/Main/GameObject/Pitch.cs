@@ -497,20 +497,20 @@ namespace Cricket.Main.GameObject
             }
             else
             {
-                float brightness = (float)Bounce - (float)1f;
+                float brightness = Bounce - 1f;
 
                 int count = 1;
 
                 // The Swing, Seam and Spin terms come from the singleton's description rather than
                 // this one, and use 1.2 (a zero term) when it is unset.
-                brightness += (float)1.2f - (float)(Pitch.Instance.Description != null ? Pitch.Instance.Description.Swing : 1.2f);
+                brightness += 1.2f - (Pitch.Instance.Description != null ? Pitch.Instance.Description.Swing : 1.2f);
                 count++;
-                brightness += (float)1.2f - (float)(Pitch.Instance.Description != null ? Pitch.Instance.Description.Seam : 1.2f);
+                brightness += 1.2f - (Pitch.Instance.Description != null ? Pitch.Instance.Description.Seam : 1.2f);
                 count++;
-                brightness += (float)1.2f - (float)(Pitch.Instance.Description != null ? Pitch.Instance.Description.Spin : 1.2f);
+                brightness += 1.2f - (Pitch.Instance.Description != null ? Pitch.Instance.Description.Spin : 1.2f);
                 count++;
 
-                brightness = (float)(count > 0 ? (brightness / count) : 0);
+                brightness = count > 0 ? (brightness / count) : 0;
 
                 // this is the main conversion where the pitch colour is created from the pitch characteristics
                 float brightness_r = (0.5f + brightness) * 0.4f;
