@@ -34,8 +34,8 @@ namespace Cricket.Main.GameObject
         /// <summary>
         /// Each skill block scales by min(hours - 1, 12) / TrainTime, so a single hour gives
         /// nothing and anything past 13 hours is capped. For example, TrainCardio 7 with TrainTime
-        /// 10 gives ii 0.6: pitch and field speed grow by 1.2% and 0.6 is added to the injury
-        /// chance. A block left at 0 gives ii -0.1: the skills shrink by 0.2% and a quarter of
+        /// 10 gives intensity 0.6: pitch and field speed grow by 1.2% and 0.6 is added to the injury
+        /// chance. A block left at 0 gives intensity -0.1: the skills shrink by 0.2% and a quarter of
         /// that, 0.025, comes off the injury chance.
         /// </summary>
         public void Train()
@@ -43,50 +43,50 @@ namespace Cricket.Main.GameObject
             float injuryChance = 0;
 
             // Cardio
-            float ii = ((float)Math.Min(TrainCardio - 1, 12) / (float)TrainTime);
+            float intensity = ((float)Math.Min(TrainCardio - 1, 12) / (float)TrainTime);
             // Training multiplies the current value, so gains compound from week to week rather
             // than adding a fixed amount.
-            pitchSpeed *= 1f + 0.02f * ii;
-            fieldSpeed *= 1f + 0.02f * ii;
-            injuryChance += ii > 0 ? ii : (ii * 0.25f);
+            pitchSpeed *= 1f + 0.02f * intensity;
+            fieldSpeed *= 1f + 0.02f * intensity;
+            injuryChance += intensity > 0 ? intensity : (intensity * 0.25f);
 
             // Weights
-            ii = ((float)Math.Min(TrainWeights - 1, 12) / (float)TrainTime);
-            throwStrength *= 1f + 0.02f * ii;
-            power *= 1f + 0.02f * ii;
+            intensity = ((float)Math.Min(TrainWeights - 1, 12) / (float)TrainTime);
+            throwStrength *= 1f + 0.02f * intensity;
+            power *= 1f + 0.02f * intensity;
             // Only bowler types whose name contains "spin" (OffSpin, LegSpin) gain top speed from
             // weights. The cap of 150 matches the top of the Fast range set in Type.
             if (Type.ToString().ToLower().IndexOf("spin") != -1)
             {
-                maxSpeed *= 1f + 0.02f * ii;
+                maxSpeed *= 1f + 0.02f * intensity;
                 if (maxSpeed > 150f) maxSpeed = 150f;
             }
-            injuryChance += ii > 0 ? ii : (ii * 0.25f);
+            injuryChance += intensity > 0 ? intensity : (intensity * 0.25f);
 
             // Batting
-            ii = ((float)Math.Min(TrainBatting - 1, 12) / (float)TrainTime);
-            timing *= 1f + 0.02f * ii;
-            placement *= 1f + 0.02f * ii;
-            // Form gets the same 2% per unit of ii, written as an increment rather than a
+            intensity = ((float)Math.Min(TrainBatting - 1, 12) / (float)TrainTime);
+            timing *= 1f + 0.02f * intensity;
+            placement *= 1f + 0.02f * intensity;
+            // Form gets the same 2% per unit of intensity, written as an increment rather than a
             // multiply.
-            battingForm += battingForm * 0.02f * ii;
-            injuryChance += ii > 0 ? ii : (ii * 0.25f);
+            battingForm += battingForm * 0.02f * intensity;
+            injuryChance += intensity > 0 ? intensity : (intensity * 0.25f);
 
             // Bowling
-            ii = ((float)Math.Min(TrainBowling - 1, 12) / (float)TrainTime);
-            bowlingForm += bowlingForm * 0.02f * ii;
-            skill *= 1f + 0.02f * ii;
-            injuryChance += ii > 0 ? ii : (ii * 0.25f);
+            intensity = ((float)Math.Min(TrainBowling - 1, 12) / (float)TrainTime);
+            bowlingForm += bowlingForm * 0.02f * intensity;
+            skill *= 1f + 0.02f * intensity;
+            injuryChance += intensity > 0 ? intensity : (intensity * 0.25f);
 
             // Fielding
-            ii = ((float)Math.Min(TrainFielding - 1, 12) / (float)TrainTime);
-            accuracy *= 1f + 0.02f * ii;
-            reflexes *= 1f + 0.02f * ii;
-            injuryChance += ii > 0 ? ii : (ii * 0.25f);
+            intensity = ((float)Math.Min(TrainFielding - 1, 12) / (float)TrainTime);
+            accuracy *= 1f + 0.02f * intensity;
+            reflexes *= 1f + 0.02f * intensity;
+            injuryChance += intensity > 0 ? intensity : (intensity * 0.25f);
 
             // Stretch
-            ii = ((float)Math.Min(TrainStretch, 12) / (float)TrainTime);
-            injuryChance -= ii;
+            intensity = ((float)Math.Min(TrainStretch, 12) / (float)TrainTime);
+            injuryChance -= intensity;
 
             // The clamp keeps heavy stretching from giving a negative chance, which would turn the
             // roll below into a no-op anyway.
@@ -234,11 +234,11 @@ namespace Cricket.Main.GameObject
             float lowAvgBat = float.MaxValue, lowAvgBowl = float.MaxValue;
             float highAvgBat = 0, highAvgBowl = 0;
 
-            // Keeps track of top player average in batting and bowling
-            float globalBatAllTimeHigh = 0;
-            int globalBatAllTimeBest = 0;
-            float globalBowlAllTimeHigh = 0;
-            int globalBowlAllTimeBest = 0;
+            // League-wide sum, then average, of the batting and bowling values above 49
+            float leagueBatAverage = 0;
+            int leagueBatCount = 0;
+            float leagueBowlAverage = 0;
+            int leagueBowlCount = 0;
 
             foreach (string key in TeamManager.Instance.TeamList.Keys)
             {
@@ -251,15 +251,15 @@ namespace Cricket.Main.GameObject
 
                     if (player.Timing > 49)
                     {
-                        globalBatAllTimeHigh += player.Timing;
-                        globalBatAllTimeBest++;
+                        leagueBatAverage += player.Timing;
+                        leagueBatCount++;
                         avgBat += player.Timing;
                         nBat++;
                     }
                     if (player.Skill > 49)
                     {
-                        globalBowlAllTimeHigh += player.Skill;
-                        globalBowlAllTimeBest++;
+                        leagueBowlAverage += player.Skill;
+                        leagueBowlCount++;
                         avgBowl += player.Skill;
                         nBowl++;
                     }
@@ -282,16 +282,16 @@ namespace Cricket.Main.GameObject
                 }
             }
 
-            globalBatAllTimeHigh /= globalBatAllTimeBest;
-            globalBowlAllTimeHigh /= globalBowlAllTimeBest;
+            leagueBatAverage /= leagueBatCount;
+            leagueBowlAverage /= leagueBowlCount;
 
             // The cast and integer division by 5 bind before the multiply, so the league average
             // above 70 steps in whole units of 5. For example, with a league average of 82 the
             // factor is 12 / 5 = 2. If home sits halfway between the lowest and highest team, the
             // other factor is (int)(6416 * 0.5) = 3208, giving 1500 + 2 * 3208 = 7916. A league
             // average of 74.9 or less makes the factor 0, and the salary is then 1500.
-            int salaryBat = 1500 + (int)Math.Max(globalBatAllTimeHigh - 70, 0) / 5 * (int)(6416 * ((homeAvgBat - lowAvgBat) / (highAvgBat - lowAvgBat)));
-            int salaryBowl = 1500 + (int)Math.Max(globalBowlAllTimeHigh - 70, 0) / 5 * (int)(6416 * ((homeAvgBowl - lowAvgBowl) / (highAvgBowl - lowAvgBowl)));
+            int salaryBat = 1500 + (int)Math.Max(leagueBatAverage - 70, 0) / 5 * (int)(6416 * ((homeAvgBat - lowAvgBat) / (highAvgBat - lowAvgBat)));
+            int salaryBowl = 1500 + (int)Math.Max(leagueBowlAverage - 70, 0) / 5 * (int)(6416 * ((homeAvgBowl - lowAvgBowl) / (highAvgBowl - lowAvgBowl)));
 
             // The player is paid on whichever side, batting or bowling, has the higher effective
             // value. A tie goes to bowling.
