@@ -228,14 +228,14 @@ namespace Cricket.Main.GameObject
         /// Updates the player.
         /// </summary>
         /// <param name="name">The name of the player.</param>
-        /// <param name="bd">The desciption of the player.</param>
-        public void UpdatePlayer(string name, PlayerDescription bd)
+        /// <param name="player">The desciption of the player.</param>
+        public void UpdatePlayer(string name, PlayerDescription player)
         {
             // Replaces an existing entry, keeping its key.
             if (list.ContainsKey(name))
-                list[name] = bd;
+                list[name] = player;
             else
-                list.Add(name, bd);
+                list.Add(name, player);
         }
 
         /// <summary>
@@ -371,61 +371,61 @@ namespace Cricket.Main.GameObject
                 float injHigh = sDat.Length > 48 ? float.Parse(sDat[48]) : 0;
                 float injMid = sDat.Length > 49 ? float.Parse(sDat[49]) : 0;
                 float injLow = sDat.Length > 50 ? float.Parse(sDat[50]) : 0;
-                float inj = sDat.Length > 51 ? float.Parse(sDat[51]) : 0;
+                float injury = sDat.Length > 51 ? float.Parse(sDat[51]) : 0;
                 float injTime = sDat.Length > 52 ? float.Parse(sDat[52]) : 0;
-                string injType = sDat.Length > 53 ? sDat[53].ToString() : "";
+                string injType = sDat.Length > 53 ? sDat[53] : "";
 
                 int money = sDat.Length > 54 ? int.Parse(sDat[54]) : 0; ;
-                string history = sDat.Length > 55 ? sDat[55].ToString() : "";
-                string equipment = sDat.Length > 56 ? sDat[56].ToString() : "";
-                string durability = sDat.Length > 57 ? sDat[57].ToString() : "";
-                float popularity = sDat.Length > 58 ? float.Parse(sDat[58].ToString()) : 0;
-                float qof = sDat.Length > 59 ? float.Parse(sDat[59].ToString()) : 0;
-                string maxDurability = sDat.Length > 60 ? sDat[60].ToString() : "";
-                float startXp = sDat.Length > 61 ? float.Parse(sDat[61].ToString()) : 0;
-                float prevXp = sDat.Length > 62 ? float.Parse(sDat[62].ToString()) : 0;
-                int age = sDat.Length > 63 ? int.Parse(sDat[63].ToString()) : 0;
-                string nationality = sDat.Length > 64 ? sDat[64].ToString() : "";
-                string injuryHistory = sDat.Length > 65 ? sDat[65].ToString() : "";
-                string injuryDate = sDat.Length > 66 ? sDat[66].ToString() : "";
-                string injuryDur = sDat.Length > 67 ? sDat[67].ToString() : "";
-                float sbat = sDat.Length > 68 ? float.Parse(sDat[68].ToString()) : 0;
-                float sbowl = sDat.Length > 69 ? float.Parse(sDat[69].ToString()) : 0;
-                bool isCap = sDat.Length > 70 ? sDat[70].ToString() == "1" : false;
-                int capM = sDat.Length > 71 ? int.Parse(sDat[71].ToString()) : 0;
-                int bowlingAction = sDat.Length > 72 ? int.Parse(sDat[72].ToString()) : 0;
-                bool deathBowler = sDat.Length > 73 ? sDat[73].ToString() == "1" : false;
+                string history = sDat.Length > 55 ? sDat[55] : "";
+                string equipment = sDat.Length > 56 ? sDat[56] : "";
+                string durability = sDat.Length > 57 ? sDat[57] : "";
+                float popularity = sDat.Length > 58 ? float.Parse(sDat[58]) : 0;
+                float qualityOfLife = sDat.Length > 59 ? float.Parse(sDat[59]) : 0;
+                string maxDurability = sDat.Length > 60 ? sDat[60] : "";
+                float startXp = sDat.Length > 61 ? float.Parse(sDat[61]) : 0;
+                float prevXp = sDat.Length > 62 ? float.Parse(sDat[62]) : 0;
+                int age = sDat.Length > 63 ? int.Parse(sDat[63]) : 0;
+                string nationality = sDat.Length > 64 ? sDat[64] : "";
+                string injuryHistory = sDat.Length > 65 ? sDat[65] : "";
+                string injuryDate = sDat.Length > 66 ? sDat[66] : "";
+                string injuryDur = sDat.Length > 67 ? sDat[67] : "";
+                float scoreBatting = sDat.Length > 68 ? float.Parse(sDat[68]) : 0;
+                float scoreBowling = sDat.Length > 69 ? float.Parse(sDat[69]) : 0;
+                bool isCap = sDat.Length > 70 ? sDat[70] == "1" : false;
+                int captainMatches = sDat.Length > 71 ? int.Parse(sDat[71]) : 0;
+                int bowlingAction = sDat.Length > 72 ? int.Parse(sDat[72]) : 0;
+                bool deathBowler = sDat.Length > 73 ? sDat[73] == "1" : false;
                 // This only gives a place to stop when a death bowler is read. It has no effect.
                 if (deathBowler)
                     Console.Write("");
                 bool keeperN = false;
                 if (sDat.Length > 22 && sDat[22].CompareTo("*") == 0)
                     keeperN = true;
-                PlayerDescription bd = new PlayerDescription();
+                PlayerDescription player = new PlayerDescription();
 
                 // Ignore is set only while the type and hands are assigned, and is cleared again
                 // afterwards.
                 PlayerDescription.Ignore = true;
                 if (bowlerType.CompareTo("fast") == 0)
-                    bd.Type = PlayerDescription.BowlerType.Fast;
+                    player.Type = PlayerDescription.BowlerType.Fast;
                 else if (bowlerType.CompareTo("mediumfast") == 0)
-                    bd.Type = PlayerDescription.BowlerType.MediumFast;
+                    player.Type = PlayerDescription.BowlerType.MediumFast;
                 else if (bowlerType.CompareTo("fastmedium") == 0)
-                    bd.Type = PlayerDescription.BowlerType.FastMedium;
+                    player.Type = PlayerDescription.BowlerType.FastMedium;
                 else if (bowlerType.CompareTo("medium") == 0)
-                    bd.Type = PlayerDescription.BowlerType.Medium;
+                    player.Type = PlayerDescription.BowlerType.Medium;
                 else if (bowlerType.CompareTo("offspin") == 0)
-                    bd.Type = PlayerDescription.BowlerType.OffSpin;
+                    player.Type = PlayerDescription.BowlerType.OffSpin;
                 else if (bowlerType.CompareTo("legspin") == 0)
-                    bd.Type = PlayerDescription.BowlerType.LegSpin;
+                    player.Type = PlayerDescription.BowlerType.LegSpin;
                 if (bowlingHand.CompareTo("left") == 0)
-                    bd.BowlingHand = PlayerDescription.HandType.Left;
+                    player.BowlingHand = PlayerDescription.HandType.Left;
                 else
-                    bd.BowlingHand = PlayerDescription.HandType.Right;
+                    player.BowlingHand = PlayerDescription.HandType.Right;
                 if (battingHand.CompareTo("left") == 0)
-                    bd.BattingHand = bd.BattingHand = PlayerDescription.HandType.Left;
+                    player.BattingHand = player.BattingHand = PlayerDescription.HandType.Left;
                 else
-                    bd.BattingHand = PlayerDescription.HandType.Right;
+                    player.BattingHand = PlayerDescription.HandType.Right;
                 PlayerDescription.Ignore = false;
 
                 // Movement values above 20 are divided by 5. For example, 60 becomes 12, while 20
@@ -443,95 +443,95 @@ namespace Cricket.Main.GameObject
                 if (spinOff > 20)
                     spinOff /= 5;
 
-                bd.BowlingAction = bowlingAction;
-                bd.MinSpeed = Math.Max(minSpeed,60);
-                bd.MaxSpeed = Math.Max(maxSpeed,60);
+                player.BowlingAction = bowlingAction;
+                player.MinSpeed = Math.Max(minSpeed,60);
+                player.MaxSpeed = Math.Max(maxSpeed,60);
 
-                bd.MaxSwingOff = swingOff;
-                bd.MaxSwingLeg = swingLeg;
-                bd.MaxSeamOff = seamOff;
-                bd.MaxSeamLeg = seamLeg;
-                bd.MaxSpinOff = spinOff;
-                bd.MaxSpinLeg = spinLeg;
+                player.MaxSwingOff = swingOff;
+                player.MaxSwingLeg = swingLeg;
+                player.MaxSeamOff = seamOff;
+                player.MaxSeamLeg = seamLeg;
+                player.MaxSpinOff = spinOff;
+                player.MaxSpinLeg = spinLeg;
 
-                bd.Skill = skill;
-                bd.Height = 32;
-                bd.Power = power;
-                bd.Strength = power;
-                bd.Placement = placement;
-                bd.Timing = timing;
-                bd.PitchSpeed = pitchSpeed;
-                bd.Accuracy = accuracy;
-                bd.FieldSpeed = fieldSpeed;
-                bd.ThrowStrength = throwingStrength;
-                bd.Keeper = keeperN;
-                bd.Fitness = fitness;
-                bd.Rash = rash;
-                bd.BowlingForm = bowlForm;
-                bd.BattingForm = batForm;
-                bd.Lockable = lock_;
+                player.Skill = skill;
+                player.Height = 32;
+                player.Power = power;
+                player.Strength = power;
+                player.Placement = placement;
+                player.Timing = timing;
+                player.PitchSpeed = pitchSpeed;
+                player.Accuracy = accuracy;
+                player.FieldSpeed = fieldSpeed;
+                player.ThrowStrength = throwingStrength;
+                player.Keeper = keeperN;
+                player.Fitness = fitness;
+                player.Rash = rash;
+                player.BowlingForm = bowlForm;
+                player.BattingForm = batForm;
+                player.Lockable = lock_;
 
-                bd.VersusPace = vsPace;
-                bd.VersusSpin = vsSpin;
-                bd.DefaultStrikeRateODI = snODI;
+                player.VersusPace = vsPace;
+                player.VersusSpin = vsSpin;
+                player.DefaultStrikeRateODI = snODI;
 
-                bd.PreferredBattingPosition = preferredBattingPosition;
-                bd.PreferredBowlingPosition = preferredBowlingPosition;
-                bd.IsIndian = isIndian;
-                bd.SkinColour = skinColour;
-                bd.Placement = placement;
-                bd.Reflexes = reflexes;
-                bd.IsPlayer = isPlayer;
-                bd.Level = level;
-                bd.Experience = xp;
-                bd.NextExperience = nextXp;
-                bd.Points = points;
-                bd.OffBackfoot = offBack;
-                bd.OffFrontfoot = offFront;
+                player.PreferredBattingPosition = preferredBattingPosition;
+                player.PreferredBowlingPosition = preferredBowlingPosition;
+                player.IsIndian = isIndian;
+                player.SkinColour = skinColour;
+                player.Placement = placement;
+                player.Reflexes = reflexes;
+                player.IsPlayer = isPlayer;
+                player.Level = level;
+                player.Experience = xp;
+                player.NextExperience = nextXp;
+                player.Points = points;
+                player.OffBackfoot = offBack;
+                player.OffFrontfoot = offFront;
 
-                bd.TrainBatting = batting;
-                bd.TrainBowling = bowling;
-                bd.TrainCardio = cardio;
-                bd.TrainFielding = fielding;
-                bd.TrainStretch = stretch;
-                bd.TrainTime = time;
-                bd.TrainWeights = weights;
+                player.TrainBatting = batting;
+                player.TrainBowling = bowling;
+                player.TrainCardio = cardio;
+                player.TrainFielding = fielding;
+                player.TrainStretch = stretch;
+                player.TrainTime = time;
+                player.TrainWeights = weights;
 
-                bd.InjuryHigh = injHigh;
-                bd.InjuryMid = injMid;
-                bd.InjuryLow = injLow;
-                bd.Injury = inj;
-                bd.InjuryTime = injTime;
-                bd.InjuryType = injType;
-                bd.Money = money;
-                bd.History = new List<string>();
-                bd.Durability = new List<int>();
-                bd.Equipment = new List<string>();
-                bd.Popularity = popularity;
-                bd.QualityOfLife = qof;
-                bd.Nationality = nationality;
+                player.InjuryHigh = injHigh;
+                player.InjuryMid = injMid;
+                player.InjuryLow = injLow;
+                player.Injury = injury;
+                player.InjuryTime = injTime;
+                player.InjuryType = injType;
+                player.Money = money;
+                player.History = new List<string>();
+                player.Durability = new List<int>();
+                player.Equipment = new List<string>();
+                player.Popularity = popularity;
+                player.QualityOfLife = qualityOfLife;
+                player.Nationality = nationality;
 
-                bd.scoreBatting = sbat;
-                bd.scoreBowling = sbowl;
+                player.scoreBatting = scoreBatting;
+                player.scoreBowling = scoreBowling;
 
-                bd.IsCaptain = isCap;
-                bd.CaptainMatches = capM;
+                player.IsCaptain = isCap;
+                player.CaptainMatches = captainMatches;
 
-                bd.DeathBowler = deathBowler;
+                player.DeathBowler = deathBowler;
 
                 for (int i = 0; i < history.Split(';').Length; i++)
-                    bd.History.Add(history.Split(';')[i]);
+                    player.History.Add(history.Split(';')[i]);
                 for (int i = 0; i < equipment.Split(';').Length; i++)
-                    bd.Equipment.Add(equipment.Split(';')[i]);
+                    player.Equipment.Add(equipment.Split(';')[i]);
                 // An empty field splits into one empty item, which int.Parse cannot read, so an
                 // empty field loads no values into these two lists. History and Equipment instead
                 // get a single empty entry.
                 if (durability.Length > 0)
                     for (int i = 0; i < durability.Split(';').Length; i++)
-                        bd.Durability.Add(int.Parse(durability.Split(';')[i]));
+                        player.Durability.Add(int.Parse(durability.Split(';')[i]));
                 if (maxDurability.Length > 0)
                     for (int i = 0; i < maxDurability.Split(';').Length; i++)
-                        bd.MaxDurability.Add(int.Parse(maxDurability.Split(';')[i]));
+                        player.MaxDurability.Add(int.Parse(maxDurability.Split(';')[i]));
 
                 // An empty field loads no injuries. Otherwise the date and duration strings must
                 // have at least as many items as the history, or the parse or index throws.
@@ -539,29 +539,29 @@ namespace Cricket.Main.GameObject
                 {
                     for (int i = 0; i < injuryHistory.Split(';').Length; i++)
                     {
-                        bd.InjuryHistory.Add(injuryHistory.Split(';')[i]);
-                        bd.InjuryDate.Add(DateTime.Parse(injuryDate.Split(';')[i]));
-                        bd.InjuryDuration.Add(int.Parse(injuryDur.Split(';')[i]));
+                        player.InjuryHistory.Add(injuryHistory.Split(';')[i]);
+                        player.InjuryDate.Add(DateTime.Parse(injuryDate.Split(';')[i]));
+                        player.InjuryDuration.Add(int.Parse(injuryDur.Split(';')[i]));
                     }
                 }
 
-                bd.StartExperience = startXp;
-                bd.PreviousExperience = prevXp;
-                bd.Age = age;
+                player.StartExperience = startXp;
+                player.PreviousExperience = prevXp;
+                player.Age = age;
 
                 // Skin colour is mapped into three bands: values below 4 become 2, values 4 to 7
                 // become 5, and 8 or above become 8. For example, 6 becomes 5.
-                if (bd.SkinColour < 4)
-                    bd.SkinColour = 2;
-                else if (bd.SkinColour < 8)
-                    bd.SkinColour = 5;
+                if (player.SkinColour < 4)
+                    player.SkinColour = 2;
+                else if (player.SkinColour < 8)
+                    player.SkinColour = 5;
                 else
-                    bd.SkinColour = 8;
+                    player.SkinColour = 8;
 
                 // Names already in the list are kept, so the first record for a name wins. A blank
                 // name is not stored.
                 if (name.Length > 0 && !list.ContainsKey(name))
-                    this.list.Add(name, bd);
+                    this.list.Add(name, player);
 
                 // After the player line come a career count line and, for each career, a mode line
                 // followed by that career's data. This is read even when the player was not added
@@ -571,8 +571,8 @@ namespace Cricket.Main.GameObject
                 for (int c = 0; c < careerCount; c++)
                 {
                     GameInstance.GameMode mode = (GameInstance.GameMode)int.Parse(dat.ReadLine());
-                    bd.career.Add(mode, new CareerDescription());
-                    bd.career[mode].Load(dat);
+                    player.career.Add(mode, new CareerDescription());
+                    player.career[mode].Load(dat);
                 }
             }
         }
@@ -666,93 +666,93 @@ namespace Cricket.Main.GameObject
                     bool keeperN = false;
                     if (sDat.Length > 22 && sDat[22].CompareTo("*") == 0)
                         keeperN = true;
-                    PlayerDescription bd = new PlayerDescription();
+                    PlayerDescription player = new PlayerDescription();
 
                     if (bowlerType.CompareTo("fast") == 0)
-                        bd.Type = PlayerDescription.BowlerType.Fast;
+                        player.Type = PlayerDescription.BowlerType.Fast;
                     else if (bowlerType.CompareTo("mediumfast") == 0)
-                        bd.Type = PlayerDescription.BowlerType.MediumFast;
+                        player.Type = PlayerDescription.BowlerType.MediumFast;
                     else if (bowlerType.CompareTo("fastmedium") == 0)
-                        bd.Type = PlayerDescription.BowlerType.FastMedium;
+                        player.Type = PlayerDescription.BowlerType.FastMedium;
                     else if (bowlerType.CompareTo("medium") == 0)
-                        bd.Type = PlayerDescription.BowlerType.Medium;
+                        player.Type = PlayerDescription.BowlerType.Medium;
                     else if (bowlerType.CompareTo("offspin") == 0)
-                        bd.Type = PlayerDescription.BowlerType.OffSpin;
+                        player.Type = PlayerDescription.BowlerType.OffSpin;
                     else if (bowlerType.CompareTo("legspin") == 0)
-                        bd.Type = PlayerDescription.BowlerType.LegSpin;
+                        player.Type = PlayerDescription.BowlerType.LegSpin;
                     if (bowlingHand.CompareTo("left") == 0)
-                        bd.BowlingHand = PlayerDescription.HandType.Left;
+                        player.BowlingHand = PlayerDescription.HandType.Left;
                     else
-                        bd.BowlingHand = PlayerDescription.HandType.Right;
+                        player.BowlingHand = PlayerDescription.HandType.Right;
                     if (battingHand.CompareTo("left") == 0)
-                        bd.BattingHand = bd.BattingHand = PlayerDescription.HandType.Left;
+                        player.BattingHand = player.BattingHand = PlayerDescription.HandType.Left;
                     else
-                        bd.BattingHand = PlayerDescription.HandType.Right;
+                        player.BattingHand = PlayerDescription.HandType.Right;
 
-                    bd.Name = name;
-                    bd.BowlingAction = bowlingAction;
-                    bd.MinSpeed = Math.Max(minSpeed,60);
-                    bd.MaxSpeed = Math.Max(maxSpeed,60);
+                    player.Name = name;
+                    player.BowlingAction = bowlingAction;
+                    player.MinSpeed = Math.Max(minSpeed,60);
+                    player.MaxSpeed = Math.Max(maxSpeed,60);
                     
-                    bd.MaxSwingOff = swingOff;
-                    bd.MaxSwingLeg = swingLeg;
-                    bd.MaxSeamOff = seamOff;
-                    bd.MaxSeamLeg = seamLeg;
-                    bd.MaxSpinOff = spinOff;
-                    bd.MaxSpinLeg = spinLeg;
+                    player.MaxSwingOff = swingOff;
+                    player.MaxSwingLeg = swingLeg;
+                    player.MaxSeamOff = seamOff;
+                    player.MaxSeamLeg = seamLeg;
+                    player.MaxSpinOff = spinOff;
+                    player.MaxSpinLeg = spinLeg;
                     
-                    bd.Skill = skill;
-                    bd.Height = 32;
-                    bd.Power = power;
-                    bd.Placement = placement;
-                    bd.Timing = timing;
-                    bd.PitchSpeed = pitchSpeed;
-                    bd.Accuracy = accuracy;
-                    bd.FieldSpeed = fieldSpeed;
-                    bd.ThrowStrength = throwingStrength;
-                    bd.Keeper = keeperN;
+                    player.Skill = skill;
+                    player.Height = 32;
+                    player.Power = power;
+                    player.Placement = placement;
+                    player.Timing = timing;
+                    player.PitchSpeed = pitchSpeed;
+                    player.Accuracy = accuracy;
+                    player.FieldSpeed = fieldSpeed;
+                    player.ThrowStrength = throwingStrength;
+                    player.Keeper = keeperN;
                     // Fitness and both forms are reset to 1 whatever the file holds, so the
                     // fitness column is read but not used.
-                    bd.Fitness = 1;
-                    bd.Rash = rash;
-                    bd.BowlingForm = 1;
-                    bd.BattingForm = 1;
-                    bd.Lockable = lock_;
+                    player.Fitness = 1;
+                    player.Rash = rash;
+                    player.BowlingForm = 1;
+                    player.BattingForm = 1;
+                    player.Lockable = lock_;
                     if ( lock_ )
                         Console.Write("");
 
-                    bd.BatLongMod = (int)blMod;
-                    bd.BatShortMod = (int)bsMod;
-                    bd.BowlLongMod = bowlsmod;
-                    bd.BowlShortMod = bowlmod;
+                    player.BatLongMod = (int)blMod;
+                    player.BatShortMod = (int)bsMod;
+                    player.BowlLongMod = bowlsmod;
+                    player.BowlShortMod = bowlmod;
 
-                    bd.VersusPace = vsPace;
-                    bd.VersusSpin = vsSpin;
-                    bd.DefaultStrikeRateODI = snODI;
+                    player.VersusPace = vsPace;
+                    player.VersusSpin = vsSpin;
+                    player.DefaultStrikeRateODI = snODI;
 
-                    bd.PreferredBattingPosition = preferredBattingPosition;
-                    bd.PreferredBowlingPosition = preferredBowlingPosition;
-                    bd.IsIndian = isIndian;
-                    bd.SkinColour = skinColour;
-                    bd.Placement = placement;
-                    bd.Reflexes = reflexes;
-                    bd.Nationality = nationality;
-                    bd.Age = age;
+                    player.PreferredBattingPosition = preferredBattingPosition;
+                    player.PreferredBowlingPosition = preferredBowlingPosition;
+                    player.IsIndian = isIndian;
+                    player.SkinColour = skinColour;
+                    player.Placement = placement;
+                    player.Reflexes = reflexes;
+                    player.Nationality = nationality;
+                    player.Age = age;
                     // The file holds no training state; Train divides by the career menu's 8 hours.
-                    bd.TrainTime = 8;
+                    player.TrainTime = 8;
 
-                    if (bd.SkinColour < 4)
-                        bd.SkinColour = 2;
-                    else if (bd.SkinColour < 8)
-                        bd.SkinColour = 5;
+                    if (player.SkinColour < 4)
+                        player.SkinColour = 2;
+                    else if (player.SkinColour < 8)
+                        player.SkinColour = 5;
                     else
-                        bd.SkinColour = 8;
+                        player.SkinColour = 8;
 
                     // totalPower is summed but never read afterwards.
                     totalPower += power;
 
                     if ( name.Length > 0 && !list.ContainsKey(name))
-                        this.list.Add(name, bd);
+                        this.list.Add(name, player);
                 }
                 else
                     break;
@@ -939,49 +939,49 @@ namespace Cricket.Main.GameObject
                         case PlayerDescription.BowlerType.LegSpin: minSpeed = 70; maxSpeed = 90; break;
                     }
 
-                    PlayerDescription bd = new PlayerDescription();
-                    bd.Accuracy = accuracy;
-                    bd.BattingHand = battingHand;
-                    bd.DefaultStrikeRateODI = defaultStrikeRate;
-                    bd.FieldSpeed = fieldingSpeed;
-                    bd.Height = height;
-                    bd.IsIndian = isIndian;
-                    bd.Keeper = keeper;
+                    PlayerDescription player = new PlayerDescription();
+                    player.Accuracy = accuracy;
+                    player.BattingHand = battingHand;
+                    player.DefaultStrikeRateODI = defaultStrikeRate;
+                    player.FieldSpeed = fieldingSpeed;
+                    player.Height = height;
+                    player.IsIndian = isIndian;
+                    player.Keeper = keeper;
                     // Casting to int drops the fraction, so a swing of 4.8 is stored as 4.
-                    bd.MaxSeamLeg = (int)seamLeg;
-                    bd.MaxSeamOff = (int)seamOff;
-                    bd.MaxSpeed = (int)maxSpeed;
-                    bd.MaxSpinLeg = (int)spinLeg;
-                    bd.MaxSpinOff = (int)spinOff;
-                    bd.MaxSwingLeg = (int)swingLeg;
-                    bd.MaxSwingOff = (int)swingOff;
-                    bd.MinSpeed = (int)minSpeed;
+                    player.MaxSeamLeg = (int)seamLeg;
+                    player.MaxSeamOff = (int)seamOff;
+                    player.MaxSpeed = (int)maxSpeed;
+                    player.MaxSpinLeg = (int)spinLeg;
+                    player.MaxSpinOff = (int)spinOff;
+                    player.MaxSwingLeg = (int)swingLeg;
+                    player.MaxSwingOff = (int)swingOff;
+                    player.MinSpeed = (int)minSpeed;
                     // 0.0125 is added to the imported running speed.
-                    bd.PitchSpeed = pitchSpeed+0.0125f;
-                    bd.Power = power;
-                    bd.PreferredBattingPosition = preferredBattingPosition;
-                    bd.PreferredBowlingPosition = preferredBowlingPosition;
-                    bd.Skill = skill;
-                    bd.ThrowStrength = throwingStrength;
-                    bd.Timing = timing;
-                    bd.Type = bowlerType;
-                    bd.VersusPace = versusPace;
-                    bd.VersusSpin = versusSpin;
-                    bd.BattingForm = 1;
-                    bd.BowlingForm = 1;
-                    bd.Stamina = 10;
-                    bd.Fitness = 1;
-                    bd.BowlingHand = bowlingHand;
-                    bd.BattingHand = battingHand;
+                    player.PitchSpeed = pitchSpeed+0.0125f;
+                    player.Power = power;
+                    player.PreferredBattingPosition = preferredBattingPosition;
+                    player.PreferredBowlingPosition = preferredBowlingPosition;
+                    player.Skill = skill;
+                    player.ThrowStrength = throwingStrength;
+                    player.Timing = timing;
+                    player.Type = bowlerType;
+                    player.VersusPace = versusPace;
+                    player.VersusSpin = versusSpin;
+                    player.BattingForm = 1;
+                    player.BowlingForm = 1;
+                    player.Stamina = 10;
+                    player.Fitness = 1;
+                    player.BowlingHand = bowlingHand;
+                    player.BattingHand = battingHand;
 
                     // An existing name is replaced only when overwrite is set. Otherwise it is
                     // logged and not counted.
                     if (!list.ContainsKey(name)||overwrite)
                     {
                         if ( !list.ContainsKey(name))
-                            list.Add(name, bd);
+                            list.Add(name, player);
                         else
-                            list[name] = bd;
+                            list[name] = player;
                         importCount++;
                     }
                     else
