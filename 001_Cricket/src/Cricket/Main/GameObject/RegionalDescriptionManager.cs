@@ -120,31 +120,30 @@ namespace Cricket.Main.GameObject
 
 					for (int l = 0; l < lines; ++l)
 					{
-						string idData = sr.ReadLine();
-						int id = int.Parse(idData);
-						int count2 = int.Parse(sr.ReadLine());
+						int level = int.Parse(sr.ReadLine());
+						int teamCount = int.Parse(sr.ReadLine());
 
-						if (!list[country].ContainsKey(id))
+						if (!list[country].ContainsKey(level))
 						{
-							list[country].Add(id, new List<RegionalDescription>());
+							list[country].Add(level, new List<RegionalDescription>());
 						}
 
-						for (int j = 0; j < count2; ++j)
+						for (int j = 0; j < teamCount; ++j)
 						{
-							RegionalDescription obj = new RegionalDescription();
-							obj.Country = country;
-							obj.Name = sr.ReadLine();
-                            obj.Animation = sr.ReadLine();
-                            obj.Sheet = sr.ReadLine();
-							obj.Homeground = sr.ReadLine();
+							RegionalDescription team = new RegionalDescription();
+							team.Country = country;
+							team.Name = sr.ReadLine();
+                            team.Animation = sr.ReadLine();
+                            team.Sheet = sr.ReadLine();
+							team.Homeground = sr.ReadLine();
 
 							// A duplicate team name throws in namedList.Add after the team was
 							// already added to its level list, so it stays there but is not in the
 							// name lookup.
 							try
 							{
-								list[country][id].Add(obj);
-								namedList.Add(obj.Name, obj);
+								list[country][level].Add(team);
+								namedList.Add(team.Name, team);
 							}
 							catch (Exception ex)
 							{
