@@ -97,15 +97,14 @@ namespace Cricket.Main.GameObject {
         /// stored name are lost.
         /// </summary>
         public static string Read(BinaryReader rep, int width) {
-            char[] tmp = new char[width];
             // BinaryReader.ReadChars counts characters, not bytes. Widths match Write only because
             // both use the same encoding.
-            tmp = rep.ReadChars(width);
+            char[] chars = rep.ReadChars(width);
 
             string res = "";
 
             for (int i = 0; i < width; ++i) {
-                res += tmp[i];
+                res += chars[i];
             }
 
             return res.Trim();
@@ -209,10 +208,10 @@ namespace Cricket.Main.GameObject {
             b.Fielder = new List<PlayerReplay>[length];
 
             for (int i = 0; i < length; ++i) {
-                int length2 = rep.ReadInt32();
+                int frameCount = rep.ReadInt32();
                 b.Fielder[i] = new List<PlayerReplay>();
 
-                for (int f = 0; f < length2; ++f) {
+                for (int f = 0; f < frameCount; ++f) {
                     if (rep.ReadByte() == 1) {
                         b.Fielder[i].Add(PlayerReplay.Read(rep));
                     } else {
