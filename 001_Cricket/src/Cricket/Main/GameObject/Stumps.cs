@@ -326,11 +326,11 @@ namespace Cricket.Main.GameObject
 			// line up one-to-one with game frames.
 			if (GameObjectReplay.DoUpdate)
 			{	
-				StumpsReplay tr = new StumpsReplay(this);
+				StumpsReplay state = new StumpsReplay(this);
 
 				if (replay.Count == 0)
 				{
-					replay.Add(tr);
+					replay.Add(state);
 					return;
 				}
 
@@ -344,7 +344,7 @@ namespace Cricket.Main.GameObject
 					{
 						continue;
 					}
-					else if (!tr.IsSame((StumpsReplay)replay[i]))
+					else if (!state.IsSame((StumpsReplay)replay[i]))
 					{
 						same = false;
 						break;
@@ -356,7 +356,7 @@ namespace Cricket.Main.GameObject
 				// A null keeps the list index aligned with the frame count while saving the copy
 				// of an unchanged state.
 				if (!same)
-					replay.Add(tr);
+					replay.Add(state);
 				else
 					replay.Add(null);
 			}
@@ -377,10 +377,10 @@ namespace Cricket.Main.GameObject
 		{
 			// The coordinates are parsed with the invariant culture, matching Serialize; a missing
 			// line makes ReadLine return null and the Split throw.
-			string [] sa = dat.ReadLine().Split(',');
-			ar.X = float.Parse(sa[0], CultureInfo.InvariantCulture);
-			ar.Y = float.Parse(sa[1], CultureInfo.InvariantCulture);
-			ar.Z = float.Parse(sa[2], CultureInfo.InvariantCulture);
+			string [] coordinates = dat.ReadLine().Split(',');
+			ar.X = float.Parse(coordinates[0], CultureInfo.InvariantCulture);
+			ar.Y = float.Parse(coordinates[1], CultureInfo.InvariantCulture);
+			ar.Z = float.Parse(coordinates[2], CultureInfo.InvariantCulture);
 			animation = dat.ReadLine();
 			frame = int.Parse(dat.ReadLine());
 		}
@@ -592,7 +592,7 @@ namespace Cricket.Main.GameObject
 					if (value.CompareTo("broken") == 0)
 					{
 						Ball.Instance.Model.GetDimensions();
-						Vector3D cba = Ball.Instance.Position.Copy();
+						Vector3D ballPosition = Ball.Instance.Position.Copy();
 
 						// Bail offsets are only created here when the stump offsets were also
 						// missing.
@@ -637,7 +637,7 @@ namespace Cricket.Main.GameObject
 							// A stump is hit if the ball's X is within border of it; the outer
 							// stumps also catch anything beyond them, so a wide ball still hits
 							// stump 0 or 2.
-							if (cba.X >= offset[i].X - border && cba.X <= offset[i].X + border || (i == 0 && cba.X <= offset[0].X || i == 2 && cba.X >= offset[2].X))
+							if (ballPosition.X >= offset[i].X - border && ballPosition.X <= offset[i].X + border || (i == 0 && ballPosition.X <= offset[0].X || i == 2 && ballPosition.X >= offset[2].X))
 							{
 								float orig_xvel = Ball.Instance.Velocity.X;
 								float orig_yvel = Ball.Instance.Velocity.Y;
@@ -700,20 +700,20 @@ namespace Cricket.Main.GameObject
 								// For bail, velocity #0 is for bail # 0
 								// and velocity # 1 is for bail #1
 
-								List<int> bi = new List<int>();
+								List<int> bailIndices = new List<int>();
 								// Stump 0 carries bail 0, stump 2 carries bail 1, and the middle
 								// stump supports both.
-								if (i == 0 || i == 1) bi.Add(0);
-								if (i == 1 || i == 2) bi.Add(1);
+								if (i == 0 || i == 1) bailIndices.Add(0);
+								if (i == 1 || i == 2) bailIndices.Add(1);
 
-								for (int j = 0; j < bi.Count; j++)
+								for (int j = 0; j < bailIndices.Count; j++)
 								{
-									bvelocity[bi[j]].X = orig_xvel * 0.33f * Ball.Instance.Velocity.Length()/16f;
-									bvelocity[bi[j]].Y = orig_yvel * 0.33f * Ball.Instance.Velocity.Length()/16f;
-									bvelocity[bi[j]].Z = 0.1f;
+									bvelocity[bailIndices[j]].X = orig_xvel * 0.33f * Ball.Instance.Velocity.Length()/16f;
+									bvelocity[bailIndices[j]].Y = orig_yvel * 0.33f * Ball.Instance.Velocity.Length()/16f;
+									bvelocity[bailIndices[j]].Z = 0.1f;
 
-									brvelocity[bi[j]].X = orig_xvel * 0.025f * Ball.Instance.Velocity.Length()/4f;
-									brvelocity[bi[j]].Y = orig_yvel * 0.025f * Ball.Instance.Velocity.Length()/4f;
+									brvelocity[bailIndices[j]].X = orig_xvel * 0.025f * Ball.Instance.Velocity.Length()/4f;
+									brvelocity[bailIndices[j]].Y = orig_yvel * 0.025f * Ball.Instance.Velocity.Length()/4f;
 								}
 							}
 						}
