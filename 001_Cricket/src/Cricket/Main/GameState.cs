@@ -275,20 +275,19 @@ namespace Cricket.Main
 
         public string Strip(string n)
         {
-            string o = n;
             // Splitting only on single spaces means doubled spaces yield empty parts, and an empty
-            // first part makes g[0][0] throw.
-            string[] g = o.Split(' ');
-            if (g.Length > 1)
+            // first part makes words[0][0] throw.
+            string[] words = n.Split(' ');
+            if (words.Length > 1)
             {
                 // Keeps only the first character of the first word, so "John Smith" becomes "J
                 // Smith"; a single word is returned unchanged, and null input throws.
-                string sal = "" + g[0][0];
-                for (int i = 1; i < g.Length; i++)
+                string shortName = "" + words[0][0];
+                for (int i = 1; i < words.Length; i++)
                 {
-                    sal += " " + g[i];
+                    shortName += " " + words[i];
                 }
-                return sal;
+                return shortName;
             }
             return n;
         }
