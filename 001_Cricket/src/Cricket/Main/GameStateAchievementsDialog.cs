@@ -142,10 +142,10 @@ namespace Cricket.Main
                         Cricket.Main.Game.UpdateBar(1, 1, "Updating leaderboards...");
                         // The payload lists row indices, not ids, each paired with the level bit,
                         // for example "2:8,5:8".
-                        string test = arrayToUpdate[0].ToString() + ":" + (int)Math.Pow(2, (int)OptionsManager.Instance.Level);
+                        string payload = arrayToUpdate[0].ToString() + ":" + (int)Math.Pow(2, (int)OptionsManager.Instance.Level);
                         for (int i = 1; i < arrayToUpdate.Length; i++)
                         {
-                            test += "," + arrayToUpdate[i] + ":" + ((int)Math.Pow(2, (int)OptionsManager.Instance.Level));
+                            payload += "," + arrayToUpdate[i] + ":" + ((int)Math.Pow(2, (int)OptionsManager.Instance.Level));
                         }
                         int newLevel = (int)Math.Pow(2, (int)OptionsManager.Instance.Level);
                         for (int i = 0; i < arrayToUpdate.Length; i++)
@@ -158,13 +158,13 @@ namespace Cricket.Main
                         Cricket.Service.Service client = new Cricket.Service.Service();
                         // The score is truncated to an int. The service call comes after the local
                         // writes, so a failure in the service still leaves the levels saved.
-                        client.UpdateAchievements(ProfileManager.Instance.ActiveProfile.Name, (int)totalScore, test);
+                        client.UpdateAchievements(ProfileManager.Instance.ActiveProfile.Name, (int)totalScore, payload);
                         client.Dispose();
                     }
-                    catch (Exception e2)
+                    catch (Exception e)
                     {
                         // Failures are only logged, and the dialog stays usable.
-                        Console.WriteLine(e2.Message);
+                        Console.WriteLine(e.Message);
                     }
                 }
                 else
@@ -181,9 +181,9 @@ namespace Cricket.Main
                             GameEngine.Database.DatabaseManager.Instance.ExecuteCommand("main", "update achievements set level = " + newLevel + " where id = " + achievements[arrayToUpdate[i]][0].ToString() + " and profile=" + SqlText(ProfileManager.Instance.ActiveProfile.Name));
                         }
                     }
-                    catch (Exception e2)
+                    catch (Exception e)
                     {
-                        Console.WriteLine(e2.Message);
+                        Console.WriteLine(e.Message);
                     }
                 }
             }
