@@ -182,61 +182,61 @@ namespace Cricket.Main
         public float GetSettled(String bat)
         {
             #region settled
-            BatsmanStatistics b = parent.InningStatistics[parent.InningNumber].Batsman[bat];
+            BatsmanStatistics batsmanStats = parent.InningStatistics[parent.InningNumber].Batsman[bat];
             float shotProbTotal = 0.0f;
-            float ctotal = 0.0f;
+            float ballTotal = 0.0f;
             foreach (String bowl in parent.InningStatistics[parent.InningNumber].BowlingOrder)
             {
-                float pr = 0.0f;
-                int ct = 0;
+                float shotProbability = 0.0f;
+                int shotCount = 0;
                 // Mean shot probability over every known shot type for this bowler entry.
                 foreach (String shot in ShotDescriptionManager.Instance.ShotList.Keys)
                 {
-                    ct++;
-                    pr += b.GetShotProbability(bowl, shot);
+                    shotCount++;
+                    shotProbability += batsmanStats.GetShotProbability(bowl, shot);
                 }
-                pr /= ct;
+                shotProbability /= shotCount;
                 // Weighted by balls faced from this bowler. For example, 0.6 over 10 balls and 0.8
                 // over 30 balls gives (6 + 24) / 40 = 0.75.
-                shotProbTotal += pr * b.GetShotBalls(bowl);
-                ctotal += b.GetShotBalls(bowl);
+                shotProbTotal += shotProbability * batsmanStats.GetShotBalls(bowl);
+                ballTotal += batsmanStats.GetShotBalls(bowl);
             }
             // If no balls have been faced the weighted sum stays 0, so confidence is 0.
-            if (ctotal > 0)
+            if (ballTotal > 0)
             {
-                shotProbTotal /= ctotal;
+                shotProbTotal /= ballTotal;
             }
 
             // Default strike rate relative to 100, clamped to ±30 and then scaled to -1..1. For
             // example, 130 gives 1 and 85 gives -0.5.
-            float sr = ((parent.Mode == GameInstance.GameMode.OneDay ? PlayerDescriptionManager.Instance.ActiveBatsmanDescription.DefaultStrikeRateODI : PlayerDescriptionManager.Instance.ActiveBatsmanDescription.DefaultStrikeRateT20) - 100f);
-            if(sr < -30)
+            float strikeRateFactor = ((parent.Mode == GameInstance.GameMode.OneDay ? PlayerDescriptionManager.Instance.ActiveBatsmanDescription.DefaultStrikeRateODI : PlayerDescriptionManager.Instance.ActiveBatsmanDescription.DefaultStrikeRateT20) - 100f);
+            if(strikeRateFactor < -30)
             {
-                sr = -30;
+                strikeRateFactor = -30;
             }
-            if(sr > 30)
+            if(strikeRateFactor > 30)
             {
-                sr = 30;
+                strikeRateFactor = 30;
             }
-            sr /= 30;
+            strikeRateFactor /= 30;
 
             // Timing is capped at 0.95 and then damped by stamina (0..10) into a 0.5..1 factor.
             // For example, timing 80 with stamina 10 gives 0.8, and with stamina 0 gives 0.4.
-            float to = Math.Min(PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f, 0.95f) * (0.5f + PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Stamina / 10f * 0.5f);
-            float bb = 6.0f * (2 - to)-sr*3;
-            // Balls needed to settle. Test matches take longer. With to = 0.8 and sr = 1, a Test
+            float timingFactor = Math.Min(PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f, 0.95f) * (0.5f + PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Stamina / 10f * 0.5f);
+            float ballsToSettle = 6.0f * (2 - timingFactor)-strikeRateFactor*3;
+            // Balls needed to settle. Test matches take longer. With timingFactor = 0.8 and strikeRateFactor = 1, a Test
             // needs 18 * 1.2 - 3 = 18.6 balls and other formats need 12 * 1.2 - 3 = 11.4 balls.
             if (parent.Mode == GameInstance.GameMode.Test)
             {
-                bb = 18.0f * (2 - to) - sr * 3;
+                ballsToSettle = 18.0f * (2 - timingFactor) - strikeRateFactor * 3;
             }
             else
             {
-                bb = 12.0f * (2 - to) - sr * 3;
+                ballsToSettle = 12.0f * (2 - timingFactor) - strikeRateFactor * 3;
             }
             // The progress fraction is capped at 1, and the result is cut to whole percent. For
             // example, 0.7 * min(1, 6/12) * 100 = 35, giving 0.35.
-            int settl = (int)(shotProbTotal * (Math.Max(0, Math.Min(1.0f, b.Balls / bb) * 100f)));
+            int settl = (int)(shotProbTotal * (Math.Max(0, Math.Min(1.0f, batsmanStats.Balls / ballsToSettle) * 100f)));
             float settled = settl / 100.0f;
             return settled;
             #endregion
@@ -271,17 +271,17 @@ namespace Cricket.Main
 
             DrawButton6(5, 40, OpenGL.Width - 5, 40 + menuOffset);
 
-            int mlp = 0;
+            int maxHowOutWidth = 0;
             for (int k = 0; k < team.Players.Count; k++)
             {
                 if (parent.InningStatistics[iIdx].Batsman.ContainsKey(team.Players[k]) == true)
                 {
                     if (parent.InningStatistics[iIdx].Batsman[team.Players[k]].Balls > 0 || parent.InningStatistics[iIdx].Batsman[team.Players[k]].HowOut.Length != 0)
                     {
-                        int[] mll = font.MeasureString(parent.InningStatistics[iIdx].Batsman[team.Players[k]].HowOut);
-                        if (mll[0] > mlp)
+                        int[] howOutSize = font.MeasureString(parent.InningStatistics[iIdx].Batsman[team.Players[k]].HowOut);
+                        if (howOutSize[0] > maxHowOutWidth)
                         {
-                            mlp = mll[0];
+                            maxHowOutWidth = howOutSize[0];
                         }
                     }
                 }
@@ -289,31 +289,31 @@ namespace Cricket.Main
 
             int xSize = 0;
 
-            int ssd = 0;
+            int rowCount = 0;
 
             Gl.glLineWidth(1.0f);
             Gl.glDisable(Gl.GL_BLEND);
             Gl.glTranslatef(0.0f, 5.0f, 0.0f);
-            // The batting order may list a name more than once, so did makes sure each batter is
+            // The batting order may list a name more than once, so drawn makes sure each batter is
             // drawn only once.
-            List<String> did = new List<String>();
+            List<String> drawn = new List<String>();
             for (int k = 0; k < parent.InningStatistics[iIdx].BattingOrder.Count; k++)
             {
                 String b = parent.InningStatistics[iIdx].BattingOrder[k];
-                if (did.Contains(b) == false)
+                if (drawn.Contains(b) == false)
                 {
-                    did.Add(b);
+                    drawn.Add(b);
                     String p = b;
                     // Multi-word names are shortened to the first initial plus the remaining
                     // words. For example, "John Smith" becomes "J Smith". The full name stays in p
                     // for lookups.
-                    String[] dr = b.Split(' ');
-                    if (dr.Length > 1)
+                    String[] nameParts = b.Split(' ');
+                    if (nameParts.Length > 1)
                     {
-                        b = "" + dr[0][0];
-                        for (int y = 1; y < dr.Length; y++)
+                        b = "" + nameParts[0][0];
+                        for (int y = 1; y < nameParts.Length; y++)
                         {
-                            b += " " + dr[y];
+                            b += " " + nameParts[y];
                         }
                     }
                     // The asterisk marks the batter on strike. Facing 0 means Batter1 and Facing 1
@@ -326,35 +326,35 @@ namespace Cricket.Main
                     {
                         b += "*";
                     }
-                    // Only not-out batters get a row. ssd counts the rows drawn and alternates the
+                    // Only not-out batters get a row. rowCount counts the rows drawn and alternates the
                     // row style.
                     if (parent.InningStatistics[iIdx].Batsman[p].HowOut.Length == 0)
                     {
-                        if (ssd % 2 == 0)
+                        if (rowCount % 2 == 0)
                         {
-                            DrawButton4(13, 42 + menuPtr + (ssd - 1) * menuPtr, OpenGL.Width - 15, 40 + menuPtr + (ssd) * menuPtr);
+                            DrawButton4(13, 42 + menuPtr + (rowCount - 1) * menuPtr, OpenGL.Width - 15, 40 + menuPtr + (rowCount) * menuPtr);
                         }
                         else
                         {
-                            DrawButton3(13, 42 + menuPtr + (ssd - 1) * menuPtr, OpenGL.Width - 15, 40 + menuPtr + (ssd) * menuPtr);
+                            DrawButton3(13, 42 + menuPtr + (rowCount - 1) * menuPtr, OpenGL.Width - 15, 40 + menuPtr + (rowCount) * menuPtr);
                         }
                         Gl.glColor3f(1f, 1f, 1f);
 
                         string s = parent.InningStatistics[iIdx].Batsman[p].Runs + " (" + parent.InningStatistics[iIdx].Batsman[p].Balls + ")";
                         int[] x = font.MeasureString(s);
-                        GameState.DrawOutline(OpenGL.Width - 20 - x[0], 38 + menuPtr + (ssd) * menuPtr, s, Colour.White, font);
+                        GameState.DrawOutline(OpenGL.Width - 20 - x[0], 38 + menuPtr + (rowCount) * menuPtr, s, Colour.White, font);
 
 
                         string i = parent.InningStatistics[iIdx].Batsman[p].Fours + "x4, " + parent.InningStatistics[iIdx].Batsman[p].Sixes + "x6";
                         x = font.MeasureString(i);
-                        GameState.DrawOutline(OpenGL.Width / 2 - (x[0] / 2), 38 + menuPtr + (ssd) * menuPtr, i, Colour.White, font);
+                        GameState.DrawOutline(OpenGL.Width / 2 - (x[0] / 2), 38 + menuPtr + (rowCount) * menuPtr, i, Colour.White, font);
 
-                        GameState.DrawOutline(20, 38 + menuPtr + (ssd) * menuPtr, b, Colour.White, font);
-                        ssd++;
+                        GameState.DrawOutline(20, 38 + menuPtr + (rowCount) * menuPtr, b, Colour.White, font);
+                        rowCount++;
                         xSize++;
                     }
                     // Stops after two rows, which are the two batters at the crease.
-                    if (ssd > 1)
+                    if (rowCount > 1)
                     {
                         break;
                     }
