@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -582,17 +583,17 @@ namespace Cricket.Main
 			for (int i = 0; i < fielder.Length; i++)
 			{
 				dat.WriteLine(fielder[i].Name);
-				// Vectors are written as comma-joined components in the current culture's number
+				// Vectors are written as comma-joined components in the invariant culture's number
 				// format.
-				dat.WriteLine(fielder[i].Position.X + "," + fielder[i].Position.Y + "," + fielder[i].Position.Z);
-				dat.WriteLine(fielder[i].OriginalPosition.X + "," + fielder[i].OriginalPosition.Y + "," + fielder[i].OriginalPosition.Z);
+				dat.WriteLine(fielder[i].Position.X.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].Position.Z.ToString(CultureInfo.InvariantCulture));
+				dat.WriteLine(fielder[i].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + fielder[i].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
 			}
 			if (wicketKeeper != null)
 			{
 				dat.WriteLine(1);
 				dat.WriteLine(wicketKeeper.Name);
-				dat.WriteLine(wicketKeeper.Position.X + "," + wicketKeeper.Position.Y + "," + wicketKeeper.Position.Z);
-				dat.WriteLine(wicketKeeper.OriginalPosition.X + "," + wicketKeeper.OriginalPosition.Y + "," + wicketKeeper.OriginalPosition.Z);
+				dat.WriteLine(wicketKeeper.Position.X.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.Position.Y.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.Position.Z.ToString(CultureInfo.InvariantCulture));
+				dat.WriteLine(wicketKeeper.OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
 			}
 			else
 			{
@@ -602,8 +603,8 @@ namespace Cricket.Main
 			{
 				dat.WriteLine(1);
 				dat.WriteLine(bowler.Name);
-				dat.WriteLine(bowler.Position.X + "," + bowler.Position.Y + "," + bowler.Position.Z);
-				dat.WriteLine(bowler.OriginalPosition.X + "," + bowler.OriginalPosition.Y + "," + bowler.OriginalPosition.Z);
+				dat.WriteLine(bowler.Position.X.ToString(CultureInfo.InvariantCulture) + "," + bowler.Position.Y.ToString(CultureInfo.InvariantCulture) + "," + bowler.Position.Z.ToString(CultureInfo.InvariantCulture));
+				dat.WriteLine(bowler.OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + bowler.OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + bowler.OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
 			}
 			else
 			{
@@ -613,13 +614,13 @@ namespace Cricket.Main
 			{
 				dat.WriteLine(1);
 				dat.WriteLine(batsman[0].Name);
-				dat.WriteLine(batsman[0].Position.X + "," + batsman[0].Position.Y + "," + batsman[0].Position.Z);
-				dat.WriteLine(batsman[0].OriginalPosition.X + "," + batsman[0].OriginalPosition.Y + "," + batsman[0].OriginalPosition.Z);
+				dat.WriteLine(batsman[0].Position.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].Position.Z.ToString(CultureInfo.InvariantCulture));
+				dat.WriteLine(batsman[0].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
 				// Both batsmen are written whenever the array exists, so each slot must be
 				// non-null.
 				dat.WriteLine(batsman[1].Name);
-				dat.WriteLine(batsman[1].Position.X + "," + batsman[1].Position.Y + "," + batsman[1].Position.Z);
-				dat.WriteLine(batsman[1].OriginalPosition.X + "," + batsman[1].OriginalPosition.Y + "," + batsman[1].OriginalPosition.Z);
+				dat.WriteLine(batsman[1].Position.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].Position.Z.ToString(CultureInfo.InvariantCulture));
+				dat.WriteLine(batsman[1].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
 			}
 			else
 			{
@@ -631,7 +632,7 @@ namespace Cricket.Main
 				dat.WriteLine(PitchDescription.Name);
 				dat.WriteLine(description.Temperature);
 				dat.WriteLine(description.Humidity);
-				dat.WriteLine(description.Wind.X + "," + description.Wind.Y);
+				dat.WriteLine(description.Wind.X.ToString(CultureInfo.InvariantCulture) + "," + description.Wind.Y.ToString(CultureInfo.InvariantCulture));
 				dat.WriteLine(Main.GameObject.TimeManager.Instance.Time);
 				dat.WriteLine(Main.GameObject.TeamManager.Instance.BattingTeam);
 				dat.WriteLine(Main.GameObject.TeamManager.Instance.BowlingTeam);
