@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -220,7 +221,7 @@ namespace Cricket.Main.GameObject
         public void Serialize(StringBuilder dat)
         {
             if (ar != null)
-                dat.AppendLine(ar.X + "," + ar.Y + "," + ar.Z);
+                dat.AppendLine(ar.X.ToString(CultureInfo.InvariantCulture) + "," + ar.Y.ToString(CultureInfo.InvariantCulture) + "," + ar.Z.ToString(CultureInfo.InvariantCulture));
             else dat.AppendLine("0,0,0");
             dat.AppendLine(animation);
             dat.AppendLine(frame + "");
@@ -233,17 +234,17 @@ namespace Cricket.Main.GameObject
             dat.AppendLine(repeatAnimation ? "1" : "0");
             dat.AppendLine(moving ? "1" : "0");
             if (sourcePosition != null)
-                dat.AppendLine(sourcePosition.X + "," + sourcePosition.Y + "," + sourcePosition.Z);
+                dat.AppendLine(sourcePosition.X.ToString(CultureInfo.InvariantCulture) + "," + sourcePosition.Y.ToString(CultureInfo.InvariantCulture) + "," + sourcePosition.Z.ToString(CultureInfo.InvariantCulture));
             else dat.AppendLine("0,0,0");
             if (targetPosition != null)
-                dat.AppendLine(targetPosition.X + "," + targetPosition.Y + "," + targetPosition.Z);
+                dat.AppendLine(targetPosition.X.ToString(CultureInfo.InvariantCulture) + "," + targetPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + targetPosition.Z.ToString(CultureInfo.InvariantCulture));
             else dat.AppendLine("0,0,0");
             dat.AppendLine(targetAnimation);
             if (velocity != null)
-                dat.AppendLine(velocity.X + "," + velocity.Y + "," + velocity.Z);
+                dat.AppendLine(velocity.X.ToString(CultureInfo.InvariantCulture) + "," + velocity.Y.ToString(CultureInfo.InvariantCulture) + "," + velocity.Z.ToString(CultureInfo.InvariantCulture));
             else dat.AppendLine("0,0,0");
             if (originalPos != null)
-                dat.AppendLine(originalPos.X + "," + originalPos.Y + "," + originalPos.Z);
+                dat.AppendLine(originalPos.X.ToString(CultureInfo.InvariantCulture) + "," + originalPos.Y.ToString(CultureInfo.InvariantCulture) + "," + originalPos.Z.ToString(CultureInfo.InvariantCulture));
             else dat.AppendLine("0,0,0");
             dat.AppendLine(lastApproachX + "");
             dat.AppendLine(test ? "1" : "0");
@@ -261,9 +262,9 @@ namespace Cricket.Main.GameObject
         {
             string line = dat.ReadLine();
             string[] vals = line.Split(',');
-            ar.X = float.Parse(vals[0]);
-            ar.Y = float.Parse(vals[1]);
-            ar.Z = float.Parse(vals[2]);
+            ar.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            ar.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            ar.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
             animation = dat.ReadLine();
             frame = int.Parse(dat.ReadLine());
             fieldPosition = dat.ReadLine();
@@ -281,25 +282,25 @@ namespace Cricket.Main.GameObject
             moving = dat.ReadLine().CompareTo("1") == 0;
             line = dat.ReadLine();
             vals = line.Split(',');
-            sourcePosition.X = float.Parse(vals[0]);
-            sourcePosition.Y = float.Parse(vals[1]);
-            sourcePosition.Z = float.Parse(vals[2]);
+            sourcePosition.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            sourcePosition.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            sourcePosition.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
             line = dat.ReadLine();
             vals = line.Split(',');
-            targetPosition.X = float.Parse(vals[0]);
-            targetPosition.Y = float.Parse(vals[1]);
-            targetPosition.Z = float.Parse(vals[2]);
+            targetPosition.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            targetPosition.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            targetPosition.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
             targetAnimation = dat.ReadLine();
             line = dat.ReadLine();
             vals = line.Split(',');
-            velocity.X = float.Parse(vals[0]);
-            velocity.Y = float.Parse(vals[1]);
-            velocity.Z = float.Parse(vals[2]);
+            velocity.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            velocity.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            velocity.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
             line = dat.ReadLine();
             vals = line.Split(',');
-            originalPos.X = float.Parse(vals[0]);
-            originalPos.Y = float.Parse(vals[1]);
-            originalPos.Z = float.Parse(vals[2]);
+            originalPos.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
+            originalPos.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
+            originalPos.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
             lastApproachX = int.Parse(dat.ReadLine());
             test = dat.ReadLine().CompareTo("1") == 0;
             score = int.Parse(dat.ReadLine());
