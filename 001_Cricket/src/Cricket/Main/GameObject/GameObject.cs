@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
@@ -352,28 +353,27 @@ namespace Cricket.Main.GameObject
 
         /// <summary>
         /// Text form is three lines: "x,y,z", the animation name and the frame. Previous position
-        /// is not written. Numbers go through default ToString, so they use the current culture's
-        /// format.
+        /// is not written. The position uses the invariant culture's format.
         /// </summary>
         public virtual void Serialize(StringBuilder dat)
         {
-            dat.AppendLine((position.X) + "," + (position.Y) + "," + (position.Z));
+            dat.AppendLine((position.X.ToString(CultureInfo.InvariantCulture)) + "," + (position.Y.ToString(CultureInfo.InvariantCulture)) + "," + (position.Z.ToString(CultureInfo.InvariantCulture)));
             dat.AppendLine((animation) + "");
             dat.AppendLine((frame) + "");
         }
 
         /// <summary>
         /// Reads the three lines written by Serialize, in the same order. float.Parse uses the
-        /// current culture too, so text is read back under the same format rules it was written
+        /// invariant culture too, so text is read back under the same format rules it was written
         /// with. Previous position is left unchanged.
         /// </summary>
         public virtual void Deserialize(StringReader dat)
         {
             String p = dat.ReadLine();
             string[] v = p.Split(',');
-            position.X = float.Parse(v[0]);
-            position.Y = float.Parse(v[1]);
-            position.Z = float.Parse(v[2]);
+            position.X = float.Parse(v[0], CultureInfo.InvariantCulture);
+            position.Y = float.Parse(v[1], CultureInfo.InvariantCulture);
+            position.Z = float.Parse(v[2], CultureInfo.InvariantCulture);
             animation = dat.ReadLine();
             frame = int.Parse(dat.ReadLine());
         }
