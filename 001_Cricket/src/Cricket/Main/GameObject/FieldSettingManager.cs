@@ -2,6 +2,7 @@ namespace Cricket.Main.GameObject
 {
 	using System;
 	using System.Collections.Generic;
+	using System.Globalization;
 
 	using System.Linq;
 	using System.IO;
@@ -168,7 +169,7 @@ namespace Cricket.Main.GameObject
 				{
 					string sp  = rdr.ReadLine();
 					string[] spp = sp.Split(new char[] { ',' });
-					f.Position.Add(new Vector3D(float.Parse(spp[0]), float.Parse(spp[1]), float.Parse(spp[2]), float.Parse(spp[3])));
+					f.Position.Add(new Vector3D(float.Parse(spp[0], CultureInfo.InvariantCulture), float.Parse(spp[1], CultureInfo.InvariantCulture), float.Parse(spp[2], CultureInfo.InvariantCulture), float.Parse(spp[3], CultureInfo.InvariantCulture)));
 				}
 				list.Add(f);
 			}
@@ -192,7 +193,7 @@ namespace Cricket.Main.GameObject
 				{
 					string sp  = rdr.ReadLine();
 					string[] spp = sp.Split(new char[] { ',' });
-					f.Position.Add(new Vector3D(float.Parse(spp[0]), float.Parse(spp[1]), float.Parse(spp[2]), float.Parse(spp[3])));
+					f.Position.Add(new Vector3D(float.Parse(spp[0], CultureInfo.InvariantCulture), float.Parse(spp[1], CultureInfo.InvariantCulture), float.Parse(spp[2], CultureInfo.InvariantCulture), float.Parse(spp[3], CultureInfo.InvariantCulture)));
 				}
 				if (sn.CompareTo(field) == 0)
 				{
@@ -222,7 +223,7 @@ namespace Cricket.Main.GameObject
 				// with fewer than nine positions throws here.
 				for (int j = 0; j < 9; j++)
 				{
-					wtr.WriteLine(list[i].Position[j].X + "," + list[i].Position[j].Y + "," + list[i].Position[j].Z + "," + list[i].Position[j].W);
+					wtr.WriteLine(list[i].Position[j].X.ToString(CultureInfo.InvariantCulture) + "," + list[i].Position[j].Y.ToString(CultureInfo.InvariantCulture) + "," + list[i].Position[j].Z.ToString(CultureInfo.InvariantCulture) + "," + list[i].Position[j].W.ToString(CultureInfo.InvariantCulture));
 				}
 			}
 			wtr.Close();
