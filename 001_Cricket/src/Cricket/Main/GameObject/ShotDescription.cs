@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Cricket.Utility.Maths;
 using System.IO;
@@ -167,27 +168,27 @@ namespace Cricket.Main.GameObject
                 string[] words = str.Split(new char[]{','});
                 ShotDescription sd = new ShotDescription();
                 string name = words[0];
-                sd.MinHeight = float.Parse(words[1]);
-                sd.MaxHeight = float.Parse(words[2]);
+                sd.MinHeight = float.Parse(words[1], CultureInfo.InvariantCulture);
+                sd.MaxHeight = float.Parse(words[2], CultureInfo.InvariantCulture);
                 // MinX is read with int.Parse, so a saved fractional MinX such as 2.5 fails to
                 // load.
                 sd.MinX = int.Parse(words[3]);
-                sd.Direction.X = float.Parse(words[4]);
-                sd.Direction.Y = float.Parse(words[5]);
-                sd.Direction.Z = float.Parse(words[6]);
-                sd.Width = float.Parse(words[7])*1f;
-                sd.Bias = float.Parse(words[8]);
+                sd.Direction.X = float.Parse(words[4], CultureInfo.InvariantCulture);
+                sd.Direction.Y = float.Parse(words[5], CultureInfo.InvariantCulture);
+                sd.Direction.Z = float.Parse(words[6], CultureInfo.InvariantCulture);
+                sd.Width = float.Parse(words[7], CultureInfo.InvariantCulture)*1f;
+                sd.Bias = float.Parse(words[8], CultureInfo.InvariantCulture);
 
                 // Field 9 is the enum's integer value: 0 None, 1 Edge, 2 Sky, matching the cast in
                 // Save.
                 sd.CanTopEdge = (ShotDescription.TopEdgeType)int.Parse(words[9].ToString());
-                sd.Width2 = float.Parse(words[10]);
+                sd.Width2 = float.Parse(words[10], CultureInfo.InvariantCulture);
                 sd.UIName = words[11];
 
-                sd.Power = float.Parse(words[12]);
-                sd.minAngle = float.Parse(words[13]);
-                sd.maxAngle = float.Parse(words[14]);
-                sd.difficulty = float.Parse(words[15]);
+                sd.Power = float.Parse(words[12], CultureInfo.InvariantCulture);
+                sd.minAngle = float.Parse(words[13], CultureInfo.InvariantCulture);
+                sd.maxAngle = float.Parse(words[14], CultureInfo.InvariantCulture);
+                sd.difficulty = float.Parse(words[15], CultureInfo.InvariantCulture);
 
                 // A negative Width2 shifts MinX by 4 on load; Save takes the 4 off again.
                 if (sd.Width2 < 0)
@@ -211,12 +212,12 @@ namespace Cricket.Main.GameObject
             foreach (string name in shotList.Keys)
             {
                 writer.Write(name + ",");
-                writer.Write(shotList[name].MinHeight + "," + shotList[name].MaxHeight + "," + (shotList[name].Width2 < 0 ? shotList[name].MinX - 4 : shotList[name].MinX) + ",");
-                writer.Write(shotList[name].Direction.X + "," + shotList[name].Direction.Y + "," + shotList[name].Direction.Z + ",");
-                writer.Write(shotList[name].Width + "," + shotList[name].Bias + ",");
-                writer.Write((int)shotList[name].CanTopEdge + "," + shotList[name].Width2 + "," + shotList[name].UIName + ",");
-                writer.Write(shotList[name].Power + ",");
-                writer.Write(shotList[name].minAngle.ToString() + "," + shotList[name].maxAngle.ToString() + "," + shotList[name].difficulty.ToString());
+                writer.Write(shotList[name].MinHeight.ToString(CultureInfo.InvariantCulture) + "," + shotList[name].MaxHeight.ToString(CultureInfo.InvariantCulture) + "," + (shotList[name].Width2 < 0 ? shotList[name].MinX - 4 : shotList[name].MinX).ToString(CultureInfo.InvariantCulture) + ",");
+                writer.Write(shotList[name].Direction.X.ToString(CultureInfo.InvariantCulture) + "," + shotList[name].Direction.Y.ToString(CultureInfo.InvariantCulture) + "," + shotList[name].Direction.Z.ToString(CultureInfo.InvariantCulture) + ",");
+                writer.Write(shotList[name].Width.ToString(CultureInfo.InvariantCulture) + "," + shotList[name].Bias.ToString(CultureInfo.InvariantCulture) + ",");
+                writer.Write((int)shotList[name].CanTopEdge + "," + shotList[name].Width2.ToString(CultureInfo.InvariantCulture) + "," + shotList[name].UIName + ",");
+                writer.Write(shotList[name].Power.ToString(CultureInfo.InvariantCulture) + ",");
+                writer.Write(shotList[name].minAngle.ToString(CultureInfo.InvariantCulture) + "," + shotList[name].maxAngle.ToString(CultureInfo.InvariantCulture) + "," + shotList[name].difficulty.ToString(CultureInfo.InvariantCulture));
 
                 writer.WriteLine();
             }
