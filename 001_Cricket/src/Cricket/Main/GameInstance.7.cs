@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using Cricket.Main.GameObject;
@@ -136,8 +137,8 @@ namespace Cricket.Main
             {
                 if (TeamManager.Instance.BattingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam) && TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
                 {
-                    str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t]].Stamina);
-                    str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t]].Stamina);
+                    str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t]].Stamina.ToString(CultureInfo.InvariantCulture));
+                    str.AppendLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t]].Stamina.ToString(CultureInfo.InvariantCulture));
                 }
                 else
                 {
@@ -396,8 +397,8 @@ namespace Cricket.Main
                         // lines, so the positions of the lines after them do not move.
                         if (TeamManager.Instance.BattingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam) && TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
                         {
-                            stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t]].Stamina);
-                            stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t]].Stamina);
+                            stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players[t]].Stamina.ToString(CultureInfo.InvariantCulture));
+                            stream.WriteLine(TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t] + "," + PlayerDescriptionManager.Instance.List[TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players[t]].Stamina.ToString(CultureInfo.InvariantCulture));
                         }
                         else
                         {

@@ -2,6 +2,7 @@ namespace Cricket.Main {
     using Cricket.Main.GameObject;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
 
     public partial class GameInstance {
@@ -226,7 +227,7 @@ namespace Cricket.Main {
                 String t = sr.ReadLine();
                 String[] u = t.Split(',');
                 if (PlayerDescriptionManager.Instance.List.ContainsKey(u[0])) {
-                    PlayerDescriptionManager.Instance.List[u[0]].Stamina = Single.Parse(u[1]);
+                    PlayerDescriptionManager.Instance.List[u[0]].Stamina = Single.Parse(u[1], CultureInfo.InvariantCulture);
                 }
             }
 

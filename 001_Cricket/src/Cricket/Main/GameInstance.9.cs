@@ -87,7 +87,7 @@ namespace Cricket.Main
 			for (int i = 0; i < 22; i++)
 			{
 				string[] parts = reader.ReadLine().Split(',');
-				playerManager.List[parts[0]].Stamina = float.Parse(parts[1]);
+				playerManager.List[parts[0]].Stamina = float.Parse(parts[1], CultureInfo.InvariantCulture);
 			}
 			string competition = reader.ReadLine();
 			// The competition line is "1" for a tournament and "2" for a series. Any other value
@@ -406,7 +406,7 @@ namespace Cricket.Main
 				for (int i = 0; i < 22; i++)
 				{
 					string[] parts = reader.ReadLine().Split(',');
-					playerManager.List[parts[0]].Stamina = float.Parse(parts[1]);
+					playerManager.List[parts[0]].Stamina = float.Parse(parts[1], CultureInfo.InvariantCulture);
 				}
 				playerManager.ActiveBatsman = reader.ReadLine();
 				playerManager.ActiveBowler = reader.ReadLine();
