@@ -438,7 +438,7 @@ namespace Cricket.Main
 				text = this.parent.InningStatistics[this.parent.InningNumber].Batter2;
 			}
 			// Starts at float.MinValue so the first eligible player always beats it.
-			float num4 = -3.4028235E+38f;
+			float num4 = float.MinValue;
 			int num5 = -1;
 			Team team = TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam];
 			if (GameInstance.VERBOSE)
@@ -553,7 +553,7 @@ namespace Cricket.Main
 				if (team.Players.Count > 11 && num5 > 10)
 				{
 					int num12 = -1;
-					int num13 = 2147483647;
+					int num13 = int.MaxValue;
 					for (int num14 = 0; num14 < team.Players.Count; num14++)
 					{
 						if (!this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Contains(team.Players[num14]) && team.Players[num14].CompareTo(this.player) != 0 && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill >= 50f && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill < (float)num13)
