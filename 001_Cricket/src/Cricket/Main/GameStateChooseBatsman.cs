@@ -116,46 +116,46 @@ namespace Cricket.Main
 				commentary2.Add(string.Concat(array));
 			}
 			this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("");
-			string text = this.Strip(this.parent.InningStatistics[this.parent.InningNumber].Batter1);
-			string text2 = this.Strip(this.parent.InningStatistics[this.parent.InningNumber].Batter2);
-			string text3 = this.Strip(this.parent.InningStatistics[this.parent.InningNumber].Bowler1);
+			string batter1 = this.Strip(this.parent.InningStatistics[this.parent.InningNumber].Batter1);
+			string batter2 = this.Strip(this.parent.InningStatistics[this.parent.InningNumber].Batter2);
+			string bowler1 = this.Strip(this.parent.InningStatistics[this.parent.InningNumber].Bowler1);
 			// A null or empty previous bowler becomes "", which drops the second bowler figures
 			// below.
-			string text4 = this.Strip((this.parent.InningStatistics[this.parent.InningNumber].prevBowler != null && this.parent.InningStatistics[this.parent.InningNumber].prevBowler.Length > 0) ? this.parent.InningStatistics[this.parent.InningNumber].prevBowler : "");
+			string prevBowler = this.Strip((this.parent.InningStatistics[this.parent.InningNumber].prevBowler != null && this.parent.InningStatistics[this.parent.InningNumber].prevBowler.Length > 0) ? this.parent.InningStatistics[this.parent.InningNumber].prevBowler : "");
 			// Name columns are as wide as the longer of the two names plus 5 spaces. For names of
 			// 6 and 9 characters, both pad to 14.
-			int num = Math.Max(text.Length, text2.Length) + 5;
-			int num2 = Math.Max(text3.Length, text4.Length) + 5;
+			int width = Math.Max(batter1.Length, batter2.Length) + 5;
+			int bowlerWidth = Math.Max(bowler1.Length, prevBowler.Length) + 5;
 			// The star marks the striker: Facing 0 means Batter1 is on strike and Facing 1 means
 			// Batter2.
-			string text5 = this.Pad(this.parent.InningStatistics[this.parent.InningNumber].Batter1, num) + " " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Runs + ((this.parent.InningStatistics[this.parent.InningNumber].Facing == 0) ? "*" : "") + " (" + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Balls + "b " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Fours + "x4 " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Sixes + "x6)";
-			string text6 = this.Pad(this.parent.InningStatistics[this.parent.InningNumber].Batter2, num) + " " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Runs + ((this.parent.InningStatistics[this.parent.InningNumber].Facing == 1) ? "*" : "") + " (" + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Balls + "b " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Fours + "x4 " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Sixes + "x6)";
+			string batter1Line = this.Pad(this.parent.InningStatistics[this.parent.InningNumber].Batter1, width) + " " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Runs + ((this.parent.InningStatistics[this.parent.InningNumber].Facing == 0) ? "*" : "") + " (" + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Balls + "b " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Fours + "x4 " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter1].Sixes + "x6)";
+			string batter2Line = this.Pad(this.parent.InningStatistics[this.parent.InningNumber].Batter2, width) + " " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Runs + ((this.parent.InningStatistics[this.parent.InningNumber].Facing == 1) ? "*" : "") + " (" + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Balls + "b " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Fours + "x4 " + this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].Batter2].Sixes + "x6)";
 			// Bowler figures read overs-maidens-runs-wickets.
-			string text7 = this.Pad(this.parent.InningStatistics[this.parent.InningNumber].Bowler1, num2) + " " + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Over.Count + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Maidens + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Runs + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Wickets;
-			string text8 = (text4.Length <= 0) ? "" : (this.Pad(this.parent.InningStatistics[this.parent.InningNumber].prevBowler, num2) + " " + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Over.Count + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Maidens + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Runs + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Wickets);
+			string bowler1Line = this.Pad(this.parent.InningStatistics[this.parent.InningNumber].Bowler1, bowlerWidth) + " " + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Over.Count + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Maidens + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Runs + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].Bowler1].Wickets;
+			string prevBowlerLine = (prevBowler.Length <= 0) ? "" : (this.Pad(this.parent.InningStatistics[this.parent.InningNumber].prevBowler, bowlerWidth) + " " + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Over.Count + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Maidens + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Runs + "-" + this.parent.InningStatistics[this.parent.InningNumber].Bowler[this.parent.InningStatistics[this.parent.InningNumber].prevBowler].Wickets);
 			// Swaps the two batsman lines so the striker's line always comes first. The bowler
 			// lines stay where they are.
 			if (this.parent.InningStatistics[this.parent.InningNumber].Facing == 1)
 			{
-				string text9 = text5;
-				text5 = text6;
-				text6 = text9;
+				string temp = batter1Line;
+				batter1Line = batter2Line;
+				batter2Line = temp;
 			}
-			string text10 = text5 + "     " + text7;
-			string text11 = text6 + "     " + text8;
+			string firstLine = batter1Line + "     " + bowler1Line;
+			string secondLine = batter2Line + "     " + prevBowlerLine;
 			// Pads both combined lines to the same length so the two rows line up.
-			num = Math.Max(text10.Length, text11.Length);
-			text10 = this.Pad(text10, num);
-			text11 = this.Pad(text11, num);
+			width = Math.Max(firstLine.Length, secondLine.Length);
+			firstLine = this.Pad(firstLine, width);
+			secondLine = this.Pad(secondLine, width);
 			if (OptionsManager.Instance.IsPCPL)
 			{
-				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("[scores]" + text10);
-				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add(text11 + "[/scores]");
+				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("[scores]" + firstLine);
+				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add(secondLine + "[/scores]");
 			}
 			else
 			{
-				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("[ " + text10 + " ]");
-				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("[ " + text11 + " ]");
+				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("[ " + firstLine + " ]");
+				this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("[ " + secondLine + " ]");
 			}
 			this.parent.InningStatistics[this.parent.InningNumber].Commentary.Add("");
 		}
@@ -183,15 +183,15 @@ namespace Cricket.Main
 					this.parent.InningNumber
 				});
 			}
-			bool flag = false;
+			bool computerPicks = false;
 			// The computer picks when the batting side is managed with an automatic lineup, during
 			// quick simulation, or when the CPU bats unmanaged. Even then, a career match where
 			// the captain should bat leaves the choice to the user.
 			if ((TeamManager.Instance.IsManagedBatting() && this.parent.InningStatistics[this.parent.InningNumber].AutoBattingLineup) || (this.parent.QuickSim || (TeamManager.Instance.IsCPUBatting() && !TeamManager.Instance.IsManagedBatting())))
 			{
-				flag = (!this.parent.IsCareer || !this.parent.ShouldCaptainBat);
+				computerPicks = (!this.parent.IsCareer || !this.parent.ShouldCaptainBat);
 			}
-			if (!flag)
+			if (!computerPicks)
 			{
 				if (global::Utility.Input.SDL.LeftButton && this.idx > -1)
 				{
@@ -206,12 +206,12 @@ namespace Cricket.Main
 					// first such click (stage 1) sends the player in as batsman and stays on this
 					// screen. A later click on any row (stage 2 or more) removes the clicked player
 					// from the squad and leaves the screen.
-					bool flag2 = (this.idx > 10 || this.stage > 0) && TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Count > 11;
-					if (flag2)
+					bool reserveStage = (this.idx > 10 || this.stage > 0) && TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Count > 11;
+					if (reserveStage)
 					{
 						this.stage++;
 					}
-					if (!flag2 || this.stage == 1)
+					if (!reserveStage || this.stage == 1)
 					{
 						this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Add(this.player);
 						if (this.player != null && this.player.Length > 0)
@@ -233,17 +233,17 @@ namespace Cricket.Main
 						}
 						// True when either current batsman has a stats entry and has no dismissal
 						// recorded.
-						bool flag3 = (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(this.parent.Batsman[0].Name) && string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[0].Name].HowOut) && this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[0].Name].HowOut.CompareTo("retired") != 0) || (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(this.parent.Batsman[1].Name) && string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[1].Name].HowOut) && this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[1].Name].HowOut.CompareTo("retired") != 0);
+						bool someoneIn = (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(this.parent.Batsman[0].Name) && string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[0].Name].HowOut) && this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[0].Name].HowOut.CompareTo("retired") != 0) || (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(this.parent.Batsman[1].Name) && string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[1].Name].HowOut) && this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.Batsman[1].Name].HowOut.CompareTo("retired") != 0);
 						if (this.retire)
 						{
-							flag3 = false;
+							someoneIn = false;
 						}
 						// Outside Hong Kong Sixes and Beach, or when someone is still in, the
 						// player fills an empty slot first. Otherwise the player replaces the
 						// batsman who was not last facing. In those two modes with nobody in, the
 						// player takes slot 0 if that batsman is unknown or retired, and slot 1 if
 						// not.
-						if ((this.parent.Mode != GameInstance.GameMode.HongKongSixes && this.parent.Mode != GameInstance.GameMode.Beach) || flag3)
+						if ((this.parent.Mode != GameInstance.GameMode.HongKongSixes && this.parent.Mode != GameInstance.GameMode.Beach) || someoneIn)
 						{
 							if (string.IsNullOrEmpty(this.parent.Batsman[0].Name))
 							{
@@ -299,7 +299,7 @@ namespace Cricket.Main
 							"REMOVED: " + this.player
 						});
 					}
-					if (!flag2 || this.stage > 1)
+					if (!reserveStage || this.stage > 1)
 					{
 						this.ModalRenderFadeOut(120f);
 						// A new over (0 or 6 valid balls, or OverEnd set) moves on to choosing a
@@ -341,8 +341,8 @@ namespace Cricket.Main
 			this.aggressiveness = 0f;
 			if (this.parent.InningNumber == 0)
 			{
-				bool flag4 = false;
-				float num = -1f;
+				bool inSlogOver = false;
+				float slogProgress = -1f;
 				for (int j = 0; j < this.parent.SlogOver.Count; j++)
 				{
 					if (this.parent.InningStatistics[this.parent.InningNumber].Over.Count >= this.parent.SlogOver[j][0] && this.parent.InningStatistics[this.parent.InningNumber].Over.Count <= this.parent.SlogOver[j][1])
@@ -350,14 +350,14 @@ namespace Cricket.Main
 						// Position inside the matching slog range, from 0 to 1. For range [40,50]
 						// at over 45 this gives 0.5, which adds 20*(1+0.5) = 30. Outside every
 						// range the addition is a flat 10.
-						num = ((float)this.parent.InningStatistics[this.parent.InningNumber].Over.Count - (float)this.parent.SlogOver[j][0]) / (float)(this.parent.SlogOver[j][1] - this.parent.SlogOver[j][0]);
-						flag4 = true;
+						slogProgress = ((float)this.parent.InningStatistics[this.parent.InningNumber].Over.Count - (float)this.parent.SlogOver[j][0]) / (float)(this.parent.SlogOver[j][1] - this.parent.SlogOver[j][0]);
+						inSlogOver = true;
 						break;
 					}
 				}
-				if (flag4)
+				if (inSlogOver)
 				{
-					this.aggressiveness += 20f * (1f + num);
+					this.aggressiveness += 20f * (1f + slogProgress);
 				}
 				else
 				{
@@ -388,20 +388,20 @@ namespace Cricket.Main
 			}
 			else
 			{
-				bool flag5 = false;
-				float num2 = -1f;
+				bool inSlogOver = false;
+				float slogProgress = -1f;
 				for (int k = 0; k < this.parent.SlogOver.Count; k++)
 				{
 					if (this.parent.InningStatistics[this.parent.InningNumber].Over.Count >= this.parent.SlogOver[k][0] && this.parent.InningStatistics[this.parent.InningNumber].Over.Count <= this.parent.SlogOver[k][1])
 					{
-						num2 = ((float)this.parent.InningStatistics[this.parent.InningNumber].Over.Count - (float)this.parent.SlogOver[k][0]) / (float)(this.parent.SlogOver[k][1] - this.parent.SlogOver[k][0]);
-						flag5 = true;
+						slogProgress = ((float)this.parent.InningStatistics[this.parent.InningNumber].Over.Count - (float)this.parent.SlogOver[k][0]) / (float)(this.parent.SlogOver[k][1] - this.parent.SlogOver[k][0]);
+						inSlogOver = true;
 						break;
 					}
 				}
-				if (flag5)
+				if (inSlogOver)
 				{
-					this.aggressiveness += 20f * (1f + num2);
+					this.aggressiveness += 20f * (1f + slogProgress);
 				}
 				else
 				{
@@ -418,8 +418,8 @@ namespace Cricket.Main
 				// In the chase, the required rate is worked out from runs and balls (overs * 6)
 				// against the first innings total. It only triggers the adjustment when above 5,
 				// but the adjustment itself scales with the current run rate.
-				float num3 = InningStatistics.RequiredRunRate(this.parent.InningStatistics[this.parent.InningNumber].Runs, this.parent.InningStatistics[0].Runs, this.parent.InningStatistics[this.parent.InningNumber].Over.Count * 6, this.parent.MaximumOvers * 6);
-				if (num3 > 5f)
+				float requiredRate = InningStatistics.RequiredRunRate(this.parent.InningStatistics[this.parent.InningNumber].Runs, this.parent.InningStatistics[0].Runs, this.parent.InningStatistics[this.parent.InningNumber].Over.Count * 6, this.parent.MaximumOvers * 6);
+				if (requiredRate > 5f)
 				{
 					this.aggressiveness -= (this.parent.InningStatistics[this.parent.InningNumber].RunRate - 5f) * 4f;
 				}
@@ -432,14 +432,14 @@ namespace Cricket.Main
 				});
 			}
 			this.player = "";
-			string text = this.parent.InningStatistics[this.parent.InningNumber].Batter1;
-			if (text.Length == 0)
+			string batsmanIn = this.parent.InningStatistics[this.parent.InningNumber].Batter1;
+			if (batsmanIn.Length == 0)
 			{
-				text = this.parent.InningStatistics[this.parent.InningNumber].Batter2;
+				batsmanIn = this.parent.InningStatistics[this.parent.InningNumber].Batter2;
 			}
 			// Starts at float.MinValue so the first eligible player always beats it.
-			float num4 = float.MinValue;
-			int num5 = -1;
+			float bestScore = float.MinValue;
+			int bestIndex = -1;
 			Team team = TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam];
 			if (GameInstance.VERBOSE)
 			{
@@ -450,21 +450,21 @@ namespace Cricket.Main
 			}
 			// Counts squad players with skill over 50. More than five of them is one of the
 			// conditions for letting players past index 10 be picked.
-			int num6 = 0;
+			int strongPlayers = 0;
 			for (int l = 0; l < team.Players.Count; l++)
 			{
 				if (PlayerDescriptionManager.Instance.List[team.Players[l]].Skill > 50f)
 				{
-					num6++;
+					strongPlayers++;
 				}
 			}
-			int num7 = this.parent.InningStatistics[this.parent.InningNumber].Runs;
-			int num8 = this.parent.InningStatistics[this.parent.InningNumber].Wickets;
+			int runs = this.parent.InningStatistics[this.parent.InningNumber].Runs;
+			int wickets = this.parent.InningStatistics[this.parent.InningNumber].Wickets;
 			// Math.Max(..., 1) avoids dividing by zero before the first wicket. It is also integer
 			// division, so 59 runs for 2 wickets gives 29.
-			int num9 = num7 / Math.Max(num8, 1);
+			int runsPerWicket = runs / Math.Max(wickets, 1);
 			// A collapse means an average under 30 with more than 3 wickets down.
-			bool flag6 = num9 < 30 && num8 > 3;
+			bool collapse = runsPerWicket < 30 && wickets > 3;
 			for (int m = 0; m < team.Players.Count; m++)
 			{
 				if (GameInstance.VERBOSE)
@@ -478,16 +478,16 @@ namespace Cricket.Main
 				// candidates.
 				if (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(team.Players[m]))
 				{
-					if (this.parent.InningStatistics[this.parent.InningNumber].Batsman[team.Players[m]].HowOut.Length == 0 && team.Players[m].CompareTo(text) != 0)
+					if (this.parent.InningStatistics[this.parent.InningNumber].Batsman[team.Players[m]].HowOut.Length == 0 && team.Players[m].CompareTo(batsmanIn) != 0)
 					{
 						// Batting score made of power/500 + timing/100 + pitch speed/1.5.
-						float num10 = PlayerDescriptionManager.Instance.List[team.Players[m]].Power / 500f + PlayerDescriptionManager.Instance.List[team.Players[m]].Timing / 100f + PlayerDescriptionManager.Instance.List[team.Players[m]].PitchSpeed / 1.5f;
+						float score = PlayerDescriptionManager.Instance.List[team.Players[m]].Power / 500f + PlayerDescriptionManager.Instance.List[team.Players[m]].Timing / 100f + PlayerDescriptionManager.Instance.List[team.Players[m]].PitchSpeed / 1.5f;
 						if (PlayerDescriptionManager.Instance.List[team.Players[m]].PreferredBattingPosition > -1)
 						{
-							float num11;
+							float positionPenalty;
 							if (PlayerDescriptionManager.Instance.List[team.Players[m]].PreferredBattingPosition < this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Count)
 							{
-								num11 = 0f;
+								positionPenalty = 0f;
 							}
 							else
 							{
@@ -496,23 +496,23 @@ namespace Cricket.Main
 								// order gives 3/11, so the score is multiplied by 8/11. A position
 								// already passed costs nothing, and no preference at all halves
 								// the score.
-								num11 = (float)Math.Abs(PlayerDescriptionManager.Instance.List[team.Players[m]].PreferredBattingPosition - this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Count) / 11f;
+								positionPenalty = (float)Math.Abs(PlayerDescriptionManager.Instance.List[team.Players[m]].PreferredBattingPosition - this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Count) / 11f;
 							}
-							num10 *= 1f - num11;
+							score *= 1f - positionPenalty;
 						}
 						else
 						{
-							num10 *= 0.5f;
+							score *= 0.5f;
 						}
 						// Players already in the batting order are skipped. Ties keep the earlier
 						// player because the test is strictly greater.
-						if (num10 > num4 && !this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Contains(team.Players[m]))
+						if (score > bestScore && !this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Contains(team.Players[m]))
 						{
-							if (m < 11 || (num6 > 5 && flag6))
+							if (m < 11 || (strongPlayers > 5 && collapse))
 							{
-								num4 = num10;
+								bestScore = score;
 								this.player = team.Players[m];
-								num5 = m;
+								bestIndex = m;
 							}
 						}
 					}
@@ -550,36 +550,36 @@ namespace Cricket.Main
 			{
 				// When the computer picks a reserve past index 10, the squad is cut back by
 				// removing the lowest-skill player at or above 50 who has not yet batted.
-				if (team.Players.Count > 11 && num5 > 10)
+				if (team.Players.Count > 11 && bestIndex > 10)
 				{
-					int num12 = -1;
-					int num13 = int.MaxValue;
+					int removeIndex = -1;
+					int lowestSkill = int.MaxValue;
 					for (int num14 = 0; num14 < team.Players.Count; num14++)
 					{
-						if (!this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Contains(team.Players[num14]) && team.Players[num14].CompareTo(this.player) != 0 && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill >= 50f && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill < (float)num13)
+						if (!this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Contains(team.Players[num14]) && team.Players[num14].CompareTo(this.player) != 0 && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill >= 50f && PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill < (float)lowestSkill)
 						{
-							num13 = (int)PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill;
-							num12 = num14;
+							lowestSkill = (int)PlayerDescriptionManager.Instance.List[team.Players[num14]].Skill;
+							removeIndex = num14;
 						}
 					}
-					if (num12 > -1)
+					if (removeIndex > -1)
 					{
 						GameInstance.NOPLn(new object[]
 						{
-							"REMOVED: " + team.Players[num12]
+							"REMOVED: " + team.Players[removeIndex]
 						});
-						team.Players.Remove(team.Players[num12]);
+						team.Players.Remove(team.Players[removeIndex]);
 					}
 				}
 				// At the last wicket in Hong Kong Sixes with no fresh player, the first batsman in
 				// the order who was dismissed, and not just retired, is sent back in as the runner.
-				if (num5 == -1 && this.parent.Mode == GameInstance.GameMode.HongKongSixes && this.parent.InningStatistics[this.parent.InningNumber].Wickets == this.parent.Wickets - 1)
+				if (bestIndex == -1 && this.parent.Mode == GameInstance.GameMode.HongKongSixes && this.parent.InningStatistics[this.parent.InningNumber].Wickets == this.parent.Wickets - 1)
 				{
 					for (int num18 = 0; num18 < this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Count; num18++)
 					{
 						if (this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num18]].HowOut.Length > 0 && this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num18]].HowOut.CompareTo("retired") != 0)
 						{
-							num5 = num18;
+							bestIndex = num18;
 							this.player = this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num18];
 							break;
 						}
@@ -635,20 +635,20 @@ namespace Cricket.Main
 						// the opposite way, and the default is slot 0.
 						string name = this.parent.Batsman[0].Name;
 						string name2 = this.parent.Batsman[1].Name;
-						int num15;
+						int slot;
 						if (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(name))
 						{
-							num15 = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name].HowOut) ? 1 : 0);
+							slot = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name].HowOut) ? 1 : 0);
 						}
 						else if (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(name2))
 						{
-							num15 = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name2].HowOut) ? 0 : 1);
+							slot = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name2].HowOut) ? 0 : 1);
 						}
 						else
 						{
-							num15 = 0;
+							slot = 0;
 						}
-						if (num15 == 0)
+						if (slot == 0)
 						{
 							this.parent.InningStatistics[this.parent.InningNumber].Batter1 = this.player;
 							this.parent.Batsman[0].Name = this.player;
@@ -668,35 +668,35 @@ namespace Cricket.Main
 						// Hong Kong Sixes chooses the slot the same way as Beach.
 						string name3 = this.parent.Batsman[0].Name;
 						string name4 = this.parent.Batsman[1].Name;
-						int num16;
+						int slot;
 						if (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(name3))
 						{
-							num16 = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name3].HowOut) ? 1 : 0);
+							slot = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name3].HowOut) ? 1 : 0);
 						}
 						else if (this.parent.InningStatistics[this.parent.InningNumber].Batsman.ContainsKey(name4))
 						{
-							num16 = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name4].HowOut) ? 0 : 1);
+							slot = (string.IsNullOrEmpty(this.parent.InningStatistics[this.parent.InningNumber].Batsman[name4].HowOut) ? 0 : 1);
 						}
 						else
 						{
-							num16 = 0;
+							slot = 0;
 						}
 						// When no fresh player was found, the first batsman in the order who was
 						// dismissed, and not just retired, is sent back in, as the runner named on
 						// the last-wicket header.
-						if (num5 == -1)
+						if (bestIndex == -1)
 						{
 							for (int num17 = 0; num17 < this.parent.InningStatistics[this.parent.InningNumber].BattingOrder.Count; num17++)
 							{
 								if (this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num17]].HowOut.Length > 0 && this.parent.InningStatistics[this.parent.InningNumber].Batsman[this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num17]].HowOut.CompareTo("retired") != 0)
 								{
-									num5 = num17;
+									bestIndex = num17;
 									this.player = this.parent.InningStatistics[this.parent.InningNumber].BattingOrder[num17];
 									break;
 								}
 							}
 						}
-						if (num16 == 0)
+						if (slot == 0)
 						{
 							this.parent.InningStatistics[this.parent.InningNumber].Batter1 = this.player;
 							this.parent.Batsman[0].Name = this.player;
@@ -872,63 +872,63 @@ namespace Cricket.Main
 			}
 			// Row pitch fits 11 rows in the space below the header, capped at 40 pixels. Rows past
 			// the eleventh can run off the bottom.
-			int num = Math.Min(40, (OpenGL.Height - 70 - 5 - 10) / 11);
-			string text = this.parent.InningStatistics[this.parent.InningNumber].Batter1;
-			if (text.Length == 0)
+			int rowPitch = Math.Min(40, (OpenGL.Height - 70 - 5 - 10) / 11);
+			string batsmanIn = this.parent.InningStatistics[this.parent.InningNumber].Batter1;
+			if (batsmanIn.Length == 0)
 			{
-				text = this.parent.InningStatistics[this.parent.InningNumber].Batter2;
+				batsmanIn = this.parent.InningStatistics[this.parent.InningNumber].Batter2;
 			}
 			for (int i = 0; i < team.Players.Count; i++)
 			{
-				string text2 = team.Players[i];
+				string rowName = team.Players[i];
 				// Values passed to the list as 0-1 fractions: timing/100, power/125, and strike
 				// rate over a mode-based norm capped at 1. The norm is 75 in Test matches, 110 in
 				// one-day style modes and 150 (T20 strike rate) elsewhere.
 				float originalTiming = PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).OriginalTiming / 100f;
 				float battingForm = PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).BattingForm;
-				float num2 = 0f;
-				float num3 = PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).Power / 125f;
+				float strikeRate = 0f;
+				float power = PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).Power / 125f;
 				if (this.parent.Mode == GameInstance.GameMode.Test)
 				{
-					num2 = Math.Min(1f, (float)PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).DefaultStrikeRateODI / 75f);
+					strikeRate = Math.Min(1f, (float)PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).DefaultStrikeRateODI / 75f);
 				}
 				else if (this.parent.Mode == GameInstance.GameMode.OneDay || this.parent.Mode == GameInstance.GameMode.Pro40 || this.parent.Mode == GameInstance.GameMode.Pro45 || this.parent.Mode == GameInstance.GameMode.Split)
 				{
-					num2 = Math.Min(1f, (float)PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).DefaultStrikeRateODI / 110f);
+					strikeRate = Math.Min(1f, (float)PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).DefaultStrikeRateODI / 110f);
 				}
 				else
 				{
-					num2 = Math.Min(1f, (float)PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).DefaultStrikeRateT20 / 150f);
+					strikeRate = Math.Min(1f, (float)PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).DefaultStrikeRateT20 / 150f);
 				}
-				if (this.parent.InningStatistics[this.parent.InningNumber].Facing == 0 && this.parent.InningStatistics[this.parent.InningNumber].Batter1.CompareTo(text2) == 0)
+				if (this.parent.InningStatistics[this.parent.InningNumber].Facing == 0 && this.parent.InningStatistics[this.parent.InningNumber].Batter1.CompareTo(rowName) == 0)
 				{
-					text2 += "*";
+					rowName += "*";
 				}
-				else if (this.parent.InningStatistics[this.parent.InningNumber].Facing == 1 && this.parent.InningStatistics[this.parent.InningNumber].Batter2.CompareTo(text2) == 0)
+				else if (this.parent.InningStatistics[this.parent.InningNumber].Facing == 1 && this.parent.InningStatistics[this.parent.InningNumber].Batter2.CompareTo(rowName) == 0)
 				{
-					text2 += "*";
+					rowName += "*";
 				}
-				(this.list as MenuListValueColumns).Text = text2;
+				(this.list as MenuListValueColumns).Text = rowName;
 				(this.list as MenuListValueColumns).ColumnValues[1] = originalTiming;
-				(this.list as MenuListValueColumns).ColumnValues[2] = num2;
-				(this.list as MenuListValueColumns).ColumnValues[3] = num3;
+				(this.list as MenuListValueColumns).ColumnValues[2] = strikeRate;
+				(this.list as MenuListValueColumns).ColumnValues[3] = power;
 				if (this.parent.IsSeries || this.parent.IsTournament)
 				{
 					(this.list as MenuListValueColumns).ColumnValues[4] = battingForm;
 				}
-				(this.list as MenuListValueColumns).Y1 = 80 + i * num;
-				(this.list as MenuListValueColumns).Y2 = 80 + i * num + 30;
+				(this.list as MenuListValueColumns).Y1 = 80 + i * rowPitch;
+				(this.list as MenuListValueColumns).Y2 = 80 + i * rowPitch + 30;
 				this.list.Index = i;
 				// At the last wicket in Hong Kong Sixes, dismissed players become selectable, as
 				// runners.
-				bool flag = this.parent.Mode == GameInstance.GameMode.HongKongSixes && this.parent.InningStatistics[this.parent.InningNumber].Wickets == this.parent.Wickets - 1 && this.parent.InningStatistics[this.parent.InningNumber].Batsman[team.Players[i]].HowOut.Length > 0;
+				bool runnerCandidate = this.parent.Mode == GameInstance.GameMode.HongKongSixes && this.parent.InningStatistics[this.parent.InningNumber].Wickets == this.parent.Wickets - 1 && this.parent.InningStatistics[this.parent.InningNumber].Batsman[team.Players[i]].HowOut.Length > 0;
 				if (this.list.MouseOver(global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY))
 				{
 					// A hovered row is selectable if it is a runner candidate, or a player who is
 					// not out, not the batsman still in, and the user controls the choice. The
 					// remembered idx and player update only while the mouse is over a row, so a
 					// click uses the last row hovered.
-					if (flag || (this.parent.InningStatistics[this.parent.InningNumber].Batsman[team.Players[i]].HowOut.Length == 0 && team.Players[i].CompareTo(text) != 0 && ((this.parent.IsCareer && this.parent.ShouldCaptainBat) || !TeamManager.Instance.IsCPUBatting() || (TeamManager.Instance.IsManagedBatting() && !this.parent.InningStatistics[this.parent.InningNumber].AutoBattingLineup))))
+					if (runnerCandidate || (this.parent.InningStatistics[this.parent.InningNumber].Batsman[team.Players[i]].HowOut.Length == 0 && team.Players[i].CompareTo(batsmanIn) != 0 && ((this.parent.IsCareer && this.parent.ShouldCaptainBat) || !TeamManager.Instance.IsCPUBatting() || (TeamManager.Instance.IsManagedBatting() && !this.parent.InningStatistics[this.parent.InningNumber].AutoBattingLineup))))
 					{
 						this.idx = i;
 						this.player = team.Players[i];
@@ -959,8 +959,8 @@ namespace Cricket.Main
 				this.list.Draw();
 				Colour colour3 = new Colour(0.75f, 1f, 0.75f, 1f);
 				GameStateMenu.DrawLabelFull(this.option4.x1, this.list.y1 + 4, this.option4.x2, this.list.y2 - 4, colour3);
-				string text3 = PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).BattingHand.ToString().ToUpper();
-				GameState.DrawOutline((this.option4.x1 + this.option4.x2) / 2 - font.MeasureString(text3)[0] / 2, this.list.y1 + 7 + font.MeasureString("A")[1], text3, Colour.White, font);
+				string hand = PlayerDescriptionManager.Instance.GetDescription(team.Players[i]).BattingHand.ToString().ToUpper();
+				GameState.DrawOutline((this.option4.x1 + this.option4.x2) / 2 - font.MeasureString(hand)[0] / 2, this.list.y1 + 7 + font.MeasureString("A")[1], hand, Colour.White, font);
 			}
 			Gl.glColor3f(1f, 1f, 1f);
 			SpritesheetManager.Instance.GetSpriteSheet("gui").BlitSprite2D("gui", "cursor", 0, global::Utility.Input.SDL.MouseX, global::Utility.Input.SDL.MouseY);
