@@ -815,8 +815,8 @@ namespace Cricket.Main
                                                             desc.MaxSeamLeg / 20.0f +
                                                             desc.MaxSwingOff / 20.0f +
                                                             desc.MaxSwingLeg / 20.0f +
-                                                            ((desc.MaxSpinOff / 20.0f) * ((float) parent.InningStatistics[parent.InningNumber].Over.Count / (float) 10.0f)) +
-                                                            ((desc.MaxSpinLeg / 20.0f) * ((float) parent.InningStatistics[parent.InningNumber].Over.Count / (float) 10.0f));
+                                                            ((desc.MaxSpinOff / 20.0f) * ((float) parent.InningStatistics[parent.InningNumber].Over.Count / 10.0f)) +
+                                                            ((desc.MaxSpinLeg / 20.0f) * ((float) parent.InningStatistics[parent.InningNumber].Over.Count / 10.0f));
                                                 }
 
                                                 if (parent.Mode == GameInstance.GameMode.T20 || parent.Mode == GameInstance.GameMode.Limitless)
@@ -837,8 +837,8 @@ namespace Cricket.Main
                                                             desc.MaxSeamLeg / 20.0f +
                                                             desc.MaxSwingOff / 10.0f +
                                                             desc.MaxSwingLeg / 10.0f +
-                                                            ((desc.MaxSpinOff / 20.0f) * ((float) parent.BallAge / (float) 25.0f)) +
-                                                            ((desc.MaxSpinLeg / 20.0f) * (float) Math.Min(1, (float) parent.BallAge / (float) 25.0f));
+                                                            ((desc.MaxSpinOff / 20.0f) * ((float) parent.BallAge / 25.0f)) +
+                                                            ((desc.MaxSpinLeg / 20.0f) * (float) Math.Min(1, (float) parent.BallAge / 25.0f));
                                                 }
                                                 else
                                                 {
@@ -846,8 +846,8 @@ namespace Cricket.Main
                                                             desc.MaxSeamLeg / 20.0f +
                                                             desc.MaxSwingOff / 10.0f +
                                                             desc.MaxSwingLeg / 10.0f +
-                                                            ((desc.MaxSpinOff / 20.0f) * ((float) parent.InningStatistics[parent.InningNumber].Over.Count / (float) 25.0f)) +
-                                                            ((desc.MaxSpinLeg / 20.0f) * (float) Math.Min(1, (float) parent.InningStatistics[parent.InningNumber].Over.Count / (float) 25.0f));
+                                                            ((desc.MaxSpinOff / 20.0f) * ((float) parent.InningStatistics[parent.InningNumber].Over.Count / 25.0f)) +
+                                                            ((desc.MaxSpinLeg / 20.0f) * (float) Math.Min(1, (float) parent.InningStatistics[parent.InningNumber].Over.Count / 25.0f));
                                                 }
                                                 
                                                 // Each wicket in the description adds 5 to the
