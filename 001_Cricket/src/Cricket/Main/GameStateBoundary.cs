@@ -482,10 +482,11 @@ namespace Cricket.Main
             centre.Y += PitchDescription.PITCH_LENGTH / 2;
 
             Vector3D ballPos = Ball.Instance.Position.Copy();
-            // aa tests an ellipse 50 units beyond the boundary and bb tests the boundary ellipse
-            // itself. Both use positions from before this frame's ball update.
-            bool aa = IsPointInsideEllipse(ballPos.X, ballPos.Y, parent.PitchDescription.BoundarySizeW + 50, parent.PitchDescription.BoundarySizeH + 50, centre.X, centre.Y);
-            bool bb = IsPointInsideEllipse(ballPos.X, ballPos.Y, parent.PitchDescription.BoundarySizeW, parent.PitchDescription.BoundarySizeH, centre.X, centre.Y);
+            // insideOuterEllipse tests an ellipse 50 units beyond the boundary and insideBoundary
+            // tests the boundary ellipse itself. Both use positions from before this frame's ball
+            // update.
+            bool insideOuterEllipse = IsPointInsideEllipse(ballPos.X, ballPos.Y, parent.PitchDescription.BoundarySizeW + 50, parent.PitchDescription.BoundarySizeH + 50, centre.X, centre.Y);
+            bool insideBoundary = IsPointInsideEllipse(ballPos.X, ballPos.Y, parent.PitchDescription.BoundarySizeW, parent.PitchDescription.BoundarySizeH, centre.X, centre.Y);
 
             if (parent.Mode != GameInstance.GameMode.Test)
                 Ball.Instance.Update(false, ms, parent.InningStatistics[parent.InningNumber].Over.Count, PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand, parent.Stumps[0].Position, true, parent.IsFlipped, 0.0f, GameInstance.GameMode.None);
@@ -505,7 +506,7 @@ namespace Cricket.Main
             // vertical speed of an eighth of its speed and the full velocity reduced by half.
             if (!bounceBack2 && bounceBack)
             {
-                if (bb && Ball.Instance.Position.Z <= 1.0f)
+                if (insideBoundary && Ball.Instance.Position.Z <= 1.0f)
                 {
                     bounceBack2 = true;
 
