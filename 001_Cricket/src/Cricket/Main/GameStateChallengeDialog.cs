@@ -63,7 +63,7 @@ namespace Cricket.Main
 
 						// Each .inn file has three lines: the prerequisite name, the challenge it
 						// unlocks, and one more line that is skipped.
-						string mode = dat.ReadLine();
+						string prerequisite = dat.ReadLine();
 						string challenge = dat.ReadLine();
 						dat.ReadLine();
 
@@ -71,42 +71,42 @@ namespace Cricket.Main
 						
 						//Add to prerequisties to the database
 						//Don't set if it's already present
-						bool pre = false;
+						bool present = false;
 						
 						List< List< object > > r = DatabaseManager.Instance.ExecuteQuery( "main", "select * from challenge_history where title = " + Quote( name ) );
 				
 						if( r != null && r.Count > 0 && r[ 0 ].Count > 0 )
 						{
-							pre = true;
+							present = true;
 						}
 
 						// The finished challenge is recorded only once; a second completion
 						// unlocks nothing new.
-						if( !pre )
+						if( !present )
 						{
 							DatabaseManager.Instance.ExecuteCommand( "main", "insert into challenge_history values(null, " + Quote( name ) + ")" );
 							inserted = true;
 						}
 						else if( inserted )
 						{
-							pre = false;
+							present = false;
 						}
 						
 						// A challenge is listed only when this completion is new and the file's
 						// prerequisite is the challenge just finished, and the unlocked one is not
 						// already in the history.
-						if( !pre && mode.Length > 0 && mode.CompareTo( name ) == 0 )
+						if( !present && prerequisite.Length > 0 && prerequisite.CompareTo( name ) == 0 )
 						{
-							pre = false;
+							present = false;
 							
 							r = DatabaseManager.Instance.ExecuteQuery( "main", "select * from challenge_history where title = " + Quote( challenge ) );
 				
 							if( r != null && r.Count > 0 && r[ 0 ].Count > 0 )
 							{
-								pre = true;
+								present = true;
 							}
 						
-							if( !pre )
+							if( !present )
 							{
 								challenges.Add( challenge );
 							}
