@@ -292,24 +292,24 @@ namespace Cricket.Main
 			// a default strike rate of 115 gives 0.5.
 			diff /= 30.0f;
 			
-			float nn = Math.Min(((float) PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100), 0.95f);
+			float timing = Math.Min(((float) PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100), 0.95f);
 			float difficultyCheck = 3;
 			// A human batting side maps the difficulty level to 4 - level; the CPU batting always
 			// uses 3.
 			if (!TeamManager.Instance.IsCPUBatting()) difficultyCheck = 4 - (int)(parent.IsCareer ? (OptionsManager.DifficultyLevel)parent.careerDifficulty : OptionsManager.Instance.Level);
-			// The multiplier is truncated to an int, so nn keeps its value at level 0, becomes 0
-			// at level 2, and (level - 2) / 2 truncated otherwise.
-			nn *= (int)Math.Abs(((2 - (int)(parent.IsCareer ? (OptionsManager.DifficultyLevel)parent.careerDifficulty : OptionsManager.Instance.Level)) / 2.0f));
+			// The multiplier is truncated to an int, so timing keeps its value at level 0, becomes
+			// 0 at level 2, and (level - 2) / 2 truncated otherwise.
+			timing *= (int)Math.Abs(((2 - (int)(parent.IsCareer ? (OptionsManager.DifficultyLevel)parent.careerDifficulty : OptionsManager.Instance.Level)) / 2.0f));
 			
 			// Balls needed to settle grows with lower difficultyCheck and worse timing (smaller
-			// nn), and shrinks for batsmen whose default strike rate is above 100. Example:
-			// difficultyCheck 3, nn 0.5, diff 0 gives 2 + 18 = 20 balls.
-			float balls = ((4 - difficultyCheck) * 2) + ((12 * (2 - nn)) - diff * difficultyCheck);
+			// timing), and shrinks for batsmen whose default strike rate is above 100. Example:
+			// difficultyCheck 3, timing 0.5, diff 0 gives 2 + 18 = 20 balls.
+			float balls = ((4 - difficultyCheck) * 2) + ((12 * (2 - timing)) - diff * difficultyCheck);
 			
 			if (parent.Mode == GameInstance.GameMode.Test)
-				balls = ((4 - difficultyCheck) * 8) + ((28 * (2 - nn)) - diff * difficultyCheck);
+				balls = ((4 - difficultyCheck) * 8) + ((28 * (2 - timing)) - diff * difficultyCheck);
 			else if (parent.Mode == GameInstance.GameMode.OneDay)
-				balls = ((4 - difficultyCheck) * 4) + ((20 * (2 - nn)) - diff * difficultyCheck);
+				balls = ((4 - difficultyCheck) * 4) + ((20 * (2 - timing)) - diff * difficultyCheck);
 			
 			balls *= m;
 			
@@ -359,31 +359,31 @@ namespace Cricket.Main
 			PlayerDescription desc = PlayerDescriptionManager.Instance.List[((Player)parent.Batsman[idx]).Name];
 			
 			float vAverage = 0;
-			float vn = 0;
+			float shotBalls = 0;
 			foreach(string s in parent.InningStatistics[parent.InningNumber].BowlingOrder)
 			{
 				float vbowlShotAverage = 0;
-				int vl = 0;
+				int shotCount = 0;
 				
 				foreach(string shot in ShotDescriptionManager.Instance.ShotList.Keys)
 				{
 					// Every shot probability here is taken against the looped bowler s, and
 					// negative values are skipped.
-					float vp = stats.GetShotProbability(s, shot);
-					if (vp < 0) continue;
-					vl++;
-					vbowlShotAverage += vp;
+					float shotProb = stats.GetShotProbability(s, shot);
+					if (shotProb < 0) continue;
+					shotCount++;
+					vbowlShotAverage += shotProb;
 				}
 				
 				// A bowler with no usable shot values is left out of the weighting.
-				if (vl == 0) continue;
-				vbowlShotAverage /= vl;
+				if (shotCount == 0) continue;
+				vbowlShotAverage /= shotCount;
 				vAverage += (vbowlShotAverage*stats.GetShotBalls(s));
-				vn+= stats.GetShotBalls(s);
+				shotBalls+= stats.GetShotBalls(s);
 			}
 			
-			if (vn > 0)
-				vAverage /= vn;
+			if (shotBalls > 0)
+				vAverage /= shotBalls;
 			
 			float diff = desc.DefaultStrikeRate(parent.Mode) - 100;
 			
@@ -394,22 +394,22 @@ namespace Cricket.Main
 			
 			diff /= 30.0f;
 			
-			float nn = Math.Min(((float) desc.Timing / 100), 0.95f);
+			float timing = Math.Min(((float) desc.Timing / 100), 0.95f);
 
 			// Stamina scales timing between half strength at stamina 0 and full strength at
 			// stamina 10.
-			nn *= (0.5f + (desc.Stamina / 10.0f) * 0.5f);	// effect stamina
+			timing *= (0.5f + (desc.Stamina / 10.0f) * 0.5f);	// effect stamina
 
 			float difficultyCheck = 3;
 			// The offset here is 5 - level, one higher than in GetSettled().
 			if (!TeamManager.Instance.IsCPUBatting()) difficultyCheck = 5 - (int)(parent.IsCareer ? (OptionsManager.DifficultyLevel)parent.careerDifficulty : OptionsManager.Instance.Level);
 			
-			float balls = ((4 - difficultyCheck) * 2) + ((12 * (2 - nn)) - diff * difficultyCheck);
+			float balls = ((4 - difficultyCheck) * 2) + ((12 * (2 - timing)) - diff * difficultyCheck);
 			
 			if (parent.Mode == GameInstance.GameMode.Test)
-				balls = ((4 - difficultyCheck) * 8) + ((28 * (2 - nn)) - diff * difficultyCheck);
+				balls = ((4 - difficultyCheck) * 8) + ((28 * (2 - timing)) - diff * difficultyCheck);
 			else if (parent.Mode == GameInstance.GameMode.OneDay)
-				balls = ((4 - difficultyCheck) * 4) + ((20 * (2 - nn)) - diff * difficultyCheck);
+				balls = ((4 - difficultyCheck) * 4) + ((20 * (2 - timing)) - diff * difficultyCheck);
 			
 			balls *= m;
 			
