@@ -20,10 +20,10 @@ namespace Cricket.Main
         private bool playBack = true;
 
         private string team = "";
-        private int fidx = -1;
+        private int focusInning = -1;
         private int iIdx = -1;
-        private int iIdx2 = -1;
-        private int iIdx3 = -1;
+        private int bowlerIdx = -1;
+        private int overIdx = -1;
         
         private List<MenuOption> option = new List<MenuOption>();
         public bool faded = true;
@@ -84,18 +84,18 @@ namespace Cricket.Main
             option.Add(new MenuOptionImage(155, 2, 185, 32, 0, iIdx == 0, "gui", "gui", "prev"));
             option.Add(new MenuOptionImage(OpenGL.Width - 190 + 5, 2, OpenGL.Width - 190 + 35, 32, 1, iIdx == idx, "gui", "gui", "next"));
             
-            // Both arrow rows depend on a bowler being selected; the over arrows also test iIdx3
+            // Both arrow rows depend on a bowler being selected; the over arrows also test overIdx
             // for -1, meaning the bowler has no overs.
-            if (iIdx2 != -1)
+            if (bowlerIdx != -1)
             {
-                option.Add(new MenuOptionImage(155, 44, 185, 74, 2, iIdx2 == -1 || iIdx2 == 0, "gui", "gui", "prev"));
-                option.Add(new MenuOptionImage(OpenGL.Width - 190 + 5, 44, OpenGL.Width - 190 + 35, 74, 3, iIdx2 == parent.InningStatistics[iIdx].BowlingOrder.Count - 1 , "gui", "gui", "next"));
+                option.Add(new MenuOptionImage(155, 44, 185, 74, 2, bowlerIdx == -1 || bowlerIdx == 0, "gui", "gui", "prev"));
+                option.Add(new MenuOptionImage(OpenGL.Width - 190 + 5, 44, OpenGL.Width - 190 + 35, 74, 3, bowlerIdx == parent.InningStatistics[iIdx].BowlingOrder.Count - 1 , "gui", "gui", "next"));
             }
 
-            if (iIdx2 != -1)
+            if (bowlerIdx != -1)
             {
-                option.Add(new MenuOptionImage(155, 81, 185, 111, 10, iIdx3 == -1 || iIdx3 == 0, "gui", "gui", "prev"));
-                option.Add(new MenuOptionImage(OpenGL.Width - 190 + 5, 81, OpenGL.Width - 190 + 35, 111, 11, iIdx3 == -1 || iIdx2 == -1 || iIdx3 == parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1, "gui", "gui", "next"));
+                option.Add(new MenuOptionImage(155, 81, 185, 111, 10, overIdx == -1 || overIdx == 0, "gui", "gui", "prev"));
+                option.Add(new MenuOptionImage(OpenGL.Width - 190 + 5, 81, OpenGL.Width - 190 + 35, 111, 11, overIdx == -1 || bowlerIdx == -1 || overIdx == parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count - 1, "gui", "gui", "next"));
             }
         }
         
@@ -123,20 +123,20 @@ namespace Cricket.Main
             
                 iIdx = ci;
                 
-                iIdx2 = -1;
+                bowlerIdx = -1;
                 
                 string bowler = parent.Bowler.Name;
                 
-                // Selects the bowler currently bowling; if they are not yet in BowlingOrder, iIdx2
-                // stays -1 and the bowler and over rows are hidden.
+                // Selects the bowler currently bowling; if they are not yet in BowlingOrder,
+                // bowlerIdx stays -1 and the bowler and over rows are hidden.
                 for (int i = 0; i < parent.InningStatistics[iIdx].BowlingOrder.Count; i++)
                     if (parent.InningStatistics[iIdx].BowlingOrder[i].CompareTo(bowler) == 0)
                     {
-                        iIdx2 = i;
+                        bowlerIdx = i;
                         break;
                     }
                 
-                fidx = iIdx;
+                focusInning = iIdx;
                 
                  // Appends the unfinished current over to this bowler's list so it can be
                  // reviewed; it must be taken out again on exit (see the Remove calls on leaving),
@@ -146,8 +146,8 @@ namespace Cricket.Main
 
                 // Opens on the bowler's latest over, which after the Add above is the one still in
                 // progress.
-                if (iIdx2 != -1)
-                    iIdx3 = parent.InningStatistics[iIdx].Bowler[bowler].Over.Count - 1;
+                if (bowlerIdx != -1)
+                    overIdx = parent.InningStatistics[iIdx].Bowler[bowler].Over.Count - 1;
                 
                 CreateMenu();
             }
@@ -183,8 +183,8 @@ namespace Cricket.Main
                             iIdx--;
                             // Changing inning resets to the first bowler in that inning's order
                             // and their latest over; an empty BowlingOrder there would throw.
-                            iIdx2 = 0;
-                            iIdx3 = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1;
+                            bowlerIdx = 0;
+                            overIdx = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count - 1;
                             CreateMenu();
                         }
                         break;
@@ -192,38 +192,38 @@ namespace Cricket.Main
                         if (iIdx < idx)
                         {
                             iIdx++;
-                            iIdx2 = parent.InningStatistics[iIdx].BowlingOrder.Count > 0 ? 0 : -1;
-                            iIdx3 = iIdx2 == -1 ? -1 : parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1;
+                            bowlerIdx = parent.InningStatistics[iIdx].BowlingOrder.Count > 0 ? 0 : -1;
+                            overIdx = bowlerIdx == -1 ? -1 : parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count - 1;
                             CreateMenu();
                         }
                         break;
                     case 2:
-                        if (iIdx2 > 0)
+                        if (bowlerIdx > 0)
                         {
-                            iIdx2--;
-                            iIdx3 = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1;
+                            bowlerIdx--;
+                            overIdx = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count - 1;
                             CreateMenu();
                         }
                         break;
                     case 3:
-                        if (iIdx2 < parent.InningStatistics[iIdx].BowlingOrder.Count - 1)
+                        if (bowlerIdx < parent.InningStatistics[iIdx].BowlingOrder.Count - 1)
                         {
-                            iIdx2++;
-                            iIdx3 = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1;
+                            bowlerIdx++;
+                            overIdx = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count - 1;
                             CreateMenu();
                         }
                         break;
                     case 10:
-                        if (iIdx3 > 0)
+                        if (overIdx > 0)
                         {
-                            iIdx3--;
+                            overIdx--;
                             CreateMenu();
                         }
                         break;
                     case 11:
-                        if (iIdx3 < parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count - 1)
+                        if (overIdx < parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count - 1)
                         {
-                            iIdx3++;
+                            overIdx++;
                             CreateMenu();
                         }
                         break;
@@ -258,10 +258,10 @@ namespace Cricket.Main
                 
 				if (state.Length > 1 && flag != false)
                 {
-                    // Undoes the Add made on focus, using fidx rather than iIdx because the player
-                    // may have paged to a different inning since then.
-                    if (parent.InningStatistics[fidx].CurrentOver != null && parent.InningStatistics[fidx].CurrentOver.Ball.Count > 0)
-                         parent.InningStatistics[fidx].Bowler[bowler].Over.Remove(parent.InningStatistics[fidx].CurrentOver);
+                    // Undoes the Add made on focus, using focusInning rather than iIdx because the
+                    // player may have paged to a different inning since then.
+                    if (parent.InningStatistics[focusInning].CurrentOver != null && parent.InningStatistics[focusInning].CurrentOver.Ball.Count > 0)
+                         parent.InningStatistics[focusInning].Bowler[bowler].Over.Remove(parent.InningStatistics[focusInning].CurrentOver);
 
                     parent.RemoveState();
                 }
@@ -269,8 +269,8 @@ namespace Cricket.Main
 				{
                     // Same undo as the branch above; this path replaces the screen with bowler
                     // selection instead of popping back to a menu.
-                    if (parent.InningStatistics[fidx].CurrentOver != null && parent.InningStatistics[fidx].CurrentOver.Ball.Count > 0)
-                         parent.InningStatistics[fidx].Bowler[bowler].Over.Remove(parent.InningStatistics[fidx].CurrentOver);
+                    if (parent.InningStatistics[focusInning].CurrentOver != null && parent.InningStatistics[focusInning].CurrentOver.Ball.Count > 0)
+                         parent.InningStatistics[focusInning].Bowler[bowler].Over.Remove(parent.InningStatistics[focusInning].CurrentOver);
                     
                     
 					SwitchState(true, new GameStateChooseBowler());
@@ -312,18 +312,18 @@ namespace Cricket.Main
             
             OpenGL.DrawButton(5, 40, OpenGL.Width - 5, OpenGL.Height - 5, col);
             
-            if (iIdx2 != -1 && iIdx != -1)
+            if (bowlerIdx != -1 && iIdx != -1)
             {
                 DrawButton6(190, 42, OpenGL.Width - 190, 77, col);
                 
                 DrawButton6(190, 79, OpenGL.Width - 190, 114, col);
                 
-                GameState.DrawOutline(OpenGL.Width / 2 - font.MeasureString(parent.InningStatistics[iIdx].BowlingOrder[iIdx2])[0] / 2, 67, parent.InningStatistics[iIdx].BowlingOrder[iIdx2], Colour.White, font);
+                GameState.DrawOutline(OpenGL.Width / 2 - font.MeasureString(parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx])[0] / 2, 67, parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx], Colour.White, font);
                 
                 string temp = "";
 
-                if (iIdx3 != -1)
-                    temp = "Over " + (iIdx3 + 1) + " of " + parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count;
+                if (overIdx != -1)
+                    temp = "Over " + (overIdx + 1) + " of " + parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count;
                 else
                     temp = "Has not bowled yet";
                 
@@ -346,8 +346,8 @@ namespace Cricket.Main
                 while (idx > 0 && parent.InningStatistics[idx] == null)
                     idx--;
 
-                if (iIdx3 > -1 && iIdx3 < parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over.Count)
-                    cs = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[iIdx2]].Over[iIdx3];
+                if (overIdx > -1 && overIdx < parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over.Count)
+                    cs = parent.InningStatistics[iIdx].Bowler[parent.InningStatistics[iIdx].BowlingOrder[bowlerIdx]].Over[overIdx];
                 
                 if (cs != null && cs.Ball.Count > 0)
                 {
