@@ -243,20 +243,20 @@ namespace Cricket.Main
 
                 GameState[] state = parent.State.ToArray();
 
-                bool flag = false;
+                bool menuBelow = false;
 
                 // Starts at 1 to skip the top of the stack, so only a menu lying beneath this
                 // screen counts as somewhere to return to.
                 for (int i = 1; i < state.Length; i++)
                     if (state[i].GetType().IsSubclassOf(typeof(GameStateMenu)))
                     {
-                        flag = true;
+                        menuBelow = true;
                         break;
                     }
 
                 string bowler = parent.Bowler.Name;
                 
-				if (state.Length > 1 && flag != false)
+				if (state.Length > 1 && menuBelow)
                 {
                     // Undoes the Add made on focus, using focusInning rather than iIdx because the
                     // player may have paged to a different inning since then.
