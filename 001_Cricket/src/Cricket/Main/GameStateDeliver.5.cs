@@ -226,9 +226,9 @@ namespace Cricket.Main
 					// Fall back to the bounce position
 					if (p != null && p.Z < bounce.Z)
 					{
-						float bestIdx = p.Z;
+						float fielderIdx = p.Z;
 						p = bounce.Copy();
-						p.Z = bestIdx;
+						p.Z = fielderIdx;
 					}
 				}
 				else
