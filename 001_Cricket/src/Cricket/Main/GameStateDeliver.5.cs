@@ -80,10 +80,10 @@ namespace Cricket.Main
 											// * (1 + GetSpeed)). For example, a distance of 120
 											// with FieldSpeed 2, ms 10 and GetSpeed 0.5 gives 120
 											// / 30 = 4.
-											float tt = parent.Fielder[i].Position.Sub(b1.Point).Length() / (PlayerDescriptionManager.Instance.List[parent.Fielder[i].Name].FieldSpeed * ms * (1.0f + GetSpeed));
-											if (tt < min2)
+											float timeToReach = parent.Fielder[i].Position.Sub(b1.Point).Length() / (PlayerDescriptionManager.Instance.List[parent.Fielder[i].Name].FieldSpeed * ms * (1.0f + GetSpeed));
+											if (timeToReach < min2)
 											{
-												min2 = tt;
+												min2 = timeToReach;
 												b = b1;
 												newIdx = b1.Index;
 											}
@@ -91,10 +91,10 @@ namespace Cricket.Main
 									}
 									else
 									{
-										float tt = parent.Fielder[i].Position.Sub(p).Length() / (PlayerDescriptionManager.Instance.List[parent.Fielder[i].Name].FieldSpeed * ms * (1.0f + GetSpeed));
-										if (tt < min1)
+										float timeToReach = parent.Fielder[i].Position.Sub(p).Length() / (PlayerDescriptionManager.Instance.List[parent.Fielder[i].Name].FieldSpeed * ms * (1.0f + GetSpeed));
+										if (timeToReach < min1)
 										{
-											min1 = tt;
+											min1 = timeToReach;
 											newIdx = i;
 										}
 									}
@@ -117,8 +117,8 @@ namespace Cricket.Main
 			Vector3D p = Ball.Instance.FindBoundaryPosition(ms);
 			p.Z = 0.0f;
 
-			int pi = -1;
-			float m = float.MinValue;
+			int bestFielder = -1;
+			float bestScore = float.MinValue;
 
 			for (int i = 0; i < parent.Fielders; i++)
 			{
@@ -132,25 +132,25 @@ namespace Cricket.Main
 				if (!float.IsNaN(px) && !float.IsNaN(py) && !float.IsNaN(Ball.Instance.Velocity.X) && !float.IsNaN(Ball.Instance.Velocity.Y) && !float.IsNaN(pd) && pd > 0.0f)
 					if (px == Math.Sign(Ball.Instance.Velocity.X) || py == Math.Sign(Ball.Instance.Velocity.Y))
 					{
-						float tt = pd;
+						float score = pd;
 
 						// The score is halved for each axis where the fielder's side of the pitch
 						// centre disagrees with the ball's direction. For example, pd 0.8 with one
 						// mismatch scores 0.4. The highest score wins.
 						if (px != Math.Sign(Ball.Instance.Velocity.X))
-							tt /= 2.0f;
+							score /= 2.0f;
 						if (py != Math.Sign(Ball.Instance.Velocity.Y))
-							tt /= 2.0f;
+							score /= 2.0f;
 
-						if (tt > m)
+						if (score > bestScore)
 						{
-							m = tt;
-							pi = i;
+							bestScore = score;
+							bestFielder = i;
 						}
 					}
 			}
 
-			p.Z = pi;
+			p.Z = bestFielder;
 			return p;
 		}
 
