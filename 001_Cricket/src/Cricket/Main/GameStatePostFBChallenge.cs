@@ -22,7 +22,7 @@ namespace Cricket.Main {
 		/// friends with the same full name each keep a row; the later one's key gets trailing
 		/// spaces, which are trimmed off the name that is sent.
 		/// </summary>
-		private SortedDictionary<string, long> files = new SortedDictionary<string, long>();
+		private SortedDictionary<string, long> friendIds = new SortedDictionary<string, long>();
 		private IList<long> friends;
 		private int start;
 
@@ -30,11 +30,11 @@ namespace Cricket.Main {
 		private List<MenuList> list = new List<MenuList>();
 		private int lidx;
 
+		private int pages = -1;
+
 		/// <summary>
 		/// Overlay code: 0 means none, 1 shows the connection failure box drawn in ProcessVisual.
 		/// </summary>
-		private int pages = -1;
-
 		private int error = 0;
 
 		private CricketHeroesWebService service = new CricketHeroesWebService ();
@@ -150,7 +150,7 @@ namespace Cricket.Main {
 					// friend is on screen.
 					int n = (OpenGL.Height - 58 - 50) / (size[1] + 10);
 
-					if(start + n < files.Count) {
+					if(start + n < friendIds.Count) {
 						start++;
 
 						bar.SetValue (start);
@@ -167,8 +167,8 @@ namespace Cricket.Main {
 							me = Social.GetUser().last_name + ", " + Social.GetUser().first_name;
 						}
 						catch(Exception ex) {
-							// If the user's name cannot be read, nothing is sent and the code
-							// below still reports success.
+							// If the user's name cannot be read, nothing is sent and the menu
+							// stays open.
 							error = 0;
 							break;
 						}
@@ -193,7 +193,7 @@ namespace Cricket.Main {
 						}
 
 						for(int a = 0; a < selected.Count; a++) {
-							fbids.Add(files[selected[a]]);
+							fbids.Add(friendIds[selected[a]]);
 
 							string[] tok = selected[a].Split(new char[] { ',' });
 							// Turns the "last, first" key back into "first last". This relies on
@@ -292,12 +292,12 @@ namespace Cricket.Main {
 					return;
 				}
 
-				files = new SortedDictionary<string, long>();
+				friendIds = new SortedDictionary<string, long>();
 				foreach(long key in f.Keys) {
 					// Display key "last, first"; its sorted order sets the order of the list.
 					string name = f[key].last_name + ", " + f[key].first_name;
-					while(files.ContainsKey(name)) name += " ";
-					files.Add(name, key);
+					while(friendIds.ContainsKey(name)) name += " ";
+					friendIds.Add(name, key);
 				}
 			}
 
@@ -306,7 +306,7 @@ namespace Cricket.Main {
 			
 			int k = 0;
 			int j = 0;
-			foreach(string r in files.Keys) {
+			foreach(string r in friendIds.Keys) {
 				// Only rows from start to start+n are built; j positions them from the top of the
 				// panel.
 				if(k >= start && k < start + n) {
@@ -374,7 +374,7 @@ namespace Cricket.Main {
 			if(bar == null) {
 				// Created on the first frame with the friend count at that moment; it is never
 				// rebuilt if the count changes.
-				bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height - 85, 0, files.Keys.Count, 0, n);
+				bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height - 85, 0, friendIds.Keys.Count, 0, n);
 			}
 
 			int result = bar.Update();
