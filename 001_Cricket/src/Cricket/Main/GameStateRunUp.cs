@@ -173,7 +173,7 @@ namespace Cricket.Main
         /// </summary>
         public void Calculate()
         {
-            float Skil = PlayerDescriptionManager.Instance.ActiveBowlerDescription.Skill / 100f;
+            float skill = PlayerDescriptionManager.Instance.ActiveBowlerDescription.Skill / 100f;
 
             BowlerStatistics bowler = parent.InningStatistics[parent.InningNumber].Bowler[parent.Bowler.Name];
 
@@ -189,7 +189,7 @@ namespace Cricket.Main
             {
                 // The decay factor is 0.99 for skill 1 and 0.79 for skill 0.5, so poorer bowlers
                 // forget their pattern faster.
-                bowler.StatLine[key] *= 0.99f - 0.4f * (1f - Skil);
+                bowler.StatLine[key] *= 0.99f - 0.4f * (1f - skill);
             }
 
             List<Ball.LengthState> DL2 = new List<Ball.LengthState>();
@@ -200,7 +200,7 @@ namespace Cricket.Main
 
             foreach (Ball.LengthState key in DL2)
             {
-                bowler.StatLength[key] *= 0.99f - 0.4f * (1f - Skil);
+                bowler.StatLength[key] *= 0.99f - 0.4f * (1f - skill);
             }
 
             List<PlayerDescription.BallType> DL3 = new List<PlayerDescription.BallType>();
@@ -211,7 +211,7 @@ namespace Cricket.Main
 
             foreach (PlayerDescription.BallType key in DL3)
             {
-                bowler.StatType[key] *= 0.99f - 0.4f * (1f - Skil);
+                bowler.StatType[key] *= 0.99f - 0.4f * (1f - skill);
             }
 
             List<int> DL4 = new List<int>(); 
@@ -222,7 +222,7 @@ namespace Cricket.Main
 
             foreach (int key in DL4)
             {
-                bowler.StatLand[key] *= 0.99f - 0.4f * (1f - Skil);
+                bowler.StatLand[key] *= 0.99f - 0.4f * (1f - skill);
             }
 
             DL3 = new List<PlayerDescription.BallType>();
@@ -241,7 +241,7 @@ namespace Cricket.Main
 
                 foreach (int key2 in DL4)
                 {
-                    bowler.StatSpecial[key][key2] *= 0.99f - 0.4f * (1f - Skil);
+                    bowler.StatSpecial[key][key2] *= 0.99f - 0.4f * (1f - skill);
                 }
             }
 
@@ -273,7 +273,7 @@ namespace Cricket.Main
 
             // If closer to optimal stamina, bowler is more consentrated
             float ST = spin ? 9 : 8;
-            float zoom = Math.Min(5, Math.Abs(ST - parent.Bowler.Stamina)) * (1f - (Skil * 0.25f));
+            float zoom = Math.Min(5, Math.Abs(ST - parent.Bowler.Stamina)) * (1f - (skill * 0.25f));
 
             // If the batsmen have a higher OR - increased focus on target
             zoom += (parent.Mode != GameInstance.GameMode.Test ? System.Math.Max(0f, System.Math.Min(oR - 4f, 4f)) : 0f) * 1f;
@@ -284,15 +284,15 @@ namespace Cricket.Main
             zoom += Math.Min(av, mx) * 2.5f;
 
             // Player skill 
-            zoom += (1f - Skil) * 20f;
+            zoom += (1f - skill) * 20f;
 
             if (!TeamManager.Instance.IsCPUBowling())
             {
-                zoom *= 1f + (parent.InningStatistics[parent.InningNumber].CurrentOver.ValidBalls / 6f) * (1f - (0.1f * Skil));
+                zoom *= 1f + (parent.InningStatistics[parent.InningNumber].CurrentOver.ValidBalls / 6f) * (1f - (0.1f * skill));
             }
             else
             {
-                zoom *= 1f + (parent.InningStatistics[parent.InningNumber].CurrentOver.ValidBalls / 6f) * (1f - (0.1f * Skil));
+                zoom *= 1f + (parent.InningStatistics[parent.InningNumber].CurrentOver.ValidBalls / 6f) * (1f - (0.1f * skill));
             }
 
             if (parent.Mode == GameInstance.GameMode.Test)
@@ -312,8 +312,8 @@ namespace Cricket.Main
 
             // ang is not used below.
             float ang = (r.Next() % 360) / 360f;
-            float LD = 0f;
-            float VD = 0f;
+            float lineOffset = 0f;
+            float lengthOffset = 0f;
             
             // Batsmen left / right?
             if (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand == PlayerDescription.HandType.Right)
@@ -321,11 +321,11 @@ namespace Cricket.Main
                 // For a right-hander the line offset is 0.6 at most and -0.3 at least, in tenths.
                 // For a left-hander it is mirrored, so the error leans the same way relative to
                 // the batter.
-                LD = 0f + ((r.Next()%10)-3)/10f;
+                lineOffset = 0f + ((r.Next()%10)-3)/10f;
             }
             else
             {
-                LD = 0f + (3 - (r.Next() % 10)) / 10f;
+                lineOffset = 0f + (3 - (r.Next() % 10)) / 10f;
             }
 
             PlayerDescription.HandType tgtHand = PlayerDescriptionManager.Instance.List[parent.Batsman[parent.InningStatistics[parent.InningNumber].Facing].Name].BattingHand;
@@ -334,49 +334,49 @@ namespace Cricket.Main
             float bE = parent.Stumps[0].Position.X;
 
             // Target LENGTH
-            float LE = (spin ? (0.225f * PitchDescription.PITCH_LENGTH) : (0.1f * PitchDescription.PITCH_LENGTH)) + (parent.Stumps[0].Position.Y + 24f);
+            float targetLength = (spin ? (0.225f * PitchDescription.PITCH_LENGTH) : (0.1f * PitchDescription.PITCH_LENGTH)) + (parent.Stumps[0].Position.Y + 24f);
 
 
             // Only a delivery aimed shorter than the target length can get the large random length
             // error. Example: the target is 0.1 of the pitch length past the stumps plus 24 for
             // seamers, and 0.225 of it for spinners.
-            if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualPosition.Y < LE)
+            if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualPosition.Y < targetLength)
             {
                 // If the delivery's length IS short 
 
                 // How close to the target? 1 is spot on the target
-                float dTg = 1f - Math.Min(1f, Math.Abs(PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualPosition.Y - LE) / (spin ? (0.225f * PitchDescription.PITCH_LENGTH) : (0.1f * PitchDescription.PITCH_LENGTH)));
+                float closeness = 1f - Math.Min(1f, Math.Abs(PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualPosition.Y - targetLength) / (spin ? (0.225f * PitchDescription.PITCH_LENGTH) : (0.1f * PitchDescription.PITCH_LENGTH)));
 
                 // The chance is 25% for seamers and 12.5% for spinners, plus the fatigue (1 -
                 // stamina/10). At stamina 5 or lower it is certain.
                 if (r.NextDouble() < (spin ? 0.125f : 0.25f) + (1f - stamina))
                 {
                     // Reverse swing
-                    VD = spin ? -10f * (1f + dTg * 0.125f) : (-(30f - 10f * Skil) * (1f + dTg * 0.50f));
-                    VD *= 0.5f + (float)r.NextDouble() * 0.5f;
-                    VD = (VD + (r.Next() % Math.Max(1, Math.Abs((int)(((spin ? VD : VD) * Skil)))))) / 10f;
-                    VD *= 1f + (1f - (parent.Bowler.Stamina / 10f));
+                    lengthOffset = spin ? -10f * (1f + closeness * 0.125f) : (-(30f - 10f * skill) * (1f + closeness * 0.50f));
+                    lengthOffset *= 0.5f + (float)r.NextDouble() * 0.5f;
+                    lengthOffset = (lengthOffset + (r.Next() % Math.Max(1, Math.Abs((int)(lengthOffset * skill))))) / 10f;
+                    lengthOffset *= 1f + (1f - (parent.Bowler.Stamina / 10f));
                     if (TeamManager.Instance.IsCPUBowling() && !TeamManager.Instance.IsManagedBowling())
                     {
-                        VD *= 0.5f;
+                        lengthOffset *= 0.5f;
                     }
                 }
                 else
                 {
                     // Normal swing
-                    VD = (5 - r.Next() % Math.Max(1, (int)(5 * Skil))) / 10f;
-                    VD *= 1f + (1f - (parent.Bowler.Stamina / 10f));
+                    lengthOffset = (5 - r.Next() % Math.Max(1, (int)(5 * skill))) / 10f;
+                    lengthOffset *= 1f + (1f - (parent.Bowler.Stamina / 10f));
                 }
             }
             else
             {
                 // Full deliveries get only a small length offset, at most 0.5 in tenths and less
                 // with skill.
-                VD = (5f - r.Next() % (5f * Skil)) / 10f;
+                lengthOffset = (5f - r.Next() % (5f * skill)) / 10f;
             }
 
-            zoom = Math.Min(zoom, (6f - (Skil * 5f)));
-            zoom += (Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f) * 4f + ((PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpeed) / PlayerDescriptionManager.Instance.ActiveBowlerDescription.MaxSpeed) * 4f) * (1f - (Skil * 0.25f));
+            zoom = Math.Min(zoom, (6f - (skill * 5f)));
+            zoom += (Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f) * 4f + ((PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpeed) / PlayerDescriptionManager.Instance.ActiveBowlerDescription.MaxSpeed) * 4f) * (1f - (skill * 0.25f));
             zoom += (1f - stamina) * 4f;
 
             // A rested bowler has a chance of up to 50% to cut the error by a quarter.
@@ -385,7 +385,7 @@ namespace Cricket.Main
                 zoom *= 0.75f;
             }
 
-            float dR1 = Pitch.Instance.Position.Y + 22f - VD;
+            float dR1 = Pitch.Instance.Position.Y + 22f - lengthOffset;
             // dR grows from 0 to 2 as the length offset pushes the landing back. The error is
             // scaled by 1 + dR^2 * 0.5 for seamers or 0.25 for spinners. Example: dR1 0 gives dR 1
             // and * 1.5 for a seamer.
@@ -412,14 +412,14 @@ namespace Cricket.Main
 
             Vector3D sZ = new Vector3D();
 
-            GameInstance.NOPLn("LD: " + LD + " ; " + VD);
+            GameInstance.NOPLn("LD: " + lineOffset + " ; " + lengthOffset);
             if (GameInstance.VERBOSE)
                 GameInstance.NOP("CONCETRATION: " + zoom + " BEFORE: " + sZ);
 
             // Both offsets use the error capped at 10. Rash widens the line by up to 50% and the
             // length by up to 12.5%.
-            sZ.X += LD * Math.Min(10f, zoom) * (1f + PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash * 0.5f);
-            sZ.Y += VD * Math.Min(10f, zoom) * (1f + PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash * 0.125f);
+            sZ.X += lineOffset * Math.Min(10f, zoom) * (1f + PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash * 0.5f);
+            sZ.Y += lengthOffset * Math.Min(10f, zoom) * (1f + PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash * 0.125f);
 
             if (GameInstance.VERBOSE)
                 GameInstance.NOPLn(" AFTER: " + sZ);
@@ -906,7 +906,7 @@ namespace Cricket.Main
                 PlayerDescriptionManager.Instance.ActiveBowlerDescription.VZ = -1000f;
                 parent.Bowler.OriginalPosition = parent.Bowler.Position.Copy();
                 
-                float Skil = PlayerDescriptionManager.Instance.ActiveBowlerDescription.Skill / 100f;
+                float skill = PlayerDescriptionManager.Instance.ActiveBowlerDescription.Skill / 100f;
                 // Rash drops when the bowler delivers their stock ball and grows for variations.
                 // Bigger specials grow it up to double. Example: skill 0.6 and special 20
                 // off-stock adds 0.1 * 0.7 * 2 = 0.14.
@@ -914,47 +914,47 @@ namespace Cricket.Main
                 {
                     if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.OffSpin)
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash -= 0.1f * Skil;
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash -= 0.1f * skill;
                     }
                     else if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.TopSpin ||
                         PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.ArmBall ||
                         PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.Flipper ||
                         PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.Normal)
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - Skil * 0.5f);
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - skill * 0.5f);
                     }
                     else
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - (Skil * 0.5f)) * (1f + Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f));
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - (skill * 0.5f)) * (1f + Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f));
                     }
                 }
                 else if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.Type == PlayerDescription.BowlerType.LegSpin)
                 {
                     if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.LegSpin)
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash -= 0.1f * Skil;
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash -= 0.1f * skill;
                     }
                     else if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.TopSpin ||
                         PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.ArmBall ||
                         PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.Flipper ||
                         PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.Normal)
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - Skil * 0.5f);
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - skill * 0.5f);
                     }
                     else
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - (Skil * 0.5f)) * (1f + Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f));
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - (skill * 0.5f)) * (1f + Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f));
                     }
                 }
                 else 
                 {
                     if (PlayerDescriptionManager.Instance.ActiveBowlerDescription.DeliveryType == PlayerDescription.BallType.Normal)
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash -= 0.1f * Skil;
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash -= 0.1f * skill;
                     }
                     else
                     {
-                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - (Skil * 0.5f)) * (1f + Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f));
+                        PlayerDescriptionManager.Instance.ActiveBowlerDescription.Rash += 0.1f * (1f - (skill * 0.5f)) * (1f + Math.Min(1f, PlayerDescriptionManager.Instance.ActiveBowlerDescription.ActualSpecial / 20f));
                     }
                 }
 
