@@ -28,7 +28,7 @@ namespace Cricket.Main
 		private float dist = -1;
 
 		private int editIdx = -1;
-		private string n = "", oldN = "";
+		private string editText = "", oldEditText = "";
 		private int error = -1;
 		private string errorMessage = "";
 
@@ -51,7 +51,7 @@ namespace Cricket.Main
 			ao = true;
 			username = GameObject.ProfileManager.Instance.ActiveProfile.Name;
 			password = "";
-			n = "";
+			editText = "";
             fidx = -1;
 
 			CreateMenu();
@@ -190,16 +190,16 @@ namespace Cricket.Main
 
 		private void Update()
 		{
-			if (n.Length >= 0)
+			if (editText.Length >= 0)
 			{
 				edit = false;
                 if (editIdx == 0)
-                    username = n;
+                    username = editText;
                 else if (editIdx == 1)
-                    password = n;
+                    password = editText;
 
 				editIdx = -1;
-				n = "";
+				editText = "";
             }
 		}
 
@@ -257,14 +257,14 @@ namespace Cricket.Main
 
 			if (edit)
 			{
-                if (SDL.Key(Tao.Sdl.Sdl.SDLK_RETURN) && n.Length >= 0)
+                if (SDL.Key(Tao.Sdl.Sdl.SDLK_RETURN) && editText.Length >= 0)
                 {
                     edit = false;
 
                     if (editIdx == 0)
-                        username = n;
+                        username = editText;
                     else
-                        password = n;
+                        password = editText;
 
                     editIdx = -1;
 
@@ -273,8 +273,8 @@ namespace Cricket.Main
                 }
                 else if (SDL.Key(Tao.Sdl.Sdl.SDLK_BACKSPACE))
                 {
-                    if (n.Length > 0)
-                        n = n.Remove(n.Length - 1);
+                    if (editText.Length > 0)
+                        editText = editText.Remove(editText.Length - 1);
 
                     while (SDL.Key(Tao.Sdl.Sdl.SDLK_BACKSPACE))
                         SDL.Update();
@@ -332,8 +332,8 @@ namespace Cricket.Main
 
                     string allowed = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789;:,.'\"-_@!#$%^&*()<>?[]{}";
 
-                    if (allowed.IndexOf(ch) >= 0 && !(editIdx == 1 && n.Length >= 25))
-                        n += ch;
+                    if (allowed.IndexOf(ch) >= 0 && !(editIdx == 1 && editText.Length >= 25))
+                        editText += ch;
 
                     while (SDL.KeyPressed)
                         SDL.Update();
@@ -381,7 +381,7 @@ namespace Cricket.Main
                     edit = true;
                     editIdx = 1;
 
-                    n = password;
+                    editText = password;
                 }
 
 				switch (selection)
@@ -402,7 +402,7 @@ namespace Cricket.Main
 						break;
 					case 3:
                         if (edit && editIdx == 1)
-                            password = n;
+                            password = editText;
 
                         if (register && password.Length < 8)
                         {
@@ -518,14 +518,14 @@ namespace Cricket.Main
             string p;
 
             if (editIdx == 0)
-                p = n + (edit ? ((char)14).ToString() : "");
+                p = editText + (edit ? ((char)14).ToString() : "");
             else
                 p = username;
 
             s = fnt.MeasureString(p);
             fnt.DrawString(OpenGL.Width / 2 - bw / 2 + 75 + 10 + 10, GameObject.OptionsManager.Instance.Height / 2 - bh / 2 + 15 + s[1] / 2, p, 0);
 
-            p = (editIdx == 1 ? n : password);
+            p = (editIdx == 1 ? editText : password);
 
             string pd = "";
 
