@@ -96,10 +96,10 @@ namespace Cricket.Main
 		
 		private Thread thread;
 		
-		private MenuSliderOutOf score = null;
+		private MenuSliderOutOf progress = null;
 		
 		//info
-		private string token = "";
+		private string synchTeam = "";
 		
 		public GameStateSynchTeamSelection ()
 		{
@@ -118,12 +118,12 @@ namespace Cricket.Main
 				{
 					// The slider's maximum is this team's player count. Its value is read from
 					// TeamManager.Count on every frame in ProcessVisual.
-					score = new MenuSliderOutOf(0, 0, 0, 0, 0.0f, TeamManager.Instance.TeamList[select].Players.Count, 0.0f, 1.0f, "", "COMPLETED", true, 64);
-					score.Min = 0;
-					score.Max = TeamManager.Instance.TeamList[select].Players.Count;
+					progress = new MenuSliderOutOf(0, 0, 0, 0, 0.0f, TeamManager.Instance.TeamList[select].Players.Count, 0.0f, 1.0f, "", "COMPLETED", true, 64);
+					progress.Min = 0;
+					progress.Max = TeamManager.Instance.TeamList[select].Players.Count;
 					
-					// token names the team shown in the progress text.
-					token = select;
+					// synchTeam names the team shown in the progress text.
+					synchTeam = select;
 					// A team missing from url throws here. The catch logs it and the loop moves on
 					// to the next team.
 					TeamManager.Instance.UpdateOnline(url[select], select);
@@ -392,13 +392,13 @@ namespace Cricket.Main
 			
 			bar.Draw();
 
-			// score stays null until the worker starts its first team.
-			if(busy && score != null)
+			// progress stays null until the worker starts its first team.
+			if(busy && progress != null)
 			{
 				OpenGL.DrawButton(40, OpenGL.Height/2 - 53, OpenGL.Width - 40, OpenGL.Height/2 + 42 + 10, c2);
 				OpenGL.DrawButton(50, OpenGL.Height/2 - 43, OpenGL.Width - 50, OpenGL.Height/2 + 7, c1);
 
-				string p1 = "Updating data for " + token + "...";
+				string p1 = "Updating data for " + synchTeam + "...";
 				mS = fn.MeasureString(p1);
 
 				//draw a black outline behind the text
@@ -415,13 +415,13 @@ namespace Cricket.Main
 				
 				fn.DrawString(OpenGL.Width/2 - mS[0]/2, OpenGL.Height/2 - 18 + mS[1]/2, p1, 0);
 				
-				score.Value = TeamManager.Instance.Count;
+				progress.Value = TeamManager.Instance.Count;
 				
-				score.X1 = 100;
-				score.Y1 = OpenGL.Height/2 + 12;
-				score.X2 = OpenGL.Width - 100;
-				score.Y2 = OpenGL.Height/2 + 42;
-				score.Draw();
+				progress.X1 = 100;
+				progress.Y1 = OpenGL.Height/2 + 12;
+				progress.X2 = OpenGL.Width - 100;
+				progress.Y2 = OpenGL.Height/2 + 42;
+				progress.Draw();
 			}
 
 			//set the colour to regular
