@@ -199,7 +199,7 @@ namespace Cricket.Main
         /// </summary>
         public override void ProcessVisual(float ms, float ms2)
         {
-            if (TeamManager.Instance.Controls[team] == TeamManager.Control.CPU && !OptionsManager.Instance.ManualSelect && !OptionsManager.Instance.ManualSelect) return;
+            if (TeamManager.Instance.Controls[team] == TeamManager.Control.CPU && !OptionsManager.Instance.ManualSelect) return;
 
             OpenGL.DrawBox(0, 0, OpenGL.Width, OpenGL.Height, Colour.White, Colour.White, Colour.White, Colour.White);
 
