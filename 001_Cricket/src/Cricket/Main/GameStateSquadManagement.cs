@@ -49,13 +49,13 @@ namespace Cricket.Main
         /// <summary>
         /// The caller's list, held by reference and refilled in place by ProcessLoad.
         /// </summary>
-        List<string> selected2 = new List<string>();
+        List<string> squad = new List<string>();
         string team = "";
 
         public GameStateSquadManagement(int type, List<String> selected, String team)
             : base()
         {
-            this.selected2 = selected;
+            this.squad = selected;
             this.team = team;
             this.type = type;
             this.selected = "-1";
@@ -116,9 +116,9 @@ namespace Cricket.Main
                 // The text before the first '-' in this header is what CreateMenu filters on in
                 // load mode.
                 sw.WriteLine(team + " - " + GameInstance.GAME_MODE_ID[(int)parent.Mode] + " @ " + DateTime.Now.ToShortDateString() + " - " + Pad(DateTime.Now.Hour, 2) + ":" + Pad(DateTime.Now.Minute, 2));
-                for (int i = 0; i < selected2.Count; i++)
+                for (int i = 0; i < squad.Count; i++)
                 {
-                    sw.WriteLine(selected2[i]);
+                    sw.WriteLine(squad[i]);
                 }
                 sw.Close();
             }
@@ -140,13 +140,13 @@ namespace Cricket.Main
                 StreamReader sr = new StreamReader(names[int.Parse(selected)]);
                 sr.ReadLine();
                 // Cleared only after the file has opened successfully.
-                selected2.Clear();
+                squad.Clear();
                 while (!sr.EndOfStream)
                 {
                     String player = sr.ReadLine();
                     if (PlayerDescriptionManager.Instance.List.ContainsKey(player) )
                     {
-                        selected2.Add(player);
+                        squad.Add(player);
                     }
                 }
                 sr.Close();
