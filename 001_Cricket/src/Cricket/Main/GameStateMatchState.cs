@@ -586,10 +586,10 @@ namespace Cricket.Main
 					}
 					if (parent.InningStatistics[0].Batsman[t1bat[i]].Runs > 0)
 					{
-						string n2 = "";
+						string notOut = "";
 						if (parent.InningStatistics[0].Batsman[t1bat[i]].HowOut.Length == 0)
 						{
-							n2 = "*";	
+							notOut = "*";	
 						}
 						GameState.DrawOutline(
 							OptionsManager.Instance.Width / 2 - 112, 
@@ -599,14 +599,14 @@ namespace Cricket.Main
 							f
 						);
 						
-						string n3 = parent.InningStatistics[0].Batsman[t1bat[i]].Runs + " (" + parent.InningStatistics[0].Batsman[t1bat[i]].Balls + ")" + n2;
+						string figures = parent.InningStatistics[0].Batsman[t1bat[i]].Runs + " (" + parent.InningStatistics[0].Batsman[t1bat[i]].Balls + ")" + notOut;
 						
 						// The figure is centred on Width / 2 + 112 by subtracting half its
 						// measured width.
 						GameState.DrawOutline(
-							OptionsManager.Instance.Width / 2 + 112 - f.MeasureString(n3)[0] / 2, 
+							OptionsManager.Instance.Width / 2 + 112 - f.MeasureString(figures)[0] / 2, 
 							posy, 
-							n3,
+							figures,
 							Colour.White, 
 							f
 						);
@@ -668,10 +668,10 @@ namespace Cricket.Main
 						}
 						if (parent.InningStatistics[1].Batsman[t2bat[i]].Runs > 0)
 						{
-							string n2 = "";
+							string notOut = "";
 							if (parent.InningStatistics[1].Batsman[t2bat[i]].HowOut.Length == 0)
 							{
-								n2 = "*";	
+								notOut = "*";	
 							}
 							GameState.DrawOutline(
 								OptionsManager.Instance.Width / 2 - 112, 
@@ -681,12 +681,12 @@ namespace Cricket.Main
 								f
 							);
 							
-							string n3 = parent.InningStatistics[1].Batsman[t2bat[i]].Runs + " (" + parent.InningStatistics[1].Batsman[t2bat[i]].Balls + ")" + n2;
+							string figures = parent.InningStatistics[1].Batsman[t2bat[i]].Runs + " (" + parent.InningStatistics[1].Batsman[t2bat[i]].Balls + ")" + notOut;
 							
 							GameState.DrawOutline(
-								OptionsManager.Instance.Width / 2 + 112 - f.MeasureString(n3)[0] / 2, 
+								OptionsManager.Instance.Width / 2 + 112 - f.MeasureString(figures)[0] / 2, 
 								posy, 
-								n3,
+								figures,
 								Colour.White, 
 								f
 							);
@@ -838,10 +838,10 @@ namespace Cricket.Main
 						}
 						if (parent.InningStatistics[i].Batsman[batListInning[i][j]].Runs > 0)
 						{
-							string n2 = "";
+							string notOut = "";
 							if (parent.InningStatistics[i].Batsman[batListInning[i][j]].HowOut.Length == 0)
 							{
-								n2 = "*";	
+								notOut = "*";	
 							}
 							GameState.DrawOutline(
 								topgap, 
@@ -851,12 +851,12 @@ namespace Cricket.Main
 								f
 							);
 							
-							string n3 = parent.InningStatistics[i].Batsman[batListInning[i][j]].Runs + " (" + parent.InningStatistics[i].Batsman[batListInning[i][j]].Balls + ")" + n2;
+							string figures = parent.InningStatistics[i].Batsman[batListInning[i][j]].Runs + " (" + parent.InningStatistics[i].Batsman[batListInning[i][j]].Balls + ")" + notOut;
 							
 							GameState.DrawOutline(
-								topgap + (int)width - f.MeasureString(n3)[0], 
+								topgap + (int)width - f.MeasureString(figures)[0], 
 								maxY, 
-								n3,
+								figures,
 								Colour.White, 
 								f
 							);
