@@ -321,10 +321,10 @@ namespace Cricket.Main
             Gl.glColor3f(1, 1, 1);
             barAggro1.Draw();
 
-            int prev = barAggro1.Update();
-            if (prev != -1)
+            int value = barAggro1.Update();
+            if (value != -1)
             {
-                parent.InningStatistics[parent.InningNumber].FieldAggression = prev * 2;
+                parent.InningStatistics[parent.InningNumber].FieldAggression = value * 2;
             }
 
             #endregion
@@ -337,8 +337,8 @@ namespace Cricket.Main
             Gl.glTranslatef(0, yn, 0);
             // The map keeps at least a 16:9 width-to-height ratio. When the free area is wider
             // than that, the width is cut back, e.g. maxY 270 gives maxX 480.
-            if ((float)maxY / (float)maxX < (float)9f / (float)16f)
-                maxX = (int) ((float)maxY * (float) 16f / (float) 9f);
+            if ((float)maxY / (float)maxX < 9f / 16f)
+                maxX = (int) ((float)maxY * 16f / 9f);
 
             Colour FieldingZoneCol = new Colour(0, 0.25f, 0, 0.5f);
             Colour FieldingZoneCol2 = new Colour(0, 0.5f, 0, 0.5f);
