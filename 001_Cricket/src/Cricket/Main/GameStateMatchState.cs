@@ -824,7 +824,7 @@ namespace Cricket.Main
 					
 					// Two columns split the space left after margins, e.g. Width 1280 gives (1280
 					// - 180) / 2 = 550 pixels each.
-					float width = (float)(OpenGL.Width - 130 - 50) / (float)2;
+					float width = (float)(OpenGL.Width - 130 - 50) / 2f;
 					
 					int n = 0;
 					for (int j = 0; j < batListInning[i].Count; j++)
