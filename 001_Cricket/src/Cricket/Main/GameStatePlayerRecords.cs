@@ -132,11 +132,11 @@ namespace Cricket.Main
         private int GetTeams()
         {
             string team = string.Empty;
-            List<string> valid = new List<string>();
+            List<string> leagueIds = new List<string>();
             // Counting starts at 1 because team index 0 stands for "ALL". The result is 1 plus
             // every league team plus each previous-pool id not in the league lists. An id outside
             // the league lists is counted once for each pool it appears in, because only league
-            // ids go into valid. Example: leagues with 4 and 3 teams, plus 2 outside ids each in
+            // ids go into leagueIds. Example: leagues with 4 and 3 teams, plus 2 outside ids each in
             // one pool, give 1 + 7 + 2 = 10, so team runs from 0 to 9.
             int count = 1;
 
@@ -145,7 +145,7 @@ namespace Cricket.Main
                 foreach (string id in parent.TeamList[league].Keys)
                 {
                     count++;
-                    valid.Add(id);
+                    leagueIds.Add(id);
                 }
             }
             foreach (string time in parent.PrevTeams.Keys)
@@ -154,7 +154,7 @@ namespace Cricket.Main
                 {
                     foreach (string id in parent.PrevTeams[time][pool].Keys)
                     {
-                        if (!valid.Contains(id))
+                        if (!leagueIds.Contains(id))
                         {
                             count++;
                         }
@@ -175,13 +175,13 @@ namespace Cricket.Main
             string name = string.Empty;
 
             int idx = 0;
-            List<string> valid = new List<string>();
+            List<string> leagueIds = new List<string>();
 
             foreach (string league in parent.TeamList.Keys)
             {
                 foreach (string id in parent.TeamList[league].Keys)
                 {
-                    valid.Add(id);
+                    leagueIds.Add(id);
                     // Positions are compared with the team field and are 1-based, so team 1 is the
                     // first league team. League teams come first, then previous-pool ids not
                     // already in a league, in the same order GetTeams counts them.
@@ -206,7 +206,7 @@ namespace Cricket.Main
                 {
                     foreach (string id in parent.PrevTeams[time][pool].Keys)
                     {
-                        if (!valid.Contains(id))
+                        if (!leagueIds.Contains(id))
                         {
                             if ((idx + 1) == team)
                             {
@@ -781,17 +781,17 @@ namespace Cricket.Main
             // shown.
             StreamWriter sw = new StreamWriter(Game.APPFOLDER + "\\reports\\" + "player_records-" + ((team == 0) ? ("ALL") : (GetTeam(team).Replace(" ", "_"))) + "-" + DateTime.Now.ToShortDateString().Replace("/", "-") + ".csv");
 
-            // This loop variable hides the mode field. Each section rebuilds this.valid for its
-            // own mode, and the shown mode is restored afterwards.
+            // Each section sets the mode field and rebuilds this.valid for that mode, and the shown
+            // mode is restored afterwards.
             int shownMode = this.mode;
             try
             {
-            for (int mode = 0; mode < 3; mode++)
+            for (int section = 0; section < 3; section++)
             {
-                this.mode = mode;
+                this.mode = section;
                 this.CreateMenu();
 
-                if (mode == 0)
+                if (section == 0)
                 {
                     sw.WriteLine("BATTING=" + valid.Count);
                     if (valid.Count > 0)
@@ -816,7 +816,7 @@ namespace Cricket.Main
                         }
                     }
                 }
-                else if (mode == 1)
+                else if (section == 1)
                 {
                     sw.WriteLine("BOWLING=" + valid.Count);
                     if (valid.Count > 0)
@@ -867,7 +867,7 @@ namespace Cricket.Main
                         }
                     }
                 }
-                else if (mode == 2)
+                else if (section == 2)
                 {
                     sw.WriteLine("FIELDING=" + valid.Count);
                     if (valid.Count > 0)
