@@ -163,11 +163,11 @@ namespace Cricket.Main
 				}
 			}
 			
-			bool flag = false;
+			bool proceed = false;
 			// Simulating until the game skips the screen as though "Next" had been pressed.
 			if (parent.SimulateUntilGame)
 			{
-				flag = true;
+				proceed = true;
 			}
 			
 			if (SDL.LeftButton)
@@ -182,7 +182,7 @@ namespace Cricket.Main
 					switch(lidx)
 					{
 						case 0:	
-							flag = true;
+							proceed = true;
 							break;
 							
 						case 1:
@@ -196,7 +196,7 @@ namespace Cricket.Main
 			}
 			// Between innings (done false) any mouse press continues; at match end only "Next" or
 			// simulation does.
-			if (flag || (!done && SDL.MouseDown))
+			if (proceed || (!done && SDL.MouseDown))
 			{
 				while (SDL.KeyPressed || SDL.MouseDown){
 					SDL.Update();
