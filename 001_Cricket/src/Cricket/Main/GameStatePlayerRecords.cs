@@ -1745,34 +1745,34 @@ namespace Cricket.Main
             }
 
             int[] measured;
-            string text2;
+            string message;
 
             // The export message is drawn over a dim layer above everything except the cursor.
             if (this.error == 0)
             {
                 OpenGL.DrawBox(0f, 0f, OpenGL.Width, OpenGL.Height, this.black);
 
-                text2 = "Tournament results successfully exported!";
-                measured = font.MeasureString(text2);
+                message = "Tournament results successfully exported!";
+                measured = font.MeasureString(message);
 
                 OpenGL.DrawButton(50, OpenGL.Height / 2 - 25, OpenGL.Width - 50, OpenGL.Height / 2 + 25, boxColour);
 
                 Gl.glColor3f(1.0f, 1.0f, 1.0f);
 
-                font.DrawString(OpenGL.Width / 2 - measured[0] / 2, OpenGL.Height / 2 + measured[1] / 2, text2, 0);
+                font.DrawString(OpenGL.Width / 2 - measured[0] / 2, OpenGL.Height / 2 + measured[1] / 2, message, 0);
             }
             else if (this.error == 1)
             {
                 OpenGL.DrawBox(0f, 0f, OpenGL.Width, OpenGL.Height, this.black);
 
-                text2 = "Error exporting tournament results.";
-                measured = font.MeasureString(text2);
+                message = "Error exporting tournament results.";
+                measured = font.MeasureString(message);
 
                 OpenGL.DrawButton(50, OpenGL.Height / 2 - 25, OpenGL.Width - 50, OpenGL.Height / 2 + 25, boxColour);
 
                 Gl.glColor3f(1.0f, 1.0f, 1.0f);
 
-                font.DrawString(OpenGL.Width / 2 - measured[0] / 2, OpenGL.Height / 2 + measured[1] / 2, text2, 0);
+                font.DrawString(OpenGL.Width / 2 - measured[0] / 2, OpenGL.Height / 2 + measured[1] / 2, message, 0);
             }
 
             Gl.glColor3f(1, 1, 1);
