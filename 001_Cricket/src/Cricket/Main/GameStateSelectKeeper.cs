@@ -47,7 +47,7 @@ namespace Cricket.Main
             l += 75;
 
             list = new List<MenuList>();
-            List<string> k = TeamManager.Instance.TeamList[team].Players;
+            List<string> players = TeamManager.Instance.TeamList[team].Players;
 
             int c = 0;
             int j = 0;
@@ -56,37 +56,37 @@ namespace Cricket.Main
 
             int max = Max;
 
-            for (int i = 0; i < k.Count; i++)
+            for (int i = 0; i < players.Count; i++)
             {
                 if (c >= start && c <= start + max)
                 {
                     string s = "";
-                    if (PlayerDescriptionManager.Instance.List[k[i]].Keeper)
+                    if (PlayerDescriptionManager.Instance.List[players[i]].Keeper)
                     {
                         s = "*";
 
-                        int[] dd = font.MeasureString(k[i] + s);
+                        int[] dd = font.MeasureString(players[i] + s);
 
                         MenuList m = null;
 
                         if (parent.IsSeries || parent.IsTournament)
                         {
-                            float bf = PlayerDescriptionManager.Instance.List[k[i]].BattingForm;
-                            float sk = PlayerDescriptionManager.Instance.List[k[i]].Timing / 100.0f;
-                            float ac = PlayerDescriptionManager.Instance.List[k[i]].Accuracy / 100.0f;
+                            float form = PlayerDescriptionManager.Instance.List[players[i]].BattingForm;
+                            float timing = PlayerDescriptionManager.Instance.List[players[i]].Timing / 100.0f;
+                            float accuracy = PlayerDescriptionManager.Instance.List[players[i]].Accuracy / 100.0f;
 
-                            m = new MenuListValueColumns(35, 90 + (j * (ss[1] + 10)), OpenGL.Width - 60, 90 + ((j + 1) * (ss[1] + 10)) - 2, k[i] + s, j, new string[] { "KEEPING", "BAT SKILL", "BAT FORM" }, new float[] { ac, sk, bf }, null);
+                            m = new MenuListValueColumns(35, 90 + (j * (ss[1] + 10)), OpenGL.Width - 60, 90 + ((j + 1) * (ss[1] + 10)) - 2, players[i] + s, j, new string[] { "KEEPING", "BAT SKILL", "BAT FORM" }, new float[] { accuracy, timing, form }, null);
                         }
                         else
                         {
-                            float sk = PlayerDescriptionManager.Instance.List[k[i]].Timing / 100.0f;
-                            float s2 = PlayerDescriptionManager.Instance.List[k[i]].Skill / 100.0f;
-                            float ac = PlayerDescriptionManager.Instance.List[k[i]].Accuracy / 100.0f;
+                            float timing = PlayerDescriptionManager.Instance.List[players[i]].Timing / 100.0f;
+                            float skill = PlayerDescriptionManager.Instance.List[players[i]].Skill / 100.0f;
+                            float accuracy = PlayerDescriptionManager.Instance.List[players[i]].Accuracy / 100.0f;
 
-                            m = new MenuListValueColumns(35, 90 + (j * (ss[1] + 10)), OpenGL.Width - 60, 90 + ((j + 1) * (ss[1] + 10)) - 2, k[i] + s, j, new string[] { "KEEPING", "BAT SKILL" }, new float[] { ac, sk }, null);
+                            m = new MenuListValueColumns(35, 90 + (j * (ss[1] + 10)), OpenGL.Width - 60, 90 + ((j + 1) * (ss[1] + 10)) - 2, players[i] + s, j, new string[] { "KEEPING", "BAT SKILL" }, new float[] { accuracy, timing }, null);
                         }
 
-                        if (selected != null && selected.CompareTo(k[i]) == 0) m.Selected = true;
+                        if (selected != null && selected.CompareTo(players[i]) == 0) m.Selected = true;
 
                         list.Add(m);
 
