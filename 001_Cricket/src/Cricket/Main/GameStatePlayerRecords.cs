@@ -1543,7 +1543,7 @@ namespace Cricket.Main
                 // matches have 5 columns because there is no NRR, and others have 6. A domestic
                 // league with points rules adds one column for BP. Example: 1024 wide, longest
                 // name 120, not Test, with BP gives 859 / 7 = 122.
-                int t12 = OpenGL.Width - 25 - maxNameLength - 20;
+                int columnSpace = OpenGL.Width - 25 - maxNameLength - 20;
                 int t = (parent.Mode == GameInstance.GameMode.Test)?(5):(6);
 
                 int spacing = 0;
@@ -1553,7 +1553,7 @@ namespace Cricket.Main
                 {
                     spacing = 1;
                 }
-                int nameidx = t12 / (t + spacing);
+                int columnWidth = columnSpace / (t + spacing);
 
                 x = 25;
 
@@ -1563,15 +1563,15 @@ namespace Cricket.Main
 
                 if (parent.IsSeries)
                 {
-                    DrawOutline(x2, 83, "P", Colour.Yellow, font); x2 += nameidx;
-                    DrawOutline(x2, 83, "W", Colour.Yellow, font); x2 += nameidx;
-                    DrawOutline(x2, 83, "L", Colour.Yellow, font); x2 += nameidx;
-                    DrawOutline(x2, 83, "D", Colour.Yellow, font); x2 += nameidx;
+                    DrawOutline(x2, 83, "P", Colour.Yellow, font); x2 += columnWidth;
+                    DrawOutline(x2, 83, "W", Colour.Yellow, font); x2 += columnWidth;
+                    DrawOutline(x2, 83, "L", Colour.Yellow, font); x2 += columnWidth;
+                    DrawOutline(x2, 83, "D", Colour.Yellow, font); x2 += columnWidth;
                     if (parent.DomesticLeague != null && parent.DomesticLeague.Length > 0 && DomesticManager.Instance.DomesticList[parent.DomesticLeague].PointsRules.Count > 0)
                     {
-                        DrawOutline(x2, 83, "BP", Colour.Yellow, font); x2 += nameidx;
+                        DrawOutline(x2, 83, "BP", Colour.Yellow, font); x2 += columnWidth;
                     }
-                    DrawOutline(x2, 83, "Pt", Colour.Yellow, font); x2 += nameidx;
+                    DrawOutline(x2, 83, "Pt", Colour.Yellow, font); x2 += columnWidth;
                     if (parent.Mode != GameInstance.GameMode.Test)
                     {
                         DrawOutline(x2, 83, "NRR", Colour.Yellow, font);
@@ -1579,15 +1579,15 @@ namespace Cricket.Main
                 }
                 else
                 {
-                    DrawOutline(x2, 103, "P", Colour.Yellow, font); x2 += nameidx;
-                    DrawOutline(x2, 103, "W", Colour.Yellow, font); x2 += nameidx;
-                    DrawOutline(x2, 103, "L", Colour.Yellow, font); x2 += nameidx;
-                    DrawOutline(x2, 103, "D", Colour.Yellow, font); x2 += nameidx;
+                    DrawOutline(x2, 103, "P", Colour.Yellow, font); x2 += columnWidth;
+                    DrawOutline(x2, 103, "W", Colour.Yellow, font); x2 += columnWidth;
+                    DrawOutline(x2, 103, "L", Colour.Yellow, font); x2 += columnWidth;
+                    DrawOutline(x2, 103, "D", Colour.Yellow, font); x2 += columnWidth;
                     if (parent.DomesticLeague != null && parent.DomesticLeague.Length > 0 && DomesticManager.Instance.DomesticList[parent.DomesticLeague].PointsRules.Count > 0)
                     {
-                        DrawOutline(x2, 103, "BP", Colour.Yellow, font); x2 += nameidx;
+                        DrawOutline(x2, 103, "BP", Colour.Yellow, font); x2 += columnWidth;
                     }
-                    DrawOutline(x2, 103, "Pt", Colour.Yellow, font); x2 += nameidx;
+                    DrawOutline(x2, 103, "Pt", Colour.Yellow, font); x2 += columnWidth;
                     if (parent.Mode != GameInstance.GameMode.Test)
                     {
                         DrawOutline(x2, 103, "NRR", Colour.Yellow, font);
@@ -1687,26 +1687,26 @@ namespace Cricket.Main
 
                     int id = 1;
                     DrawOutline(x, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Played, c, font);
-                    DrawOutline(x + nameidx * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Wins, c, font); id++;
-                    DrawOutline(x + nameidx * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Losses, c, font); id++;
-                    DrawOutline(x + nameidx * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Draws, c, font); id++;
+                    DrawOutline(x + columnWidth * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Wins, c, font); id++;
+                    DrawOutline(x + columnWidth * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Losses, c, font); id++;
+                    DrawOutline(x + columnWidth * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Draws, c, font); id++;
                     if (parent.DomesticLeague != null && parent.DomesticLeague.Length > 0 && DomesticManager.Instance.DomesticList[parent.DomesticLeague].PointsRules.Count > 0)
                     {
-                        DrawOutline(x + nameidx * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].BP.ToString("f2"), c, font); id++;
+                        DrawOutline(x + columnWidth * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].BP.ToString("f2"), c, font); id++;
                     }
                     // Whole-number Points apply without a league. With a league, the fractional
                     // _Points are shown to two places.
                     if (parent.DomesticLeague == null || parent.DomesticLeague.Length == 0)
                     {
-                        DrawOutline(x + nameidx * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Points, c, font); id++;
+                        DrawOutline(x + columnWidth * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]].Points, c, font); id++;
                     }
                     else
                     {
-                        DrawOutline(x + nameidx * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]]._Points.ToString("f2"), c, font); id++;
+                        DrawOutline(x + columnWidth * id, y, "" + parent.PrevTeams[time][pool][teams[order[i]]]._Points.ToString("f2"), c, font); id++;
                     }
                     if (parent.Mode != GameInstance.GameMode.Test)
                     {
-                        DrawOutline(x + nameidx * id, y, string.Format("{0:0.00}", parent.PrevTeams[time][pool][teams[order[i]]].CalculateNRR(parent.MaximumOvers)), c, font);
+                        DrawOutline(x + columnWidth * id, y, string.Format("{0:0.00}", parent.PrevTeams[time][pool][teams[order[i]]].CalculateNRR(parent.MaximumOvers)), c, font);
                     }
 
                     y += hp[1] + 20;
