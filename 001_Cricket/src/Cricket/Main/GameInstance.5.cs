@@ -56,18 +56,18 @@ namespace Cricket.Main
             if (game > fixture[pool].Count - 1)
             {
                 #region Completed current pool
-                bool allDone = false;
+                bool poolsPending = false;
                 foreach (string p in teams.Keys)
                 {
                     if (gameNumber[p] != game)
-                        allDone = true;
+                        poolsPending = true;
                 }
 
-                if (!allDone)
+                if (!poolsPending)
                 {
                     int pools = teams.Keys.Count;
-                    int counter = pools;
-                    int counter2 = pools;
+                    int groupIndex = pools;
+                    int nextGroupIndex = pools;
                     int countTeams = 0;
 
                     List<string> canPlay = new List<string>();
@@ -100,8 +100,8 @@ namespace Cricket.Main
                         {
                             #region Pools
 
-                            List<string> tt = new List<string>();
-                            List<string> t = new List<string>();
+                            List<string> finishedPools = new List<string>();
+                            List<string> pairedPools = new List<string>();
 
                             canPlay = new List<string>();
 
@@ -112,8 +112,8 @@ namespace Cricket.Main
                                 string pool1 = GetPoolName(p * 2);
                                 string pool2 = GetPoolName(p * 2 + 1);
 
-                                t.Add(pool1);
-                                t.Add(pool2);
+                                pairedPools.Add(pool1);
+                                pairedPools.Add(pool2);
 
                                 canPlay.Add(pool1);
                                 canPlay.Add(pool2);
@@ -122,22 +122,22 @@ namespace Cricket.Main
                             foreach (string k in teams.Keys)
                             {
                                 int v = k[0] - 'A';
-                                if (v + 1 > counter2)
-                                    counter2 = v + 1;
+                                if (v + 1 > nextGroupIndex)
+                                    nextGroupIndex = v + 1;
                             }
-                            counter = counter2;
+                            groupIndex = nextGroupIndex;
 
                             for (int p = 0; p < pools / 2; p++)
                             {
-                                string pool1 = t[p * 2];
-                                string pool2 = t[p * 2 + 1];
+                                string pool1 = pairedPools[p * 2];
+                                string pool2 = pairedPools[p * 2 + 1];
 
-                                if (!tt.Contains(pool1)) tt.Add(pool1);
-                                if (!tt.Contains(pool2)) tt.Add(pool2);
+                                if (!finishedPools.Contains(pool1)) finishedPools.Add(pool1);
+                                if (!finishedPools.Contains(pool2)) finishedPools.Add(pool2);
 
                                 // The new group letter comes after all existing pools, so group
                                 // letters and pool letters never collide.
-                                string newGroup = ((char)((int)'A' + counter)) + "";
+                                string newGroup = ((char)((int)'A' + groupIndex)) + "";
 
                                 string[] pool1Top = GetTopTeams(pool1);
                                 string[] pool2Top = GetTopTeams(pool2);
@@ -182,7 +182,7 @@ namespace Cricket.Main
                                 }
 
                                 countTeams++;
-                                counter++;
+                                groupIndex++;
                             }
 
                             lastPrevPool = string.Empty;
@@ -204,13 +204,13 @@ namespace Cricket.Main
 
                             // Finished pools are moved out of teams, fixture and gameNumber
                             // together so the three dictionaries keep the same keys.
-                            for (int p = tt.Count - 1; p >= 0; p--)
+                            for (int p = finishedPools.Count - 1; p >= 0; p--)
                             {
-                                string nextTt = tt[p];
-                                prevTeams[lastPrevPool].Add(nextTt, teams[nextTt]);
-                                teams.Remove(nextTt);
-                                fixture.Remove(nextTt);
-                                gameNumber.Remove(nextTt);
+                                string finishedPool = finishedPools[p];
+                                prevTeams[lastPrevPool].Add(finishedPool, teams[finishedPool]);
+                                teams.Remove(finishedPool);
+                                fixture.Remove(finishedPool);
+                                gameNumber.Remove(finishedPool);
                             }
 
                             #endregion
@@ -220,12 +220,12 @@ namespace Cricket.Main
                             #region Knockout
                             string pt = GetPoolName(0);
 
-                            string[] toptt = GetTopTeams(pt);
-                            if (toptt.Length == 2)
+                            string[] rankedTeams = GetTopTeams(pt);
+                            if (rankedTeams.Length == 2)
                             {
                                 Console.WriteLine("");
                             }
-                            else if (toptt.Length == 4)
+                            else if (rankedTeams.Length == 4)
                             {
                                 // In a four-team knockout with knockoutStage 3, the last result
                                 // decides who fills the second place, unless it was a draw. The
@@ -233,65 +233,65 @@ namespace Cricket.Main
                                 if (knockoutStage == 3 && tournamentResult[tournamentResult.Count - 1].ToLower().IndexOf("draw") == -1)
                                 {
                                     string[] split = tournamentResult[tournamentResult.Count - 1].Split(' ');
-                                    for (int aa = 0; aa < split.Length; aa++)
+                                    for (int word = 0; word < split.Length; word++)
                                     {
-                                        if (split[aa].Equals("wins", StringComparison.InvariantCultureIgnoreCase))
+                                        if (split[word].Equals("wins", StringComparison.InvariantCultureIgnoreCase))
                                         {
-                                            if (TeamManager.Instance.TeamList[toptt[0]].Abbrev.Equals(split[aa - 1], StringComparison.InvariantCultureIgnoreCase))
+                                            if (TeamManager.Instance.TeamList[rankedTeams[0]].Abbrev.Equals(split[word - 1], StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 break;
                                             }
 
-                                            toptt[1] = TeamManager.Instance.FindTeamName(split[aa - 1]);
+                                            rankedTeams[1] = TeamManager.Instance.FindTeamName(split[word - 1]);
                                             break;
                                         }
                                     }
                                 }
 
                             }
-                            else if (toptt.Length == 6)
+                            else if (rankedTeams.Length == 6)
                             {
                                 if (knockoutStage == 3)
                                 {
                                     // The result five entries back and the last result give the
                                     // two finalists.
                                     string[] split = tournamentResult[tournamentResult.Count - 5].Split(' ');
-                                    for (int aa = 0; aa < split.Length; aa++)
+                                    for (int word = 0; word < split.Length; word++)
                                     {
-                                        if (split[aa].Equals("wins", StringComparison.InvariantCultureIgnoreCase))
+                                        if (split[word].Equals("wins", StringComparison.InvariantCultureIgnoreCase))
                                         {
-                                            if (TeamManager.Instance.TeamList[toptt[0]].Abbrev.Equals(split[aa - 1], StringComparison.InvariantCultureIgnoreCase))
+                                            if (TeamManager.Instance.TeamList[rankedTeams[0]].Abbrev.Equals(split[word - 1], StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 break;
                                             }
 
-                                            toptt[0] = TeamManager.Instance.FindTeamName(split[aa - 1]);
+                                            rankedTeams[0] = TeamManager.Instance.FindTeamName(split[word - 1]);
                                             break;
                                         }
                                     }
                                     split = tournamentResult[tournamentResult.Count - 1].Split(' ');
-                                    for (int aa = 0; aa < split.Length; aa++)
+                                    for (int word = 0; word < split.Length; word++)
                                     {
-                                        if (split[aa].Equals("wins", StringComparison.InvariantCultureIgnoreCase))
+                                        if (split[word].Equals("wins", StringComparison.InvariantCultureIgnoreCase))
                                         {
-                                            if (TeamManager.Instance.TeamList[toptt[1]].Abbrev.Equals(split[aa - 1], StringComparison.InvariantCultureIgnoreCase))
+                                            if (TeamManager.Instance.TeamList[rankedTeams[1]].Abbrev.Equals(split[word - 1], StringComparison.InvariantCultureIgnoreCase))
                                             {
                                                 break;
                                             }
 
-                                            toptt[1] = TeamManager.Instance.FindTeamName(split[aa - 1]);
+                                            rankedTeams[1] = TeamManager.Instance.FindTeamName(split[word - 1]);
                                             break;
                                         }
                                     }
 
-                                    Console.WriteLine("FINAL: " + toptt[0] + " vs " + toptt[1]);
+                                    Console.WriteLine("FINAL: " + rankedTeams[0] + " vs " + rankedTeams[1]);
                                 }
 
                             }
 
                             // Half of the ranked teams move on, rounded down to an even number,
                             // and at least the top two, who meet in the final.
-                            int teamCount = toptt.Length / 2;
+                            int teamCount = rankedTeams.Length / 2;
                             if ((teamCount % 2) != 0)
                                 teamCount--;
                             teamCount = Math.Max(2, teamCount);
@@ -301,16 +301,16 @@ namespace Cricket.Main
                                 // The new group letter is one past the highest letter currently in
                                 // use.
                                 int v = p[0] - 'A';
-                                if (v + 1 > counter2)
-                                    counter2 = v + 1;
+                                if (v + 1 > nextGroupIndex)
+                                    nextGroupIndex = v + 1;
                             }
 
-                            string newGroup2 = ((char)(counter2 + (int)'A')).ToString();
+                            string newGroup2 = ((char)(nextGroupIndex + (int)'A')).ToString();
                             canPlay = new List<string>();
 
                             for (int i = 0; i < teamCount; i++)
                             {
-                                AddTeam(newGroup2, toptt[i], teams[pt][toptt[i]].Control);
+                                AddTeam(newGroup2, rankedTeams[i], teams[pt][rankedTeams[i]].Control);
                             }
 
                             foreach (string p in prevTeams.Keys)
@@ -339,7 +339,7 @@ namespace Cricket.Main
                         if (countTeams == 1)
                         {
                             // beginning of final rounds
-                            string finalsGroup = ((char)(counter2 + (int)'A')).ToString();
+                            string finalsGroup = ((char)(nextGroupIndex + (int)'A')).ToString();
                             fixture.Add(finalsGroup, new List<TournamentFixture>());
 
                             // Six teams with knockoutStage 3: first place of each side meet, and
@@ -407,20 +407,20 @@ namespace Cricket.Main
                                 }
                                 else
                                 {
-                                    string[] tt = new string[4];
-                                    tt[0] = GetTeamName(finalsGroup, 0);
-                                    tt[1] = GetTeamName(finalsGroup, 1);
-                                    tt[2] = GetTeamName(finalsGroup, 2);
-                                    tt[3] = GetTeamName(finalsGroup, 3);
+                                    string[] finalists = new string[4];
+                                    finalists[0] = GetTeamName(finalsGroup, 0);
+                                    finalists[1] = GetTeamName(finalsGroup, 1);
+                                    finalists[2] = GetTeamName(finalsGroup, 2);
+                                    finalists[3] = GetTeamName(finalsGroup, 3);
                                     // Without semi-finals the four teams play a round robin, six
                                     // fixtures for each series game.
-                                    for (int aa = 0; aa < SeriesGames; aa++)
+                                    for (int seriesGame = 0; seriesGame < SeriesGames; seriesGame++)
                                     {
-                                        for (int bb = 0; bb < tt.Length; bb++)
+                                        for (int home = 0; home < finalists.Length; home++)
                                         {
-                                            for (int cc = bb + 1; cc < tt.Length; cc++)
+                                            for (int away = home + 1; away < finalists.Length; away++)
                                             {
-                                                TournamentFixture f = new TournamentFixture(finalsGroup, tt[bb], tt[cc], this);
+                                                TournamentFixture f = new TournamentFixture(finalsGroup, finalists[home], finalists[away], this);
                                                 fixture[finalsGroup].Add(f);
                                             }
                                         }
@@ -446,10 +446,10 @@ namespace Cricket.Main
                                 // pairing an even-slot team with the least-played odd-slot team it
                                 // has not yet met. Once an even-slot team has met all three, its
                                 // list is reset.
-                                int[] grid = new int[topTeams.Count];
-                                List<List<int>> clash = new List<List<int>>();
+                                int[] gamesPlayed = new int[topTeams.Count];
+                                List<List<int>> opponentsMet = new List<List<int>>();
                                 for (int i = 0; i < topTeams.Count; i++)
-                                    clash.Add(new List<int>());
+                                    opponentsMet.Add(new List<int>());
 
                                 for (int i = 0; i < SeriesGames; i++)
                                 {
@@ -459,32 +459,32 @@ namespace Cricket.Main
                                         int lowestScore = int.MaxValue;
                                         for (int k = 0; k < 3; k++)
                                         {
-                                            if (grid[k * 2] < lowestScore)
+                                            if (gamesPlayed[k * 2] < lowestScore)
                                             {
-                                                lowestScore = grid[k * 2];
+                                                lowestScore = gamesPlayed[k * 2];
                                                 lowest = k * 2;
                                             }
                                         }
 
-                                        if (clash[lowest].Count == 3)
-                                            clash[lowest].Clear();
+                                        if (opponentsMet[lowest].Count == 3)
+                                            opponentsMet[lowest].Clear();
 
                                         int lowest2 = -1;
                                         int lowest2Score = int.MaxValue;
                                         for (int k = 0; k < 3; k++)
                                         {
-                                            if (grid[k * 2 + 1] < lowest2Score && !clash[lowest].Contains(k * 2 + 1))
+                                            if (gamesPlayed[k * 2 + 1] < lowest2Score && !opponentsMet[lowest].Contains(k * 2 + 1))
                                             {
-                                                lowest2Score = grid[k * 2 + 1];
+                                                lowest2Score = gamesPlayed[k * 2 + 1];
                                                 lowest2 = k * 2 + 1;
                                             }
                                         }
                                         TournamentFixture f = new TournamentFixture(finalsGroup, topTeams[lowest], topTeams[lowest2], this);
                                         fixture[finalsGroup].Add(f);
-                                        grid[lowest]++;
-                                        grid[lowest2]++;
+                                        gamesPlayed[lowest]++;
+                                        gamesPlayed[lowest2]++;
 
-                                        clash[lowest].Add(lowest2);
+                                        opponentsMet[lowest].Add(lowest2);
                                     }
                                 }
                             }
