@@ -120,8 +120,8 @@ namespace Cricket.Main
             }
 
             Dictionary<String, int[]> dates = new Dictionary<String, int[]>();
-            Dictionary<String, String> familar = new Dictionary<String, String>();
-            Dictionary<String, GameMode> score = new Dictionary<String, GameMode>();
+            Dictionary<String, String> lastOpponent = new Dictionary<String, String>();
+            Dictionary<String, GameMode> lastMode = new Dictionary<String, GameMode>();
             careerFTPTeams = new List<string>();
             careerFTPMode = new List<GameMode>();
             careerFTPDay = new List<int>();
@@ -223,28 +223,28 @@ namespace Cricket.Main
                 float away_strength = TeamManager.Instance.GetTeamStrength(away);
                 /* hemisphere, proper calender point */
                 int hemisphere = 0;
-                int calender_point = 0;
+                int startMonth = 0;
                 /* find the correct valid point on the calender */
                 if (TeamManager.Instance.GetHemisphere(calendarMonth) == home_hemisphere)
                 {
                     hemisphere = home_hemisphere;
-                    calender_point = 4;
+                    startMonth = 4;
                     careerFTPTeams[i] = home + "," + away;
                 }
                 else
                 {
                     hemisphere = away_hemisphere;
-                    calender_point = 11;
+                    startMonth = 11;
                     careerFTPTeams[i] = away + "," + home;
                 }
                 /* Setup reference for teams */
-                if (!familar.ContainsKey(home)) { familar.Add(home, null); }
-                if (!familar.ContainsKey(away)) { familar.Add(away, null); }
-                if (!score.ContainsKey(home)) { score.Add(home, GameMode.Slog); }
-                if (!score.ContainsKey(away)) { score.Add(away, GameMode.Slog); }
+                if (!lastOpponent.ContainsKey(home)) { lastOpponent.Add(home, null); }
+                if (!lastOpponent.ContainsKey(away)) { lastOpponent.Add(away, null); }
+                if (!lastMode.ContainsKey(home)) { lastMode.Add(home, GameMode.Slog); }
+                if (!lastMode.ContainsKey(away)) { lastMode.Add(away, GameMode.Slog); }
                 /* Put it into the calender */
-                if (!dates.ContainsKey(home)) { dates.Add(home, new int[] { calender_point, calendarYear, 1 }); }
-                if (!dates.ContainsKey(away)) { dates.Add(away, new int[] { calender_point, calendarYear, 1 }); }
+                if (!dates.ContainsKey(home)) { dates.Add(home, new int[] { startMonth, calendarYear, 1 }); }
+                if (!dates.ContainsKey(away)) { dates.Add(away, new int[] { startMonth, calendarYear, 1 }); }
                 /* compare dates to see who is more important to play */
                 var backToBackGame = false;
                 // Only a side outside the chosen hemisphere is checked. If its last date is not
@@ -290,8 +290,8 @@ namespace Cricket.Main
                     /* take the later of the two dates */
                     DateTime date = homeDate.CompareTo(awayDate) > 0 ? homeDate : awayDate;
                     /* Did either team last play someone else? */
-                    if ((familar[home] != null && familar[home] != away) ||
-                        (familar[away] != null && familar[away] != home))
+                    if ((lastOpponent[home] != null && lastOpponent[home] != away) ||
+                        (lastOpponent[away] != null && lastOpponent[away] != home))
                     {
                         date = date.AddDays(16 + (r.Next() % 6));
                     }
@@ -301,9 +301,9 @@ namespace Cricket.Main
                         int delay = 0;
                         // Within the same pairing the gap follows the previous format: T20 2 to 3
                         // days, ODI 3 to 4, Test 10 to 12.
-                        if (score[home] == GameMode.T20) { delay = Math.Max(delay, 2 + (r.Next() % 2)); }
-                        else if (score[home] == GameMode.OneDay) { delay = Math.Max(delay, 3 + (r.Next() % 2)); }
-                        else if (score[home] == GameMode.Test) { delay = Math.Max(delay, 10 + (r.Next() % 3)); }
+                        if (lastMode[home] == GameMode.T20) { delay = Math.Max(delay, 2 + (r.Next() % 2)); }
+                        else if (lastMode[home] == GameMode.OneDay) { delay = Math.Max(delay, 3 + (r.Next() % 2)); }
+                        else if (lastMode[home] == GameMode.Test) { delay = Math.Max(delay, 10 + (r.Next() % 3)); }
                         /* add the delay */
                         date = date.AddDays(delay);
                     }
@@ -314,10 +314,10 @@ namespace Cricket.Main
                     careerFTPYear[i] = date.Year;
 
                     /* Update the mode as teams play against each other */
-                    familar[home] = away;
-                    familar[away] = home;
-                    score[home] = careerFTPMode[i];
-                    score[away] = careerFTPMode[i];
+                    lastOpponent[home] = away;
+                    lastOpponent[away] = home;
+                    lastMode[home] = careerFTPMode[i];
+                    lastMode[away] = careerFTPMode[i];
                     /* update the date of the match for the careerFTP list */
                     dates[home][0] = date.Month;
                     dates[home][1] = date.Year;
@@ -382,27 +382,27 @@ namespace Cricket.Main
             TournamentPools = 1;
             TournamentTeams = 2;
 
-            var months = new DateTime(calendarYear, calendarMonth, calendarDay);
+            var previousDate = new DateTime(calendarYear, calendarMonth, calendarDay);
             /* next date */
             calendarYear = careerFTPYear[ftpIndex];
             calendarMonth = careerFTPMonth[ftpIndex];
             calendarDay = careerFTPDay[ftpIndex];
             /* injury them up */
             var future = new DateTime(calendarYear, calendarMonth, calendarDay);
-            // Despite its name, this holds whole days between the old and new calendar dates.
-            // Dividing by 7 gives weeks, so 21 days becomes 3.0.
-            var monthsElapsed = (int)future.Subtract(months).TotalDays;
+            // Whole days between the old and new calendar dates. Dividing by 7 gives weeks, so 21
+            // days becomes 3.0.
+            var daysElapsed = (int)future.Subtract(previousDate).TotalDays;
             /* Go through all of the playerdescriptions
                 * if a player is injured, injure him for the gamemode you are playing. */
             foreach (var k in PlayerDescriptionManager.Instance.List.Keys)
             {
-                PlayerDescriptionManager.Instance.List[k].ApplyInjury(mode, monthsElapsed / 7.0f, this);
+                PlayerDescriptionManager.Instance.List[k].ApplyInjury(mode, daysElapsed / 7.0f, this);
             }
-            List<String> t = new List<String>();
+            List<String> seriesTeams = new List<String>();
             // Entries are stored as "first,second". The first team is added to pool A before the
             // second.
-            t.Add(careerFTPTeams[ftpIndex].Split(new char[] { ',' })[0]);
-            t.Add(careerFTPTeams[ftpIndex].Split(new char[] { ',' })[1]);
+            seriesTeams.Add(careerFTPTeams[ftpIndex].Split(new char[] { ',' })[0]);
+            seriesTeams.Add(careerFTPTeams[ftpIndex].Split(new char[] { ',' })[1]);
 
             IsTouramentDone = false;
             SimulateUntilGame = false;
@@ -417,7 +417,7 @@ namespace Cricket.Main
                 String poolName = "" + (char)('A' + j);
                 for (int i = 0; i < poolSize; i++)
                 {
-                    AddTeam(poolName, t[teamIndexer], TeamManager.Control.CPU);
+                    AddTeam(poolName, seriesTeams[teamIndexer], TeamManager.Control.CPU);
                     teamIndexer++;
                 }
             }
@@ -549,48 +549,47 @@ namespace Cricket.Main
             KnockoutStage = 1;
             BestOf = 1;
 
-            var m = new DateTime(calendarYear, calendarMonth, calendarDay);
-            var ny = new DateTime(calendarYear, calendarMonth, calendarDay);
+            var previousDate = new DateTime(calendarYear, calendarMonth, calendarDay);
+            var startDate = new DateTime(calendarYear, calendarMonth, calendarDay);
             // The tournament starts on the third Wednesday of the next month. If that month begins
             // on a Monday, the first Wednesday is the 3rd, so play starts on the 17th. The day
             // never goes past the 21st, so it is always a valid date.
-            ny = ny.AddMonths(1);
-            calendarYear = ny.Year;
-            calendarMonth = ny.Month;
+            startDate = startDate.AddMonths(1);
+            calendarYear = startDate.Year;
+            calendarMonth = startDate.Month;
             calendarDay = 1;
             while (new DateTime(calendarYear, calendarMonth, calendarDay).DayOfWeek != DayOfWeek.Wednesday)
             {
                 calendarDay++;
             }
             calendarDay += 14;
-            ny = new DateTime(calendarYear, calendarMonth, calendarDay);
+            startDate = new DateTime(calendarYear, calendarMonth, calendarDay);
 
-            // ch is the number of days skipped, and it drives the injury weeks the same way as in
-            // LoadFTP.
-            var ch = (int)ny.Subtract(m).TotalDays;
+            // The days skipped drive the injury weeks the same way as in LoadFTP.
+            var daysSkipped = (int)startDate.Subtract(previousDate).TotalDays;
             /* Go through all of the playerdescriptions
              * if a player is injured, injure him for the gamemode you are playing. */
             foreach (var k in PlayerDescriptionManager.Instance.List.Keys)
             {
-                PlayerDescriptionManager.Instance.List[k].ApplyInjury(mode, ch / 7.0f, this);
+                PlayerDescriptionManager.Instance.List[k].ApplyInjury(mode, daysSkipped / 7.0f, this);
             }
-            List<String> international = new List<String>();
+            List<String> domesticTeams = new List<String>();
             /* collect the domestic teams */
             foreach (var k in TeamManager.Instance.TeamList.Keys)
             {
                 if (TeamManager.Instance.TeamList[k].Type == Team.TeamType.Domestic)
                 {
-                    international.Add(k);
+                    domesticTeams.Add(k);
                 }
             }
 
-            var n = new Random((int)DateTime.Now.Ticks);
+            var random = new Random((int)DateTime.Now.Ticks);
             var selection = new List<String>();
             /* build a new list of teams per pool randomly */
-            while (selection.Count != TournamentTeams && international.Count > 0)
+            while (selection.Count != TournamentTeams && domesticTeams.Count > 0)
             {
-                selection.Add(international[n.Next() % international.Count]);
-                international.Remove(selection[selection.Count - 1]);
+                selection.Add(domesticTeams[random.Next() % domesticTeams.Count]);
+                domesticTeams.Remove(selection[selection.Count - 1]);
             }
             
             var p = 0;
