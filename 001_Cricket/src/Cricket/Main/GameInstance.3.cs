@@ -678,13 +678,13 @@ namespace Cricket.Main
             int y1 = OpenGL.Height - 35 - (int)(commentaryHeight);
             int y2 = y1 + (int)(commentaryHeight);
             // The maximum height stops the panel two text lines below the HUD pitch graphic.
-            int diff = (int)HUDpitch.Position.Y - 5 - font.MeasureString("A")[1] * 2;
-            int diff2 = y2 - diff;
+            int maxTop = (int)HUDpitch.Position.Y - 5 - font.MeasureString("A")[1] * 2;
+            int maxHeight = y2 - maxTop;
 
             if (IntelHDFix)
             {
-                y1 = OpenGL.Height - 35 - diff2;
-                y2 = y1 + diff2;
+                y1 = OpenGL.Height - 35 - maxHeight;
+                y2 = y1 + maxHeight;
             }
 
             // Closing runs at twice the opening rate. The step is per frame, not scaled by ms.
@@ -692,9 +692,9 @@ namespace Cricket.Main
 
             // Clamping also clears the direction, so the panel stays put until ShowCommentary or
             // HideCommentary is called again.
-            if (commentaryHeight > diff2)
+            if (commentaryHeight > maxHeight)
             {
-                commentaryHeight = diff2;
+                commentaryHeight = maxHeight;
                 commentaryDir = 0;
             }
             else if (commentaryHeight < 0)
