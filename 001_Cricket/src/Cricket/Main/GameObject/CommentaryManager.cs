@@ -173,7 +173,7 @@ namespace Cricket.Main.GameObject
                 int max = int.MinValue;
                 int min = int.MinValue;
 
-                Dictionary<string, int> mergedRuns = new Dictionary<string,int>();
+                Dictionary<string, int> fieldingScore = new Dictionary<string,int>();
 
                 Dictionary<string, int> battingScore = new Dictionary<string,int>();
 
@@ -203,39 +203,39 @@ namespace Cricket.Main.GameObject
                         // "c|" and turning pipes into spaces, the text before " b " is the
                         // fielder, and any '+' marking the keeper is removed. This gives a short
                         // name for FindPlayer.
-                        string s = instance.InningStatistics[1].Batsman[batting.Players[i]].HowOut.Remove(0, 2);
-                        s = s.Replace('|', ' ');
-                        s = s.Substring(0, s.IndexOf(" b "));
+                        string fielder = instance.InningStatistics[1].Batsman[batting.Players[i]].HowOut.Remove(0, 2);
+                        fielder = fielder.Replace('|', ' ');
+                        fielder = fielder.Substring(0, fielder.IndexOf(" b "));
 
-                        while (s.IndexOf("+") != -1)
+                        while (fielder.IndexOf("+") != -1)
                         {
-                            s = s.Remove(s.IndexOf("+"), 1);
+                            fielder = fielder.Remove(fielder.IndexOf("+"), 1);
                         }
                         
-                        s = FindPlayer(s);
-                        if (s != null)
+                        fielder = FindPlayer(fielder);
+                        if (fielder != null)
                         {
-                            if (!mergedRuns.ContainsKey(s))
+                            if (!fieldingScore.ContainsKey(fielder))
                             {
-                                mergedRuns.Add(s, 0);
+                                fieldingScore.Add(fielder, 0);
                             }
                         }
-                        if (s != null)
+                        if (fielder != null)
                         {
                             // A catch adds only 1 to the fielder, so the 50 per wicket added below
                             // outweighs catches many times over.
-                            mergedRuns[s] ++;
+                            fieldingScore[fielder] ++;
                         }
                     }
                 }
 
                 for (int i = 0; i < instance.Expected; i++)
                 {
-                    if (!mergedRuns.ContainsKey(bowling.Players[i]))
+                    if (!fieldingScore.ContainsKey(bowling.Players[i]))
                     {
-                        mergedRuns.Add(bowling.Players[i],0);
+                        fieldingScore.Add(bowling.Players[i],0);
                     }
-                    mergedRuns[bowling.Players[i]] += instance.InningStatistics[1].Bowler[bowling.Players[i]].Wickets * 50;
+                    fieldingScore[bowling.Players[i]] += instance.InningStatistics[1].Bowler[bowling.Players[i]].Wickets * 50;
                 }
 
                 // A Duckworth-Lewis target replaces the first-innings total whenever it is not -1.
@@ -245,14 +245,14 @@ namespace Cricket.Main.GameObject
                 if (target > instance.InningStatistics[1].Runs)
                 {
                     List<string> keys = new List<string>();
-                    foreach (string key in mergedRuns.Keys)
+                    foreach (string key in fieldingScore.Keys)
                     {
                         keys.Add(key);
                     }
 
                     for (int i = 0; i < keys.Count; i++)
                     {
-                        mergedRuns[keys[i]] *= 2;
+                        fieldingScore[keys[i]] *= 2;
                     }
                 }
                 else if (instance.InningStatistics[1].Runs > target)
@@ -272,21 +272,21 @@ namespace Cricket.Main.GameObject
                 // Fielding scores are checked first and batting scores only replace the leader on
                 // a strictly higher total. The first key to reach the top wins a tie. When every
                 // score is 0, the result is an empty string.
-                int max2 = 0;
-                foreach (string key in mergedRuns.Keys)
+                int bestScore = 0;
+                foreach (string key in fieldingScore.Keys)
                 {
-                    if (mergedRuns[key] > max2)
+                    if (fieldingScore[key] > bestScore)
                     {
-                        max2 = mergedRuns[key]; 
+                        bestScore = fieldingScore[key]; 
                         momHandle = key;
                     }
                 }
 
                 foreach (string key in battingScore.Keys)
                 {
-                    if (battingScore[key] > max2)
+                    if (battingScore[key] > bestScore)
                     {
-                        max2 = battingScore[key];
+                        bestScore = battingScore[key];
                         momHandle = key;
                     }
                 }
@@ -561,54 +561,54 @@ namespace Cricket.Main.GameObject
             Team batting = TeamManager.Instance.TeamList[batTeam];
             Team bowling = TeamManager.Instance.TeamList[bowlTeam];
 
-            List<float> prob1 = new List<float>();
-            List<float> prob2 = new List<float>();
-            prob1.Add(0.0f);
-            prob1.Add(0.0f);
-            prob1.Add(0.0f);
+            List<float> bowlingSideScores = new List<float>();
+            List<float> battingSideScores = new List<float>();
+            bowlingSideScores.Add(0.0f);
+            bowlingSideScores.Add(0.0f);
+            bowlingSideScores.Add(0.0f);
             int count = 0;
             // The bowling side's list length is also used for the batting side below. Both sides
             // must have the same number of players or the indexing goes out of range.
-            int[] id1 = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
-            int[] id2 = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
+            int[] byTiming = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
+            int[] bySkill = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
             for (int i = 0; i < TeamManager.Instance.TeamList[bowlTeam].Players.Count; i++)
             {
-                id1[i] = i;
-                id2[i] = i;
+                byTiming[i] = i;
+                bySkill[i] = i;
             }
-            // This is a selection-style sort on two index arrays at once. id1 ends up ordered by
-            // Timing and id2 by Skill, both highest first.
+            // This is a selection-style sort on two index arrays at once. byTiming ends up ordered by
+            // Timing and bySkill by Skill, both highest first.
             for (int i = 0; i < TeamManager.Instance.TeamList[bowlTeam].Players.Count; i++)
             {
-                string id1x = TeamManager.Instance.TeamList[bowlTeam].Players[id1[i]];
-                string id2x = TeamManager.Instance.TeamList[bowlTeam].Players[id2[i]];
+                string bestByTiming = TeamManager.Instance.TeamList[bowlTeam].Players[byTiming[i]];
+                string bestBySkill = TeamManager.Instance.TeamList[bowlTeam].Players[bySkill[i]];
 
                 for (int j = i + 1; j < TeamManager.Instance.TeamList[bowlTeam].Players.Count; j++)
                 {
-                    string id1y = TeamManager.Instance.TeamList[bowlTeam].Players[id1[j]];
-                    string id2y = TeamManager.Instance.TeamList[bowlTeam].Players[id2[j]];
+                    string candidateByTiming = TeamManager.Instance.TeamList[bowlTeam].Players[byTiming[j]];
+                    string candidateBySkill = TeamManager.Instance.TeamList[bowlTeam].Players[bySkill[j]];
 
-                    if (PlayerDescriptionManager.Instance.List[id1y].Timing > PlayerDescriptionManager.Instance.List[id1x].Timing)
+                    if (PlayerDescriptionManager.Instance.List[candidateByTiming].Timing > PlayerDescriptionManager.Instance.List[bestByTiming].Timing)
                     {
-                        int temp = id1[i];
-                        id1[i] = id1[j];
-                        id1[j] = temp;
-                        id1x = TeamManager.Instance.TeamList[bowlTeam].Players[id1[i]];
+                        int temp = byTiming[i];
+                        byTiming[i] = byTiming[j];
+                        byTiming[j] = temp;
+                        bestByTiming = TeamManager.Instance.TeamList[bowlTeam].Players[byTiming[i]];
                     }
-                    if (PlayerDescriptionManager.Instance.List[id2y].Skill > PlayerDescriptionManager.Instance.List[id2x].Skill)
+                    if (PlayerDescriptionManager.Instance.List[candidateBySkill].Skill > PlayerDescriptionManager.Instance.List[bestBySkill].Skill)
                     {
-                        int temp = id2[i];
-                        id2[i] = id2[j];
-                        id2[j] = temp;
-                        id2x = TeamManager.Instance.TeamList[bowlTeam].Players[id2[i]];
+                        int temp = bySkill[i];
+                        bySkill[i] = bySkill[j];
+                        bySkill[j] = temp;
+                        bestBySkill = TeamManager.Instance.TeamList[bowlTeam].Players[bySkill[i]];
                     }
                 }
             }
 
             for (int i = 0; i < TeamManager.Instance.TeamList[bowlTeam].Players.Count; i++)
             {
-                string p1 = TeamManager.Instance.TeamList[bowlTeam].Players[id2[i]];
-                string p2 = TeamManager.Instance.TeamList[bowlTeam].Players[id1[i]];
+                string bowler = TeamManager.Instance.TeamList[bowlTeam].Players[bySkill[i]];
+                string batsman = TeamManager.Instance.TeamList[bowlTeam].Players[byTiming[i]];
 
                 // The top five by timing are averaged as the batting strength. The best four
                 // (Test) or five bowlers by skill are averaged as the bowling strength, and all
@@ -616,85 +616,85 @@ namespace Cricket.Main.GameObject
                 // each side.
                 if (i < 5)
                 {
-                    prob1[0] += PlayerDescriptionManager.Instance.List[p2].Timing / 100.0f;
+                    bowlingSideScores[0] += PlayerDescriptionManager.Instance.List[batsman].Timing / 100.0f;
                 }
 
                 if (i < (instance.Mode == GameInstance.GameMode.Test ? 4 : 5))
                 {
                     count++;
-                    prob1[1] += PlayerDescriptionManager.Instance.List[p1].Skill / 100.0f;
+                    bowlingSideScores[1] += PlayerDescriptionManager.Instance.List[bowler].Skill / 100.0f;
                 }
 
-                prob1[2] += PlayerDescriptionManager.Instance.List[p1].Accuracy / 100.0f;
+                bowlingSideScores[2] += PlayerDescriptionManager.Instance.List[bowler].Accuracy / 100.0f;
             }
 
-            prob1[0] /= 5.0f;
-            prob1[1] /= count;
-            prob1[2] /= TeamManager.Instance.TeamList[bowlTeam].Players.Count;
+            bowlingSideScores[0] /= 5.0f;
+            bowlingSideScores[1] /= count;
+            bowlingSideScores[2] /= TeamManager.Instance.TeamList[bowlTeam].Players.Count;
 
-            prob2.Add(0.0f);
-            prob2.Add(0.0f);
-            prob2.Add(0.0f);
+            battingSideScores.Add(0.0f);
+            battingSideScores.Add(0.0f);
+            battingSideScores.Add(0.0f);
             count = 0;
-            id1 = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
-            id2 = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
+            byTiming = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
+            bySkill = new int[TeamManager.Instance.TeamList[bowlTeam].Players.Count];
             for (int i = 0; i < TeamManager.Instance.TeamList[bowlTeam].Players.Count; i++)
             {
-                id1[i] = i;
-                id2[i] = i;
+                byTiming[i] = i;
+                bySkill[i] = i;
             }
             for (int i = 0; i < TeamManager.Instance.TeamList[batTeam].Players.Count; i++)
             {
-                string id1x = TeamManager.Instance.TeamList[batTeam].Players[id1[i]];
-                string id2x = TeamManager.Instance.TeamList[batTeam].Players[id2[i]];
+                string bestByTiming = TeamManager.Instance.TeamList[batTeam].Players[byTiming[i]];
+                string bestBySkill = TeamManager.Instance.TeamList[batTeam].Players[bySkill[i]];
 
                 for (int j = i + 1; j < TeamManager.Instance.TeamList[batTeam].Players.Count; j++)
                 {
-                    string id1y = TeamManager.Instance.TeamList[batTeam].Players[id1[j]];
-                    string id2y = TeamManager.Instance.TeamList[batTeam].Players[id2[j]];
+                    string candidateByTiming = TeamManager.Instance.TeamList[batTeam].Players[byTiming[j]];
+                    string candidateBySkill = TeamManager.Instance.TeamList[batTeam].Players[bySkill[j]];
 
-                    if (PlayerDescriptionManager.Instance.List[id1y].Timing > PlayerDescriptionManager.Instance.List[id1x].Timing)
+                    if (PlayerDescriptionManager.Instance.List[candidateByTiming].Timing > PlayerDescriptionManager.Instance.List[bestByTiming].Timing)
                     {
-                        int temp = id1[i];
-                        id1[i] = id1[j];
-                        id1[j] = temp;
-                        id1x = TeamManager.Instance.TeamList[batTeam].Players[id1[i]];
+                        int temp = byTiming[i];
+                        byTiming[i] = byTiming[j];
+                        byTiming[j] = temp;
+                        bestByTiming = TeamManager.Instance.TeamList[batTeam].Players[byTiming[i]];
                     }
-                    if (PlayerDescriptionManager.Instance.List[id2y].Skill > PlayerDescriptionManager.Instance.List[id2x].Skill)
+                    if (PlayerDescriptionManager.Instance.List[candidateBySkill].Skill > PlayerDescriptionManager.Instance.List[bestBySkill].Skill)
                     {
-                        int temp = id2[i];
-                        id2[i] = id2[j];
-                        id2[j] = temp;
-                        id2x = TeamManager.Instance.TeamList[batTeam].Players[id2[i]];
+                        int temp = bySkill[i];
+                        bySkill[i] = bySkill[j];
+                        bySkill[j] = temp;
+                        bestBySkill = TeamManager.Instance.TeamList[batTeam].Players[bySkill[i]];
                     }
                 }
             }
 
             for (int i = 0; i < TeamManager.Instance.TeamList[batTeam].Players.Count; i++)
             {
-                string p1 = TeamManager.Instance.TeamList[batTeam].Players[id2[i]];
-                string p2 = TeamManager.Instance.TeamList[batTeam].Players[id1[i]];
+                string bowler = TeamManager.Instance.TeamList[batTeam].Players[bySkill[i]];
+                string batsman = TeamManager.Instance.TeamList[batTeam].Players[byTiming[i]];
 
                 if (i < 5)
                 {
-                    prob2[0] += PlayerDescriptionManager.Instance.List[p2].Timing / 100.0f;
+                    battingSideScores[0] += PlayerDescriptionManager.Instance.List[batsman].Timing / 100.0f;
                 }
 
                 if (i < (instance.Mode == GameInstance.GameMode.Test ? 4 : 5))
                 {
                     count++;
-                    prob2[1] += PlayerDescriptionManager.Instance.List[p1].Skill / 100.0f;
+                    battingSideScores[1] += PlayerDescriptionManager.Instance.List[bowler].Skill / 100.0f;
                 }
 
-                prob2[2] += PlayerDescriptionManager.Instance.List[p1].Accuracy / 100.0f;
+                battingSideScores[2] += PlayerDescriptionManager.Instance.List[bowler].Accuracy / 100.0f;
             }
 
-            prob2[0] /= 5.0f;
-            prob2[1] /= count;
-            prob2[2] /= TeamManager.Instance.TeamList[batTeam].Players.Count;
+            battingSideScores[0] /= 5.0f;
+            battingSideScores[1] /= count;
+            battingSideScores[2] /= TeamManager.Instance.TeamList[batTeam].Players.Count;
 
-            float bowlScore = prob1[0] * 0.45f + prob1[1] * 0.45f + prob1[2] * 0.1f;
-            float batScore = prob2[0] * 0.45f + prob2[1] * 0.45f + prob2[2] * 0.1f;
+            float bowlScore = bowlingSideScores[0] * 0.45f + bowlingSideScores[1] * 0.45f + bowlingSideScores[2] * 0.1f;
+            float batScore = battingSideScores[0] * 0.45f + battingSideScores[1] * 0.45f + battingSideScores[2] * 0.1f;
 
             if (bowlScore > batScore)
             {
@@ -785,8 +785,7 @@ namespace Cricket.Main.GameObject
         /// </summary>
         public string Strip(string n)
         {
-            string e = n;
-            string[] p = e.Split(' ');
+            string[] p = n.Split(' ');
             if (p.Length > 1)
             {
                 string newName = "" + p[0][0];
@@ -829,35 +828,35 @@ namespace Cricket.Main.GameObject
         {
             List<int> events = new List<int>();
 
-            BowlerStatistics bb = instance.InningStatistics[instance.InningNumber].Bowler[PlayerDescriptionManager.Instance.ActiveBowler];
+            BowlerStatistics bowlerStats = instance.InningStatistics[instance.InningNumber].Bowler[PlayerDescriptionManager.Instance.ActiveBowler];
 
             if (ball.Result == BallStatistics.BallResult.Wicket && ball.Aux.IndexOf("run out") == -1)
             {
                 int wicketCount = 0;
 
-                bool flag = true;
+                bool streakGoing = true;
                 // Walks this bowler's balls from newest to oldest and counts wickets that are not
                 // run outs. Extras are skipped, and any other ball ends the streak. Three in a row
                 // adds event 4 and four in a row adds event 5.
-                for (int i = bb.Over.Count - 1; i >= 0; i--)
+                for (int i = bowlerStats.Over.Count - 1; i >= 0; i--)
                 {
-                    for (int j = bb.Over[i].Ball.Count - 1; j >= 0; j--)
+                    for (int j = bowlerStats.Over[i].Ball.Count - 1; j >= 0; j--)
                     {
-                        if (bb.Over[i].Ball[j].Result == BallStatistics.BallResult.Wicket && bb.Over[i].Ball[j].Aux.IndexOf("run out") == -1)
+                        if (bowlerStats.Over[i].Ball[j].Result == BallStatistics.BallResult.Wicket && bowlerStats.Over[i].Ball[j].Aux.IndexOf("run out") == -1)
                         {
                             wicketCount++;
                         }
-                        else if (bb.Over[i].Ball[j].Result != BallStatistics.BallResult.FourNoBalls &&
-                                 bb.Over[i].Ball[j].Result != BallStatistics.BallResult.FourWides &&
-                                 bb.Over[i].Ball[j].Result != BallStatistics.BallResult.NoBall &&
-                                 bb.Over[i].Ball[j].Result != BallStatistics.BallResult.Wide)
+                        else if (bowlerStats.Over[i].Ball[j].Result != BallStatistics.BallResult.FourNoBalls &&
+                                 bowlerStats.Over[i].Ball[j].Result != BallStatistics.BallResult.FourWides &&
+                                 bowlerStats.Over[i].Ball[j].Result != BallStatistics.BallResult.NoBall &&
+                                 bowlerStats.Over[i].Ball[j].Result != BallStatistics.BallResult.Wide)
                         {
-                            flag = false;
+                            streakGoing = false;
                             break;
                         }
                     }
 
-                    if (!flag)
+                    if (!streakGoing)
                     {
                         break;
                     }
@@ -872,11 +871,11 @@ namespace Cricket.Main.GameObject
                     events.Add(5);
                 }
 
-                if (bb.Wickets == 4)
+                if (bowlerStats.Wickets == 4)
                 {
                     events.Add(0);
                 }
-                else if (bb.Wickets == 5)
+                else if (bowlerStats.Wickets == 5)
                 {
                     events.Add(1);
                 }
@@ -913,27 +912,27 @@ namespace Cricket.Main.GameObject
                 // Counts consecutive fours by the facing batsman off this bowler, newest first,
                 // and ignores balls faced by the other batsman. Streaks of 3 to 6 map to events 9
                 // to 12, and the same walk for sixes maps to 13 to 16.
-                for (int i = bb.Over.Count - 1; i >= 0; i--)
+                for (int i = bowlerStats.Over.Count - 1; i >= 0; i--)
                 {
-                    bool flag = true;
-                    for (int j = bb.Over[i].Ball.Count - 1; j >= 0; j--)
+                    bool streakGoing = true;
+                    for (int j = bowlerStats.Over[i].Ball.Count - 1; j >= 0; j--)
                     {
-                        if (bb.Over[i].Ball[j].Batsman == facing)
+                        if (bowlerStats.Over[i].Ball[j].Batsman == facing)
                         {
-                            if (bb.Over[i].Ball[j].Result == BallStatistics.BallResult.Runs &&
-                                bb.Over[i].Ball[j].Runs == 4)
+                            if (bowlerStats.Over[i].Ball[j].Result == BallStatistics.BallResult.Runs &&
+                                bowlerStats.Over[i].Ball[j].Runs == 4)
                             {
                                 maxRun++;
                             }
                             else
                             {
-                                flag = false;
+                                streakGoing = false;
                                 break;
                             }
                         }
                     }
 
-                    if (!flag)
+                    if (!streakGoing)
                     {
                         break;
                     }
@@ -957,27 +956,27 @@ namespace Cricket.Main.GameObject
                 }
 
                 maxRun = 0;
-                for (int i = bb.Over.Count - 1; i >= 0; i--)
+                for (int i = bowlerStats.Over.Count - 1; i >= 0; i--)
                 {
-                    bool flag = true;
-                    for (int j = bb.Over[i].Ball.Count - 1; j >= 0; j--)
+                    bool streakGoing = true;
+                    for (int j = bowlerStats.Over[i].Ball.Count - 1; j >= 0; j--)
                     {
-                        if (bb.Over[i].Ball[j].Batsman == facing)
+                        if (bowlerStats.Over[i].Ball[j].Batsman == facing)
                         {
-                            if (bb.Over[i].Ball[j].Result == BallStatistics.BallResult.Runs &&
-                                bb.Over[i].Ball[j].Runs == 6)
+                            if (bowlerStats.Over[i].Ball[j].Result == BallStatistics.BallResult.Runs &&
+                                bowlerStats.Over[i].Ball[j].Runs == 6)
                             {
                                 maxRun++;
                             }
                             else
                             {
-                                flag = false;
+                                streakGoing = false;
                                 break;
                             }
                         }
                     }
 
-                    if (!flag)
+                    if (!streakGoing)
                     {
                         break;
                     }
@@ -1052,7 +1051,7 @@ namespace Cricket.Main.GameObject
 
             // Comments on the bowler's spell when an over ends and at least a fifth of the maximum
             // overs have gone to this bowler. This never happens in Test mode.
-            if (bb.Over[bb.Over.Count - 1].ValidBalls == 6 && instance.Mode != GameInstance.GameMode.Test && (bb.Over.Count >= (instance.MaximumOvers / 5)))
+            if (bowlerStats.Over[bowlerStats.Over.Count - 1].ValidBalls == 6 && instance.Mode != GameInstance.GameMode.Test && (bowlerStats.Over.Count >= (instance.MaximumOvers / 5)))
             {
                 events.Add(6);
             }
@@ -1074,41 +1073,41 @@ namespace Cricket.Main.GameObject
                 }
                 else
                 {
-                    List<string> probs = new List<string>();
+                    List<string> candidates = new List<string>();
                     // Economy is scaled down for the shorter formats so that one set of bands
                     // works for all formats. Event 6 lines have the form "low-high;text", and both
                     // ends of the band are included.
-                    float m = bb.Economy;
-                    if (m < 0.0f)
+                    float economy = bowlerStats.Economy;
+                    if (economy < 0.0f)
                     {
-                        m = 0.0f;
+                        economy = 0.0f;
                     }
                     if ((instance.Mode == GameInstance.GameMode.Beach) || (instance.Mode == GameInstance.GameMode.BlastT20) ||
                           (instance.Mode == GameInstance.GameMode.HongKongSixes))
                     {
-                        m /= 1.5f;
+                        economy /= 1.5f;
                     }
                     else if (instance.Mode == GameInstance.GameMode.T20)
                     {
-                        m /= 1.25f;
+                        economy /= 1.25f;
                     }
 
                     for (int j = 0; j < eventDescr[6].Count; j++)
                     {
-                        string bit = eventDescr[6][j].Split(';')[0];
-                        float d1 = float.Parse(bit.Split('-')[0]);
-                        float d2 = float.Parse(bit.Split('-')[1]);
+                        string band = eventDescr[6][j].Split(';')[0];
+                        float low = float.Parse(band.Split('-')[0]);
+                        float high = float.Parse(band.Split('-')[1]);
 
-                        if (m >= d1 && m <= d2)
+                        if (economy >= low && economy <= high)
                         {
-                            probs.Add(eventDescr[6][j].Split(';')[1]);
+                            candidates.Add(eventDescr[6][j].Split(';')[1]);
                         }
                     }
-                    int pos = (rand.Next() % probs.Count);
-                    actualText.Add(probs[pos]);
+                    int pos = (rand.Next() % candidates.Count);
+                    actualText.Add(candidates[pos]);
 
                     actualText.Add("");
-                    actualText.Add(instance.Bowler.Name + "  " + bb.Wickets + " / " + bb.Runs + "  in " + bb.OverSummary + " overs, " + bb.Maidens + " maidens");
+                    actualText.Add(instance.Bowler.Name + "  " + bowlerStats.Wickets + " / " + bowlerStats.Runs + "  in " + bowlerStats.OverSummary + " overs, " + bowlerStats.Maidens + " maidens");
                     actualText.Add("");
                 }
             }
