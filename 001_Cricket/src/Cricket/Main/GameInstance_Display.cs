@@ -47,7 +47,7 @@ namespace Cricket.Main
             {
                 // The original ratio is kept because a negative value still matters further down,
                 // after ratio has been forced to zero.
-                float osim = ratio;
+                float originalRatio = ratio;
                 if (ratio < 0)
                 {
                     global::Utility.Graphics.OpenGL.Clear();
@@ -84,7 +84,7 @@ namespace Cricket.Main
                 #endregion
 
                 // A replay is never drawn through the quick path, whatever the quickSim flag says.
-                bool quick = this.quickSim && osim >= 0 && !(this.state.Peek().GetType() == typeof(GameStateReplay));
+                bool quick = this.quickSim && originalRatio >= 0 && !(this.state.Peek().GetType() == typeof(GameStateReplay));
                 if (!quick)
                 {
                     // Test matches and super overs both allow four innings; other modes allow two.
@@ -217,7 +217,7 @@ namespace Cricket.Main
                         }
 
                         #endregion
-                        if (!this.QuickSim || osim < 0)
+                        if (!this.QuickSim || originalRatio < 0)
                         {
                             #region Draw World
 
@@ -242,20 +242,20 @@ namespace Cricket.Main
                                 if (Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad) != null)
                                 {
 
-                                    float ets = Stumps[0].Position.X;
-                                    float vhs = Stumps[0].Position.Y - Cricket.Main.GameObject.Field.Instance.BoundaryRadiusH / 3;
+                                    float adX = Stumps[0].Position.X;
+                                    float adY = Stumps[0].Position.Y - Cricket.Main.GameObject.Field.Instance.BoundaryRadiusH / 3;
 
 
-                                    float ewidth = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad1"].Frames[0].Width;
-                                    float eheight = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad1"].Frames[0].Height;
-                                    Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).BlitSprite2DAlpha("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad, "ad1", 0, ets - (ewidth / 2), vhs - (eheight / 2), 0.35f);
+                                    float adWidth = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad1"].Frames[0].Width;
+                                    float adHeight = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad1"].Frames[0].Height;
+                                    Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).BlitSprite2DAlpha("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad, "ad1", 0, adX - (adWidth / 2), adY - (adHeight / 2), 0.35f);
 
 
-                                    ets = Stumps[0].Position.X + (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand == Cricket.Main.GameObject.PlayerDescription.HandType.Right ? Cricket.Main.GameObject.Field.Instance.BoundaryRadiusW / 3 : -Cricket.Main.GameObject.Field.Instance.BoundaryRadiusW / 3);
-                                    vhs = Cricket.Main.GameObject.Pitch.Instance.Position.Y + Cricket.Main.GameObject.PitchDescription.PITCH_LENGTH / 2;
-                                    ewidth = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad2"].Frames[0].Width;
-                                    eheight = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad2"].Frames[0].Height;
-                                    Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).BlitSprite2DRotateAlpha("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad, "ad2", 0, ets - (ewidth / 2), vhs - (eheight / 2), -(float)(Math.PI / 2), 0.35f);
+                                    adX = Stumps[0].Position.X + (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.ActiveBatsmanDescription.BattingHand == Cricket.Main.GameObject.PlayerDescription.HandType.Right ? Cricket.Main.GameObject.Field.Instance.BoundaryRadiusW / 3 : -Cricket.Main.GameObject.Field.Instance.BoundaryRadiusW / 3);
+                                    adY = Cricket.Main.GameObject.Pitch.Instance.Position.Y + Cricket.Main.GameObject.PitchDescription.PITCH_LENGTH / 2;
+                                    adWidth = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad2"].Frames[0].Width;
+                                    adHeight = Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).Sprites["set_ads_" + Cricket.Main.GameObject.Field.Instance.ad].Animations["ad2"].Frames[0].Height;
+                                    Resources.Sprites.SpritesheetManager.Instance.GetSpriteSheet("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad).BlitSprite2DRotateAlpha("set_ads_" + Cricket.Main.GameObject.Field.Instance.ad, "ad2", 0, adX - (adWidth / 2), adY - (adHeight / 2), -(float)(Math.PI / 2), 0.35f);
                                 }
                             }
                             #endregion
@@ -571,17 +571,17 @@ namespace Cricket.Main
 
                                                 if (this.toRender[j] is Cricket.Main.GameObject.Player)
                                                 {
-                                                    string bn = this.Batsman[this.InningStatistics[InningNumber].Facing].Name;
-                                                    string an = this.Batsman[this.InningStatistics[InningNumber].Facing].Animation;
+                                                    string facingName = this.Batsman[this.InningStatistics[InningNumber].Facing].Name;
+                                                    string facingAnimation = this.Batsman[this.InningStatistics[InningNumber].Facing].Animation;
                                                     // With the action camera on, the human bowler is
                                                     // drawn in wireframe during the run-up and delivery
                                                     // choice so the view through him stays clear.
                                                     if (this.actionCam && this.state.Count > 0 && this.state.Peek().GetType() != typeof(GameStateReplay))
                                                     {
-                                                        if (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List.ContainsKey(bn) && Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List[bn].IsPlayer
-                                                            && (this.toRender[j] as Cricket.Main.GameObject.Player).Name == bn
+                                                        if (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List.ContainsKey(facingName) && Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List[facingName].IsPlayer
+                                                            && (this.toRender[j] as Cricket.Main.GameObject.Player).Name == facingName
                                                             && Cricket.Main.GameObject.Ball.Instance.State != GameObject.Ball.BallState.Held && Cricket.Main.GameObject.Ball.Instance.State != GameObject.Ball.BallState.Thrown
-                                                            && Cricket.Main.GameObject.Ball.Instance.State != GameObject.Ball.BallState.Hit && an.IndexOf("shot") == -1
+                                                            && Cricket.Main.GameObject.Ball.Instance.State != GameObject.Ball.BallState.Hit && facingAnimation.IndexOf("shot") == -1
                                                             || ((Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List.ContainsKey(this.Bowler.Name) && Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List[this.Bowler.Name].IsPlayer
                                                                 && (this.toRender[j] as Cricket.Main.GameObject.Player).Name == this.Bowler.Name || Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List.ContainsKey(this.WicketKeeper.Name) && Cricket.Main.GameObject.PlayerDescriptionManager.Instance.List[this.WicketKeeper.Name].IsPlayer
                                                                 && (this.toRender[j] as Cricket.Main.GameObject.Player).Name == this.WicketKeeper.Name)))
@@ -1114,10 +1114,10 @@ namespace Cricket.Main
                                 this.inningStatistics[this.inningNumber].InterruptionOver.Add(this.inningStatistics[this.inningNumber].Over.Count);
                                 this.inningStatistics[this.inningNumber].InterruptionWickets.Add(this.inningStatistics[this.inningNumber].Wickets);
                                 this.inningStatistics[this.inningNumber].InterruptionLeft.Add(this.maximumOvers);
-                                int t = this.clouds.OversLost;
+                                int oversLost = this.clouds.OversLost;
                                 // Overs lost can never push the limit below zero.
-                                this.maximumOvers = Math.Max(0, this.maximumOvers - t);
-                                this.inningStatistics[this.inningNumber].InterruptionTime.Add(t);
+                                this.maximumOvers = Math.Max(0, this.maximumOvers - oversLost);
+                                this.inningStatistics[this.inningNumber].InterruptionTime.Add(oversLost);
 
                                 for (int i = 0; i < this.slogOver.Count; i++)
                                 {
@@ -1280,7 +1280,7 @@ namespace Cricket.Main
                                         // innings.
                                         Cricket.Main.GameObject.TimeManager.Instance.Time += 120;
                                     }
-                                    bool test = true;
+                                    bool matchOver = true;
 
                                     // Only the first innings switches sides here; any later
                                     // closing ends the match.
@@ -1294,7 +1294,7 @@ namespace Cricket.Main
                                         this.inningStatistics[this.inningNumber].Start();
                                         this.state.Clear();
                                         this.NewInning();
-                                        test = false;
+                                        matchOver = false;
 
                                         if (Cricket.Main.GameObject.TeamManager.Instance.IsManagedBatting() || Cricket.Main.GameObject.TeamManager.Instance.IsManagedBowling())
                                         {
@@ -1305,7 +1305,7 @@ namespace Cricket.Main
                                     {
                                         this.state.Clear();
                                     }
-                                    if (test)
+                                    if (matchOver)
                                     {
                                         DumpScorecards(true, true);
 
@@ -1611,8 +1611,8 @@ namespace Cricket.Main
                                     angle1 = this.coneAngle;
                                     // The timing cone is plus or minus Timing% of 45 degrees; a
                                     // timing of 100 gives ±45 degrees.
-                                    float smlc = (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f) * 45 / 360 * 2 * (float)Math.PI;
-                                    float s1 = angle1 - smlc, s2 = angle1 + smlc;
+                                    float halfCone = (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f) * 45 / 360 * 2 * (float)Math.PI;
+                                    float s1 = angle1 - halfCone, s2 = angle1 + halfCone;
                                     bc = new global::Utility.Graphics.Colour(0.125f, 0.6f, 0.75f, 0.25f);
                                     global::Utility.Graphics.OpenGL.DrawFilledArc((int)xx, (int)yy, w, h, s1, s2, bc, 6);
                                 }
@@ -1871,8 +1871,8 @@ namespace Cricket.Main
                                 yy = 10 + h;
                                 float angle1;
                                 angle1 = this.coneAngle;
-                                float smlc = (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f) * 45 / 360 * 2 * (float)Math.PI;
-                                float s1 = angle1 - smlc, s2 = angle1 + smlc;
+                                float halfCone = (Cricket.Main.GameObject.PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f) * 45 / 360 * 2 * (float)Math.PI;
+                                float s1 = angle1 - halfCone, s2 = angle1 + halfCone;
                                 global::Utility.Graphics.Colour bc = new global::Utility.Graphics.Colour(0.125f, 0.6f, 0.75f, 0.25f);
                                 global::Utility.Graphics.OpenGL.DrawFilledArc((int)xx, (int)yy, w, h, s1, s2, bc, 6);
 
@@ -1939,20 +1939,20 @@ namespace Cricket.Main
                             Resources.Fonts.Font fnt2 = Resources.Fonts.FontManager.Instance.GetFont(@".\textures\font_default.png");
                             // Practice history shows at most the last six results, centred and
                             // spaced 55 pixels apart.
-                            int xss = System.Math.Min(6, this.netHistory.Count);
-                            if (xss > 0)
+                            int shown = System.Math.Min(6, this.netHistory.Count);
+                            if (shown > 0)
                             {
-                                int s = (xss - 1) * 55 + 50;
+                                int rowWidth = (shown - 1) * 55 + 50;
 
-                                for (int i = 0; i < xss; i++)
+                                for (int i = 0; i < shown; i++)
                                 {
-                                    GameStateMenu.DrawButton(global::Utility.Graphics.OpenGL.Width / 2 - s / 2 + i * 55, 
+                                    GameStateMenu.DrawButton(global::Utility.Graphics.OpenGL.Width / 2 - rowWidth / 2 + i * 55, 
                                         global::Utility.Graphics.OpenGL.Height - 5 - 30,
-                                        global::Utility.Graphics.OpenGL.Width / 2 - s / 2 + (i + 1) * 55 - 5,
+                                        global::Utility.Graphics.OpenGL.Width / 2 - rowWidth / 2 + (i + 1) * 55 - 5,
                                         global::Utility.Graphics.OpenGL.Height - 5);
-                                    string str = this.netHistory[this.netHistory.Count - xss + i] > 0 ? (int)(netHistory[this.netHistory.Count - xss + i] * 100) + "%" : "-";
+                                    string str = this.netHistory[this.netHistory.Count - shown + i] > 0 ? (int)(netHistory[this.netHistory.Count - shown + i] * 100) + "%" : "-";
                                     int[] p2 = fnt2.MeasureString(str);
-                                    fnt2.DrawString(global::Utility.Graphics.OpenGL.Width / 2 - s / 2 + i * 55  + 25 - p2[0] / 2,
+                                    fnt2.DrawString(global::Utility.Graphics.OpenGL.Width / 2 - rowWidth / 2 + i * 55  + 25 - p2[0] / 2,
                                         global::Utility.Graphics.OpenGL.Height - 5 - 15 + p2[1] / 2,
                                         str);
                                 }
