@@ -308,18 +308,18 @@ namespace Cricket.Main.GameObject
                     replay.Add(rep);
                     return;
                 }
-                bool diff = true;
+                bool changed = true;
                 for (int i = replay.Count - 1; i >= 0; i--)
                 {
                     if (replay[i] != null && rep.IsSame((BallReplay)replay[i]))
                     {
-                        diff = false;
+                        changed = false;
                         break;
                     }
                     else if (replay[i] != null)
                         break;
                 }
-                if (diff)
+                if (changed)
                     replay.Add(rep);
                 else
                     replay.Add(null);
@@ -1737,7 +1737,7 @@ namespace Cricket.Main.GameObject
                         float time = 0;
                         int side = 0;
                         float lsX = 0, lsY = 0, sX = 0, sY = 0;
-                        int s1 = 0;
+                        int newSide = 0;
                         // The fielder is advanced cnt steps toward the ball at their own speed.
                         // They count as reaching it when they cross the line from the current ball
                         // to the test point, pass it in X or Y, or when the point falls in their
@@ -1746,12 +1746,12 @@ namespace Cricket.Main.GameObject
                         {
                             tfp.X = x2;
                             tfp.Y = y2;
-                            s1 = FindSide(Instance.Position, fBall.Position, tfp);
+                            newSide = FindSide(Instance.Position, fBall.Position, tfp);
                             sX = (float)Math.Sign(x2 - fBall.Position.X);
                             sY = (float)Math.Sign(y2 - fBall.Position.Y);
                             if (j > 0)
                             {
-                                if (s1 != side || sX != lsX || sY != lsY)
+                                if (newSide != side || sX != lsX || sY != lsY)
                                 {
                                     intersect = true;
                                     break;
@@ -1759,7 +1759,7 @@ namespace Cricket.Main.GameObject
                             }
                             lsX = sX;
                             lsY = sY;
-                            side = s1;
+                            side = newSide;
 
                             x2 += dx;
                             y2 += dy;
