@@ -393,25 +393,25 @@ namespace Cricket.Main.GameObject {
             this.wind = new Vector3D();
             this.tex = new Vector3D();
 
-            // NextDouble is below 1, so c and d stay under 0.1 and the clamps below do not change
-            // them.
-            float c = (float)r.NextDouble() * 0.1f;
-            float d = (float)r.NextDouble() * 0.1f;
-            if (c < 0f) {
-                c = 0f;
+            // NextDouble is below 1, so startCoverage and startDensity stay under 0.1 and the
+            // clamps below do not change them.
+            float startCoverage = (float)r.NextDouble() * 0.1f;
+            float startDensity = (float)r.NextDouble() * 0.1f;
+            if (startCoverage < 0f) {
+                startCoverage = 0f;
             }
-            if (d < 0f) {
-                d = 0f;
+            if (startDensity < 0f) {
+                startDensity = 0f;
             }
-            if (c > 1f) {
-                c = 1f;
+            if (startCoverage > 1f) {
+                startCoverage = 1f;
             }
-            if (d > 1f) {
-                d = 1f;
+            if (startDensity > 1f) {
+                startDensity = 1f;
             }
 
-            this.coverage = c;
-            this.density = d;
+            this.coverage = startCoverage;
+            this.density = startDensity;
 
             this.time = 0;
 
@@ -567,40 +567,40 @@ namespace Cricket.Main.GameObject {
 
         /// <summary>
         /// Blurs img in place with a radius of 3. The weight is 3 - |dy| + |dx|. The centre weight
-        /// of 3 keeps n above zero, so the division is always defined. Neighbours outside the image
-        /// are skipped, not clamped. Colour and alpha are averaged separately, and all three colour
-        /// channels get the value read from the first byte.
+        /// of 3 keeps the weight sum above zero, so the division is always defined. Neighbours
+        /// outside the image are skipped, not clamped. Colour and alpha are averaged separately, and
+        /// all three colour channels get the value read from the first byte.
         /// </summary>
         public unsafe void FilterImage(Bitmap img) {
-            BitmapData d = img.LockBits(new Rectangle(0, 0, this.width, this.height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-            int r = 3;
+            BitmapData bitmapData = img.LockBits(new Rectangle(0, 0, this.width, this.height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+            int radius = 3;
 
-            byte* ptr = (byte*)d.Scan0;
+            byte* ptr = (byte*)bitmapData.Scan0;
             for (int y = 0; y < height; y++) {
                 for (int x = 0; x < width; x++) {
-                    int tot = 0, tot2 = 0, n = 0;
-                    for (int i = -r; i <= r; i++) {
+                    int colourSum = 0, alphaSum = 0, weightSum = 0;
+                    for (int i = -radius; i <= radius; i++) {
                         if (y + i > -1 && y + i < height) {
-                            for (int j = -r; j <= r; j++) {
+                            for (int j = -radius; j <= radius; j++) {
                                 if (x + j > -1 && x + j < width) {
                                     // Example weights: centre 3, (dy 0, dx 3) is 6, (dy 3, dx 0)
                                     // is 0.
                                     int val = 3 - Math.Abs(i) + Math.Abs(j);
-                                    tot += ptr[i * width * 4 + j * 4] * val;
-                                    tot2 += ptr[i * width * 4 + j * 4 + 3] * val;
-                                    n += val;
+                                    colourSum += ptr[i * width * 4 + j * 4] * val;
+                                    alphaSum += ptr[i * width * 4 + j * 4 + 3] * val;
+                                    weightSum += val;
                                 }
                             }
                         }
                     }
 
-                    ptr[0] = ptr[1] = ptr[2] = (byte)((float)tot / (float)n);
-                    ptr[3] = (byte)((float)tot2 / (float)n);
+                    ptr[0] = ptr[1] = ptr[2] = (byte)((float)colourSum / (float)weightSum);
+                    ptr[3] = (byte)((float)alphaSum / (float)weightSum);
                     ptr += 4;
                 }
             }
 
-            img.UnlockBits(d);
+            img.UnlockBits(bitmapData);
         }
 
         public Vector3D Tex {
