@@ -90,16 +90,16 @@ namespace Cricket.Main.GameObject
     }
     public void Save(string filename)
     {
-      StreamWriter sr = new StreamWriter(filename);
+      StreamWriter sw = new StreamWriter(filename);
 
       // Writes the count header Load expects, so Save output can be loaded again.
-      sr.WriteLine(ballList.Keys.Count);
+      sw.WriteLine(ballList.Keys.Count);
       foreach (string key in ballList.Keys)
       {
-        sr.WriteLine(key + "," + ballList[key].Radius.ToString(CultureInfo.InvariantCulture) + ","
+        sw.WriteLine(key + "," + ballList[key].Radius.ToString(CultureInfo.InvariantCulture) + ","
           + ballList[key].Mass.ToString(CultureInfo.InvariantCulture) + "," + ballList[key].Spritesheet);
       }
-      sr.Close();
+      sw.Close();
     }
   }
 }
