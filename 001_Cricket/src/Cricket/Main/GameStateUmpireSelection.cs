@@ -379,10 +379,6 @@ namespace Cricket.Main
                     case 1:
 						
 						{
-							Font f2 = FontManager.Instance.GetFont( ".\\textures\\font_default.png" );
-							
-							int[] ch = f2.MeasureString( "P" );
-							
 							// Uses the same row count as the list, so the down arrow stops where
 							// the rows actually drawn end.
 							int limit = Max;
@@ -481,13 +477,8 @@ namespace Cricket.Main
 
 			OpenGL.DrawBox( 0, 0, OpenGL.Width, OpenGL.Height, Game.black );
 
-			Font def = FontManager.Instance.GetFont( ".\\textures\\font_default.png" );
-
 			Colour light = new Colour( 0.05f, 0.31f, 0.38f, 0.6f ); // light blue
-			Colour green = new Colour( 0.00f, 0.69f, 0.73f, 0.0f ); // green
 			
-			int[] wsd = def.MeasureString( "SELECT LINEUP" );
-
 			GameStateMenu.DrawHeader( "SELECT UMPIRES" );
 
 
@@ -506,11 +497,7 @@ namespace Cricket.Main
                 }
 			}
 
-			int[] dc = def.MeasureString( "P" );
 			int limit = Max;
-
-			float startPos = (float)Math.Min( start, UmpireManager.Instance.UmpireList.Keys.Count ) / UmpireManager.Instance.UmpireList.Keys.Count;
-			float endPos = (float)Math.Min( start + limit, UmpireManager.Instance.UmpireList.Keys.Count ) / UmpireManager.Instance.UmpireList.Keys.Count;
 
 			// The track bar is made once, on first draw, so scrolling through it before the first
 			// frame would hit a null bar.
