@@ -147,8 +147,6 @@ namespace Cricket.Main
 				// that filtered sequence, not into the whole dictionary.
 				if (j >= this.start && c < max)
 				{
-					int[] s = font.MeasureString(key);
-
 					// Rows are laid out one glyph height plus 10 pixels apart from y = 58. The 2
 					// pixel trim leaves a gap between rows.
 					MenuList menuList = new MenuList(35, 58 + c * (si[1] + 10), OpenGL.Width - 60, 58 + (c + 1) * (si[1] + 10) - 2, key, c);
@@ -250,9 +248,6 @@ namespace Cricket.Main
 						break;
 
 					case 1:
-						Font f = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-						int[] s = f.MeasureString("P");
-
 						int max = this.Max;
 
 						int count = 0;
@@ -373,12 +368,7 @@ namespace Cricket.Main
 
 			OpenGL.DrawBox(0.0f, 0.0f, OpenGL.Width, OpenGL.Height, Game.black);
 
-			Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-
 			Colour box = new Colour(0.05f, 0.31f, 0.38f, 0.6f);
-			Colour box_border = new Colour(0.0f, 0.69f, 0.73f, 0.0f);
-
-			int[] s = font.MeasureString("SELECT TEAMS");
 
 			GameStateMenu.DrawHeader("SELECT TEAMS");
 			OpenGL.DrawButton(20, 50, OpenGL.Width - 20, OpenGL.Height - 50, box);
@@ -388,8 +378,6 @@ namespace Cricket.Main
 
 			for (int i = 0; i < this.list.Count; i++)
 				this.list[i].Draw();
-
-			int[] si = font.MeasureString("P");
 
 			int max = this.Max;
 
