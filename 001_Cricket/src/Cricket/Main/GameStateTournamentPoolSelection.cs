@@ -44,8 +44,6 @@ namespace Cricket.Main
             // ProcessInput rebuilds the menu on its first call.
             if (this.parent != null)
             {
-                int offy = 1;
-
                 int idx = 0;
 
                 int yoff = 58;
@@ -58,25 +56,25 @@ namespace Cricket.Main
                 // with 16-pixel glyphs gives (768 - 108) / 26 = 25 rows.
                 int bmax = (OpenGL.Height - 58 - 50) / (m[1] + 10);
 
-                string[] k = new string[this.parent.TeamList.Keys.Count];
+                string[] poolKeys = new string[this.parent.TeamList.Keys.Count];
 
-                this.parent.TeamList.Keys.CopyTo(k, 0);
+                this.parent.TeamList.Keys.CopyTo(poolKeys, 0);
                 // Sorts the pool keys so rows are grouped A, B, C and so on. The key order
                 // TeamList hands back is not relied on.
-                for (int i = 0; i < k.Length; i++)
+                for (int i = 0; i < poolKeys.Length; i++)
                 {
-                    for (int j = i + 1; j < k.Length; j++)
+                    for (int j = i + 1; j < poolKeys.Length; j++)
                     {
-                        if (k[j].CompareTo(k[i]) < 0)
+                        if (poolKeys[j].CompareTo(poolKeys[i]) < 0)
                         {
-                            string tmp = k[j];
-                            k[j] = k[i];
-                            k[i] = tmp;
+                            string tmp = poolKeys[j];
+                            poolKeys[j] = poolKeys[i];
+                            poolKeys[i] = tmp;
                         }
                     }
                 }
 
-                foreach (string pool in k)
+                foreach (string pool in poolKeys)
                 {
                     foreach (string teamname in this.parent.TeamList[pool].Keys)
                     {
@@ -84,14 +82,13 @@ namespace Cricket.Main
                         // every team, so each row keeps its overall position.
                         if (idx >= this.start && idx < this.start + bmax)
                         {
-                            int hw = 250;
+                            int rowWidth = 250;
                             // The "name : pool" text is parsed back by the move handler. A team
                             // name that contains ':' would split wrongly there.
-                            MenuList ml = new MenuListValue(OpenGL.Width / 2 - (hw / 2), yoff, OpenGL.Width / 2 + (hw / 2), yoff + (m[1] + 10), teamname + " : " + pool, idx);
+                            MenuList ml = new MenuListValue(OpenGL.Width / 2 - (rowWidth / 2), yoff, OpenGL.Width / 2 + (rowWidth / 2), yoff + (m[1] + 10), teamname + " : " + pool, idx);
                             this.list.Add(ml);
                             yoff += m[1] + 10;
                         }
-                        offy++;
                         idx++;
                     }
                 }
@@ -257,7 +254,7 @@ namespace Cricket.Main
                         {
                             string tn = names[i];
 
-                            int k;
+                            int poolIndex;
                             string key;
 
                             do
@@ -265,8 +262,8 @@ namespace Cricket.Main
                                 // Redraws a random pool until it finds one below TournamentTeams /
                                 // TournamentPools. If the teams outnumber pools times that quota,
                                 // no pool ever qualifies and the loop never ends.
-                                k = r.Next() % this.parent.TournamentPools;
-                                key = "" + (char)(k + 65);
+                                poolIndex = r.Next() % this.parent.TournamentPools;
+                                key = "" + (char)(poolIndex + 65);
                                 if (!this.parent.TeamList.ContainsKey(key))
                                 {
                                     this.parent.TeamList.Add(key, new System.Collections.Generic.SortedDictionary<string, TournamentTeam>());
@@ -301,21 +298,21 @@ namespace Cricket.Main
                     SDL.Update();
                 }
                 //advance
-                string[] p = this.list[this.lidx].Text.Split(':');
-                string n = p[0].Trim();
-                string c = p[1].Trim();
+                string[] parts = this.list[this.lidx].Text.Split(':');
+                string teamName = parts[0].Trim();
+                string fromPool = parts[1].Trim();
 
                 // Pool letter to index ('A' is 0). Adding 1 modulo the pool count wraps the last
                 // pool back to A.
-                int i = (c[0] - 65);
+                int i = (fromPool[0] - 65);
                 i = (i + 1) % this.parent.TournamentPools;
                 var key = "" + (char)(i + 65);
 
                 // The team is added to the new pool before it is removed from the old one, so the
                 // same object is carried over. Add throws if the target pool already holds that
                 // name.
-                this.parent.TeamList[key].Add(n, this.parent.TeamList[c][n]);
-                this.parent.TeamList[c].Remove(n);
+                this.parent.TeamList[key].Add(teamName, this.parent.TeamList[fromPool][teamName]);
+                this.parent.TeamList[fromPool].Remove(teamName);
                 this.CreateMenu();
             }
         }
