@@ -28,9 +28,9 @@ namespace Cricket.Main
 
         List<MenuOption> option = new List<MenuOption>();
 
-        Colour m1 = Colour.White.Multiply(0.5f);
-        Colour m2 = Colour.Yellow;
-        Colour m3 = Colour.White;
+        Colour playedColour = Colour.White.Multiply(0.5f);
+        Colour currentColour = Colour.Yellow;
+        Colour upcomingColour = Colour.White;
 
         public GameStateTournamentFixtures()
         {
@@ -129,14 +129,14 @@ namespace Cricket.Main
                     option.Add(new MenuOptionImage(OpenGL.Width - 50, h - 30, OpenGL.Width - 25, h, 4, false, "gui", "gui", "down"));
                 }
 
-                int d1 = OpenGL.Width / 2 - 102;
+                int buttonX = OpenGL.Width / 2 - 102;
 
                 // Export is disabled while GameInstance.IsRegistered is false.
-                option.Add(new MenuOption(d1, OpenGL.Height - 30, d1 + 100, OpenGL.Height - 1, "EXPORT", 10, !GameInstance.IsRegistered));
+                option.Add(new MenuOption(buttonX, OpenGL.Height - 30, buttonX + 100, OpenGL.Height - 1, "EXPORT", 10, !GameInstance.IsRegistered));
 
-                d1 += 105;
+                buttonX += 105;
 
-                option.Add(new MenuOption(d1, OpenGL.Height - 30, d1 + 100, OpenGL.Height - 1, "RETURN", 5, false));
+                option.Add(new MenuOption(buttonX, OpenGL.Height - 30, buttonX + 100, OpenGL.Height - 1, "RETURN", 5, false));
             }
         }
 
@@ -223,13 +223,13 @@ namespace Cricket.Main
                         return;
 
                     case 4:
-                        string w = parent.GetPoolName(pool);
+                        string poolName = parent.GetPoolName(pool);
 
                         int max = Max;
 
                         // start is capped at Count - max, which keeps the last page full. With
                         // fewer fixtures than max, start never moves.
-                        if (start < parent.TournamentFixtures[w].Count - max)
+                        if (start < parent.TournamentFixtures[poolName].Count - max)
                         {
                             start++;
                         }
@@ -457,14 +457,6 @@ namespace Cricket.Main
 
                 int max = Max;
 
-                int s4 = parent.TournamentFixtures[poolName].Count;
-
-                // s4 is clamped to 1 but never read. The bar below uses the raw Count.
-                if (s4 == 0)
-                {
-                    s4 = 1;
-                }
-
                 // The bar is built once per pool and keeps its range until bar is set back to
                 // null.
                 if (bar == null)
@@ -474,11 +466,11 @@ namespace Cricket.Main
 
                 // Update returns -1 when the bar was not dragged. Otherwise it returns the new
                 // first visible row.
-                int _t = bar.Update();
+                int newStart = bar.Update();
 
-                if (_t != -1)
+                if (newStart != -1)
                 {
-                    start = _t;
+                    start = newStart;
 
                     CreateMenu();
                 }
@@ -616,7 +608,7 @@ namespace Cricket.Main
 
                         y -= 2;
 
-                        int df2 = 30;
+                        int textX = 30;
 
                         if (parent.IsCareer)
                         {   
@@ -638,13 +630,13 @@ namespace Cricket.Main
 
                             if (i < parent.TournamentGameNumber[poolName])
                             {
-                                DrawOutline(df2, y + ps * (s[1] + 10) - 2, "FIN", m1, font);
+                                DrawOutline(textX, y + ps * (s[1] + 10) - 2, "FIN", playedColour, font);
                             }
                             else if (i == parent.TournamentGameNumber[poolName])
                             {
                                 // The current game shows the live calendar date rather than a
                                 // derived one.
-                                DrawOutline(df2, y + ps * (s[1] + 10) - 2, Pad(parent.calendarDay, 2) + "-" + Pad(parent.calendarMonth, 2), m2, font);
+                                DrawOutline(textX, y + ps * (s[1] + 10) - 2, Pad(parent.calendarDay, 2) + "-" + Pad(parent.calendarMonth, 2), currentColour, font);
                             }
                             else
                             {
@@ -707,36 +699,36 @@ namespace Cricket.Main
                                     m = 0;
                                 }
 
-                                DrawOutline(df2, y + ps * (s[1] + 10) - 2, Pad(d.Day, 2) + "-" + Pad(d.Month, 2), m3, font);
+                                DrawOutline(textX, y + ps * (s[1] + 10) - 2, Pad(d.Day, 2) + "-" + Pad(d.Month, 2), upcomingColour, font);
                             }
 
                             // The date column moves the fixture text 65 pixels to the right in
                             // career mode.
-                            df2 += 65;
+                            textX += 65;
                         }
 
                         if (i % 2 == 0)
                         {
-                            DrawButton4(df2, y + (ps - 1) * (s[1] + 10) + 2, OpenGL.Width - 60, y + ps * (s[1] + 10));
+                            DrawButton4(textX, y + (ps - 1) * (s[1] + 10) + 2, OpenGL.Width - 60, y + ps * (s[1] + 10));
                         }
                         else
                         {
-                            DrawButton3(df2, y + (ps - 1) * (s[1] + 10) + 2, OpenGL.Width - 60, y + ps * (s[1] + 10));
+                            DrawButton3(textX, y + (ps - 1) * (s[1] + 10) + 2, OpenGL.Width - 60, y + ps * (s[1] + 10));
                         }
 
-                        df2 += 10;
+                        textX += 10;
 
                         if (i < parent.TournamentGameNumber[poolName])
                         {
-                            DrawOutline(df2, y + ps * (s[1] + 10) - 2, f, m1, font);
+                            DrawOutline(textX, y + ps * (s[1] + 10) - 2, f, playedColour, font);
                         }
                         else if (i == parent.TournamentGameNumber[poolName])
                         {
-                            DrawOutline(df2, y + ps * (s[1] + 10) - 2, f, m2, font);
+                            DrawOutline(textX, y + ps * (s[1] + 10) - 2, f, currentColour, font);
                         }
                         else
                         {
-                            DrawOutline(df2, y + ps * (s[1] + 10) - 2, f, m3, font);
+                            DrawOutline(textX, y + ps * (s[1] + 10) - 2, f, upcomingColour, font);
                         }
 
                         y += 2;
