@@ -58,22 +58,21 @@ namespace Cricket.Main
 			int j = font.MeasureString("P")[1];
 			
 			int per = this.Max;
-			int keyz = 0;
+			int typeCount = 0;
 			foreach(string tkey in TeamManager.Instance.TeamList.Keys)
 			{
 				if(TeamManager.Instance.TeamList[tkey].Type == type)
 				{
-					keyz++;
+					typeCount++;
 				}
 			}
-			GameInstance.NOPLn("START: " + start + " MAX: "+per + " KEYS: "+keyz);
+			GameInstance.NOPLn("START: " + start + " MAX: "+per + " KEYS: "+typeCount);
 			// Rows come from unlocked teams, but ref_i counts only teams of the current type, so
 			// the scroll offset skips past earlier teams of that type only.
 			foreach(string key in teamlist.Keys)
 			{
 				if(ref_i >= start && vis_i < per)
 				{
-					int g = font.MeasureString(key).Length;
 					MenuList ml = new MenuList(35,58 + vis_i*(j+10), OpenGL.Width - 60, 58 + (vis_i+1)*(j+10) - 2 ,key,vis_i);
 					if(selected.Contains(key))
 					{
@@ -162,19 +161,17 @@ namespace Cricket.Main
 						}
 					break;
 					case 1:
-						Font font = FontManager.Instance.GetFont(@".\textures\font_default.png");
-						int i = font.MeasureString("P")[1];
 						int max = Max;
 						
-						int keyz = 0;
+						int typeCount = 0;
 						foreach(string tkey in TeamManager.Instance.TeamList.Keys)
 						{
 							if(TeamManager.Instance.TeamList[tkey].Type == type)
 							{
-								keyz++;
+								typeCount++;
 							}
 						}
-						if(start + max < keyz)
+						if(start + max < typeCount)
 						{
 							start++;
 							bar.SetValue(start);
@@ -189,7 +186,7 @@ namespace Cricket.Main
 						// team starts under computer control and with its squad cleared so it is
 						// picked again later.
 						int per = teams/parent.TournamentPools;
-						int tsc = 0;
+						int teamIndex = 0;
 						
 						parent.ClearTeam();
 						
@@ -199,9 +196,9 @@ namespace Cricket.Main
 							string ppool = ""+(char) ('A'+p);
 							for(int i2 = 0; i2 < per; i2++)
 							{
-								parent.AddTeam(ppool,selected[tsc],TeamManager.Control.CPU);
-								TeamManager.Instance.TeamList[selected[tsc]].Squad.Clear();
-								tsc++;
+								parent.AddTeam(ppool,selected[teamIndex],TeamManager.Control.CPU);
+								TeamManager.Instance.TeamList[selected[teamIndex]].Squad.Clear();
+								teamIndex++;
 							}
 						}
 						if(parent.TournamentPools > 1)
@@ -219,7 +216,7 @@ namespace Cricket.Main
 						}
 					return;
 					case 10:
-						List<string> posz = new List<string>();
+						List<string> candidates = new List<string>();
 						Dictionary<string,Team> teamlist = TeamManager.Instance.UnlockedTeamList;
 						foreach(string key in teamlist.Keys)
 						{
@@ -227,7 +224,7 @@ namespace Cricket.Main
 							{
 								if(TeamManager.Instance.TeamList[key].Type == type)
 								{
-									posz.Add(key);
+									candidates.Add(key);
 								}
 							}
 						}
@@ -235,13 +232,13 @@ namespace Cricket.Main
 						// Seeding from the clock ticks gives a different draw each time the button
 						// is pressed.
 						Random rd = new Random((int) DateTime.Now.Ticks);
-						while(selected.Count != teams && posz.Count > 0)
+						while(selected.Count != teams && candidates.Count > 0)
 						{
 							// Picks are drawn without replacement from unselected teams of the
 							// current type until the count is met or none are left, so fewer than
 							// teams may end up selected.
-							selected.Add(posz[(rd.Next() % posz.Count)]);
-							posz.Remove(selected[selected.Count-1]);
+							selected.Add(candidates[(rd.Next() % candidates.Count)]);
+							candidates.Remove(selected[selected.Count-1]);
 						}
 						CreateMenu();
 					return;
@@ -334,15 +331,15 @@ namespace Cricket.Main
 			// bar so it is rebuilt here.
 			if(bar == null)
 			{
-				int keyz = 0;
+				int typeCount = 0;
 				foreach(string tkey in TeamManager.Instance.TeamList.Keys)
 				{
 					if(TeamManager.Instance.TeamList[tkey].Type == type)
 					{
-						keyz++;
+						typeCount++;
 					}
 				}
-				bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height-85, 0, keyz, 0, max);
+				bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height-85, 0, typeCount, 0, max);
 			}
 				
 			int x = bar.Update();
