@@ -46,41 +46,41 @@ namespace Cricket.Main
             // The copy lets grounds that don't fit the mode be removed without changing the
             // manager's dictionary. Keys are collected first because a dictionary can't be changed
             // while it is being enumerated.
-            Dictionary<string, PitchDescription> d2 = new Dictionary<string, PitchDescription>();
+            Dictionary<string, PitchDescription> grounds = new Dictionary<string, PitchDescription>();
             foreach (string key in d.Keys)
-                d2.Add(key, d[key]);
+                grounds.Add(key, d[key]);
             
             List<string> remove = new List<string>();
-            foreach(string key in d2.Keys)
+            foreach(string key in grounds.Keys)
             {
                 // Beach keeps ground type 2, Hong Kong Sixes keeps type 1, and every other mode
                 // keeps type 0.
-                if(parent.Mode==GameInstance.GameMode.Beach&&d2[key].Type!=2)
+                if(parent.Mode==GameInstance.GameMode.Beach&&grounds[key].Type!=2)
                     remove.Add(key);
-                else if(parent.Mode==GameInstance.GameMode.HongKongSixes&&d2[key].Type!=1)
+                else if(parent.Mode==GameInstance.GameMode.HongKongSixes&&grounds[key].Type!=1)
                     remove.Add(key);
                 
-                else if(parent.Mode!=GameInstance.GameMode.Beach&&parent.Mode!=GameInstance.GameMode.HongKongSixes&&d2[key].Type!=0)
+                else if(parent.Mode!=GameInstance.GameMode.Beach&&parent.Mode!=GameInstance.GameMode.HongKongSixes&&grounds[key].Type!=0)
                     remove.Add(key);
             }
             foreach (string s in remove)
-                d2.Remove(s);
+                grounds.Remove(s);
 
-            int idx = 0, idx2=0;
+            int idx = 0, row=0;
             Font f = FontManager.Instance.GetFont(@".\textures\font_default.png");
             int[] m = f.MeasureString("P");
             // This is the number of rows that fit between the list's top (58) and bottom margin
             // (50), using rows one glyph high plus 10 pixels. For example, a height of 600 with
             // 20-pixel glyphs gives 492 / 30 = 16 rows.
             int z = (OpenGL.Height - 58 - 50) / (m[1] + 10);
-            foreach (string key in d2.Keys)
+            foreach (string key in grounds.Keys)
             {
-                // Only grounds at positions start to start+z-1 become rows. idx2 restarts at 0, so
+                // Only grounds at positions start to start+z-1 become rows. row restarts at 0, so
                 // row positions and listV line up with what is visible.
                 if (idx >= start&&idx<start+z)
                 {
-                    int[] m2 = f.MeasureString("(" + d2[key].Location + ")");
-                    MenuListImage mi = new MenuListImage(35, 58 + idx2 * (m2[1] + 10), OpenGL.Width - 60, 58 + (idx2 + 1) * (m2[1] + 10) - 2, key, "", idx2, "flags", "flags", d2[key].Location.ToLower());
+                    int[] m2 = f.MeasureString("(" + grounds[key].Location + ")");
+                    MenuListImage mi = new MenuListImage(35, 58 + row * (m2[1] + 10), OpenGL.Width - 60, 58 + (row + 1) * (m2[1] + 10) - 2, key, "", row, "flags", "flags", grounds[key].Location.ToLower());
 
                     if (selected.CompareTo(key) == 0)
                         mi.Selected = true;
@@ -88,7 +88,7 @@ namespace Cricket.Main
                     // listV holds ground keys in the same order as list, so a hovered row index
                     // maps straight to its ground.
                     listV.Add(key);
-                    idx2++;
+                    row++;
                 }
                 idx++;
             }
@@ -117,29 +117,29 @@ namespace Cricket.Main
             else
             {
                 Dictionary<string, PitchDescription> d = PitchDescriptionManager.Instance.PitchList;
-                Dictionary<string, PitchDescription> d2 = new Dictionary<string, PitchDescription>();
+                Dictionary<string, PitchDescription> grounds = new Dictionary<string, PitchDescription>();
                 foreach (string key in d.Keys)
-                    d2.Add(key, d[key]);
+                    grounds.Add(key, d[key]);
 
                 List<string> remove = new List<string>();
-                foreach (string key in d2.Keys)
+                foreach (string key in grounds.Keys)
                 {
-                    if (parent.Mode == GameInstance.GameMode.Beach && d2[key].Type != 2)
+                    if (parent.Mode == GameInstance.GameMode.Beach && grounds[key].Type != 2)
                         remove.Add(key);
-                    else if (parent.Mode == GameInstance.GameMode.HongKongSixes && d2[key].Type != 1)
+                    else if (parent.Mode == GameInstance.GameMode.HongKongSixes && grounds[key].Type != 1)
                         remove.Add(key);
 
-                    else if (parent.Mode != GameInstance.GameMode.Beach && parent.Mode != GameInstance.GameMode.HongKongSixes && d2[key].Type != 0)
+                    else if (parent.Mode != GameInstance.GameMode.Beach && parent.Mode != GameInstance.GameMode.HongKongSixes && grounds[key].Type != 0)
                         remove.Add(key);
                 }
                 foreach (string s in remove)
-                    d2.Remove(s);
+                    grounds.Remove(s);
 
 
                 // This replaces the visible list with every ground allowed in the mode, so any
                 // later hover lookup uses this full list.
                 listV = new List<string>();
-                foreach (string key in d2.Keys)
+                foreach (string key in grounds.Keys)
                     listV.Add(key);
 
                 // Only grounds whose location matches the home of either team, compared without
@@ -177,8 +177,8 @@ namespace Cricket.Main
             SpritesheetManager.Instance.AddSpriteSheet(Game.APPFOLDER + @"\textures\set_pitch.ss");
         }
 
-        private string[] label = { "NEGLIGIBLE", "LOW", "INSUBSTANTIAL", "BELOW AVERAGE", "AVERAGE", "ABOVE AVERAGE", "MODERATE", "HIGH", "MAXIMAL" };
-        private string[] label2 = { "SLOW", "MODERATE", "FAST" };
+        private string[] levelLabels = { "NEGLIGIBLE", "LOW", "INSUBSTANTIAL", "BELOW AVERAGE", "AVERAGE", "ABOVE AVERAGE", "MODERATE", "HIGH", "MAXIMAL" };
+        private string[] outfieldLabels = { "SLOW", "MODERATE", "FAST" };
 
         public bool faded = true;
         private bool first = true;
@@ -379,13 +379,13 @@ namespace Cricket.Main
                 {
                     // The box width fits the longest value text. Each label index is capped at its
                     // table's last entry.
-                    int maxwidth = f.MeasureString(label2[Math.Min(label2.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.9f) * 30))] ?? "")[0];
+                    int maxwidth = f.MeasureString(outfieldLabels[Math.Min(outfieldLabels.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.9f) * 30))] ?? "")[0];
                     maxwidth = Math.Max(maxwidth, f.MeasureString((int)(PitchDescriptionManager.Instance.List[listV[lidx]].OBW / 2) + "m")[0]);
                     maxwidth = Math.Max(maxwidth, f.MeasureString((int)(PitchDescriptionManager.Instance.List[listV[lidx]].OBH / 2) + "m")[0]);
-                    maxwidth = Math.Max(maxwidth, f.MeasureString(label[Math.Min(label.Length-1,(int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Swing)/0.375f)))] ?? "")[0]);
-                    maxwidth = Math.Max(maxwidth, f.MeasureString(label[Math.Min(label.Length-1,(int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Seam)/0.375f)))] ?? "")[0]);
-                    maxwidth = Math.Max(maxwidth, f.MeasureString(label[Math.Min(label.Length-1,(int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Spin)/0.375f)))] ?? "")[0]);
-                    maxwidth = Math.Max(maxwidth, f.MeasureString(label2[Math.Min(label2.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.9f) * 30))] ?? "")[0]);
+                    maxwidth = Math.Max(maxwidth, f.MeasureString(levelLabels[Math.Min(levelLabels.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Swing)/0.375f))] ?? "")[0]);
+                    maxwidth = Math.Max(maxwidth, f.MeasureString(levelLabels[Math.Min(levelLabels.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Seam)/0.375f))] ?? "")[0]);
+                    maxwidth = Math.Max(maxwidth, f.MeasureString(levelLabels[Math.Min(levelLabels.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Spin)/0.375f))] ?? "")[0]);
+                    maxwidth = Math.Max(maxwidth, f.MeasureString(outfieldLabels[Math.Min(outfieldLabels.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.9f) * 30))] ?? "")[0]);
                     int x = SDL.MouseX + 30;
                     int y=SDL.MouseY;
 
@@ -411,10 +411,10 @@ namespace Cricket.Main
                     // The width and height shown are half of OBW and OBH, cut to whole metres.
                     DrawOutline(x + 5+100, y + m[1] + 5, "" + ((int)(PitchDescriptionManager.Instance.List[listV[lidx]].OBW/2))+"m", Colour.White, f);
                     DrawOutline(x + 5+100, y + m[1] * 2 + 5, "" + ((int)(PitchDescriptionManager.Instance.List[listV[lidx]].OBH/2))+"m", Colour.White, f);
-                    DrawOutline(x + 5+100, y + m[1] * 3 + 5, label[Math.Min(label.Length-1,(int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Swing - 0.8f)*(label.Length / 0.41f))))] ?? "", Colour.White, f);
-                    DrawOutline(x + 5+100, y + m[1] * 4 + 5, label[Math.Min(label.Length-1, (int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Seam - 0.8f)*(label.Length / 0.41f))))] ?? "", Colour.White, f);
-                    DrawOutline(x + 5+100, y + m[1] * 5 + 5, label[Math.Min(label.Length-1, (int)((int)((PitchDescriptionManager.Instance.List[listV[lidx]].Spin - 0.8f)*(label.Length / 0.41f))))] ?? "", Colour.White, f);
-                    DrawOutline(x + 5+100, y + m[1] * 6 + 5, label2[Math.Min(label2.Length-1, (int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.9f) * 30))] ?? "", Colour.White, f);
+                    DrawOutline(x + 5+100, y + m[1] * 3 + 5, levelLabels[Math.Min(levelLabels.Length-1,(int)((PitchDescriptionManager.Instance.List[listV[lidx]].Swing - 0.8f)*(levelLabels.Length / 0.41f)))] ?? "", Colour.White, f);
+                    DrawOutline(x + 5+100, y + m[1] * 4 + 5, levelLabels[Math.Min(levelLabels.Length-1, (int)((PitchDescriptionManager.Instance.List[listV[lidx]].Seam - 0.8f)*(levelLabels.Length / 0.41f)))] ?? "", Colour.White, f);
+                    DrawOutline(x + 5+100, y + m[1] * 5 + 5, levelLabels[Math.Min(levelLabels.Length-1, (int)((PitchDescriptionManager.Instance.List[listV[lidx]].Spin - 0.8f)*(levelLabels.Length / 0.41f)))] ?? "", Colour.White, f);
+                    DrawOutline(x + 5+100, y + m[1] * 6 + 5, outfieldLabels[Math.Min(outfieldLabels.Length-1, (int)((PitchDescriptionManager.Instance.List[listV[lidx]].Friction - 0.9f) * 30))] ?? "", Colour.White, f);
 
                 }
 
