@@ -17,7 +17,7 @@ namespace Cricket.Main
         private Colour colour = new Colour(1.0f, 1.0f, 1.0f, 1.0f);
         private List<MenuOption> option = new List<MenuOption>();
         int iIdx = -1;
-        int iIdx2 = -1;
+        int playerIndex = -1;
         private string team = "";
         private bool firstRun = true;
         protected static Colour light2 = new Colour(0.3f, 0.3f, 0.4f, 0.8f);
@@ -49,20 +49,20 @@ namespace Cricket.Main
         private void CreateMenu()
         {
             team = parent.InningStatistics[this.iIdx].Team1;
-            int idx = parent.InningNumber;
+            int maxInnings = parent.InningNumber;
 
-            while (idx >= parent.InningStatistics.Length) { idx--; }
+            while (maxInnings >= parent.InningStatistics.Length) { maxInnings--; }
 
-            while (idx > 0 && parent.InningStatistics[idx] == null) { idx--; }
+            while (maxInnings > 0 && parent.InningStatistics[maxInnings] == null) { maxInnings--; }
 
-            if (parent.IsSplit && parent.SplitCount > 0) { idx = 1; }
+            if (parent.IsSplit && parent.SplitCount > 0) { maxInnings = 1; }
 
             this.option = new List<MenuOption>();
             this.option.Add( new MenuOptionImage(    155,  2, 185, 32, 0, iIdx  == 0,   "gui", "gui", "prev"));
-            this.option.Add( new MenuOptionImage(OpenGL.Width - 190 + 5, 2, OpenGL.Width - 190 + 35, 32, 1, iIdx  == idx, "gui", "gui", "next"));
+            this.option.Add( new MenuOptionImage(OpenGL.Width - 190 + 5, 2, OpenGL.Width - 190 + 35, 32, 1, iIdx  == maxInnings, "gui", "gui", "next"));
 
-            this.option.Add( new MenuOptionImage(    155, 44, 185, 74, 2, iIdx2 == 0, "gui", "gui", "prev"));
-            this.option.Add( new MenuOptionImage(OpenGL.Width - 190 + 5, 44, OpenGL.Width - 190 + 35, 74, 3, iIdx2 == parent.ScrollWickets, "gui", "gui", "next"));
+            this.option.Add( new MenuOptionImage(    155, 44, 185, 74, 2, playerIndex == 0, "gui", "gui", "prev"));
+            this.option.Add( new MenuOptionImage(OpenGL.Width - 190 + 5, 44, OpenGL.Width - 190 + 35, 74, 3, playerIndex == parent.ScrollWickets, "gui", "gui", "next"));
         }
 
         /// <summary>
@@ -71,30 +71,30 @@ namespace Cricket.Main
         /// <param name="ms">Number of milleseconds passed since the last time this method was called.</param>
         public override void ProcessInput(float ms)
         {
-            int idx = parent.InningNumber;
-            while (idx >= parent.InningStatistics.Length) { idx--; }
+            int maxInnings = parent.InningNumber;
+            while (maxInnings >= parent.InningStatistics.Length) { maxInnings--; }
 
             // Steps back from the current innings to the newest one that has statistics, never
             // below 0. The same clamp appears in CreateMenu and ProcessVisual and must stay
             // identical so the "next" limit and the "did not bat" test agree.
-            while (idx > 0 && parent.InningStatistics[idx] == null) { idx--; }
+            while (maxInnings > 0 && parent.InningStatistics[maxInnings] == null) { maxInnings--; }
 
             // Keeps the clamped innings before the split override, so the first view opens on the
             // real latest innings rather than index 1.
-            int idxTemp = idx;
+            int latestInnings = maxInnings;
 
             // In a split match the innings navigation is capped at index 1 regardless of
             // InningNumber.
-            if (parent.IsSplit && parent.SplitCount > 0) { idx = 1; }
+            if (parent.IsSplit && parent.SplitCount > 0) { maxInnings = 1; }
 
             // First pass only: selects the latest innings and the batter currently on strike. If
-            // the facing batter is not in BattingOrder, iIdx2 stays -1 and ProcessVisual turns it
+            // the facing batter is not in BattingOrder, playerIndex stays -1 and ProcessVisual turns it
             // into 0.
             if (firstRun)
             {
                 firstRun = false;
-                iIdx = idxTemp;
-                iIdx2 = -1;
+                iIdx = latestInnings;
+                playerIndex = -1;
 
                 string playerNameFacing = "";
                 if (parent.InningStatistics[iIdx].Facing == 0) { playerNameFacing = parent.InningStatistics[iIdx].Batter1; }
@@ -104,7 +104,7 @@ namespace Cricket.Main
                 {
                     if (parent.InningStatistics[iIdx].BattingOrder[i].CompareTo(playerNameFacing) == 0)
                     {
-                        iIdx2 = i;
+                        playerIndex = i;
                         break;
                     }
                 }
@@ -130,13 +130,13 @@ namespace Cricket.Main
                 switch (aq) {
                     // Changing innings resets the batter to the first in the order, since batter
                     // indices differ between innings.
-                    case 0: if (iIdx > 0) { iIdx--; iIdx2 = 0; CreateMenu(); } break;
-                    case 1: if (iIdx < idx) { iIdx++; iIdx2 = 0; CreateMenu(); } break;
-                    case 2: if (iIdx2 > 0) { iIdx2--; CreateMenu(); } break;
+                    case 0: if (iIdx > 0) { iIdx--; playerIndex = 0; CreateMenu(); } break;
+                    case 1: if (iIdx < maxInnings) { iIdx++; playerIndex = 0; CreateMenu(); } break;
+                    case 2: if (playerIndex > 0) { playerIndex--; CreateMenu(); } break;
                     // The batter index may pass the end of BattingOrder. ProcessVisual then lists
                     // squad players who have not batted, so up to 11 entries in all (indices 0 to
                     // 10) can be viewed.
-                    case 3: if (iIdx2 < 10) { iIdx2++; CreateMenu(); } break;
+                    case 3: if (playerIndex < 10) { playerIndex++; CreateMenu(); } break;
                 }
                 return;
             }
@@ -188,7 +188,7 @@ namespace Cricket.Main
                 string temp = "wagonwheel";
                 List<string> tempList = new List<string>();
 
-                // Reuses the screen's own drawing. iIdx, iIdx2 and team are overwritten for each
+                // Reuses the screen's own drawing. iIdx, playerIndex and team are overwritten for each
                 // batter and are not restored afterwards.
                 for (int i = 0; i <= parent.InningNumber; i++)
                 {
@@ -204,19 +204,19 @@ namespace Cricket.Main
                             string end = name + "-" + i;
                             string temp2 = temp + "-" + end;
 
-                            this.iIdx2 = -1;
+                            this.playerIndex = -1;
                             for (int j = 0; j < parent.InningStatistics[i].BattingOrder.Count; j++)
                             {
                                 if (parent.InningStatistics[i].BattingOrder[j].CompareTo(name) == 0)
                                 {
-                                    this.iIdx2 = j;
+                                    this.playerIndex = j;
                                     break;
                                 }
                             }
 
                             // Batters missing from BattingOrder are skipped, because ProcessVisual
                             // looks up the name by order index.
-                            if (iIdx2 != -1)
+                            if (playerIndex != -1)
                             {
                                 // Draws into the current framebuffer and reads it straight back.
                                 // ms = 10 skips the cursor and the fade-in, which ProcessVisual
@@ -324,10 +324,10 @@ namespace Cricket.Main
             // Indices within BattingOrder show batters in order. Indices beyond it show squad
             // players who are not in BattingOrder, in squad order. An index past that list throws
             // before the try block below.
-            if (iIdx2 < parent.InningStatistics[iIdx].BattingOrder.Count)
+            if (playerIndex < parent.InningStatistics[iIdx].BattingOrder.Count)
             {
-                if (iIdx2 == -1) { iIdx2 = 0; }
-                name = iIdx2 < parent.InningStatistics[iIdx].BattingOrder.Count ? parent.InningStatistics[iIdx].BattingOrder[iIdx2] : "";
+                if (playerIndex == -1) { playerIndex = 0; }
+                name = playerIndex < parent.InningStatistics[iIdx].BattingOrder.Count ? parent.InningStatistics[iIdx].BattingOrder[playerIndex] : "";
             }
             else
             {
@@ -348,7 +348,7 @@ namespace Cricket.Main
                         players.Add(TeamManager.Instance.TeamList[team].Players[i]);
                     }
                 }
-                name = players[iIdx2-parent.InningStatistics[iIdx].BattingOrder.Count];
+                name = players[playerIndex-parent.InningStatistics[iIdx].BattingOrder.Count];
             }
 
             if (name.Length > 0)
@@ -373,12 +373,12 @@ namespace Cricket.Main
                 // for the Off/Leg/SR panel on the right.
                 int width = _font.MeasureString("0")[0] * 10;
 
-                int idx = parent.InningNumber;
-                while (idx >= parent.InningStatistics.Length) { idx--; }
+                int maxInnings = parent.InningNumber;
+                while (maxInnings >= parent.InningStatistics.Length) { maxInnings--; }
 
-                while (idx > 0 && parent.InningStatistics[idx] == null) { idx--; }
+                while (maxInnings > 0 && parent.InningStatistics[maxInnings] == null) { maxInnings--; }
 
-                if (parent.IsSplit && parent.SplitCount > 0) { idx = 1; }
+                if (parent.IsSplit && parent.SplitCount > 0) { maxInnings = 1; }
 
                 try
                 {
@@ -392,7 +392,7 @@ namespace Cricket.Main
                     } else {
                         // Earlier innings are finished, so an unused player there "did not bat".
                         // In the latest innings they are "still to bat".
-                        if (iIdx < idx) { statistics += " - did not bat"; }
+                        if (iIdx < maxInnings) { statistics += " - did not bat"; }
                         else { statistics += " - still to bat"; }
                     }
 
