@@ -227,34 +227,34 @@ namespace Cricket.Main
                 
                 // The popup is centred under the button with 5 px of padding each side; for
                 // example, a 60 px label on a box from 100 to 200 spans 115 to 185.
-                int r1 = x1 + (x2 - x1) / 2 - extent[0] / 2 - 5;
-                // This works out to y2 + 5, so the popup starts 5 px below the button.
-                int r2 = y2 + 5 - 5 + 5;
-                int r3 = x1 + (x2 - x1) / 2 + extent[0] / 2 + 5;
-                int r4 = y2 + 5 + extent[1] + 5 + 5;
+                int popupLeft = x1 + (x2 - x1) / 2 - extent[0] / 2 - 5;
+                // The popup starts 5 px below the button.
+                int popupTop = y2 + 5;
+                int popupRight = x1 + (x2 - x1) / 2 + extent[0] / 2 + 5;
+                int popupBottom = y2 + 5 + extent[1] + 5 + 5;
                 // If the popup runs past the right edge of the screen, shift it left so its right
                 // side sits on the last pixel column.
-                if (r3 > GameObject.OptionsManager.Instance.Width - 1)
+                if (popupRight > GameObject.OptionsManager.Instance.Width - 1)
                 {
                     Gl.glPushMatrix();
-                    Gl.glTranslatef(GameObject.OptionsManager.Instance.Width - 1 - r3, 0, 0);
+                    Gl.glTranslatef(GameObject.OptionsManager.Instance.Width - 1 - popupRight, 0, 0);
                 }
                 // If the popup runs past the left edge, shift it right so it starts at x = 1.
-                if (r1 < 0)
+                if (popupLeft < 0)
                 {
                     Gl.glPushMatrix();
-                    Gl.glTranslatef(-r1 + 1, 0, 0);
+                    Gl.glTranslatef(-popupLeft + 1, 0, 0);
                 }
-                GameStateMenu.DrawButton5(r1, r2,
-                    r3, r4, disable);
-                GameState.DrawOutline(r1 + 5, r2 + 5 + extent[1], popOver, global::Utility.Graphics.Colour.White, font);
+                GameStateMenu.DrawButton5(popupLeft, popupTop,
+                    popupRight, popupBottom, disable);
+                GameState.DrawOutline(popupLeft + 5, popupTop + 5 + extent[1], popOver, global::Utility.Graphics.Colour.White, font);
                 // One matrix is popped for each shift above that pushed one, so the pushes and
                 // pops stay balanced.
-                if (r3 > GameObject.OptionsManager.Instance.Width - 1)
+                if (popupRight > GameObject.OptionsManager.Instance.Width - 1)
                 {
                     Gl.glPopMatrix();
                 }
-                if (r1 < 0)
+                if (popupLeft < 0)
                 {
                     Gl.glPopMatrix();
                 }
