@@ -74,13 +74,13 @@ namespace Cricket.Main
         /// </summary>
         public override void Draw()
         {
-            bool mdflag = false;
+            bool hovered = false;
 
             // Hover framing only applies when not selected; the selected branch below wins
-            // otherwise, and only the hover case sets mdflag for the tooltip.
+            // otherwise, and only the hover case sets hovered for the tooltip.
             if ((!selected) && (MouseOver(SDL.MouseX, SDL.MouseY)))
             {
-                mdflag = true;
+                hovered = true;
                 String _key = "box";
 
                 float width = SpritesheetManager.Instance.GetSpriteSheet("gui").Sprites["gui"].Animations[_key + "_topright"].Frames[0].Width;
@@ -197,7 +197,7 @@ namespace Cricket.Main
             }
 
             // draw tooltip
-            if (mdflag)
+            if (hovered)
             {
                 // Wrap width in pixels; tips over 128 characters get a box twice as wide, giving
                 // fewer, longer lines.
@@ -256,12 +256,12 @@ namespace Cricket.Main
                 }
 
                 // The first line's height is used as the height for every line.
-                int[] mzs = f.MeasureString(lines[0]);
+                int[] lineSize = f.MeasureString(lines[0]);
 
                 // Box bottom: 10 pixels of padding plus each line's height, with 5 pixels between
                 // lines. Example: 3 lines of height 12 starting at ty 100 give 100 + 10 + 17*2 +
                 // 12 = 156.
-                int bottom = ty + 10 + (mzs[1] + 5) * (lines.Count - 1) + mzs[1];
+                int bottom = ty + 10 + (lineSize[1] + 5) * (lines.Count - 1) + lineSize[1];
 
                 int right = tx + maxlinelength + 10;
 
@@ -279,7 +279,7 @@ namespace Cricket.Main
 
                 // draw each line
 
-                ty += mzs[1];
+                ty += lineSize[1];
 
                 for (int i = 0; i < lines.Count; i++)
                 {
@@ -292,7 +292,7 @@ namespace Cricket.Main
                     Gl.glColor4f(1f, 1f, 1f, 1f);
                     f.DrawString(tx + 5, ty + 5, lines[i], 0);
                     // Line pitch matches the 5 pixel gap used when sizing the box above.
-                    ty += mzs[1] + 5;
+                    ty += lineSize[1] + 5;
                 }
             }
         }
