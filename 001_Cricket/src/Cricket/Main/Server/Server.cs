@@ -256,19 +256,19 @@ namespace Cricket.Main.Server
 				return;
 			}
 
-			String username1 = "";
+			String sender = "";
 
 			foreach (String user in this.connections.Keys)
 			{
 				if (this.connections[user] == handler)
 				{
-					username1 = user;
+					sender = user;
 					break;
 				}
 			}
 
 			{
-				message = "<server-message><command>chat</command><text>" + text + "</text><user>" + username1 + "</user></server-message>";
+				message = "<server-message><command>chat</command><text>" + text + "</text><user>" + sender + "</user></server-message>";
 				this.Send(this.connections[username], message);
 			}
 		}
