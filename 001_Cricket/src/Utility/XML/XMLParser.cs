@@ -386,7 +386,7 @@ namespace Utility.XML
                             node.Parent = currentNode;
                             node.Tag = tag;
                             node.Value = "";
-                            node.Type = 1;
+                            node.Type = XMLParser.XML_NODE_ELEMENT;
                             currentNode.Child.Add(node);
                             // set the current node to the node that was added on.
                             currentNode = (XMLNode)currentNode.Child[currentNode.Child.Count - 1];
@@ -401,7 +401,7 @@ namespace Utility.XML
                             root.Parent = null;
                             root.Tag = tag;
                             root.Value = "";
-                            root.Type = 1;
+                            root.Type = XMLParser.XML_NODE_ELEMENT;
                             currentNode = root;
                         }
                         value = "";
@@ -413,7 +413,7 @@ namespace Utility.XML
                         if(value.Length > 0)
                         {
                             currentNode.Value = value;
-                            currentNode.Type = 2;
+                            currentNode.Type = XMLParser.XML_NODE_VALUE;
                         }
                         // add a terminate node to the parent node of this level (attributes included).
                         if(currentNode.Parent != null)
@@ -425,7 +425,7 @@ namespace Utility.XML
                             terminate.Parent = currentNode.Parent;
                             terminate.Tag = tag;
                             terminate.Value = "";
-                            terminate.Type = 3;
+                            terminate.Type = XMLParser.XML_NODE_TERMINATE;
                             currentNode.Parent.Child.Add(terminate);
                         }
                         
