@@ -65,9 +65,9 @@ namespace Utility.XML
             String tag = "";
             // current value string.
             String value = "";
-            String temp = "";
+            String attributeToken = "";
             // current attribute list.
-            ArrayList attribute = new ArrayList();
+            ArrayList attributeTokens = new ArrayList();
             // booleans to tell if we are recording the tag or value.
             bool recordtag = false;
             bool recordopen = false;
@@ -90,25 +90,25 @@ namespace Utility.XML
                     recordopen = false;
                     recordvalue = false;
                     recordattr = false;
-                    attribute = new ArrayList();
+                    attributeTokens = new ArrayList();
                     tag = "";
-                    temp = "";
+                    attributeToken = "";
                 }
                 // end of a tag.
                 else if (c == '>')
                 {
-                    if (temp.Length > 0)
-                        attribute.Add(temp);
+                    if (attributeToken.Length > 0)
+                        attributeTokens.Add(attributeToken);
 
                     // work out the attributes.
-                    ArrayList att = new ArrayList();
+                    ArrayList attributes = new ArrayList();
                     // Each attribute token is split at its first '='; a token with no '=' goes to
                     // the catch below.
-                    if (attribute.Count > 0)
+                    if (attributeTokens.Count > 0)
                     {
-                        for (int i = 0; i < attribute.Count; i++)
+                        for (int i = 0; i < attributeTokens.Count; i++)
                         {
-                            String str = (String)attribute[i];
+                            String str = (String)attributeTokens[i];
                             XMLAttribute attr = null;
                             // name until = sign, rest will be value (gets rid of attr name).
                             try
@@ -131,7 +131,7 @@ namespace Utility.XML
                                 if (attr.Value[j] == '"')
                                     attr.Value = attr.Value.Remove(j, 1);
                             }
-                            att.Add(attr);
+                            attributes.Add(attr);
                         }
                     }
 
@@ -152,7 +152,7 @@ namespace Utility.XML
                             XMLNode node = new XMLNode();
                             node.Index = nodepos;
                             node.Child = new ArrayList();
-                            node.Attribute = att;
+                            node.Attribute = attributes;
                             node.Parent = currentNode;
                             node.Tag = tag;
                             node.Value = "";
@@ -168,7 +168,7 @@ namespace Utility.XML
                             // its the root node.
                             root = new XMLNode();
                             root.Index = 0;
-                            root.Attribute = att;
+                            root.Attribute = attributes;
                             root.Child = new ArrayList();
                             root.Parent = null;
                             root.Tag = tag;
@@ -193,7 +193,7 @@ namespace Utility.XML
                         {
                             XMLNode terminate = new XMLNode();
                             terminate.Child = new ArrayList();
-                            terminate.Attribute = att;
+                            terminate.Attribute = attributes;
                             terminate.Index = currentNode.Parent.Child.Count;
                             terminate.Parent = currentNode.Parent;
                             terminate.Tag = tag;
@@ -276,14 +276,14 @@ namespace Utility.XML
                         // found seperator, append loaded tag and start reading another one.
                         if (c == ' ')
                         {
-                            if (temp.Length > 0)
-                                attribute.Add(temp);
-                            temp = "";
+                            if (attributeToken.Length > 0)
+                                attributeTokens.Add(attributeToken);
+                            attributeToken = "";
                         }
                         else
                         {
                             // add char to tag.
-                            temp += c;
+                            attributeToken += c;
                         }
                     }
                     // recording value.
@@ -318,9 +318,9 @@ namespace Utility.XML
             String tag = "";
             // current value string.
             String value = "";
-            String temp = "";
+            String attributeToken = "";
             // current attribute list.
-            ArrayList attribute = new ArrayList();
+            ArrayList attributeTokens = new ArrayList();
             // booleans to tell if we are recording the tag or value.
             bool recordtag = false;
             bool recordopen = false;
@@ -340,30 +340,30 @@ namespace Utility.XML
                     recordopen = false;
                     recordvalue = false;
                     recordattr = false;
-                    attribute = new ArrayList();
+                    attributeTokens = new ArrayList();
                     tag = "";
-                    temp = "";
+                    attributeToken = "";
                 }
                 // end of a tag.
                 else if( c == '>' )
                 {
-                    if(temp.Length > 0)
-                       attribute.Add(temp);                    
+                    if(attributeToken.Length > 0)
+                       attributeTokens.Add(attributeToken);                    
                     
                     // work out the attributes.
-                    ArrayList att = new ArrayList();
-                    if(attribute.Count > 0)
+                    ArrayList attributes = new ArrayList();
+                    if(attributeTokens.Count > 0)
                     {
-                        for(int i = 0; i < attribute.Count; i++)
+                        for(int i = 0; i < attributeTokens.Count; i++)
                         {
-                            String str = (String)attribute[i];
+                            String str = (String)attributeTokens[i];
                             if(str.IndexOf('=') < 0)
                                 continue;
                             XMLAttribute attr = new XMLAttribute(str.Substring(0, str.IndexOf('=')), str.Substring(str.IndexOf('=') + 1));
                             for(int j = attr.Value.Length - 1; j >= 0; j--)
                                 if(attr.Value[j] == '"')
                                     attr.Value = attr.Value.Remove(j, 1);
-                            att.Add(attr);
+                            attributes.Add(attr);
                         }
                     }
                     
@@ -382,7 +382,7 @@ namespace Utility.XML
                             XMLNode node = new XMLNode();
                             node.Index = nodepos;
                             node.Child = new ArrayList();
-                            node.Attribute = att;
+                            node.Attribute = attributes;
                             node.Parent = currentNode;
                             node.Tag = tag;
                             node.Value = "";
@@ -420,7 +420,7 @@ namespace Utility.XML
                         {
                             XMLNode terminate = new XMLNode();
                             terminate.Child = new ArrayList();
-                            terminate.Attribute = att;
+                            terminate.Attribute = attributes;
                             terminate.Index = currentNode.Parent.Child.Count;
                             terminate.Parent = currentNode.Parent;
                             terminate.Tag = tag;
@@ -492,14 +492,14 @@ namespace Utility.XML
                         // found seperator, append loaded tag and start reading another one.
                         if(c == ' ')
                         {
-                            if(temp.Length > 0)
-                               attribute.Add(temp);
-                            temp = "";
+                            if(attributeToken.Length > 0)
+                               attributeTokens.Add(attributeToken);
+                            attributeToken = "";
                         }
                         else 
                         {
                            // add char to tag.
-                            temp += c;
+                            attributeToken += c;
                         }
                     }
                     // recording value.
