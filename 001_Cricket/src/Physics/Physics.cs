@@ -110,15 +110,11 @@ namespace Physics
 
             Vector3D A = a2.Sub(a1).Normalize();
 
-            float projec = (float)Math.Abs(Vector3D.Dot(v, A));
+            float projection = Math.Abs(Vector3D.Dot(v, A));
 
-            A = A.Multiply((float)Math.Sqrt(projec * mass1 * mass2));
+            A = A.Multiply((float)Math.Sqrt(projection * mass1 * mass2));
 
-            Vector3D v11 = new Vector3D();
-
-            v11 = v1.Sub(A.Multiply(1.0f / mass1));
-
-            return v11;
+            return v1.Sub(A.Multiply(1.0f / mass1));
         }
 
 
