@@ -43,10 +43,6 @@ namespace Resources.Fonts
             Gl.glEnable(Gl.GL_ALPHA_TEST);
             Gl.glAlphaFunc(Gl.GL_GREATER, 0);
 
-            // U and V are computed but not used in the loop.
-            int sw = fontWidth, sh = fontWidth;
-            float U = sw / (float)textureWidth, V = sh / (float)textureHeight;
-
             Gl.glBegin(Gl.GL_QUADS);
             for (int i = 0; i < str.Length; i++)
             {
@@ -104,9 +100,6 @@ namespace Resources.Fonts
             Gl.glEnable(Gl.GL_TEXTURE_2D);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureID[0]);
 
-            int sw = fontWidth, sh = fontWidth;
-            float U = sw / (float)textureWidth, V = sh / (float)textureHeight;
-
             Gl.glBegin(Gl.GL_QUADS);
             for (int i = 0; i < str.Length; i++)
             {
@@ -159,9 +152,6 @@ namespace Resources.Fonts
 
             Gl.glEnable(Gl.GL_BLEND);
             Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
-
-            int sw = fontWidth, sh = fontWidth;
-            float U = sw / (float)textureWidth, V = sh / (float)textureHeight;
 
             Gl.glBegin(Gl.GL_QUADS);
             for (int i = 0; i < str.Length; i++)
@@ -221,9 +211,6 @@ namespace Resources.Fonts
             Gl.glEnable(Gl.GL_ALPHA_TEST);
             Gl.glAlphaFunc(Gl.GL_GREATER, 0);
 
-            int sw = fontWidth, sh = fontWidth;
-            float U = sw / (float)textureWidth, V = sh / (float)textureHeight;
-
             Gl.glBegin(Gl.GL_QUADS);
             for (int i = 0; i < str.Length; i++)
             {
@@ -277,35 +264,34 @@ namespace Resources.Fonts
             Gl.glEnable(Gl.GL_ALPHA_TEST);
             Gl.glAlphaFunc(Gl.GL_GREATER, 0);
 
-            int sw = fontWidth, sh = fontWidth;
-            float U = sw / (float)textureWidth, V = sh / (float)textureHeight;
+            int sw = fontWidth;
 
             float ratio = nw / sw;
 
             Gl.glBegin(Gl.GL_QUADS);
             for (int i = 0; i < str.Length; i++)
             {
-                int _frameNumber = System.Math.Abs((int)str[i]) % 256;
+                int frameNumber = System.Math.Abs((int)str[i]) % 256;
 
-                float fu = (_frameNumber % 16) / 16.0f;
-                float fv = (_frameNumber / 16) / 16.0f;
+                float fu = (frameNumber % 16) / 16.0f;
+                float fv = (frameNumber / 16) / 16.0f;
 
-                float U2 = dim[_frameNumber][0] / (float)textureWidth;
-                float V2 = dim[_frameNumber][1] / (float)textureHeight;
+                float U2 = dim[frameNumber][0] / (float)textureWidth;
+                float V2 = dim[frameNumber][1] / (float)textureHeight;
 
                 Gl.glTexCoord2f(fu, 1.0f - fv);
                 Gl.glVertex2f(x, y);
 
                 Gl.glTexCoord2f(fu + U2, 1.0f - fv);
-                Gl.glVertex2f(x + (dim[_frameNumber][0] / (float)sw) * nw, y);
+                Gl.glVertex2f(x + (dim[frameNumber][0] / (float)sw) * nw, y);
 
                 Gl.glTexCoord2f(fu + U2, 1.0f - (fv + V2));
-                Gl.glVertex2f(x + (dim[_frameNumber][0] / (float)sw) * nw, y + dim[_frameNumber][1]);
+                Gl.glVertex2f(x + (dim[frameNumber][0] / (float)sw) * nw, y + dim[frameNumber][1]);
 
                 Gl.glTexCoord2f(fu, 1.0f - (fv + V2));
-                Gl.glVertex2f(x, y + dim[_frameNumber][1]);
+                Gl.glVertex2f(x, y + dim[frameNumber][1]);
 
-                x += (int)((dim[_frameNumber][0] + 2) * ratio);
+                x += (int)((dim[frameNumber][0] + 2) * ratio);
             }
             Gl.glEnd();
 
@@ -328,21 +314,18 @@ namespace Resources.Fonts
             Gl.glEnable(Gl.GL_ALPHA_TEST);
             Gl.glAlphaFunc(Gl.GL_GREATER, 0);
 
-            int sw = fontWidth, sh = fontWidth;
-            float U = sw / (float)textureWidth, V = sh / (float)textureHeight;
-
             Gl.glBegin(Gl.GL_QUADS);
             for (int i = 0; i < str.Length; i++)
             {
-                int _frameNumber = System.Math.Abs((int)str[i]) % 256;
+                int frameNumber = System.Math.Abs((int)str[i]) % 256;
 
-                float fu = (_frameNumber % 16) / 16.0f;
-                float fv = (_frameNumber / 16) / 16.0f;
+                float fu = (frameNumber % 16) / 16.0f;
+                float fv = (frameNumber / 16) / 16.0f;
 
-                float U2 = dim[_frameNumber][0] / (float)textureWidth;
-                float V2 = dim[_frameNumber][1] / (float)textureHeight;
+                float U2 = dim[frameNumber][0] / (float)textureWidth;
+                float V2 = dim[frameNumber][1] / (float)textureHeight;
 
-                float nw = dim[_frameNumber][0] * (nh / dim[_frameNumber][1]);
+                float nw = dim[frameNumber][0] * (nh / dim[frameNumber][1]);
 
                 Gl.glTexCoord2f(fu, 1.0f - fv);
                 Gl.glVertex2f(x, y);
@@ -356,7 +339,7 @@ namespace Resources.Fonts
                 Gl.glTexCoord2f(fu, 1.0f - (fv + V2));
                 Gl.glVertex2f(x, y + nh);
 
-                x += (int)((dim[_frameNumber][0] + 2) * (nh / dim[_frameNumber][1]));
+                x += (int)((dim[frameNumber][0] + 2) * (nh / dim[frameNumber][1]));
             }
             Gl.glEnd();
 
@@ -395,9 +378,9 @@ namespace Resources.Fonts
         public int[] MeasureStringScaled(string text, float nw, float nh)
         {
             int count = 0;
-            int ImageWidth = fontWidth;
+            int imageWidth = fontWidth;
             int n;
-            float ratio = nw / ImageWidth;
+            float ratio = nw / imageWidth;
 
             for (n = 0; n < text.Length; n++)
             {
