@@ -151,7 +151,6 @@ namespace Resources.Models
             {
                 vertexList[i, 2] -= lowest;
             }
-            System.Console.Write("");
         }
 
         private void RotateX(int idx, float angle)
@@ -181,14 +180,11 @@ namespace Resources.Models
             return;
         }
 
-        private void Project(float x, float y, float z, float cx, float cy, float cz, int idx)
+        private void Project(float x, float y, float z, int idx)
         {
-            float x1 = x;
-            float y1 = y;
-
             //Project it
-            projectedList[idx, 0] = x1;
-            projectedList[idx, 1] = y1;
+            projectedList[idx, 0] = x;
+            projectedList[idx, 1] = y;
             projectedList[idx, 2] = z;
         }
 
@@ -687,9 +683,9 @@ namespace Resources.Models
             float rotateY = rotate.Y;
             float rotateZ = rotate.Z;
 
-            rotateX = (((float)rotateX / (float)Math.PI) * 180f);
-            rotateY = (((float)rotateY / (float)Math.PI) * 180f);
-            rotateZ = (((float)rotateZ / (float)Math.PI) * 180f);
+            rotateX = ((rotateX / (float)Math.PI) * 180f);
+            rotateY = ((rotateY / (float)Math.PI) * 180f);
+            rotateZ = ((rotateZ / (float)Math.PI) * 180f);
 
             float[] temp = new float[16];
 
@@ -728,9 +724,9 @@ namespace Resources.Models
 
             // glRotatef takes degrees, so radians are converted here. For example, PI/2 becomes
             // 90.
-            rotateX = (((float)rotateX / (float)Math.PI) * 180f);
-            rotateY = (((float)rotateY / (float)Math.PI) * 180f);
-            rotateZ = (((float)rotateZ / (float)Math.PI) * 180f);
+            rotateX = ((rotateX / (float)Math.PI) * 180f);
+            rotateY = ((rotateY / (float)Math.PI) * 180f);
+            rotateZ = ((rotateZ / (float)Math.PI) * 180f);
 
             for (int i = 0; i < VertexCount; i++)
             {
@@ -841,9 +837,9 @@ namespace Resources.Models
             float rotateY = rotate.Y;
             float rotateZ = rotate.Z;
 
-            rotateX = (((float)rotateX / (float)Math.PI) * 180f);
-            rotateY = (((float)rotateY / (float)Math.PI) * 180f);
-            rotateZ = (((float)rotateZ / (float)Math.PI) * 180f);
+            rotateX = ((rotateX / (float)Math.PI) * 180f);
+            rotateY = ((rotateY / (float)Math.PI) * 180f);
+            rotateZ = ((rotateZ / (float)Math.PI) * 180f);
 
             for (int i = 0; i < VertexCount; i++)
             {
@@ -921,9 +917,9 @@ namespace Resources.Models
             float rotateY = rotate.Y;
             float rotateZ = rotate.Z;
 
-            rotateX = (((float)rotateX / (float)Math.PI) * 180f);
-            rotateY = (((float)rotateY / (float)Math.PI) * 180f);
-            rotateZ = (((float)rotateZ / (float)Math.PI) * 180f);
+            rotateX = ((rotateX / (float)Math.PI) * 180f);
+            rotateY = ((rotateY / (float)Math.PI) * 180f);
+            rotateZ = ((rotateZ / (float)Math.PI) * 180f);
 
             for (int i = 0; i < VertexCount; i++)
             {
