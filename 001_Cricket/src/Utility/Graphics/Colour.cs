@@ -101,10 +101,10 @@ namespace Utility.Graphics
         {
             // Channels are divided by 256, so a byte of 255 gives about 0.996f and never exactly
             // 1.0f. For example, White gives 0.996f on each channel, not 1.0f.
-            red = ((float)c.R) / ((float)256.0f);
-            green = ((float)c.G) / ((float)256.0f);
-            blue = ((float)c.B) / ((float)256.0f);
-            alpha = ((float)c.A) / ((float)256.0f);
+            red = c.R / 256.0f;
+            green = c.G / 256.0f;
+            blue = c.B / 256.0f;
+            alpha = c.A / 256.0f;
         }
 
         /// <summary>
@@ -117,9 +117,9 @@ namespace Utility.Graphics
         {
             // Same 256 divisor as the constructor above. Only the alpha comes from the caller
             // instead of c.A.
-            red = ((float)c.R) / ((float)256.0f);
-            green = ((float)c.G) / ((float)256.0f);
-            blue = ((float)c.B) / ((float)256.0f);
+            red = c.R / 256.0f;
+            green = c.G / 256.0f;
+            blue = c.B / 256.0f;
             alpha = a;
         }
 
