@@ -559,22 +559,22 @@ namespace Utility.Graphics
             for (i = 0; i < 16; i++)
                 m[i] = modelviewprojection[i];
 
-            plane[LEFT] = new Cricket.Utility.Maths.Vector3D(m[3] + m[0], m[7] + m[4], m[3 + 8] + m[8], m[3 + 12] + m[12]);
+            plane[LEFT] = new Cricket.Utility.Maths.Vector3D(m[3] + m[0], m[7] + m[4], m[11] + m[8], m[15] + m[12]);
             plane[LEFT] = plane[LEFT].Normalize();
 
-            plane[RIGHT] = new Cricket.Utility.Maths.Vector3D(m[3] - m[0], m[7] - m[4], m[3 + 8] - m[8], m[3 + 12] - m[12]);
+            plane[RIGHT] = new Cricket.Utility.Maths.Vector3D(m[3] - m[0], m[7] - m[4], m[11] - m[8], m[15] - m[12]);
             plane[RIGHT] = plane[RIGHT].Normalize();
 
-            plane[BOTTOM] = new Cricket.Utility.Maths.Vector3D(m[3] + m[1], m[7] + m[5], m[3 + 8] + m[9], m[3 + 12] + m[13]);
+            plane[BOTTOM] = new Cricket.Utility.Maths.Vector3D(m[3] + m[1], m[7] + m[5], m[11] + m[9], m[15] + m[13]);
             plane[BOTTOM] = plane[BOTTOM].Normalize();
 
-            plane[TOP] = new Cricket.Utility.Maths.Vector3D(m[3] - m[1], m[7] - m[5], m[3 + 8] - m[9], m[3 + 12] - m[13]);
+            plane[TOP] = new Cricket.Utility.Maths.Vector3D(m[3] - m[1], m[7] - m[5], m[11] - m[9], m[15] - m[13]);
             plane[TOP] = plane[TOP].Normalize();
 
-            plane[NEARP] = new Cricket.Utility.Maths.Vector3D(m[3] + m[2], m[7] + m[6], m[3 + 8] + m[10], m[3 + 12] + m[14]);
+            plane[NEARP] = new Cricket.Utility.Maths.Vector3D(m[3] + m[2], m[7] + m[6], m[11] + m[10], m[15] + m[14]);
             plane[NEARP] = plane[NEARP].Normalize();
 
-            plane[FARP] = new Cricket.Utility.Maths.Vector3D(m[3] - m[2], m[7] - m[6], m[3 + 8] - m[10], m[3 + 12] - m[14]);
+            plane[FARP] = new Cricket.Utility.Maths.Vector3D(m[3] - m[2], m[7] - m[6], m[11] - m[10], m[15] - m[14]);
             plane[FARP] = plane[FARP].Normalize();
         }
 
