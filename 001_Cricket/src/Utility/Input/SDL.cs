@@ -30,7 +30,7 @@ namespace Utility.Input
         public const float SPEED = 100f;
         public const float VERTICAL_SPEED = 40f;
 
-        static IntPtr mJoy;
+        static IntPtr joystick;
 
         static float dx, dy, pdx, pdy;
         /// <summary>
@@ -239,7 +239,7 @@ namespace Utility.Input
 
             // Opens only the first joystick; IsGamepadEnabled reports false when this returns a
             // null handle.
-            mJoy = Sdl.SDL_JoystickOpen(0);
+            joystick = Sdl.SDL_JoystickOpen(0);
 
             return true;
         }
@@ -289,7 +289,7 @@ namespace Utility.Input
         {
             get
             {
-                if (mJoy != IntPtr.Zero)
+                if (joystick != IntPtr.Zero)
                     return true;
                 else
                     return false;
@@ -300,8 +300,8 @@ namespace Utility.Input
         /// -1 means not yet sampled; the first Update stores axis readings here and treats them as
         /// the rest position.
         /// </summary>
-        static int cx = -1;
-        static int cy = -1;
+        static int restX = -1;
+        static int restY = -1;
 
         /// <summary>
         /// Order matters: SDL events are pumped before reading state, oldKey is copied before key
@@ -426,7 +426,7 @@ namespace Utility.Input
                     lastClickY = mouseY;
                     // Offset from screen centre, normalised to unit length; the acc check avoids
                     // dividing by zero when clicking the exact centre.
-                    dx = (float)(mouseX - OptionsManager.Instance.Width / 2); ;
+                    dx = (float)(mouseX - OptionsManager.Instance.Width / 2);
                     dy = (float)(mouseY - OptionsManager.Instance.Height / 2);
 
                     acc = (float)(Math.Sqrt(dx * dx + dy * dy));
@@ -516,19 +516,19 @@ namespace Utility.Input
 
                 Sdl.SDL_JoystickUpdate();
 
-                if (cx == -1)
+                if (restX == -1)
                 {
-                    cx = Sdl.SDL_JoystickGetAxis(mJoy, 0);
+                    restX = Sdl.SDL_JoystickGetAxis(joystick, 0);
                 }
-                if (cy == -1)
+                if (restY == -1)
                 {
-                    cy = Sdl.SDL_JoystickGetAxis(mJoy, 1);
+                    restY = Sdl.SDL_JoystickGetAxis(joystick, 1);
                 }
 
                 // Axis values have the rest reading removed, so x is the offset from rest; moves
                 // of 16 or less are ignored as drift.
-                int x = Sdl.SDL_JoystickGetAxis(mJoy, 0) - cx;
-                int y = Sdl.SDL_JoystickGetAxis(mJoy, 1) - cy;
+                int x = Sdl.SDL_JoystickGetAxis(joystick, 0) - restX;
+                int y = Sdl.SDL_JoystickGetAxis(joystick, 1) - restY;
 
                 if (Math.Abs(x) > 16)
                 {
@@ -558,13 +558,13 @@ namespace Utility.Input
 
                 // Check navigation keys
 
-                if (x < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyLeft != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyLeft) > 0))
+                if (x < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyLeft != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyLeft) > 0))
                 {
-                    if (y < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyUp != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyUp) > 0))
+                    if (y < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyUp != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyUp) > 0))
                     {
                         key[OptionsManager.Instance.KeyQ] = true;
                     }
-                    else if (y > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyDown != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyDown) > 0))
+                    else if (y > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyDown != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyDown) > 0))
                     {
                         key[OptionsManager.Instance.KeyZ] = true;
                     }
@@ -573,13 +573,13 @@ namespace Utility.Input
                         key[OptionsManager.Instance.KeyA] = true;
                     }
                 }
-                else if (x > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyRight != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyRight) > 0))
+                else if (x > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyRight != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyRight) > 0))
                 {
-                    if (y < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyUp != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyUp) > 0))
+                    if (y < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyUp != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyUp) > 0))
                     {
                         key[OptionsManager.Instance.KeyE] = true;
                     }
-                    else if (y > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyDown != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyDown) > 0))
+                    else if (y > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyDown != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyDown) > 0))
                     {
                         key[OptionsManager.Instance.KeyC] = true;
                     }
@@ -588,46 +588,46 @@ namespace Utility.Input
                         key[OptionsManager.Instance.KeyD] = true;
                     }
                 }
-                else if (y < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyUp != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyUp) > 0))
+                else if (y < -OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyUp != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyUp) > 0))
                 {
                     key[OptionsManager.Instance.KeyW] = true;
                 }
-                else if (y > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyDown != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyDown) > 0))
+                else if (y > OptionsManager.Instance.Sensitivity || (OptionsManager.Instance.KeyDown != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyDown) > 0))
                 {
                     key[OptionsManager.Instance.KeyX] = true;
                 }
 
                 // Check mouse clicks
 
-                for (int i = 0; i < Sdl.SDL_JoystickNumButtons(mJoy) && i < gamepadButtons.Length; i++)
+                for (int i = 0; i < Sdl.SDL_JoystickNumButtons(joystick) && i < gamepadButtons.Length; i++)
                 {
-                    gamepadButtons[i] = Sdl.SDL_JoystickGetButton(mJoy, i) > 0;
+                    gamepadButtons[i] = Sdl.SDL_JoystickGetButton(joystick, i) > 0;
 
                 }
 
                 // Both JB1 and JB2 held sets key 27 instead of either button; the chain grants
                 // only the first matching button per frame.
-                if (OptionsManager.Instance.KeyJB1 != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyJB1) > 0 &&
-                    OptionsManager.Instance.KeyJB2 != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyJB2) > 0)
+                if (OptionsManager.Instance.KeyJB1 != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyJB1) > 0 &&
+                    OptionsManager.Instance.KeyJB2 != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyJB2) > 0)
                 {
-                    key[27] = true;    // 27
+                    key[27] = true;
                 }
-                else if (OptionsManager.Instance.KeyJB1 != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyJB1) > 0)
+                else if (OptionsManager.Instance.KeyJB1 != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyJB1) > 0)
                 {
                     key[OptionsManager.Instance.KeyB1] = true;
                     leftButton = true;
                 }
-                else if (OptionsManager.Instance.KeyJB2 != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyJB2) > 0)
+                else if (OptionsManager.Instance.KeyJB2 != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyJB2) > 0)
                 {
                     key[OptionsManager.Instance.KeyB2] = true;
                     rightButton = true;
                 }
-                else if (OptionsManager.Instance.KeyJB3 != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyJB3) > 0)
+                else if (OptionsManager.Instance.KeyJB3 != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyJB3) > 0)
                 {
                     key[OptionsManager.Instance.KeyB3] = true;
                     leftButton = true;
                 }
-                else if (OptionsManager.Instance.KeyJB4 != -1 && Sdl.SDL_JoystickGetButton(mJoy, OptionsManager.Instance.KeyJB4) > 0)
+                else if (OptionsManager.Instance.KeyJB4 != -1 && Sdl.SDL_JoystickGetButton(joystick, OptionsManager.Instance.KeyJB4) > 0)
                 {
                     key[OptionsManager.Instance.KeyB4] = true;
                     leftButton = true;
