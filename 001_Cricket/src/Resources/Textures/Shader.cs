@@ -18,22 +18,22 @@ namespace Resources.Textures
 
 		public string GetLog(int id)
 		{
-			int[] success = new int[1];
+			int[] logLength = new int[1];
 
 	        // The same id may name a shader or a program; glIsShader picks which log query
 	        // applies.
 	        if(Gl.glIsShader(id))
-				Gl.glGetShaderiv(id, Gl.GL_INFO_LOG_LENGTH, success);
+				Gl.glGetShaderiv(id, Gl.GL_INFO_LOG_LENGTH, logLength);
 			else
-				Gl.glGetProgramiv(id, Gl.GL_INFO_LOG_LENGTH, success);
+				Gl.glGetProgramiv(id, Gl.GL_INFO_LOG_LENGTH, logLength);
 
-			System.Text.StringBuilder log = new System.Text.StringBuilder(success[0]);
+			System.Text.StringBuilder log = new System.Text.StringBuilder(logLength[0]);
 			int[] len = new int[1];
 
 			if(Gl.glIsShader(id))
-				Gl.glGetShaderInfoLog(id, success[0], len, log);
+				Gl.glGetShaderInfoLog(id, logLength[0], len, log);
 			else
-				Gl.glGetProgramInfoLog(id, success[0], len, log);
+				Gl.glGetProgramInfoLog(id, logLength[0], len, log);
 
 			// Returns null rather than an empty string when there is no log, so callers should
 			// test for null.
