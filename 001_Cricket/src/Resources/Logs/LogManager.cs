@@ -22,14 +22,14 @@ namespace Resources.Logs
         /// <summary>
         /// Written to a fixed file under Game.APPFOLDER, and the file is recreated on every run.
         /// </summary>
-        private string NAME = Game.APPFOLDER + @"\log-client.txt";
+        private string fileName = Game.APPFOLDER + @"\log-client.txt";
 
 
         private LogManager()
         {
             // The constructor truncates the log and writes a header. The writer is closed
             // afterwards, and AddMessage reopens the file for each message.
-            logFile = new StreamWriter(NAME);
+            logFile = new StreamWriter(fileName);
             logFile.WriteLine("LOG MANAGER");
             logFile.WriteLine("-----------");
             logFile.WriteLine();
@@ -64,7 +64,7 @@ namespace Resources.Logs
             // while the field is replaced inside it.
             lock (logLock)
             {
-                logFile = new StreamWriter(NAME, true);
+                logFile = new StreamWriter(fileName, true);
                 // type must be 0, 1 or 2, because it indexes LOG_PREFIX.
                 logFile.WriteLine("(" + DateTime.Now.TimeOfDay.ToString() + ") " + LOG_PREFIX[type] + message);
                 logFile.Close();
