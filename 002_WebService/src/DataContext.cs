@@ -43,7 +43,7 @@ namespace WebService
                 SQLiteCommand command = new SQLiteCommand(sql, connection);
                 result = command.ExecuteScalar();
             }
-            catch(Exception e)
+            catch(Exception)
             {
             }
             finally
@@ -65,7 +65,7 @@ namespace WebService
                 command.Parameters.AddRange(parameters);
                 result = command.ExecuteScalar();
             }
-            catch(Exception e)
+            catch(Exception)
             {
             }
             finally
@@ -86,7 +86,7 @@ namespace WebService
                 SQLiteCommand command = new SQLiteCommand(sql, connection);
                 result = command.ExecuteNonQuery();
             }
-            catch(Exception e)
+            catch(Exception)
             {
             }
             finally
@@ -108,7 +108,7 @@ namespace WebService
                 command.Parameters.AddRange(parameters);
                 result = command.ExecuteNonQuery();
             }
-            catch(Exception e)
+            catch(Exception)
             {
             }
             finally
@@ -131,7 +131,7 @@ namespace WebService
                 reader = command.ExecuteReader();
                 result.Load(reader);
             }
-            catch(Exception e)
+            catch(Exception)
             {
             }
             finally
@@ -156,7 +156,7 @@ namespace WebService
                 reader = command.ExecuteReader();
                 result.Load(reader);
             }
-            catch(Exception e)
+            catch(Exception)
             {
             }
             finally
