@@ -1225,22 +1225,22 @@ namespace Cricket.Main
                         // A side that is not a placeholder gets int.MaxValue. The >= test below
                         // then fails whenever only one side is a placeholder and the other is a
                         // real name.
-                        int num1 = Team1 != null && char.IsDigit(Team1[1]) ? int.Parse("" + Team1[1]) : int.MaxValue;
-                        int num2 = Team2 != null && char.IsDigit(Team2[1]) ? int.Parse("" + Team2[1]) : int.MaxValue;
+                        int gamesBack1 = Team1 != null && char.IsDigit(Team1[1]) ? int.Parse("" + Team1[1]) : int.MaxValue;
+                        int gamesBack2 = Team2 != null && char.IsDigit(Team2[1]) ? int.Parse("" + Team2[1]) : int.MaxValue;
                         // Both referenced fixtures must already exist. Example: with
                         // Game(currPool) = 7, "w2" reads fixture[currPool][5].Winner. The same
                         // lookup with Game = 1 would index below zero, so both teams fall back to
                         // null.
-                        if (parent.Game(currPool) >= num1 && parent.Game(currPool) >= num2)
+                        if (parent.Game(currPool) >= gamesBack1 && parent.Game(currPool) >= gamesBack2)
                         {
                             if (Team1[0] == 'w')
-                                Team1 = parent.fixture[currPool][parent.Game(currPool) - num1].Winner;
+                                Team1 = parent.fixture[currPool][parent.Game(currPool) - gamesBack1].Winner;
                             else if (Team1[0] == 'l')
-                                Team1 = parent.fixture[currPool][parent.Game(currPool) - num1].Team1 == parent.fixture[currPool][parent.Game(currPool) - num1].Winner ? parent.fixture[currPool][parent.Game(currPool) - num1].Team2 : parent.fixture[currPool][parent.Game(currPool) - num1].Team1;
+                                Team1 = parent.fixture[currPool][parent.Game(currPool) - gamesBack1].Team1 == parent.fixture[currPool][parent.Game(currPool) - gamesBack1].Winner ? parent.fixture[currPool][parent.Game(currPool) - gamesBack1].Team2 : parent.fixture[currPool][parent.Game(currPool) - gamesBack1].Team1;
                             if (Team2[0] == 'w')
-                                Team2 = parent.fixture[currPool][parent.Game(currPool) - num2].Winner;
+                                Team2 = parent.fixture[currPool][parent.Game(currPool) - gamesBack2].Winner;
                             else if (Team2[0] == 'l')
-                                Team2 = parent.fixture[currPool][parent.Game(currPool) - num2].Team1 == parent.fixture[currPool][parent.Game(currPool) - num2].Winner ? parent.fixture[currPool][parent.Game(currPool) - num2].Team2 : parent.fixture[currPool][parent.Game(currPool) - num2].Team1;
+                                Team2 = parent.fixture[currPool][parent.Game(currPool) - gamesBack2].Team1 == parent.fixture[currPool][parent.Game(currPool) - gamesBack2].Winner ? parent.fixture[currPool][parent.Game(currPool) - gamesBack2].Team2 : parent.fixture[currPool][parent.Game(currPool) - gamesBack2].Team1;
                             // The resolved names are written back into the shared fixture. Later
                             // lookups, and the red highlight below, then see real team names.
                             next.Team1 = Team1;
