@@ -162,9 +162,9 @@ namespace Cricket {
           }
 
           // At most four offers are shown.
-          int count = 4;
-          while (indexes.Count > count) {
-            indexes.RemoveAt(count);
+          int maxOffers = 4;
+          while (indexes.Count > maxOffers) {
+            indexes.RemoveAt(maxOffers);
           }
 
           Dictionary<string, float[]> nTransfers = new Dictionary<string, float[]>();
@@ -254,28 +254,28 @@ namespace Cricket {
           List<string> originalTeams = new List<string>();
           Dictionary<string, string> oldTeamPairs = new Dictionary<string, string>();
           Dictionary<string, string> newTeamPairs = new Dictionary<string, string>();
-          foreach (string abbrev in currentCountryTeams.Keys) {
+          foreach (string region in currentCountryTeams.Keys) {
             // Generated and existing teams are matched on their first word, the abbreviation.
-            string abrev = abbrev.Split(' ')[0];
-            string temp = "";
+            string regionAbbrev = region.Split(' ')[0];
+            string matchedTeam = "";
             foreach (string existing in GameObject.TeamManager.Instance.TeamList.Keys) {
-              string teabrev = existing.Split(' ')[0];
-              if (abrev == teabrev) {
-                temp = existing;
+              string existingAbbrev = existing.Split(' ')[0];
+              if (regionAbbrev == existingAbbrev) {
+                matchedTeam = existing;
                 break;
               }
             }
 
-            if (temp.Length > 0) {
-              originalTeams.Add(temp);
-              string rep = currentCountryTeams[abbrev];
-              string[] span = rep.Split(' ');
-              string[] span2 = temp.Split(' ');
+            if (matchedTeam.Length > 0) {
+              originalTeams.Add(matchedTeam);
+              string generatedName = currentCountryTeams[region];
+              string[] generatedWords = generatedName.Split(' ');
+              string[] matchedWords = matchedTeam.Split(' ');
               // The new name takes words one and three from the generated name and word two from
               // the existing team; both names must have at least those words or indexing throws.
-              string name = span[0] + " " + span2[1] + " " + span[2];
-              newTeamPairs.Add(abbrev, name);
-              oldTeamPairs.Add(temp, name);
+              string name = generatedWords[0] + " " + matchedWords[1] + " " + generatedWords[2];
+              newTeamPairs.Add(region, name);
+              oldTeamPairs.Add(matchedTeam, name);
             }
           }
 
@@ -478,9 +478,9 @@ namespace Cricket {
               }
             }
 
-            int count = 4;
-            while (indexes.Count > count) {
-              indexes.RemoveAt(count);
+            int maxOffers = 4;
+            while (indexes.Count > maxOffers) {
+              indexes.RemoveAt(maxOffers);
             }
 
             Dictionary<string, float[]> nTransfers = new Dictionary<string, float[]>();
@@ -516,9 +516,9 @@ namespace Cricket {
 
               foreach (string teamKey in teams.Keys) {
                 string name = "";
-                foreach (string nam in currentCountryTeams.Keys) {
-                  if (currentCountryTeams[nam] == teamKey) {
-                    name = nam;
+                foreach (string region in currentCountryTeams.Keys) {
+                  if (currentCountryTeams[region] == teamKey) {
+                    name = region;
                     break;
                   }
                 }
@@ -559,25 +559,25 @@ namespace Cricket {
                   GameObject.TeamManager.Instance.UpdateFlags(image, nTeam.Animation);
                 }
 
-                foreach (string uugh in playerNames[teamKey]) {
-                  if (uugh != player_name && !nTeam.squad.Contains(uugh)) {
-                    nTeam.squad.Add(uugh);
-                    nTeam.Players.Add(uugh);
-                    nTeam.StartingLineup.Add(uugh);
+                foreach (string candidate in playerNames[teamKey]) {
+                  if (candidate != player_name && !nTeam.squad.Contains(candidate)) {
+                    nTeam.squad.Add(candidate);
+                    nTeam.Players.Add(candidate);
+                    nTeam.StartingLineup.Add(candidate);
                   }
 
                   // Generated players are added to the global list; existing players are already
                   // present in it.
-                  if (!GameObject.PlayerDescriptionManager.Instance.List.ContainsKey(uugh)) {
-                    GameObject.PlayerDescriptionManager.Instance.List.Add(uugh, teams[teamKey][uugh]);
+                  if (!GameObject.PlayerDescriptionManager.Instance.List.ContainsKey(candidate)) {
+                    GameObject.PlayerDescriptionManager.Instance.List.Add(candidate, teams[teamKey][candidate]);
                   }
                 }
 
                 GameObject.TeamManager.Instance.TeamList.Add(teamKey, nTeam);
               }
 
-              // originalTeams is reused to collect every player no longer in any squad.
-              originalTeams.Clear();
+              // Collects every player no longer in any squad.
+              List<string> unattached = new List<string>();
               foreach (string s in GameObject.PlayerDescriptionManager.Instance.List.Keys) {
                 bool found = false;
                 foreach (string t in GameObject.TeamManager.Instance.TeamList.Keys) {
@@ -594,11 +594,11 @@ namespace Cricket {
                 }
 
                 if (!found) {
-                  originalTeams.Add(s);
+                  unattached.Add(s);
                 }
               }
 
-              foreach (string s in originalTeams) {
+              foreach (string s in unattached) {
                 // Unattached players are dropped, except the career player, who is kept so the add
                 // below succeeds.
                 if (!GameObject.PlayerDescriptionManager.Instance.List[s].IsPlayer) {
