@@ -143,17 +143,17 @@ namespace Cricket {
         }
 
         if (transferOffers.Count > 0) {
-          List<string> cTransfers = new List<string>();
+          List<string> offerTeams = new List<string>();
           List<int> indexes = new List<int>();
-          foreach (string temp in transferOffers.Keys) {
+          foreach (string offerTeam in transferOffers.Keys) {
             indexes.Add(indexes.Count);
-            cTransfers.Add(temp);
+            offerTeams.Add(offerTeam);
           }
 
           for (int j = 0; j < indexes.Count; j++) {
             for (int k = j + 1; k < indexes.Count; k++) {
               // Index [2] is the club's overall mean, so the strongest clubs are listed first.
-              if (transferOffers[cTransfers[indexes[k]]][2] > transferOffers[cTransfers[indexes[j]]][2]) {
+              if (transferOffers[offerTeams[indexes[k]]][2] > transferOffers[offerTeams[indexes[j]]][2]) {
                 int temp = indexes[j];
                 indexes[j] = indexes[k];
                 indexes[k] = temp;
@@ -167,12 +167,12 @@ namespace Cricket {
             indexes.RemoveAt(maxOffers);
           }
 
-          Dictionary<string, float[]> nTransfers = new Dictionary<string, float[]>();
+          Dictionary<string, float[]> shownOffers = new Dictionary<string, float[]>();
           for (int j = 0; j < indexes.Count; j++) {
-            nTransfers.Add(cTransfers[indexes[j]], transferOffers[cTransfers[indexes[j]]]);
+            shownOffers.Add(offerTeams[indexes[j]], transferOffers[offerTeams[indexes[j]]]);
           }
 
-          GameStateOffer gso = new GameStateOffer(nTransfers, playerTeamScored);
+          GameStateOffer gso = new GameStateOffer(shownOffers, playerTeamScored);
           gso.Parent = this;
           // Runs its own render and input loop until the offer screen sets Action away from -1;
           // DoEvents keeps the window responsive meanwhile.
@@ -187,9 +187,9 @@ namespace Cricket {
           // Action 1 means an offer was accepted; gso.Selected names the new club.
           if (gso.Action == 1) {
             string player_name = FindCareerPlayer();
-            string db_team = FindPlayerTeam(player_name);
-            GameObject.TeamManager.Instance.TeamList[db_team].Players.Remove(player_name);
-            GameObject.TeamManager.Instance.TeamList[db_team].Squad.Remove(player_name);
+            string currentTeam = FindPlayerTeam(player_name);
+            GameObject.TeamManager.Instance.TeamList[currentTeam].Players.Remove(player_name);
+            GameObject.TeamManager.Instance.TeamList[currentTeam].Squad.Remove(player_name);
             GameObject.TeamManager.Instance.TeamList[gso.Selected].Players.Add(player_name);
             GameObject.TeamManager.Instance.TeamList[gso.Selected].Squad.Add(player_name);
             // Moving club costs ten percent of popularity.
@@ -461,16 +461,16 @@ namespace Cricket {
           }
 
           if (transferOffers.Count > 0) {
-            List<string> cTransfers = new List<string>();
+            List<string> offerTeams = new List<string>();
             List<int> indexes = new List<int>();
-            foreach (string temp in transferOffers.Keys) {
+            foreach (string offerTeam in transferOffers.Keys) {
               indexes.Add(indexes.Count);
-              cTransfers.Add(temp);
+              offerTeams.Add(offerTeam);
             }
 
             for (int j = 0; j < indexes.Count; j++) {
               for (int k = j + 1; k < indexes.Count; k++) {
-                if (transferOffers[cTransfers[indexes[k]]][2] > transferOffers[cTransfers[indexes[j]]][2]) {
+                if (transferOffers[offerTeams[indexes[k]]][2] > transferOffers[offerTeams[indexes[j]]][2]) {
                   int temp = indexes[j];
                   indexes[j] = indexes[k];
                   indexes[k] = temp;
@@ -483,12 +483,12 @@ namespace Cricket {
               indexes.RemoveAt(maxOffers);
             }
 
-            Dictionary<string, float[]> nTransfers = new Dictionary<string, float[]>();
+            Dictionary<string, float[]> shownOffers = new Dictionary<string, float[]>();
             for (int j = 0; j < indexes.Count; j++) {
-              nTransfers.Add(cTransfers[indexes[j]], transferOffers[cTransfers[indexes[j]]]);
+              shownOffers.Add(offerTeams[indexes[j]], transferOffers[offerTeams[indexes[j]]]);
             }
 
-            GameStateOffer gso = new GameStateOffer(nTransfers, playerTeamScored);
+            GameStateOffer gso = new GameStateOffer(shownOffers, playerTeamScored);
             gso.Parent = this;
             while (gso.Action == -1) {
               gso.ProcessInput(1);
@@ -500,7 +500,7 @@ namespace Cricket {
 
             if (gso.Action == 1) {
               string player_name = FindCareerPlayer();
-              string db_team = FindPlayerTeam(player_name);
+              string currentTeam = FindPlayerTeam(player_name);
               // The flag names in use are collected, then the old domestic clubs give way to the
               // new level's; the national sides stay for selection and the FTP.
               List<string> animations = new List<string>();
