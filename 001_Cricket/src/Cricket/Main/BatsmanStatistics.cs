@@ -174,16 +174,16 @@ namespace Cricket.Main
         {
             if (shotHits.ContainsKey(bowler) && shotBalls.ContainsKey(bowler) && shotHits[bowler].ContainsKey(k) && shotBalls[bowler].ContainsKey(k))
             {
-                var bh = shotHits[bowler][k];
-                var bb = shotBalls[bowler][k];
+                var hitCount = shotHits[bowler][k];
+                var ballCount = shotBalls[bowler][k];
 
-                if (bb < 1)
-                    bb = 1;
+                if (ballCount < 1)
+                    ballCount = 1;
 
-                if (bh < 0)
-                    bh = 0;
+                if (hitCount < 0)
+                    hitCount = 0;
 
-                return Math.Min(1.0f, (float)bh / (float)bb);
+                return Math.Min(1.0f, (float)hitCount / (float)ballCount);
             }
 
             return -1.0f;
@@ -201,7 +201,7 @@ namespace Cricket.Main
             return 0;
         }
 
-        private static MersenneTwister r = new MersenneTwister(Tao.Sdl.Sdl.SDL_GetTicks());
+        private static MersenneTwister random = new MersenneTwister(Tao.Sdl.Sdl.SDL_GetTicks());
 
         /// <summary>
         /// Picks the computer batsman's next shot against this bowler from shotList. shotList must
@@ -213,9 +213,9 @@ namespace Cricket.Main
             List<float> probabilities = new List<float>(); // Record of probabilities of each shot
             List<string> shots = new List<string>();
 
-            float next = 0.0f;
-            float mn = float.MaxValue;
-            float mx = float.MinValue;
+            float total = 0.0f;
+            float minScore = float.MaxValue;
+            float maxScore = float.MinValue;
 
             foreach (var shot in shotList) //See what the player plays this bowler
             {
@@ -228,22 +228,22 @@ namespace Cricket.Main
                     // is assumed present in shotBalls too.
                     float f = (shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2));
 
-                    if (f < mn)
-                        mn = f;
+                    if (f < minScore)
+                        minScore = f;
 
-                    if (f > mx)
-                        mx = f;
+                    if (f > maxScore)
+                        maxScore = f;
                 }
             }
 
-            if (mn == float.MaxValue)
-                mn = 0;
+            if (minScore == float.MaxValue)
+                minScore = 0;
 
-            if (mx == float.MinValue)
-                mx = 1;
+            if (maxScore == float.MinValue)
+                maxScore = 1;
 
-            if (mn == mx)
-                mx += 0.1f;
+            if (minScore == maxScore)
+                maxScore += 0.1f;
 
             float p;
 
@@ -254,30 +254,30 @@ namespace Cricket.Main
                     p = (shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2));
 
                     probabilities.Add(0.1f + p);
-                    next += probabilities[probabilities.Count - 1];
+                    total += probabilities[probabilities.Count - 1];
                 }
                 else
                 {
                     // A shot with no record for this bowler gets a random score up to 1.125 times
                     // the spread of known scores, so untried shots can still outrank tried ones.
-                    probabilities.Add(0.1f + ((float)r.NextDouble() * 1.125f * (mx - mn)));
-                    next += probabilities[probabilities.Count - 1];
+                    probabilities.Add(0.1f + ((float)random.NextDouble() * 1.125f * (maxScore - minScore)));
+                    total += probabilities[probabilities.Count - 1];
                 }
             }
 
             // Normalises so the scores sum to 1; when the total is 0.1 or less every score is
             // replaced by an independent random value instead.
-            if (next > 0.1f)
+            if (total > 0.1f)
             {
                 for (var i = 0; i < probabilities.Count; i++)
-                    probabilities[i] /= next;
+                    probabilities[i] /= total;
             }
             else
             {
                 if (GameInstance.VERBOSE) GameInstance.NOPLn("NONE");
 
                 for (var i = 0; i < probabilities.Count; i++)
-                    probabilities[i] = (float)r.NextDouble();
+                    probabilities[i] = (float)random.NextDouble();
             }
 
             for (var i = 0; i < probabilities.Count; i++)
@@ -332,7 +332,7 @@ namespace Cricket.Main
                 }
             }
 
-            var defc = 0;
+            var defenceCount = 0;
 
             for (var t = 0; t < probabilities.Count; t++)
             {
@@ -341,30 +341,30 @@ namespace Cricket.Main
                 // Counting here lower-cases the name, while the pick below tests
                 // StartsWith("defense") as written, so the two only agree for lower-case names.
                 if (shots[t].ToLower().StartsWith("defense"))
-                    defc++;
+                    defenceCount++;
             }
 
             // Only with more than one shot and at least one non-defence shot; each pass draws a
             // new number and returns the first non-defence shot, highest probability first, whose
             // probability exceeds it. The loop has no other exit.
-            if (probabilities.Count > 1 && defc != probabilities.Count)
+            if (probabilities.Count > 1 && defenceCount != probabilities.Count)
             {
                 while (true)
                 {
-                    float rrr = (float)r.NextDouble();
+                    float draw = (float)random.NextDouble();
 
                     for (var t = 0; t < probabilities.Count; t++)
                     {
-                        if (!shots[t].StartsWith("defense") && rrr < probabilities[t])
+                        if (!shots[t].StartsWith("defense") && draw < probabilities[t])
                         {
-                            if (GameInstance.VERBOSE) GameInstance.NOPLn("\t" + rrr + " < P(" + shots[t] + ")\n");
+                            if (GameInstance.VERBOSE) GameInstance.NOPLn("\t" + draw + " < P(" + shots[t] + ")\n");
                             return shots[t];
                         }
                     }
                 }
             }
 
-            if (GameInstance.VERBOSE) GameInstance.NOPLn("SHOTS: " + probabilities.Count + " / " + shotList.Count + " DEF: " + defc);
+            if (GameInstance.VERBOSE) GameInstance.NOPLn("SHOTS: " + probabilities.Count + " / " + shotList.Count + " DEF: " + defenceCount);
 
             // Reached with a single shot or all defence shots; the first non-defence shot wins,
             // otherwise the top-ranked shot.
@@ -389,36 +389,36 @@ namespace Cricket.Main
             List<float> probabilities = new List<float>(); // Record of probabilities of each shot
             List<string> shots = new List<string>();
 
-            float next = 0.0f;
-            float mn = float.MaxValue;
-            float mx = float.MinValue;
+            float total = 0.0f;
+            float minScore = float.MaxValue;
+            float maxScore = float.MinValue;
 
             foreach (var shot in shotList) //See what the player plays this bowler
             {
                 shots.Add(shot);
 
-                // Unlike the other overload, the 0.1 offset is included in mn and mx here, but the
-                // spread mx - mn is unchanged by it.
+                // Unlike the other overload, the 0.1 offset is included in minScore and maxScore
+                // here, but the spread maxScore - minScore is unchanged by it.
                 if (shotRuns.ContainsKey(bowler) && shotRuns[bowler].ContainsKey(shot) && shotBalls[bowler][shot] > 0)
                 {
                     float f = 0.1f + ((shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2)));
 
-                    if (f < mn)
-                        mn = f;
+                    if (f < minScore)
+                        minScore = f;
 
-                    if (f > mx)
-                        mx = f;
+                    if (f > maxScore)
+                        maxScore = f;
                 }
             }
 
-            if (mn == float.MaxValue)
-                mn = 0;
+            if (minScore == float.MaxValue)
+                minScore = 0;
 
-            if (mx == float.MinValue)
-                mx = 1;
+            if (maxScore == float.MinValue)
+                maxScore = 1;
 
-            if (mn == mx)
-                mx += 0.1f;
+            if (minScore == maxScore)
+                maxScore += 0.1f;
 
             float p;
 
@@ -428,26 +428,26 @@ namespace Cricket.Main
                 {
                     p = (shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2));
                     probabilities.Add(0.1f + p);
-                    next += probabilities[probabilities.Count - 1];
+                    total += probabilities[probabilities.Count - 1];
                 }
                 else
                 {
-                    probabilities.Add(0.1f + ((float)r.NextDouble() * (mx - mn)));
-                    next += probabilities[probabilities.Count - 1];
+                    probabilities.Add(0.1f + ((float)random.NextDouble() * (maxScore - minScore)));
+                    total += probabilities[probabilities.Count - 1];
                 }
             }
 
-            if (next > 0.1f)
+            if (total > 0.1f)
             {
                 for (var i = 0; i < probabilities.Count; i++)
-                    probabilities[i] /= next;
+                    probabilities[i] /= total;
             }
             else
             {
                 if (GameInstance.VERBOSE) GameInstance.NOPLn("NONE");
 
                 for (var i = 0; i < probabilities.Count; i++)
-                    probabilities[i] = (float)r.NextDouble();
+                    probabilities[i] = (float)random.NextDouble();
             }
 
             for (var i = 0; i < probabilities.Count; i++)
@@ -466,24 +466,24 @@ namespace Cricket.Main
             // gaps is normalised in place, so the caller's dictionary holds the shares afterwards.
             // With no gap weight at all, every probability is replaced by a random value and the
             // earlier scoring is discarded.
-            next = 0.0f;
+            total = 0.0f;
 
             for (var i = 0; i < shotList.Count; i++)
                 if (gaps.ContainsKey(shotList[i]))
-                    next += gaps[shotList[i]];
+                    total += gaps[shotList[i]];
 
-            if (next > 0)
+            if (total > 0)
             {
                 for (var i = 0; i < shotList.Count; i++)
                     if (gaps.ContainsKey(shotList[i]))
                     {
-                        gaps[shotList[i]] /= next;
+                        gaps[shotList[i]] /= total;
                         probabilities[i] *= (gaps[shotList[i]]);
                     }
             }
             else
                 for (var i = 0; i < shotList.Count; i++)
-                    probabilities[i] = (float)r.NextDouble();
+                    probabilities[i] = (float)random.NextDouble();
 
             if (right)
             {
@@ -517,7 +517,7 @@ namespace Cricket.Main
                 }
             }
 
-            var defc = 0;
+            var defenceCount = 0;
             var live = false;
 
             for (var t = 0; t < probabilities.Count; t++)
@@ -525,30 +525,30 @@ namespace Cricket.Main
                 if (GameInstance.VERBOSE) GameInstance.NOPLn(shots[t] + " : " + probabilities[t]);
 
                 if (shots[t].ToLower().StartsWith("defense"))
-                    defc++;
+                    defenceCount++;
 
                 if (!shots[t].StartsWith("defense") && probabilities[t] > 0)
                     live = true;
             }
 
-            if (probabilities.Count > 1 && defc != probabilities.Count && live)
+            if (probabilities.Count > 1 && defenceCount != probabilities.Count && live)
             {
                 while (true)
                 {
-                    float rrr = (float)r.NextDouble();
+                    float draw = (float)random.NextDouble();
 
                     for (var t = 0; t < probabilities.Count; t++)
                     {
-                        if (!shots[t].StartsWith("defense") && rrr < probabilities[t])
+                        if (!shots[t].StartsWith("defense") && draw < probabilities[t])
                         {
-                            if (GameInstance.VERBOSE) GameInstance.NOPLn("\t" + rrr + " < P(" + shots[t] + ")\n");
+                            if (GameInstance.VERBOSE) GameInstance.NOPLn("\t" + draw + " < P(" + shots[t] + ")\n");
                             return shots[t];
                         }
                     }
                 }
             }
 
-            if (GameInstance.VERBOSE) GameInstance.NOPLn("SHOTS: " + probabilities.Count + " / " + shotList.Count + " DEF: " + defc);
+            if (GameInstance.VERBOSE) GameInstance.NOPLn("SHOTS: " + probabilities.Count + " / " + shotList.Count + " DEF: " + defenceCount);
 
             for (var t = 0; t < probabilities.Count; t++)
             {
