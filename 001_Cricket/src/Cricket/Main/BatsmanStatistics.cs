@@ -576,12 +576,12 @@ namespace Cricket.Main
         /// </summary>
         public int GetShotBalls(string bowler)
         {
-            int y = 0;
+            int total = 0;
             if (shotBalls.ContainsKey(bowler))
-                foreach (var x in shotBalls[bowler].Keys)
-                   y += shotBalls[bowler][x];
+                foreach (var shot in shotBalls[bowler].Keys)
+                   total += shotBalls[bowler][shot];
 
-            return y;
+            return total;
         }
 
         public Dictionary<string, Dictionary<string, int>> ShotBalls
@@ -729,12 +729,12 @@ namespace Cricket.Main
             if (!predict.ContainsKey(name) || predict[name].Count == 0)
                 return 0;
 
-            float c = 0;
+            float sum = 0;
 
             for (var i = 0; i < predict[name].Count; i++)
-                c += predict[name][i];
+                sum += predict[name][i];
 
-            return c / predict[name].Count;
+            return sum / predict[name].Count;
         }
 
         /// <summary>
@@ -803,17 +803,17 @@ namespace Cricket.Main
             if (!lateness.ContainsKey(bowler))
                 return -1;
 
-            float s = 0;
-            int i = 0;
+            float sum = 0;
+            int count = 0;
 
             //Get the last N
             for (int x = lateness[bowler].Count - 1; x >= Math.Max(0, lateness[bowler].Count - 7); x--)
             {
-                s += lateness[bowler][x];
-                i++;
+                sum += lateness[bowler][x];
+                count++;
             }
 
-            return s / i;
+            return sum / count;
         }
 
         /// <summary>
@@ -840,20 +840,20 @@ namespace Cricket.Main
                 || !movement[Ball.Instance.LastLine][Ball.Instance.LastLength].ContainsKey(bowler) || movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler].Count == 0)
                 return 0;
 
-            float s = 0;
-            int i = 0;
+            float sum = 0;
+            int count = 0;
 
             //Get the last N
             for (int x = movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler].Count - 1; x >= Math.Max(0, movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler].Count - 7); x--)
             {
-                s += movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler][x];
-                i++;
+                sum += movement[Ball.Instance.LastLine][Ball.Instance.LastLength][bowler][x];
+                count++;
             }
 
-            if (i == 0)
+            if (count == 0)
                 return 0;
 
-            return s / i;
+            return sum / count;
         }
 
         public int[] Wheel
@@ -1292,29 +1292,29 @@ namespace Cricket.Main
 
             for (var i = 0; i < n; i++)
             {
-                LineState k = (LineState)int.Parse(dat.ReadLine());
+                LineState line = (LineState)int.Parse(dat.ReadLine());
 
-                for (int l2 = int.Parse(dat.ReadLine()), l = 0; l < l2; l++)
+                for (int lengthCount = int.Parse(dat.ReadLine()), l = 0; l < lengthCount; l++)
                 {
-                    LengthState l3 = (LengthState)int.Parse(dat.ReadLine());
+                    LengthState length = (LengthState)int.Parse(dat.ReadLine());
 
-                    for (int l4 = int.Parse(dat.ReadLine()), l5 = 0; l5 < l4; l5++)
+                    for (int bowlerCount = int.Parse(dat.ReadLine()), l5 = 0; l5 < bowlerCount; l5++)
                     {
-                        string l6 = dat.ReadLine();
+                        string bowler = dat.ReadLine();
 
                         // Nested levels are created on demand here, so a line or length saved with
                         // no bowlers leaves no entry.
-                        if (!movement.ContainsKey(k))
-                            movement.Add(k, new Dictionary<LengthState, Dictionary<string, List<float>>>());
+                        if (!movement.ContainsKey(line))
+                            movement.Add(line, new Dictionary<LengthState, Dictionary<string, List<float>>>());
 
-                        if (!movement[k].ContainsKey(l3))
-                            movement[k].Add(l3, new Dictionary<string, List<float>>());
+                        if (!movement[line].ContainsKey(length))
+                            movement[line].Add(length, new Dictionary<string, List<float>>());
 
-                        if (!movement[k][l3].ContainsKey(l6))
-                            movement[k][l3].Add(l6, new List<float>());
+                        if (!movement[line][length].ContainsKey(bowler))
+                            movement[line][length].Add(bowler, new List<float>());
 
-                        for (int y = int.Parse(dat.ReadLine()), u = 0; u < y; u++)
-                            movement[k][l3][l6].Add(float.Parse(dat.ReadLine()));
+                        for (int moveCount = int.Parse(dat.ReadLine()), u = 0; u < moveCount; u++)
+                            movement[line][length][bowler].Add(float.Parse(dat.ReadLine()));
                     }
                 }
             }
