@@ -121,7 +121,7 @@ namespace Cricket.Main
             shotBalls[bowler][shot]++;
 
             if (bouncer)
-                shotBalls[bowler][shot] += Math.Max(1, (int)(((float)PlayerDescriptionManager.Instance.List[bowler].Skill / 100.0f * 2) + 0.5f));
+                shotBalls[bowler][shot] += Math.Max(1, (int)((PlayerDescriptionManager.Instance.List[bowler].Skill / 100.0f * 2) + 0.5f));
 
             if (!shotRuns.ContainsKey(bowler))
                 shotRuns[bowler] = new Dictionary<string, float>();
@@ -129,7 +129,7 @@ namespace Cricket.Main
             if (!shotRuns[bowler].ContainsKey(shot))
                 shotRuns[bowler][shot] = 0.0f;
 
-            shotRuns[bowler][shot] += ((float)(1 + runs));
+            shotRuns[bowler][shot] += 1 + runs;
 
             // A dot ball shrinks the whole running total, not just this ball's share: a total of
             // 10 becomes (10 + 1) * 0.75 = 8.25.
@@ -158,12 +158,12 @@ namespace Cricket.Main
         {
             foreach (var k in shotBalls.Keys)
                 foreach (var k2 in shotBalls[k].Keys)
-                    shotHits[k][k2] = (int)((float)shotHits[k][k2] * ratio);
+                    shotHits[k][k2] = (int)(shotHits[k][k2] * ratio);
 
             foreach (var k in shotHits.Keys)
                 foreach (var k2 in shotHits[k].Keys)
                     if (shotRuns.ContainsKey(k) && shotRuns[k].ContainsKey(k2))
-                        shotRuns[k][k2] = (float)((int)((float)(shotRuns[k][k2]) * ratio));
+                        shotRuns[k][k2] = (int)(shotRuns[k][k2] * ratio);
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace Cricket.Main
                 if (hitCount < 0)
                     hitCount = 0;
 
-                return Math.Min(1.0f, (float)hitCount / (float)ballCount);
+                return Math.Min(1.0f, (float)hitCount / ballCount);
             }
 
             return -1.0f;
@@ -226,7 +226,7 @@ namespace Cricket.Main
                     // Runs per shot squared: 6 runs over 3 balls gives 6 / 9 = 0.67, so shots
                     // faced often score lower even at the same run rate. A key present in shotRuns
                     // is assumed present in shotBalls too.
-                    float f = (shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2));
+                    float f = shotRuns[bowler][shot] / (float)Math.Pow(shotBalls[bowler][shot], 2);
 
                     if (f < minScore)
                         minScore = f;
@@ -251,7 +251,7 @@ namespace Cricket.Main
             {
                 if (shotRuns.ContainsKey(bowler) && shotRuns[bowler].ContainsKey(shot))
                 {
-                    p = (shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2));
+                    p = shotRuns[bowler][shot] / (float)Math.Pow(shotBalls[bowler][shot], 2);
 
                     probabilities.Add(0.1f + p);
                     total += probabilities[probabilities.Count - 1];
@@ -286,7 +286,7 @@ namespace Cricket.Main
                 // shotHits and shotBalls.
                 if (shotHits.ContainsKey(bowler) && shotBalls.ContainsKey(bowler) && shotHits[bowler].ContainsKey(shotList[i]) && shotBalls[bowler].ContainsKey(shotList[i]))
                 {
-                    float ratio = (float)shotHits[bowler][shotList[i]] / (float)shotBalls[bowler][shotList[i]];
+                    float ratio = (float)shotHits[bowler][shotList[i]] / shotBalls[bowler][shotList[i]];
 
                     if (ratio < 0.01f)
                         ratio = 0.01f;
@@ -303,14 +303,14 @@ namespace Cricket.Main
                 // gives 0.001.
                 for (var i = 0; i < shots.Count; i++)
                     if (ShotDescriptionManager.Instance.ShotList[shots[i]].Direction.X > 0 && tdx < 0)
-                        probabilities[i] *= ((float)Math.Pow(Math.Max(0.1f, 1.0f + tdx), 3));
+                        probabilities[i] *= (float)Math.Pow(Math.Max(0.1f, 1.0f + tdx), 3);
 
             }
             else
             {
                 for (var i = 0; i < shots.Count; i++)
                     if (ShotDescriptionManager.Instance.ShotList[shots[i]].Direction.X > 0 && tdx > 0)
-                        probabilities[i] *= ((float)Math.Pow(Math.Max(0.1f, 1.0f - tdx), 3));
+                        probabilities[i] *= (float)Math.Pow(Math.Max(0.1f, 1.0f - tdx), 3);
             }
             
             // Sorts shots and probabilities together in descending order of probability; the two
@@ -401,7 +401,7 @@ namespace Cricket.Main
                 // here, but the spread maxScore - minScore is unchanged by it.
                 if (shotRuns.ContainsKey(bowler) && shotRuns[bowler].ContainsKey(shot) && shotBalls[bowler][shot] > 0)
                 {
-                    float f = 0.1f + ((shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2)));
+                    float f = 0.1f + (shotRuns[bowler][shot] / (float)Math.Pow(shotBalls[bowler][shot], 2));
 
                     if (f < minScore)
                         minScore = f;
@@ -426,7 +426,7 @@ namespace Cricket.Main
             {
                 if (shotRuns.ContainsKey(bowler) && shotRuns[bowler].ContainsKey(shot) && shotBalls[bowler][shot] > 0)
                 {
-                    p = (shotRuns[bowler][shot]) / (float)(Math.Pow(shotBalls[bowler][shot], 2));
+                    p = shotRuns[bowler][shot] / (float)Math.Pow(shotBalls[bowler][shot], 2);
                     probabilities.Add(0.1f + p);
                     total += probabilities[probabilities.Count - 1];
                 }
@@ -454,7 +454,7 @@ namespace Cricket.Main
             {
                 if (shotHits.ContainsKey(bowler) && shotBalls.ContainsKey(bowler) && shotHits[bowler].ContainsKey(shotList[i]) && shotBalls[bowler].ContainsKey(shotList[i]) && shotBalls[bowler][shotList[i]] > 0)
                 {
-                    float ratio = (float)shotHits[bowler][shotList[i]] / (float)shotBalls[bowler][shotList[i]];
+                    float ratio = (float)shotHits[bowler][shotList[i]] / shotBalls[bowler][shotList[i]];
 
                     if (ratio < 0.01f)
                         ratio = 0.01f;
@@ -478,7 +478,7 @@ namespace Cricket.Main
                     if (gaps.ContainsKey(shotList[i]))
                     {
                         gaps[shotList[i]] /= total;
-                        probabilities[i] *= (gaps[shotList[i]]);
+                        probabilities[i] *= gaps[shotList[i]];
                     }
             }
             else
@@ -490,14 +490,14 @@ namespace Cricket.Main
 
                 for (var i = 0; i < shots.Count; i++)
                     if (ShotDescriptionManager.Instance.ShotList[shots[i]].Direction.X > 0 && tdx < 0)
-                        probabilities[i] *= ((float)Math.Pow(Math.Max(0.1f, 1.0f + tdx), 3));
+                        probabilities[i] *= (float)Math.Pow(Math.Max(0.1f, 1.0f + tdx), 3);
 
             }
             else
             {
                 for (var i = 0; i < shots.Count; i++)
                     if (ShotDescriptionManager.Instance.ShotList[shots[i]].Direction.X > 0 && tdx > 0)
-                        probabilities[i] *= ((float)Math.Pow(Math.Max(0.1f, 1.0f - tdx), 3));
+                        probabilities[i] *= (float)Math.Pow(Math.Max(0.1f, 1.0f - tdx), 3);
             }
 
             for (var i = 0; i < probabilities.Count; i++)
@@ -630,7 +630,7 @@ namespace Cricket.Main
                 if (offb <= 0)
                     return 1;
 
-                return (float)offr / (float)offb;
+                return (float)offr / offb;
             }
         }
 
@@ -641,7 +641,7 @@ namespace Cricket.Main
                 if (legb <= 0)
                     return 1;
 
-                return (float)legr / (float)legb;
+                return (float)legr / legb;
             }
         }
 
@@ -691,7 +691,7 @@ namespace Cricket.Main
                 if (balls <= 0)
                     return 0;
 
-                return (float)runs / (float)balls * 100.0f;
+                return (float)runs / balls * 100.0f;
             }
         }
 
@@ -900,7 +900,7 @@ namespace Cricket.Main
             {
                 for (var l = 0; l < height[bowler].Count; l++)
                 {
-                    float dh = (float)Math.Abs(height[bowler][l] - position.Z);
+                    float dh = Math.Abs(height[bowler][l] - position.Z);
 
                     if (dh < h)
                     {
@@ -1187,9 +1187,7 @@ namespace Cricket.Main
 
             // Turns the escaped ampersand back into a literal one and removes the dagger entity
             // from the dismissal text.
-            string newHow = howOut.Replace("&amp;", "&");
-            newHow = newHow.Replace("&dagger;", "");
-            howOut = newHow;
+            howOut = howOut.Replace("&amp;", "&").Replace("&dagger;", "");
 
             n = int.Parse(dat.ReadLine());
             for (var i = 0; i < n; i++)
@@ -1413,9 +1411,7 @@ namespace Cricket.Main
 
             howOut = dat.ReadLine();
 
-            string newHow = howOut.Replace("&amp;", "&");
-            newHow = newHow.Replace("&dagger;", "");
-            howOut = newHow;
+            howOut = howOut.Replace("&amp;", "&").Replace("&dagger;", "");
 
             n = int.Parse(dat.ReadLine());
             for (var i = 0; i < n; i++)
@@ -1424,7 +1420,7 @@ namespace Cricket.Main
                 // Serialize writes runsScored values as floats, so this int.Parse only succeeds
                 // while each value is a whole number.
                 int v = int.Parse(dat.ReadLine());
-                runsScored.Add(k, (float)v);
+                runsScored.Add(k, v);
             }
 
             n = int.Parse(dat.ReadLine());
