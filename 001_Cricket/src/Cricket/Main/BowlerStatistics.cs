@@ -79,7 +79,7 @@ namespace Cricket.Main
                 if (balls == 0)
                     return 0.0f;
                 else
-                    return (float)runs / (float)balls * 6.0f;
+                    return (float)runs / balls * 6.0f;
             }
         }
 
@@ -281,14 +281,14 @@ namespace Cricket.Main
             len = int.Parse(dat.ReadLine());
             for (int i = 0; i < len; ++i)
             {
-                string abc = dat.ReadLine();
-                field.Add(abc, new List<Vector3D>());
+                string placement = dat.ReadLine();
+                field.Add(placement, new List<Vector3D>());
                 int len2 = int.Parse(dat.ReadLine());
                 for (int j = 0; j < len2; ++j)
                 {
-                    string abc2 = dat.ReadLine();
-                    string[] xyz = abc2.Split(';');
-                    field[abc].Add(new Vector3D(float.Parse(xyz[0]), float.Parse(xyz[1]), float.Parse(xyz[2])));
+                    string pointLine = dat.ReadLine();
+                    string[] xyz = pointLine.Split(';');
+                    field[placement].Add(new Vector3D(float.Parse(xyz[0]), float.Parse(xyz[1]), float.Parse(xyz[2])));
                 }
             }
         }
@@ -536,7 +536,7 @@ namespace Cricket.Main
             }
 
             if (balls > 0)
-                return (float)numberDots / (float)balls;
+                return (float)numberDots / balls;
             else
                 return 0.0f;
         }
@@ -555,7 +555,7 @@ namespace Cricket.Main
 
             for (int i = 0; i < over.Count; ++i)
             {
-                int balls = 0;
+                int dotBalls = 0;
                 for (int j = 0; j < over[i].Ball.Count; ++j)
                 {
                     switch (over[i].Ball[j].Result)
@@ -564,7 +564,7 @@ namespace Cricket.Main
                         case BallStatistics.BallResult.LegBye:
                             break;
                         case BallStatistics.BallResult.Dot:
-                            ++balls;
+                            ++dotBalls;
                             break;
                         case BallStatistics.BallResult.NoBall:
                             ++noballs;
@@ -588,12 +588,12 @@ namespace Cricket.Main
                         case BallStatistics.BallResult.Default:
                             runs += over[i].Ball[j].Runs;
                             if (over[i].Ball[j].Runs == 0)
-                                ++balls;
+                                ++dotBalls;
                             break;
                         case BallStatistics.BallResult.Wicket:
                             runs += over[i].Ball[j].Runs;
                             if (over[i].Ball[j].Runs == 0)
-                                ++balls;
+                                ++dotBalls;
                             // Run outs are not credited to the bowler as wickets.
                             if (!over[i].Ball[j].Aux.StartsWith("run out"))
                                 ++wickets;
@@ -602,7 +602,7 @@ namespace Cricket.Main
                 }
 
                 // An over is a maiden only when six counted balls conceded nothing.
-                if (balls == 6)
+                if (dotBalls == 6)
                     ++maidens;
             }
         }
