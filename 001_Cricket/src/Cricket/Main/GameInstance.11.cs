@@ -15,9 +15,9 @@ namespace Cricket.Main{
             if (slogOver == null || slogOver.Count == 0)
                 return false;
 
-            int ov = inningStatistics[inningNumber].Over.Count;
+            int oversBowled = inningStatistics[inningNumber].Over.Count;
             for (int n = 0; n < slogOver.Count; n++) {
-                if (ov >= slogOver[n][0] && ov < slogOver[n][1])
+                if (oversBowled >= slogOver[n][0] && oversBowled < slogOver[n][1])
                     return false;
             }
 
@@ -219,40 +219,40 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)20
+                        20
                     });
                     inningStatistics[inningNumber].Slog.Add(new int[2] {
                         0,
-                        (int)20
+                        20
                     });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)20
+                        20
                     });
                     maxLegField = 5;
                     FieldRestrictions = new List<int[]>();
                     // Field restriction entries are start over, end over and restriction value.
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)6,
-                        (int)2
+                        6,
+                        2
                     });
                     FieldRestrictions.Add(new int[3] {
-                        (int)7,
-                        (int)20,
-                        (int)5
+                        7,
+                        20,
+                        5
                     });
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)6,
-                        (int)2
+                        6,
+                        2
                     });
                     origFieldRestrictions.Add(new int[3] {
-                        (int)7,
-                        (int)20,
-                        (int)5
+                        7,
+                        20,
+                        5
                     });
                     OptionsManager.Instance.BallColour = 2;
                     break;
@@ -267,29 +267,29 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)6
+                        6
                     });
                     inningStatistics[inningNumber].Slog.Add(new int[2] {
                         0,
-                        (int)6
+                        6
                     });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)6
+                        6
                     });
                     FieldRestrictions = new List<int[]>();
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)6,
-                        (int)5
+                        6,
+                        5
                     });
                     maxLegField = 5;
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)6,
-                        (int)5
+                        6,
+                        5
                     });
                     OptionsManager.Instance.BallColour = 1;
                     break;
@@ -313,29 +313,29 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)9
+                        9
                     });
                     inningStatistics[inningNumber].Slog.Add(new int[2] {
                         0,
-                        (int)9
+                        9
                     });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)9
+                        9
                     });
                     FieldRestrictions = new List<int[]>();
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)6
+                        9,
+                        6
                     });
                     maxLegField = 5;
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)6
+                        9,
+                        6
                     });
                     OptionsManager.Instance.BallColour = 1;
                     break;
@@ -356,29 +356,29 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)9
+                        9
                     });
                     inningStatistics[inningNumber].Slog.Add(new int[2] {
                         0,
-                        (int)9
+                        9
                     });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)9
+                        9
                     });
                     FieldRestrictions = new List<int[]>();
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)6
+                        9,
+                        6
                     });
                     maxLegField = 5;
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)6
+                        9,
+                        6
                     });
                     OptionsManager.Instance.BallColour = 1;
                     break;
@@ -394,30 +394,30 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     if (inningStatistics[inningNumber]!=null)
                         inningStatistics[inningNumber].Slog.Add(new int[2] {
                             0,
-                            (int)10
+                            10
                         });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     FieldRestrictions = new List<int[]>();
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     maxLegField = 5;
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     OptionsManager.Instance.BallColour = 2;
                     break;
@@ -432,30 +432,30 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     if (inningStatistics[inningNumber]!=null)
                         inningStatistics[inningNumber].Slog.Add(new int[2] {
                             0,
-                            (int)10
+                            10
                         });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     FieldRestrictions = new List<int[]>();
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     maxLegField = 5;
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     OptionsManager.Instance.BallColour = 2;
                     // Pro40, Pro45 and Split play as OneDay after their limits are set.
@@ -473,30 +473,30 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     if (inningStatistics[inningNumber]!=null)
                         inningStatistics[inningNumber].Slog.Add(new int[2] {
                             0,
-                            (int)10
+                            10
                         });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     FieldRestrictions = new List<int[]>();
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     maxLegField = 5;
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     OptionsManager.Instance.BallColour = 2;
                     mode = GameMode.OneDay;
@@ -514,30 +514,30 @@ namespace Cricket.Main{
                     SlogOver = new List<int[]>();
                     SlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     if (inningStatistics[inningNumber]!=null)
                         inningStatistics[inningNumber].Slog.Add(new int[2] {
                             0,
-                            (int)10
+                            10
                         });
                     origSlogOver = new List<int[]>();
                     origSlogOver.Add(new int[2] {
                         0,
-                        (int)10
+                        10
                     });
                     FieldRestrictions = new List<int[]>();
                     FieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     maxLegField = 5;
                     origFieldRestrictions = new List<int[]>();
                     origFieldRestrictions.Add(new int[3] {
                         0,
-                        (int)9,
-                        (int)2
+                        9,
+                        2
                     });
                     OptionsManager.Instance.BallColour = 2;
                     mode = GameMode.OneDay;
