@@ -47,7 +47,7 @@ namespace Cricket.Main
                     // Run-up start grows with the bowler's MaxSpeed: at MaxSpeed 100 the Y offset
                     // is 180 + 150 = 330, at 0 it is 180, each less half the pitch length. A
                     // faster bowler therefore starts further back.
-                    bowler.Position = new Vector3D(10, 180 +150 * ( (float) PlayerDescriptionManager.Instance.ActiveBowlerDescription.MaxSpeed/100) - PitchDescription.PITCH_LENGTH/2, 0);
+                    bowler.Position = new Vector3D(10, 180 +150 * (PlayerDescriptionManager.Instance.ActiveBowlerDescription.MaxSpeed/100) - PitchDescription.PITCH_LENGTH/2, 0);
                     break;
                 case PlayerDescription.BowlerType.OffSpin:
                 case PlayerDescription.BowlerType.LegSpin:
@@ -152,27 +152,27 @@ namespace Cricket.Main
 
         public bool CanDeclare()
         {
-            int q = 0;
-            int w = 0;
-            string a = inningStatistics[0].Team1;
-            string b = inningStatistics[0].Team2;
+            int firstSideInnings = 0;
+            int secondSideInnings = 0;
+            string firstSide = inningStatistics[0].Team1;
+            string secondSide = inningStatistics[0].Team2;
 
             // Counts how many innings so far, the current one included, each side has batted.
-            // Team1 of innings 0 is "a". Any other batting side counts toward "w".
+            // Team1 of innings 0 is firstSide. Any other batting side counts as the second side.
             for (int i = 0; i <= inningNumber; i++)
             {
-                if (inningStatistics[i].Team1.CompareTo(a) == 0) 
+                if (inningStatistics[i].Team1.CompareTo(firstSide) == 0) 
                 {
-                    q++;
+                    firstSideInnings++;
                 }
                 else
                 {
-                    w++;
+                    secondSideInnings++;
                 }
             }
             // Declaring is only allowed in Test mode, and only while the batting side is still in
             // its first or second innings by the counts above.
-            return (this.mode == GameMode.Test && ((inningStatistics[inningNumber].Team1.CompareTo(a) == 0 && q <= 2) || (inningStatistics[inningNumber].Team1.CompareTo(b) == 0 && w <= 2)));
+            return (this.mode == GameMode.Test && ((inningStatistics[inningNumber].Team1.CompareTo(firstSide) == 0 && firstSideInnings <= 2) || (inningStatistics[inningNumber].Team1.CompareTo(secondSide) == 0 && secondSideInnings <= 2)));
             
         }
 
@@ -191,86 +191,86 @@ namespace Cricket.Main
 
             if (OptionsManager.Instance.IsVALROLIX)
             {
-                List<string> t = new List<string>();
-                List<int> s = new List<int>();
+                List<string> names = new List<string>();
+                List<int> scores = new List<int>();
 
-                foreach (string i in inningStatistics[inningNumber].Batsman.Keys)
+                foreach (string name in inningStatistics[inningNumber].Batsman.Keys)
                 {
-                    t.Add(i);
-                    s.Add(inningStatistics[inningNumber].Batsman[i].Runs);
+                    names.Add(name);
+                    scores.Add(inningStatistics[inningNumber].Batsman[name].Runs);
                 }
-                for (int i = 0; i < t.Count; i++)
+                for (int i = 0; i < names.Count; i++)
                 {
-                    for (int j = i + 1; j < t.Count; j++)
+                    for (int j = i + 1; j < names.Count; j++)
                     {
                         // Selection-style swap sort, descending by runs. On equal runs a not-out
                         // batsman (empty HowOut) is moved ahead, so the first two entries are the
                         // top scorers.
-                        if (s[j] > s[i] ||
-                            (s[j] == s[i] &&
-                             inningStatistics[inningNumber].Batsman[t[j]].HowOut.Length == 0))
+                        if (scores[j] > scores[i] ||
+                            (scores[j] == scores[i] &&
+                             inningStatistics[inningNumber].Batsman[names[j]].HowOut.Length == 0))
                         {
-                            string x = t[j];
-                            t[j] = t[i];
-                            t[i] = x;
-                            int y = s[j];
-                            s[j] = s[i];
-                            s[i] = y;
+                            string x = names[j];
+                            names[j] = names[i];
+                            names[i] = x;
+                            int y = scores[j];
+                            scores[j] = scores[i];
+                            scores[i] = y;
                         }
                     }
                 }
 
                 inningStatistics[inningNumber].Commentary.Add("[event]");
-                for (int i = 0; i < 2 && i < t.Count; i++)
+                for (int i = 0; i < 2 && i < names.Count; i++)
                 {
-                    if (inningStatistics[inningNumber].Batsman[t[i]].Runs > 0)
+                    if (inningStatistics[inningNumber].Batsman[names[i]].Runs > 0)
                     {
-                        inningStatistics[inningNumber].Commentary.Add(t[i] + " " +
-                                                                      inningStatistics[inningNumber].Batsman[t[i]].
+                        inningStatistics[inningNumber].Commentary.Add(names[i] + " " +
+                                                                      inningStatistics[inningNumber].Batsman[names[i]].
                                                                           Runs +
-                                                                      (inningStatistics[inningNumber].Batsman[t[i]].
+                                                                      (inningStatistics[inningNumber].Batsman[names[i]].
                                                                            HowOut.Length == 0
                                                                            ? "*"
                                                                            : "") + " (" +
-                                                                      inningStatistics[inningNumber].Batsman[t[i]].
+                                                                      inningStatistics[inningNumber].Batsman[names[i]].
                                                                           Balls + ")");
                     }
                 }
 
-                t.Clear();
-                s.Clear();
-                foreach (string i in inningStatistics[inningNumber].Bowler.Keys)
+                names.Clear();
+                scores.Clear();
+                foreach (string name in inningStatistics[inningNumber].Bowler.Keys)
                 {
-                    t.Add(i);
-                    s.Add(inningStatistics[inningNumber].Bowler[i].Wickets);
+                    names.Add(name);
+                    scores.Add(inningStatistics[inningNumber].Bowler[name].Wickets);
                 }
-                for (int i = 0; i < t.Count; i++)
+                for (int i = 0; i < names.Count; i++)
                 {
-                    for (int j = i + 1; j < t.Count; j++)
+                    for (int j = i + 1; j < names.Count; j++)
                     {
                         // Descending by wickets, and on equal wickets the cheaper bowler (fewer
                         // runs) comes first. Only the top two with at least one wicket are listed.
-                        if (s[j] > s[i] ||
-                            (s[j] == s[i] &&
-                             inningStatistics[inningNumber].Bowler[t[j]].Runs < inningStatistics[inningNumber].Bowler[t[i]].Runs))
+                        if (scores[j] > scores[i] ||
+                            (scores[j] == scores[i] &&
+                             inningStatistics[inningNumber].Bowler[names[j]].Runs < inningStatistics[inningNumber].Bowler[names[i]].Runs))
                         {
-                            string x = t[j];
-                            t[j] = t[i];
-                            t[i] = x;
-                            int y = s[j];
-                            s[j] = s[i];
-                            s[i] = y;
+                            string x = names[j];
+                            names[j] = names[i];
+                            names[i] = x;
+                            int y = scores[j];
+                            scores[j] = scores[i];
+                            scores[i] = y;
                         }
                     }
                 }
-                for (int i = 0; i < 2 && i < t.Count; i++)
+                for (int i = 0; i < 2 && i < names.Count; i++)
                 {
-                    if (inningStatistics[inningNumber].Bowler[t[i]].Wickets > 0)
+                    if (inningStatistics[inningNumber].Bowler[names[i]].Wickets > 0)
                     {
-                        inningStatistics[inningNumber].Commentary.Add(t[i] + " " +
-                                                                      inningStatistics[inningNumber].Bowler[t[i]].
+                        inningStatistics[inningNumber].Commentary.Add(names[i] + " " +
+                                                                      inningStatistics[inningNumber].Bowler[names[i]].
                                                                           Wickets + " / " +
-                                                                      inningStatistics[inningNumber].Bowler[t[i]].
+                                                                      inningStatistics[inningNumber].Bowler[names[i]].
                                                                           Runs);
                     }
                 }
@@ -354,20 +354,20 @@ namespace Cricket.Main
             }
             // Once the match has run past its last innings (4 in Test, 2 otherwise), inningNumber
             // is one too high. The last real innings is used instead.
-            int i = inningNumber;
+            int inning = inningNumber;
             int inningCount = mode == GameMode.Test ? 4 : 2;
-            if (i > inningCount - 1)
+            if (inning > inningCount - 1)
             {
-                i = i - 1;
+                inning = inning - 1;
             }
 
             // A partly bowled over is added to the current bowler's overs only if it has at least
             // one valid ball and isn't already stored. This keeps repeated saves from adding it
             // twice.
-            if (inningStatistics[i].CurrentOver != null && inningStatistics[i].CurrentOver.ValidBalls > 0 &&
-                !(inningStatistics[i].Bowler[this.bowler.Name].Over.Contains(inningStatistics[i].CurrentOver)))
+            if (inningStatistics[inning].CurrentOver != null && inningStatistics[inning].CurrentOver.ValidBalls > 0 &&
+                !(inningStatistics[inning].Bowler[this.bowler.Name].Over.Contains(inningStatistics[inning].CurrentOver)))
             {
-                inningStatistics[i].Bowler[this.bowler.Name].Over.Add(inningStatistics[i].CurrentOver);
+                inningStatistics[inning].Bowler[this.bowler.Name].Over.Add(inningStatistics[inning].CurrentOver);
             }
 
             if (OptionsManager.Instance.SaveGraphs) SaveGraphs();
