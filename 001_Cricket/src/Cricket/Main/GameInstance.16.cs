@@ -16,7 +16,7 @@ namespace Cricket.Main
         {
             // Types are compared by their full name strings here and throughout. Any replacement
             // comparison must still treat subclasses as different types.
-            if (newState.GetType().ToString() == typeof(GameStateChooseDelivery).ToString() && GameObject.OptionsManager.Instance.OUT_DEBUG && VERBOSE)
+            if (newState.GetType() == typeof(GameStateChooseDelivery) && GameObject.OptionsManager.Instance.OUT_DEBUG && VERBOSE)
                 NOPLn("IGNORE: " + ignoreAll + " VALID: " + inningStatistics[inningNumber].ValidBalls + " END: " + inningStatistics[inningNumber].OverEnd);
 
             // ignoreAll is set to true when we want to explicity add a state
@@ -656,8 +656,8 @@ namespace Cricket.Main
                         if (!willStartPartnership && inningNumber < 2)
                         {
                             // if over end and the state is not a fall of wicket
-                            if (state.Count > 0 && state.Peek().GetType().ToString() != typeof(GameStateChooseBatsman).ToString()
-                                && state.Peek().GetType().ToString() != typeof(GameStateFallOfWicket).ToString()
+                            if (state.Count > 0 && state.Peek().GetType() != typeof(GameStateChooseBatsman)
+                                && state.Peek().GetType() != typeof(GameStateFallOfWicket)
                                 && inningStatistics[inningNumber].OverEnd)
                             {
                                 if (VERBOSE)
@@ -670,8 +670,8 @@ namespace Cricket.Main
 
                                 // The incoming state becomes a bowler choice unless it is itself a
                                 // wicket or batsman step. Those steps must not be lost.
-                                if (newState.GetType().ToString() != typeof(GameStateFallOfWicket).ToString()
-                                && newState.GetType().ToString() != typeof(GameStateChooseBatsman).ToString())
+                                if (newState.GetType() != typeof(GameStateFallOfWicket)
+                                && newState.GetType() != typeof(GameStateChooseBatsman))
                                 {
                                     newState = new GameStateChooseBowler();
                                 }
@@ -681,8 +681,8 @@ namespace Cricket.Main
                                 inningStatistics[inningNumber].OverEnd = false;
                             }
                             // if this is the first state and the new state is choose delivery
-                            else if (state.Count == 0 && inningStatistics[inningNumber].OverEnd == true
-                                && newState.GetType().ToString() == typeof(GameStateChooseDelivery).ToString())
+                            else if (state.Count == 0 && inningStatistics[inningNumber].OverEnd
+                                && newState.GetType() == typeof(GameStateChooseDelivery))
                             {
                                 if (VERBOSE)
                                     NOPLn("OVEREND2!");
@@ -690,8 +690,8 @@ namespace Cricket.Main
                                 if (VERBOSE)
                                     NOPLn("OLDSTATE: " + newState.GetType());
 
-                                if (newState.GetType().ToString() != typeof(GameStateFallOfWicket).ToString()
-                                && newState.GetType().ToString() != typeof(GameStateChooseBatsman).ToString())
+                                if (newState.GetType() != typeof(GameStateFallOfWicket)
+                                && newState.GetType() != typeof(GameStateChooseBatsman))
                                 {
                                     if (VERBOSE)
                                         NOPLn("CHANGED");
@@ -711,7 +711,7 @@ namespace Cricket.Main
                                     NOPLn("OVEREND3!");
 
                                 inningStatistics[inningNumber].OverEnd = false;
-                                if (newState.GetType().ToString() != typeof(GameStateFallOfWicket).ToString())
+                                if (newState.GetType() != typeof(GameStateFallOfWicket))
                                 {
                                     newState = new GameStateChooseBowler();
                                 }
@@ -1466,8 +1466,8 @@ namespace Cricket.Main
                                 // on later overs.
                                 if (inningBreak < 1 || inningBreak == lastInningBreak)
                                 {
-                                    if (newState.GetType().ToString() != typeof(GameStateFallOfWicket).ToString()
-                                    && newState.GetType().ToString() != typeof(GameStateChooseBatsman).ToString())
+                                    if (newState.GetType() != typeof(GameStateFallOfWicket)
+                                    && newState.GetType() != typeof(GameStateChooseBatsman))
                                     {
 
                                         newState = new GameStateChooseBowler();
@@ -1569,7 +1569,7 @@ namespace Cricket.Main
                             }
                                 // first inning and end of over - add in over end states!
                                 // skips over the rain delays, game states and fall of wickets
-                            else if (state.Count == 0 && inningStatistics[inningNumber].OverEnd && newState.GetType().ToString() == typeof(GameStateChooseDelivery).ToString())
+                            else if (state.Count == 0 && inningStatistics[inningNumber].OverEnd && newState.GetType() == typeof(GameStateChooseDelivery))
                             {
                                 if (this.ballAge >= 80)
                                 {
@@ -1649,8 +1649,8 @@ namespace Cricket.Main
 
                                 if (inningBreak < 1 || inningBreak == lastInningBreak)
                                 {
-                                    if (newState.GetType().ToString() != typeof(GameStateFallOfWicket).ToString()
-                                    && newState.GetType().ToString() != typeof(GameStateChooseBatsman).ToString())
+                                    if (newState.GetType() != typeof(GameStateFallOfWicket)
+                                    && newState.GetType() != typeof(GameStateChooseBatsman))
                                     {
                                         newState = new GameStateChooseBowler();
                                     }
@@ -1746,9 +1746,9 @@ namespace Cricket.Main
 
                         // Declaring replaces the pending state and returns before the state below
                         // would be pushed.
-                        if (newState == null || newState.GetType().ToString().CompareTo(typeof(GameStateEndOfMatch).ToString()) != 0)
+                        if (newState == null || newState.GetType() != typeof(GameStateEndOfMatch))
                         {
-                            if (shouldDeclare == true && !isAllOut && !endOfMatch)
+                            if (shouldDeclare && !isAllOut && !endOfMatch)
                             {
                                 Declare();
                                 return;
