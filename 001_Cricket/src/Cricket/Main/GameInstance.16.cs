@@ -334,33 +334,33 @@ namespace Cricket.Main
                                     // prints "all out". This is fixed at ten wickets whatever
                                     // this.Wickets is.
                                     inningStatistics[inningNumber].Commentary.Add("[event]Close of innings: " + GameObject.TeamManager.Instance.BattingTeam + " - " + inningStatistics[inningNumber].Runs + ((inningStatistics[inningNumber].Wickets < 10) ? " / " + inningStatistics[inningNumber].Wickets : " all out") + "[/event]");
-                                    // The list named balls holds run totals here and wicket counts
-                                    // for the bowler pass below.
-                                    List<string> name = new List<string>();
-                                    List<int> balls = new List<int>();
+                                    // The scores list holds run totals here and wicket counts for
+                                    // the bowler pass below.
+                                    List<string> names = new List<string>();
+                                    List<int> scores = new List<int>();
                                     foreach (string n in inningStatistics[inningNumber].Batsman.Keys)
                                     {
-                                        name.Add(n);
-                                        balls.Add(inningStatistics[inningNumber].Batsman[n].Runs);
+                                        names.Add(n);
+                                        scores.Add(inningStatistics[inningNumber].Batsman[n].Runs);
                                     }
 
                                     // This is an exchange sort, highest first, that keeps the
                                     // parallel name and value lists aligned. On equal runs a
                                     // not-out batsman moves ahead, so a later not-out entry can
                                     // swap past an earlier one.
-                                    for (int i = 0; i < name.Count; ++i)
+                                    for (int i = 0; i < names.Count; ++i)
                                     {
-                                        for (int j = i + 1; j < name.Count; ++j)
+                                        for (int j = i + 1; j < names.Count; ++j)
                                         {
-                                            if (balls[j] > balls[i] || balls[j] == balls[i] && inningStatistics[inningNumber].Batsman[name[j]].HowOut.Length == 0)
+                                            if (scores[j] > scores[i] || scores[j] == scores[i] && inningStatistics[inningNumber].Batsman[names[j]].HowOut.Length == 0)
                                             {
-                                                string t = name[j];
-                                                name[j] = name[i];
-                                                name[i] = t;
+                                                string t = names[j];
+                                                names[j] = names[i];
+                                                names[i] = t;
 
-                                                int t2 = balls[j];
-                                                balls[j] = balls[i];
-                                                balls[i] = t2;
+                                                int t2 = scores[j];
+                                                scores[j] = scores[i];
+                                                scores[i] = t2;
                                             }
                                         }
                                     }
@@ -368,48 +368,48 @@ namespace Cricket.Main
                                     inningStatistics[inningNumber].Commentary.Add("[event]");
                                     // Only the top two scorers are listed, and only if they scored
                                     // at least one run. An unbeaten score is marked with "*".
-                                    for (int i = 0; i < 2 && i < name.Count; ++i)
+                                    for (int i = 0; i < 2 && i < names.Count; ++i)
                                     {
-                                        if (inningStatistics[inningNumber].Batsman[name[i]].Runs > 0)
+                                        if (inningStatistics[inningNumber].Batsman[names[i]].Runs > 0)
                                         {
-                                            inningStatistics[inningNumber].Commentary.Add(name[i] + " " + inningStatistics[inningNumber].Batsman[name[i]].Runs + ((inningStatistics[inningNumber].Batsman[name[i]].HowOut.Length == 0) ? "*" : "") + " (" + inningStatistics[inningNumber].Batsman[name[i]].Balls + ")");
+                                            inningStatistics[inningNumber].Commentary.Add(names[i] + " " + inningStatistics[inningNumber].Batsman[names[i]].Runs + ((inningStatistics[inningNumber].Batsman[names[i]].HowOut.Length == 0) ? "*" : "") + " (" + inningStatistics[inningNumber].Batsman[names[i]].Balls + ")");
                                         }
                                     }
                                     // Both lists are reused for the bowlers, so they must be
                                     // cleared first or the batting entries would mix in.
-                                    name.Clear();
-                                    balls.Clear();
+                                    names.Clear();
+                                    scores.Clear();
 
                                     foreach (string n in inningStatistics[inningNumber].Bowler.Keys)
                                     {
-                                        name.Add(n);
-                                        balls.Add(inningStatistics[inningNumber].Bowler[n].Wickets);
+                                        names.Add(n);
+                                        scores.Add(inningStatistics[inningNumber].Bowler[n].Wickets);
                                     }
-                                    for (int i = 0; i < name.Count; ++i)
+                                    for (int i = 0; i < names.Count; ++i)
                                     {
-                                        for (int j = i + 1; j < name.Count; ++j)
+                                        for (int j = i + 1; j < names.Count; ++j)
                                         {
                                             // Bowlers are sorted by wickets, and on equal wickets
                                             // the one who conceded fewer runs comes first.
-                                            if (balls[j] > balls[i] || balls[j] == balls[i] && inningStatistics[inningNumber].Bowler[name[j]].Runs < inningStatistics[inningNumber].Bowler[name[i]].Runs)
+                                            if (scores[j] > scores[i] || scores[j] == scores[i] && inningStatistics[inningNumber].Bowler[names[j]].Runs < inningStatistics[inningNumber].Bowler[names[i]].Runs)
                                             {
-                                                string t = name[j];
-                                                name[j] = name[i];
-                                                name[i] = t;
+                                                string t = names[j];
+                                                names[j] = names[i];
+                                                names[i] = t;
 
-                                                int t2 = balls[j];
-                                                balls[j] = balls[i];
-                                                balls[i] = t2;
+                                                int t2 = scores[j];
+                                                scores[j] = scores[i];
+                                                scores[i] = t2;
                                             }
                                         }
                                     }
-                                    for (int i = 0; i < 2 && i < name.Count; ++i)
+                                    for (int i = 0; i < 2 && i < names.Count; ++i)
                                     {
                                         // Bowlers without a wicket are left out, so the list can
                                         // have fewer than two entries or none.
-                                        if (inningStatistics[inningNumber].Bowler[name[i]].Wickets > 0)
+                                        if (inningStatistics[inningNumber].Bowler[names[i]].Wickets > 0)
                                         {
-                                            inningStatistics[inningNumber].Commentary.Add(name[i] + " " + inningStatistics[inningNumber].Bowler[name[i]].Wickets + " / " + inningStatistics[inningNumber].Bowler[name[i]].Runs);
+                                            inningStatistics[inningNumber].Commentary.Add(names[i] + " " + inningStatistics[inningNumber].Bowler[names[i]].Wickets + " / " + inningStatistics[inningNumber].Bowler[names[i]].Runs);
                                         }
                                     }
 
@@ -592,14 +592,14 @@ namespace Cricket.Main
                         // retirements for beach cricket
                         if (this.Mode == GameMode.Beach && !isOver && inningStatistics[inningNumber].OverEnd && !willStartPartnership && this.inningStatistics[inningNumber].Over.Count % 4 == 0)
                         {
-                            string t1 = Batsman[0].Name;
-                            string t2 = Batsman[1].Name;
+                            string firstRetired = Batsman[0].Name;
+                            string secondRetired = Batsman[1].Name;
 
                             // The partnership is closed and a new one started before the two
                             // replacements are chosen. Otherwise the next partnership would count
                             // the retired batsmen's runs.
-                            inningStatistics[inningNumber].Batsman[t1].HowOut = "retired";
-                            inningStatistics[inningNumber].Batsman[t2].HowOut = "retired";
+                            inningStatistics[inningNumber].Batsman[firstRetired].HowOut = "retired";
+                            inningStatistics[inningNumber].Batsman[secondRetired].HowOut = "retired";
 
                             inningStatistics[inningNumber].Partnership.Add(this.inningStatistics[inningNumber].CurrentPartnership);
                             inningStatistics[inningNumber].CurrentPartnership = new PartnershipStatistics();
@@ -1012,7 +1012,7 @@ namespace Cricket.Main
                             if (remainingOvers > 0)
                             {
                                 // new scoring rate
-                                float runRate = (float)Math.Abs(bowlingRuns - battingRuns) / (float)(remainingOvers);
+                                float runRate = (float)Math.Abs(bowlingRuns - battingRuns) / remainingOvers;
 
                                 // declare when the lead is large enough for the remaining overs
                                 if (team1 == 2f && team2 == 1f)
@@ -1133,68 +1133,68 @@ namespace Cricket.Main
                                     if (GameObject.OptionsManager.Instance.IsPCPL)
                                     {
                                         inningStatistics[inningNumber].Commentary.Add("[event]Close of innings: " + GameObject.TeamManager.Instance.BattingTeam + " - " + inningStatistics[inningNumber].Runs + ((inningStatistics[inningNumber].Wickets < 10) ? " / " + inningStatistics[inningNumber].Wickets : " all out") + "[/event]");
-                                        List<string> name = new List<string>();
-                                        List<int> balls = new List<int>();
+                                        List<string> names = new List<string>();
+                                        List<int> scores = new List<int>();
                                         foreach (string n in inningStatistics[inningNumber].Batsman.Keys)
                                         {
-                                            name.Add(n);
-                                            balls.Add(inningStatistics[inningNumber].Batsman[n].Runs);
+                                            names.Add(n);
+                                            scores.Add(inningStatistics[inningNumber].Batsman[n].Runs);
                                         }
 
-                                        for (int i = 0; i < name.Count; ++i)
+                                        for (int i = 0; i < names.Count; ++i)
                                         {
-                                            for (int j = i + 1; j < name.Count; ++j)
+                                            for (int j = i + 1; j < names.Count; ++j)
                                             {
-                                                if (balls[j] > balls[i] || balls[j] == balls[i] && inningStatistics[inningNumber].Batsman[name[j]].HowOut.Length == 0)
+                                                if (scores[j] > scores[i] || scores[j] == scores[i] && inningStatistics[inningNumber].Batsman[names[j]].HowOut.Length == 0)
                                                 {
-                                                    string t = name[j];
-                                                    name[j] = name[i];
-                                                    name[i] = t;
+                                                    string t = names[j];
+                                                    names[j] = names[i];
+                                                    names[i] = t;
 
-                                                    int t2 = balls[j];
-                                                    balls[j] = balls[i];
-                                                    balls[i] = t2;
+                                                    int t2 = scores[j];
+                                                    scores[j] = scores[i];
+                                                    scores[i] = t2;
                                                 }
                                             }
                                         }
 
                                         inningStatistics[inningNumber].Commentary.Add("[event]");
-                                        for (int i = 0; i < 2 && i < name.Count; ++i)
+                                        for (int i = 0; i < 2 && i < names.Count; ++i)
                                         {
-                                            if (inningStatistics[inningNumber].Batsman[name[i]].Runs > 0)
+                                            if (inningStatistics[inningNumber].Batsman[names[i]].Runs > 0)
                                             {
-                                                inningStatistics[inningNumber].Commentary.Add(name[i] + " " + inningStatistics[inningNumber].Batsman[name[i]].Runs + ((inningStatistics[inningNumber].Batsman[name[i]].HowOut.Length == 0) ? "*" : "") + " (" + inningStatistics[inningNumber].Batsman[name[i]].Balls + ")");
+                                                inningStatistics[inningNumber].Commentary.Add(names[i] + " " + inningStatistics[inningNumber].Batsman[names[i]].Runs + ((inningStatistics[inningNumber].Batsman[names[i]].HowOut.Length == 0) ? "*" : "") + " (" + inningStatistics[inningNumber].Batsman[names[i]].Balls + ")");
                                             }
                                         }
-                                        name.Clear();
-                                        balls.Clear();
+                                        names.Clear();
+                                        scores.Clear();
 
                                         foreach (string n in inningStatistics[inningNumber].Bowler.Keys)
                                         {
-                                            name.Add(n);
-                                            balls.Add(inningStatistics[inningNumber].Bowler[n].Wickets);
+                                            names.Add(n);
+                                            scores.Add(inningStatistics[inningNumber].Bowler[n].Wickets);
                                         }
-                                        for (int i = 0; i < name.Count; ++i)
+                                        for (int i = 0; i < names.Count; ++i)
                                         {
-                                            for (int j = i + 1; j < name.Count; ++j)
+                                            for (int j = i + 1; j < names.Count; ++j)
                                             {
-                                                if (balls[j] > balls[i] || balls[j] == balls[i] && inningStatistics[inningNumber].Bowler[name[j]].Runs < inningStatistics[inningNumber].Bowler[name[i]].Runs)
+                                                if (scores[j] > scores[i] || scores[j] == scores[i] && inningStatistics[inningNumber].Bowler[names[j]].Runs < inningStatistics[inningNumber].Bowler[names[i]].Runs)
                                                 {
-                                                    string t = name[j];
-                                                    name[j] = name[i];
-                                                    name[i] = t;
+                                                    string t = names[j];
+                                                    names[j] = names[i];
+                                                    names[i] = t;
 
-                                                    int t2 = balls[j];
-                                                    balls[j] = balls[i];
-                                                    balls[i] = t2;
+                                                    int t2 = scores[j];
+                                                    scores[j] = scores[i];
+                                                    scores[i] = t2;
                                                 }
                                             }
                                         }
-                                        for (int i = 0; i < 2 && i < name.Count; ++i)
+                                        for (int i = 0; i < 2 && i < names.Count; ++i)
                                         {
-                                            if (inningStatistics[inningNumber].Bowler[name[i]].Wickets > 0)
+                                            if (inningStatistics[inningNumber].Bowler[names[i]].Wickets > 0)
                                             {
-                                                inningStatistics[inningNumber].Commentary.Add(name[i] + " " + inningStatistics[inningNumber].Bowler[name[i]].Wickets + " / " + inningStatistics[inningNumber].Bowler[name[i]].Runs);
+                                                inningStatistics[inningNumber].Commentary.Add(names[i] + " " + inningStatistics[inningNumber].Bowler[names[i]].Wickets + " / " + inningStatistics[inningNumber].Bowler[names[i]].Runs);
                                             }
                                         }
 
