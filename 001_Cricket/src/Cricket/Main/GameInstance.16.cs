@@ -1912,7 +1912,7 @@ namespace Cricket.Main
 
                                 // The day's over count is saved so that unbowled overs can be
                                 // carried into tomorrow, and the counter restarts at 1.
-                                int lo = over;
+                                int dayOvers = over;
 
                                 over = 1;
 
@@ -1946,35 +1946,35 @@ namespace Cricket.Main
                                     GameObject.Pitch.Instance.Description.Seam *= 1.025f;
                                 }
 
-                                string cday = "";
+                                string dayOrdinal = "";
 
-                                // Day numbers outside 1 to 5 leave cday empty.
+                                // Day numbers outside 1 to 5 leave dayOrdinal empty.
                                 switch (day)
                                 {
                                     case 1:
-                                        cday = "1st";
+                                        dayOrdinal = "1st";
                                         break;
                                     case 2:
-                                        cday = "2nd";
+                                        dayOrdinal = "2nd";
                                         break;
                                     case 3:
-                                        cday = "3rd";
+                                        dayOrdinal = "3rd";
                                         break;
                                     case 4:
-                                        cday = "4th";
+                                        dayOrdinal = "4th";
                                         break;
                                     case 5:
-                                        cday = "5th";
+                                        dayOrdinal = "5th";
                                         break;
                                 }
 
                                 if (GameObject.OptionsManager.Instance.IsPCPL)
                                 {
-                                    inningStatistics[inningNumber].Commentary.Add("[event]Umpires call time. That's the end of the " + cday + " days play.[/event]");
+                                    inningStatistics[inningNumber].Commentary.Add("[event]Umpires call time. That's the end of the " + dayOrdinal + " days play.[/event]");
                                 }
                                 else
                                 {
-                                    inningStatistics[inningNumber].Commentary.Add("-- Umpires call time. That's the end of the " + cday + " days play.");
+                                    inningStatistics[inningNumber].Commentary.Add("-- Umpires call time. That's the end of the " + dayOrdinal + " days play.");
                                 }
 
                                 if (GameObject.OptionsManager.Instance.Interval == 2 || (GameObject.OptionsManager.Instance.Interval == 0))
@@ -2009,14 +2009,14 @@ namespace Cricket.Main
                                     GameObject.TimeManager.Instance.SetTime(10, 30, 0);
 
 
-                                    if (lo < 90 + leftOver)
+                                    if (dayOvers < 90 + leftOver)
                                     {
-                                        GameObject.TimeManager.Instance.Time -= (60 * 4) * ((90 + leftOver) - lo);
+                                        GameObject.TimeManager.Instance.Time -= (60 * 4) * ((90 + leftOver) - dayOvers);
                                     }
 
                                     // The shortfall carries into tomorrow's 90-over allowance and
                                     // never goes below zero.
-                                    leftOver = Math.Max(0, 90 + leftOver - lo);
+                                    leftOver = Math.Max(0, 90 + leftOver - dayOvers);
                                 }
 
                                 state.Clear();
