@@ -299,45 +299,45 @@ namespace Cricket.Main
 					{
 						if (ShouldBat || TeamManager.Instance.BattingTeam == this.FindPlayerTeam())
 						{ // If the user is batting
-							bool inRunUP = state.Peek().GetType() == typeof(GameStateRunUp);
+							bool inRunUp = state.Peek().GetType() == typeof(GameStateRunUp);
 
 							if (mode != GameMode.Test)
 							{
 								LookAt(-Pitch.Instance.Description.BoundarySizeW + 150, 0, 50,
-									-Ball.Instance.Position.X, Ball.Instance.Position.Y, (inRunUP ? 32 : Ball.Instance.Position.Z), 0, 0, 1);
+									-Ball.Instance.Position.X, Ball.Instance.Position.Y, (inRunUp ? 32 : Ball.Instance.Position.Z), 0, 0, 1);
 							}
 							else
 							{
 								LookAt(-Pitch.Instance.Description.BoundarySizeW, 0, 300,
-									-Ball.Instance.Position.X, Ball.Instance.Position.Y, (inRunUP ? 32 : Ball.Instance.Position.Z), 0, 0, 1);
+									-Ball.Instance.Position.X, Ball.Instance.Position.Y, (inRunUp ? 32 : Ball.Instance.Position.Z), 0, 0, 1);
 							}
 						}
 						else
 						{ // The user is fielding
-							if (WasSelected == true)
+							if (WasSelected)
 							{
 								// In case this user was a fielder.
 								bool inRunUp = state.Peek().GetType() == typeof(GameStateRunUp);
 
-								bool found_user = false;
-								string user_nam = this.FindCareerPlayer();
+								bool foundUser = false;
+								string careerPlayer = this.FindCareerPlayer();
 								for (int p = 0; p < Fielders; p++)
 								{
-									if (Fielder[p].Name == user_nam)
+									if (Fielder[p].Name == careerPlayer)
 									{
-										Vector3D fieldit = Fielder[p].Position.Add(Fielder[p].GetCenter());
-										Vector3D cama = Ball.Instance.Position.Sub(fieldit).Normalize().Multiply(20);
-										LookAt(-(fieldit.X) - (cama.X), (fieldit.Y) + (cama.Y), 32, -Ball.Instance.Position.X,
+										Vector3D fielderPosition = Fielder[p].Position.Add(Fielder[p].GetCenter());
+										Vector3D cameraOffset = Ball.Instance.Position.Sub(fielderPosition).Normalize().Multiply(20);
+										LookAt(-(fielderPosition.X) - (cameraOffset.X), (fielderPosition.Y) + (cameraOffset.Y), 32, -Ball.Instance.Position.X,
 											Ball.Instance.Position.Y, (inRunUp ? 32 : Ball.Instance.Position.Z), 0, 0, 1);
-										found_user = true;
+										foundUser = true;
 										break;
 									}
 								}
-								if (found_user == false)
+								if (!foundUser)
 								{
-									Vector3D keeperit = WicketKeeper.Position.Add(WicketKeeper.GetCenter());
-									Vector3D keepercam = Ball.Instance.Position.Sub(keeperit).Normalize().Multiply(20);
-									LookAt(-(keeperit.X) - (keepercam.X), (keeperit.Y) + (keepercam.Y), 32, -Ball.Instance.Position.X,
+									Vector3D keeperPosition = WicketKeeper.Position.Add(WicketKeeper.GetCenter());
+									Vector3D keeperOffset = Ball.Instance.Position.Sub(keeperPosition).Normalize().Multiply(20);
+									LookAt(-(keeperPosition.X) - (keeperOffset.X), (keeperPosition.Y) + (keeperOffset.Y), 32, -Ball.Instance.Position.X,
 										Ball.Instance.Position.Y, (inRunUp ? 32 : Ball.Instance.Position.Z), 0, 0, 1);
 
 								}
@@ -350,19 +350,19 @@ namespace Cricket.Main
 						if (ShouldBat || ShouldBatOffStrike)
 						{
 							// If the user is batting
-							int co = this.InningStatistics[this.InningNumber].Facing;
+							int batterIndex = this.InningStatistics[this.InningNumber].Facing;
 							if (ShouldBatOffStrike)
-								co = (co + 1) % 2;
-							Vector3D batsmanPosition = this.Batsman[co].Position;
-							batsmanPosition = batsmanPosition.Add(this.Batsman[co].GetCenter());
+								batterIndex = (batterIndex + 1) % 2;
+							Vector3D batsmanPosition = this.Batsman[batterIndex].Position;
+							batsmanPosition = batsmanPosition.Add(this.Batsman[batterIndex].GetCenter());
 
-							Vector3D batsmanNotPosition = this.Batsman[(co + 1) % 2].Position;
-							var strike = this.Batsman[co];
-							bool isRunning = strike.Velocity != null && Math.Abs (strike.Velocity.Y) > 0.1;
+							Vector3D batsmanNotPosition = this.Batsman[(batterIndex + 1) % 2].Position;
+							var batter = this.Batsman[batterIndex];
+							bool isRunning = batter.Velocity != null && Math.Abs (batter.Velocity.Y) > 0.1;
 							// When batting off strike and not running, a fixed +Y direction stands
 							// in for the real velocity, so the non-striker's view has a steady
 							// heading while he stands still.
-							Vector3D batsmanVelocity = ShouldBatOffStrike && !isRunning ? new Vector3D(0, 1, 0) : this.Batsman[co].Velocity;
+							Vector3D batsmanVelocity = ShouldBatOffStrike && !isRunning ? new Vector3D(0, 1, 0) : this.Batsman[batterIndex].Velocity;
 							Vector3D camera = Ball.Instance.Position.Sub(batsmanPosition).Normalize().Multiply(ShouldBatOffStrike ? 15 : 25);
 
 							// The camera trails the runner towards the ball only while the ball
@@ -370,7 +370,7 @@ namespace Cricket.Main
 							// is hit, thrown or held, the camera looks 100 velocity units along
 							// his path.
 							if (isRunning
-							    && Math.Sign (Ball.Instance.Position.Y - this.Batsman [co].Position.Y) ==
+							    && Math.Sign (Ball.Instance.Position.Y - this.Batsman [batterIndex].Position.Y) ==
 							    Math.Sign (batsmanVelocity.Y)
 							   ) {
 								LookAt(-(batsmanPosition.X) - (camera.X), (batsmanPosition.Y) + (camera.Y), 32, -Ball.Instance.Position.X,
@@ -406,9 +406,9 @@ namespace Cricket.Main
 								bowlerPosition.Y -= 30f;
 						} else if(ShouldKeep)
 						{
-							Vector3D keeperit = WicketKeeper.Position.Add(WicketKeeper.GetCenter());
-							Vector3D keepercam = Ball.Instance.Position.Sub(keeperit).Normalize().Multiply(10);
-							LookAt(-(keeperit.X) + keepercam.X, (keeperit.Y) + (keepercam.Y), 32, -Ball.Instance.Position.X, 
+							Vector3D keeperPosition = WicketKeeper.Position.Add(WicketKeeper.GetCenter());
+							Vector3D keeperOffset = Ball.Instance.Position.Sub(keeperPosition).Normalize().Multiply(10);
+							LookAt(-(keeperPosition.X) + keeperOffset.X, (keeperPosition.Y) + (keeperOffset.Y), 32, -Ball.Instance.Position.X, 
 							       Ball.Instance.Position.Y, inDeliver ? 32 : Ball.Instance.Position.Z, 0, 0, 1);
 						}
 						else
