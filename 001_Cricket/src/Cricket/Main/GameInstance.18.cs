@@ -136,13 +136,12 @@ namespace Cricket.Main {
 			}
 		}
 		/// <summary>
-		/// The local holds a player name, not a team name. If there is no career player,
-		/// Contains(null) is false.
+		/// If there is no career player, Contains(null) is false.
 		/// </summary>
 		public bool WasSelected {
 			get {
-				string playerTeam = FindCareerPlayer();
-				return (TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Contains(playerTeam) || TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players.Contains(playerTeam));
+				string careerPlayer = FindCareerPlayer();
+				return (TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Contains(careerPlayer) || TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players.Contains(careerPlayer));
 			}
 		}
 		/// <summary>
@@ -164,12 +163,11 @@ namespace Cricket.Main {
 			get {
 				if (!TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam)) return false;
 				if (!TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam)) return false;
-				// This is the career player's name, used as the key into the description list.
-				string playerTeam = FindCareerPlayer();
-				if (TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Contains(playerTeam) ||
-					TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players.Contains(playerTeam)) {
+				string careerPlayer = FindCareerPlayer();
+				if (TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Contains(careerPlayer) ||
+					TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players.Contains(careerPlayer)) {
 					if (IsCareer && WasSelected && state.Count > 0) {
-						return PlayerDescriptionManager.Instance.List[playerTeam].IsCaptain;
+						return PlayerDescriptionManager.Instance.List[careerPlayer].IsCaptain;
 					}
 				}
 				return false;
@@ -179,9 +177,9 @@ namespace Cricket.Main {
 			get {
 				if (!TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam)) return false;
 				if (!TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam)) return false;
-				string playerTeam = FindCareerPlayer();
-				return (TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Contains(playerTeam) &&
-					IsCareer && WasSelected && state.Count > 0 && PlayerDescriptionManager.Instance.List[playerTeam].IsCaptain);
+				string careerPlayer = FindCareerPlayer();
+				return (TeamManager.Instance.TeamList[TeamManager.Instance.BattingTeam].Players.Contains(careerPlayer) &&
+					IsCareer && WasSelected && state.Count > 0 && PlayerDescriptionManager.Instance.List[careerPlayer].IsCaptain);
 			}
 		}
 		public bool ShouldCaptainBowl {
@@ -190,9 +188,9 @@ namespace Cricket.Main {
 				if (!TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam)) return false;
 				if (TeamManager.Instance.BowlingTeam == null) return false;
 				if (!TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam)) return false;
-				string playerTeam = FindCareerPlayer();
-				return (TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players.Contains(playerTeam) &&
-					IsCareer && WasSelected && state.Count > 0 && PlayerDescriptionManager.Instance.List[playerTeam].IsCaptain);
+				string careerPlayer = FindCareerPlayer();
+				return (TeamManager.Instance.TeamList[TeamManager.Instance.BowlingTeam].Players.Contains(careerPlayer) &&
+					IsCareer && WasSelected && state.Count > 0 && PlayerDescriptionManager.Instance.List[careerPlayer].IsCaptain);
 			}
 		}
 		/// <summary>
@@ -327,7 +325,7 @@ namespace Cricket.Main {
 				if (adjust_strikerate > 30)
 					adjust_strikerate = 30;
 				adjust_strikerate /= 30f;
-				float adjust_timing = (float)Math.Min (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f, 0.95f);
+				float adjust_timing = Math.Min (PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f, 0.95f);
 
 				float level = 3;
 				if (!TeamManager.Instance.IsCPUBatting())
@@ -352,17 +350,17 @@ namespace Cricket.Main {
 				// prob. Example: 10 balls over 20 overs with prob 0.8 gives 0.5 * 100 * 0.8 = 40,
 				// so a factor of 0.40 before the mode bonus.
 				int max_bat_chance = (int)(prob * Math.Max(0, Math.Min(1, bat.Balls / overs) * 100));
-				float SettledFactor = max_bat_chance / 100f;
+				float settledFactor = max_bat_chance / 100f;
 
 				// The earlier early return already covers these three modes, so this branch is
 				// never reached here; only the T20 and limited-overs bonuses take effect.
 				if (Mode == GameMode.Beach || Mode == GameMode.Community || Mode == GameMode.HongKongSixes)
-					SettledFactor = Math.Min (1f, SettledFactor + 0.125f);
+					settledFactor = Math.Min (1f, settledFactor + 0.125f);
 				else if (Mode == GameMode.T20)
-					SettledFactor = Math.Min (1f, SettledFactor + 0.1f);
+					settledFactor = Math.Min (1f, settledFactor + 0.1f);
 				else if (Mode == GameMode.OneDay || Mode == GameMode.Pro40 || Mode == GameMode.Pro45)
-					SettledFactor = Math.Min (1f, SettledFactor + 0.075f);
-				return SettledFactor;
+					settledFactor = Math.Min (1f, settledFactor + 0.075f);
+				return settledFactor;
 			}
 		}
 		/// <summary>
@@ -404,7 +402,7 @@ namespace Cricket.Main {
 				if (adjust_strikerate > 30)
 					adjust_strikerate = 30;
 				adjust_strikerate /= 30f;
-				float adjust_timing = (float)Math.Min(PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f, 0.95f);
+				float adjust_timing = Math.Min(PlayerDescriptionManager.Instance.ActiveBatsmanDescription.Timing / 100f, 0.95f);
 				
 				float level = 3;
 				if (!TeamManager.Instance.IsCPUBatting())
@@ -419,15 +417,15 @@ namespace Cricket.Main {
 					overs = (4f - level) * 4f + 20f * (2f - adjust_timing) - adjust_strikerate * level;
 				overs *= highSpin;
 				int max_bat_chance = (int)(prob * Math.Max (0, Math.Min (1, bat.Balls / overs) * 100));
-				float SettledFactor = max_bat_chance / 100f;
+				float settledFactor = max_bat_chance / 100f;
 
 				if (Mode == GameMode.Beach || Mode == GameMode.Community || Mode == GameMode.HongKongSixes)
-					SettledFactor = Math.Min(1f, SettledFactor + 0.125f);
+					settledFactor = Math.Min(1f, settledFactor + 0.125f);
 				else if (Mode == GameMode.T20)
-					SettledFactor = Math.Min (1f, SettledFactor + 0.1f);
+					settledFactor = Math.Min (1f, settledFactor + 0.1f);
 				else if (Mode == GameMode.OneDay || Mode == GameMode.Pro40 || Mode == GameMode.Pro45)
-					SettledFactor = Math.Min (1f, SettledFactor + 0.075f);
-				return SettledFactor;
+					settledFactor = Math.Min (1f, settledFactor + 0.075f);
+				return settledFactor;
 			}
 		}
 	}
