@@ -123,26 +123,26 @@ namespace Cricket.Main
 			{
 				// Game-time scale from the speed option. Speed 2 gives 70 and each step above adds
 				// 10, so speed 3 gives 80.
-				float ODiff1 = 70f + 10f * (OptionsManager.Instance.Speed - 2);
+				float gameSpeed = 70f + 10f * (OptionsManager.Instance.Speed - 2);
 				// Target frame rate, so one step is 1000 / 60 ≈ 16.67 ms of real time.
-				float ODiff2 = 60f;
-				float ODiff3 = ODiff1;
+				float frameRate = 60f;
+				float baseGameSpeed = gameSpeed;
 
 				Sdl.SDL_PumpEvents();
 
 				// Menu music is only managed while a menu state is on top and music is audible.
 				if (OptionsManager.Instance.MusicVolume > 0.01 && state.Count > 0 && state.Peek().GetType().IsSubclassOf(typeof(GameStateMenu)))
 				{
-					bool flag = null != SoundManager.Instance.FindSound(".\\music\\menu.ogg");
+					bool menuMusicFound = null != SoundManager.Instance.FindSound(".\\music\\menu.ogg");
 
 					if (OptionsManager.Instance.MusicVolume > 0.01)
 					{
 						// Restart the menu track when it is absent, or when it is silent and not
 						// already fading, so a fade in progress is never cut off.
-						if (!flag || (SoundManager.Instance.FindSound(".\\music\\menu.ogg").Volume <= 0.01f && SoundManager.Instance.FindSound(".\\music\\menu.ogg").Fade == Sound.FadeEffect.None))
+						if (!menuMusicFound || (SoundManager.Instance.FindSound(".\\music\\menu.ogg").Volume <= 0.01f && SoundManager.Instance.FindSound(".\\music\\menu.ogg").Fade == Sound.FadeEffect.None))
 						{
-							Sound sound1 = SoundManager.Instance.PlaySound(".\\music\\menu.ogg", 0, true);
-							if (sound1 != null)
+							Sound menuMusic = SoundManager.Instance.PlaySound(".\\music\\menu.ogg", 0, true);
+							if (menuMusic != null)
 								SoundManager.Instance.FindSound(".\\music\\menu.ogg").FadeIn(0.30f / 900);
 						}
 					}
@@ -240,8 +240,8 @@ namespace Cricket.Main
 				counter += time_ticks;
 				counter3 += time_ticks;
 
-				bool quickSimCPUBat = TeamManager.Instance.IsCPUBatting() && quickSim && (!TeamManager.Instance.IsManagedBatting() || (InningStatistics != null && InningNumber > -1 && InningNumber < InningStatistics.Length && InningStatistics[InningNumber] != null && InningStatistics[InningNumber] != null && InningStatistics[InningNumber].AutoBattingLineup));
-				bool quickSimCPUBowl = TeamManager.Instance.IsCPUBowling() && quickSim && (!TeamManager.Instance.IsManagedBowling() || (InningStatistics != null && InningNumber > -1 && InningNumber < InningStatistics.Length && InningStatistics[InningNumber] != null && InningStatistics[InningNumber] != null && InningStatistics[InningNumber].AutoBowlingLineup));
+				bool quickSimCPUBat = TeamManager.Instance.IsCPUBatting() && quickSim && (!TeamManager.Instance.IsManagedBatting() || (InningStatistics != null && InningNumber > -1 && InningNumber < InningStatistics.Length && InningStatistics[InningNumber] != null && InningStatistics[InningNumber].AutoBattingLineup));
+				bool quickSimCPUBowl = TeamManager.Instance.IsCPUBowling() && quickSim && (!TeamManager.Instance.IsManagedBowling() || (InningStatistics != null && InningNumber > -1 && InningNumber < InningStatistics.Length && InningStatistics[InningNumber] != null && InningStatistics[InningNumber].AutoBowlingLineup));
 
 				// True when the top state can be advanced without drawing. These are non-menu
 				// states and pick states the CPU would fill anyway. quickSimEnd > 1000 marks the
@@ -259,10 +259,6 @@ namespace Cricket.Main
 											(state.Peek().GetType() == typeof(GameStateChooseBatsman) && (quickSimCPUBat || (quickSim && quickSimEnd > 1000)))
 										)
 									);
-				if (IsSuperOver && !ignoreAnimation)
-				{
-					Console.Write("");
-				}
 				//	Used to just fully run the game and not render everrything to the window, either for simulation or just buggy to have to fiddle with passed in variable stuff
 
 				bool originalQuickSim = quickSim;
@@ -270,11 +266,11 @@ namespace Cricket.Main
 				// The current controls are saved, or treated as keyboard when no entry exists. In
 				// ShouldPlay mode both teams are switched to CPU for this pass and restored after
 				// the frame.
-				TeamManager.Control tcBat = TeamManager.Instance.BattingTeam != null && TeamManager.Instance.Controls.ContainsKey(TeamManager.Instance.BattingTeam)
+				TeamManager.Control savedBatControl = TeamManager.Instance.BattingTeam != null && TeamManager.Instance.Controls.ContainsKey(TeamManager.Instance.BattingTeam)
 					? TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam]
 					: TeamManager.Control.HumanKeyboard;
 
-				TeamManager.Control tcBowl = TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.Controls.ContainsKey(TeamManager.Instance.BowlingTeam)
+				TeamManager.Control savedBowlControl = TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.Controls.ContainsKey(TeamManager.Instance.BowlingTeam)
 					? TeamManager.Instance.Controls[TeamManager.Instance.BowlingTeam]
 					: TeamManager.Control.HumanKeyboard;
 				bool shouldCaptain = ShouldCaptain;
@@ -312,13 +308,13 @@ namespace Cricket.Main
 						}
 						else if (shouldCaptain && (state.Peek().GetType() == typeof(GameStateChooseBatsman) || state.Peek().GetType() == typeof(GameStateChooseBowler)))
 						{
-							string firstName = FindCareerPlayer();
-							string pTeam = FindPlayerTeam(firstName);
-							if (pTeam == TeamManager.Instance.BattingTeam && state.Peek().GetType() == typeof(GameStateChooseBatsman))
+							string careerPlayer = FindCareerPlayer();
+							string careerTeam = FindPlayerTeam(careerPlayer);
+							if (careerTeam == TeamManager.Instance.BattingTeam && state.Peek().GetType() == typeof(GameStateChooseBatsman))
 							{
 								TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = TeamManager.Control.HumanKeyboard;
 							}
-							else if (pTeam == TeamManager.Instance.BowlingTeam && state.Peek().GetType() == typeof(GameStateChooseBowler))
+							else if (careerTeam == TeamManager.Instance.BowlingTeam && state.Peek().GetType() == typeof(GameStateChooseBowler))
 							{
 								TeamManager.Instance.Controls[TeamManager.Instance.BowlingTeam] = TeamManager.Control.HumanKeyboard;
 							}
@@ -366,14 +362,14 @@ namespace Cricket.Main
 				}
 				// The value the handling above chose; a change made later in the pass is kept.
 				bool handledQuickSim = quickSim;
-				bool iswireframe = true;
+				bool firstRender = true;
 				int loops = 0;
 				if (!IsCareer)
 				{
 					actionCam = false;
 				}
 				// Nothing is stepped until at least one 1/60 s step of time has built up.
-				if (time >= 1000.0f / ODiff2)
+				if (time >= 1000.0f / frameRate)
 				{
 					string stateName = state.Peek().GetType().ToString();
 					Profiler.Start(stateName);
@@ -381,7 +377,7 @@ namespace Cricket.Main
 					loops++;
 					// Removes every whole step that has built up, so a slow frame still gives only
 					// one update rather than a burst of catch-up steps.
-					for (; time >= 1000.0f / ODiff2; time -= (1000.0f / ODiff2))
+					for (; time >= 1000.0f / frameRate; time -= (1000.0f / frameRate))
 					{
 					}
 					float exSpeed = OptionsManager.Instance.Speed;
@@ -393,38 +389,38 @@ namespace Cricket.Main
 							// Batting practice runs the run-up and delivery at a fixed scale of
 							// 50, whatever the speed option.
 							if (isPracticing == PracticeMode.Batting)
-								ODiff1 = 50;
+								gameSpeed = 50;
 						}
 					}
-					// Game time per step. At ODiff1 = 70: gameTimeStd = 1/60 × 70/60 ≈ 0.0194, and
+					// Game time per step. At gameSpeed = 70: gameTimeStd = 1/60 × 70/60 ≈ 0.0194, and
 					// after the ×1.5 below it is ≈ 0.0292.
-					float gameTimeInc = ((1.0f / ODiff2) * ODiff1);
-					float gameTimeStd = 1000 / (ODiff2) / 1000 * (ODiff1 / 60.0f);
+					float gameTimeInc = ((1.0f / frameRate) * gameSpeed);
+					float gameTimeStd = 1000 / (frameRate) / 1000 * (gameSpeed / 60.0f);
 
 					// ODiff base multiplier is 1.1667 below speed 3 and 1.4667 from speed 3. With
-					// ODiff3 = 70 and the ×1.5, that gives 70 × 0.0167 × 1.1667 × 1.5 ≈ 2.04.
+					// baseGameSpeed = 70 and the ×1.5, that gives 70 × 0.0167 × 1.1667 × 1.5 ≈ 2.04.
 					if (OptionsManager.Instance.Speed < 3.0f)
 					{
-						ODiff = 1000 / ODiff2 / 1000 * (1.0f + 0.1666666f);
+						ODiff = 1000 / frameRate / 1000 * (1.0f + 0.1666666f);
 					}
 					else
 					{
-						ODiff = 1000 / ODiff2 / 1000 * (1.0f + 0.4666667f);
+						ODiff = 1000 / frameRate / 1000 * (1.0f + 0.4666667f);
 					}
 
 					if (quickSim && ignoreAnimation)
 					{
-						gameTimeStd = 1000 / (ODiff2) / 1000 * (ODiff1 / 60.0f);
+						gameTimeStd = 1000 / (frameRate) / 1000 * (gameSpeed / 60.0f);
 					}
 					gameTimeStd *= 1.5f;
 					ODiff *= 1.5f;
 
-					ODiff = ODiff3 * ODiff;
+					ODiff = baseGameSpeed * ODiff;
 
 					OptionsManager.Instance.Speed = exSpeed;
 					GameObjectReplay.Update();
-					render = iswireframe;
-					iswireframe = false;
+					render = firstRender;
+					firstRender = false;
 					// A quick simulation with skippable animation draws nothing and only updates.
 					if (quickSim && ignoreAnimation)
 					{
@@ -434,39 +430,38 @@ namespace Cricket.Main
 					if (render)
 					{
 						OpenGL.Clear();
-						DateTime dt = DateTime.Now;
 
 						if (stateName == "Cricket.Main.GameStateRunUp" || stateName == "Cricket.Main.GameStateDeliver")
 						{
 							Profiler.Start("GFX_TotalRender");
-							done2D = Display(ODiff3 * gameTimeStd);
+							done2D = Display(baseGameSpeed * gameTimeStd);
 							Profiler.Stop("GFX_TotalRender");
 						}
 						else
-							done2D = Display(ODiff3 * gameTimeStd);
+							done2D = Display(baseGameSpeed * gameTimeStd);
 					}
 					else
-						UpdateOnly(ODiff3 * gameTimeStd * (time2 + 1.0f));
+						UpdateOnly(baseGameSpeed * gameTimeStd * (time2 + 1.0f));
 
 					bool animateIgnore = state.Count == 0 || (state.Count > 0 && (state.Peek().GetType() == typeof(GameStateChooseDelivery) || state.Peek().GetType() == typeof(GameStateRunUp) || state.Peek().GetType() == typeof(GameStateDeliver)));
-					bool quickSim2 = quickSim && TeamManager.Instance.IsCPUBowling() && TeamManager.Instance.IsCPUBatting();
+					bool quickSimCPUBoth = quickSim && TeamManager.Instance.IsCPUBowling() && TeamManager.Instance.IsCPUBatting();
 					if (simulateFromStart && InningNumber != -1 && InningStatistics != null && InningStatistics.Length > 0 && InningNumber < InningStatistics.Length && InningStatistics[InningNumber] != null && !CareerPlaying)
 					{
 						if (!IsCareer || !liveAction)
 							quickSim = true;
 					}
 
-					if (quickSim && ignoreAnimation != false)
+					if (quickSim && ignoreAnimation)
 					{
 						GameState st = state.Peek();
-						st.ProcessInput(ODiff3 * gameTimeStd);
+						st.ProcessInput(baseGameSpeed * gameTimeStd);
 					}
 					else if (state.Count > 0)
 					{
 						// Throttles quick-sim steps for the delivery states. The gap is (2 −
 						// SimSpeed)² × 12.5 ms, so SimSpeed 0 waits 50 ms, 1 waits 12.5 ms and 2
 						// does not wait. A match with the CPU on both sides is never throttled.
-						if (!quickSim || ((counter >= (quickSim2 ? 0 : (2 - OptionsManager.Instance.SimSpeed) * (2 - OptionsManager.Instance.SimSpeed)) * 12.5f && animateIgnore != false) || !animateIgnore))
+						if (!quickSim || ((counter >= (quickSimCPUBoth ? 0 : (2 - OptionsManager.Instance.SimSpeed) * (2 - OptionsManager.Instance.SimSpeed)) * 12.5f && animateIgnore) || !animateIgnore))
 						{
 							counter = 0;
 
@@ -483,17 +478,17 @@ namespace Cricket.Main
 									if (quickSim)
 									{
 										if (ignoreAnimation && !Ignore)
-											simulation.Render(ODiff3 * gameTimeStd);
+											simulation.Render(baseGameSpeed * gameTimeStd);
 									}
 									if (render)
 									{
-										st.ProcessInput(ODiff3 * gameTimeStd);
+										st.ProcessInput(baseGameSpeed * gameTimeStd);
 										if (!Ignore)
-											st.ProcessVisual(ODiff3 * gameTimeStd, gameTimeInc);
+											st.ProcessVisual(baseGameSpeed * gameTimeStd, gameTimeInc);
 									}
 									else
 									{
-										st.ProcessInput(ODiff3 * gameTimeStd);
+										st.ProcessInput(baseGameSpeed * gameTimeStd);
 									}
 									OpenGL.Update();
 									Application.DoEvents();
@@ -503,13 +498,13 @@ namespace Cricket.Main
 									GameState st = state.Peek();
 									if (render)
 									{
-										st.ProcessInput(ODiff3 * gameTimeStd);
+										st.ProcessInput(baseGameSpeed * gameTimeStd);
 										if (!Ignore)
-											st.ProcessVisual(ODiff3 * gameTimeStd, gameTimeInc);
+											st.ProcessVisual(baseGameSpeed * gameTimeStd, gameTimeInc);
 									}
 									else
 									{
-										st.ProcessInput(ODiff3 * gameTimeStd);
+										st.ProcessInput(baseGameSpeed * gameTimeStd);
 									}
 								}
 							}
@@ -522,13 +517,13 @@ namespace Cricket.Main
 								{
 									if (render)
 									{
-										st.ProcessInput(ODiff3 * gameTimeStd);
+										st.ProcessInput(baseGameSpeed * gameTimeStd);
 										if (!Ignore)
-											st.ProcessVisual(ODiff3 * gameTimeStd, gameTimeInc);
+											st.ProcessVisual(baseGameSpeed * gameTimeStd, gameTimeInc);
 									}
 									else
 									{
-										st.ProcessInput(ODiff3 * gameTimeStd);
+										st.ProcessInput(baseGameSpeed * gameTimeStd);
 									}
 								}
 
@@ -539,23 +534,23 @@ namespace Cricket.Main
 								if (render)
 								{
 									Profiler.Start(st.GetType() + "_input");
-									st.ProcessInput(ODiff3 * gameTimeStd);
+									st.ProcessInput(baseGameSpeed * gameTimeStd);
 									Profiler.Stop(st.GetType() + "_input");
 									Profiler.Start(st.GetType() + "_render");
 									if (!Ignore)
-										st.ProcessVisual(ODiff3 * gameTimeStd, gameTimeInc);
+										st.ProcessVisual(baseGameSpeed * gameTimeStd, gameTimeInc);
 									Profiler.Stop(st.GetType() + "_render");
 								}
 								else
 								{
-									st.ProcessInput(ODiff3 * gameTimeStd);
+									st.ProcessInput(baseGameSpeed * gameTimeStd);
 									// Without rendering, any time left over is fed back in
 									// fractional steps. Here t2 = t / 16.67 ms.
-									while (time >= (1000.0f / ODiff2))
+									while (time >= (1000.0f / frameRate))
 									{
-										float t = Math.Min(time, (1000.0f / ODiff2));
-										float t2 = (t / (1000.0f / ODiff2));
-										st.ProcessInput(ODiff3 * gameTimeStd * t2);
+										float t = Math.Min(time, (1000.0f / frameRate));
+										float t2 = (t / (1000.0f / frameRate));
+										st.ProcessInput(baseGameSpeed * gameTimeStd * t2);
 										time -= t;
 									}
 								}
@@ -569,11 +564,11 @@ namespace Cricket.Main
 					if (quickSim && ignoreAnimation)
 					{
 						counter3 = 0;
-						simulation.ProcessInput(ODiff3 * gameTimeStd);
+						simulation.ProcessInput(baseGameSpeed * gameTimeStd);
 						if (!Ignore)
-							simulation.Render(ODiff3 * gameTimeStd);
+							simulation.Render(baseGameSpeed * gameTimeStd);
 						if (simulation.skipped && state.Count > 0 && !Ignore)
-							state.Peek().ProcessVisual(ODiff3 * gameTimeStd, ODiff3 * gameTimeStd);
+							state.Peek().ProcessVisual(baseGameSpeed * gameTimeStd, baseGameSpeed * gameTimeStd);
 						render = true;
 					}
 					if (render)
@@ -583,16 +578,16 @@ namespace Cricket.Main
 							Gl.glEnable(Gl.GL_BLEND);
 							Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
 							Gl.glColor4f(1, 1, 1, 0.25f);
-							string _ver = "v" + Cricket.Main.Game.VERSION;
+							string version = "v" + Cricket.Main.Game.VERSION;
 							Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-							int[] tsSize = font.MeasureString(_ver);
+							int[] tsSize = font.MeasureString(version);
 							int tagWidth = tsSize[0] + 10;
-							int tagHeigth = tsSize[1] + 10;
+							int tagHeight = tsSize[1] + 10;
 
 							// Semi-transparent version tag, padded 10 px and sitting 5 px in from
 							// the bottom-right corner.
-							GameStateMenu.DrawButton7(OpenGL.Width - 5 - tagWidth, OpenGL.Height - 5 - tagHeigth, OpenGL.Width - 5, OpenGL.Height - 5);
-							GameState.DrawOutlineA(OpenGL.Width - 5 - tagWidth / 2 - tsSize[0] / 2, OpenGL.Height - 5 - tagHeigth / 2 + tsSize[1] / 2, _ver, Colour.White, font);
+							GameStateMenu.DrawButton7(OpenGL.Width - 5 - tagWidth, OpenGL.Height - 5 - tagHeight, OpenGL.Width - 5, OpenGL.Height - 5);
+							GameState.DrawOutlineA(OpenGL.Width - 5 - tagWidth / 2 - tsSize[0] / 2, OpenGL.Height - 5 - tagHeight / 2 + tsSize[1] / 2, version, Colour.White, font);
 
 							Gl.glDisable(Gl.GL_BLEND);
 							OpenGL.Update();
@@ -612,13 +607,13 @@ namespace Cricket.Main
 				if (ShouldPlay || shouldCaptain)
 				{
 					if (TeamManager.Instance.Controls.ContainsKey(TeamManager.Instance.BattingTeam))
-						TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = tcBat;
+						TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam] = savedBatControl;
 					if (TeamManager.Instance.Controls.ContainsKey(TeamManager.Instance.BowlingTeam))
-						TeamManager.Instance.Controls[TeamManager.Instance.BowlingTeam] = tcBowl;
+						TeamManager.Instance.Controls[TeamManager.Instance.BowlingTeam] = savedBowlControl;
 				}
 				// The sound manager is only updated while at least one volume channel is audible.
 				if (OptionsManager.Instance.MusicVolume > 0.01 || OptionsManager.Instance.SoundVolume > 0.01 || OptionsManager.Instance.CommentaryVolume > 0.01)
-					SoundManager.Instance.Update(ODiff3);
+					SoundManager.Instance.Update(baseGameSpeed);
 				tick = Tao.Sdl.Sdl.SDL_GetTicks();
 			}
 		}
