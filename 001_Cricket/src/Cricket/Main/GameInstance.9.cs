@@ -326,12 +326,12 @@ namespace Cricket.Main
 		}
 
 		/// <summary>
-		/// Despite its name, the argument is the serialized text itself and is read as a string,
-		/// not as a file path.
+		/// The argument is the serialized text itself and is read as a string, not as a file
+		/// path.
 		/// </summary>
-		public void DeserializeUpdate(string filename)
+		public void DeserializeUpdate(string text)
 		{
-			StringReader reader = new StringReader(filename);
+			StringReader reader = new StringReader(text);
 			batsman[0].Deserialize(reader);
 			batsman[1].Deserialize(reader);
 			bowler.Deserialize(reader);
@@ -351,7 +351,7 @@ namespace Cricket.Main
 		/// line, unlike LoadGameFB, and any failure is swallowed and only logged in verbose debug
 		/// mode, possibly leaving state half-applied.
 		/// </summary>
-		public void DeserializeGame(string filename)
+		public void DeserializeGame(string text)
 		{
 			try
 			{
@@ -361,7 +361,7 @@ namespace Cricket.Main
 					File.Delete(".\\textures\\pitch.png");
 				}
 				Main.GameObject.PitchDescriptionManager.Instance.Load(".\\data\\pitches.bdb");
-				StringReader reader = new StringReader(filename);
+				StringReader reader = new StringReader(text);
 				bool hasPitchState = reader.ReadLine().CompareTo("1") == 0;
 				if (hasPitchState)
 				{
