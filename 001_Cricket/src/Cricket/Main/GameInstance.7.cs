@@ -67,7 +67,7 @@ namespace Cricket.Main
             // matches write just the 0.
             if (mode == GameMode.Test)
             {
-                str.AppendLine("" + 1);
+                str.AppendLine("1");
                 str.AppendLine("" + day);
                 str.AppendLine("" + over);
                 str.AppendLine("" + ballAge);
@@ -92,7 +92,7 @@ namespace Cricket.Main
             }
             else
             {
-                str.AppendLine("" + 0);
+                str.AppendLine("0");
             }
 
             Serialize(str);
@@ -101,7 +101,7 @@ namespace Cricket.Main
             // reader knows how many lines to take.
             if (TeamManager.Instance.BattingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam))
             {
-                str.AppendLine("" + 1);
+                str.AppendLine("1");
                 str.AppendLine(TeamManager.Instance.BattingTeam);
                 // batting
 
@@ -112,12 +112,12 @@ namespace Cricket.Main
             }
             else
             {
-                str.AppendLine("" + 0);
+                str.AppendLine("0");
             }
 
             if (TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
             {
-                str.AppendLine("" + 1);
+                str.AppendLine("1");
                 // bowling
                 str.AppendLine(TeamManager.Instance.BowlingTeam);
 
@@ -128,7 +128,7 @@ namespace Cricket.Main
             }
             else
             {
-                str.AppendLine("" + 0);
+                str.AppendLine("0");
             }
 
             // Batting and bowling lines alternate for each slot as "player,stamina", giving 2 *
@@ -152,9 +152,7 @@ namespace Cricket.Main
             str.AppendLine(PlayerDescriptionManager.Instance.ActiveBatsman);
             str.AppendLine(PlayerDescriptionManager.Instance.ActiveBowler);
 
-            var result = str.ToString();
-            str = null;
-            return result;
+            return str.ToString();
         }
 
         /// <summary>
@@ -287,7 +285,7 @@ namespace Cricket.Main
             // and maxDays), so the two layouts cannot be read with the same code.
             if (mode == GameMode.Test)
             {
-                stream.WriteLine("" + 1);
+                stream.WriteLine("1");
                 stream.WriteLine(commentaryStart);
                 stream.WriteLine(dayStart);
                 stream.WriteLine(inningNumberStart);
@@ -315,7 +313,7 @@ namespace Cricket.Main
             }
             else
             {
-                stream.WriteLine("" + 0);
+                stream.WriteLine("0");
             }
 
             // The switch is on a constant, so case 1 always runs; its break ends the method after
@@ -346,7 +344,7 @@ namespace Cricket.Main
 
                     if (TeamManager.Instance.BattingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BattingTeam))
                     {
-                        stream.WriteLine("" + 1);
+                        stream.WriteLine("1");
                         stream.WriteLine(TeamManager.Instance.BattingTeam);
                         // batting
 
@@ -357,12 +355,12 @@ namespace Cricket.Main
                     }
                     else
                     {
-                        stream.WriteLine("" + 0);
+                        stream.WriteLine("0");
                     }
 
                     if (TeamManager.Instance.BowlingTeam != null && TeamManager.Instance.TeamList.ContainsKey(TeamManager.Instance.BowlingTeam))
                     {
-                        stream.WriteLine("" + 1);
+                        stream.WriteLine("1");
                         // bowling
                         stream.WriteLine(TeamManager.Instance.BowlingTeam);
 
@@ -373,22 +371,22 @@ namespace Cricket.Main
                     }
                     else
                     {
-                        stream.WriteLine("" + 0);
+                        stream.WriteLine("0");
                     }
 
                     // Game type code: 0 single match, 1 tournament, 2 series. The tournament
                     // branch wins if both flags are set.
                     if (!isTournament && !isSeries)
                     {
-                        stream.WriteLine("" + 0);
+                        stream.WriteLine("0");
                     }
                     else if (isTournament)
                     {
-                        stream.WriteLine("" + 1);
+                        stream.WriteLine("1");
                     }
                     else
                     {
-                        stream.WriteLine("" + 2);
+                        stream.WriteLine("2");
                     }
 
                     for (var t = 0; t < Expected; t++)
