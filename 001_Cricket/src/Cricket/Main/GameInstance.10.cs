@@ -66,24 +66,24 @@ namespace Cricket.Main
             // A 1/0 flag line says whether a player block follows, so the reader can tell an
             // absent player from a present one.
             if(wicketKeeper != null) {
-                dat.AppendLine("" + 1);
+                dat.AppendLine("1");
                 dat.AppendLine(wicketKeeper.Name);
                 dat.AppendLine(wicketKeeper.Position.X.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.Position.Y.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.Position.Z.ToString(CultureInfo.InvariantCulture));
                 dat.AppendLine(wicketKeeper.OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + wicketKeeper.OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
             } else {
-                dat.AppendLine("" + 0);
+                dat.AppendLine("0");
             }
             if(bowler != null) {
-                dat.AppendLine("" + 1);
+                dat.AppendLine("1");
                 dat.AppendLine(bowler.Name);
                 dat.AppendLine(bowler.Position.X.ToString(CultureInfo.InvariantCulture) + "," + bowler.Position.Y.ToString(CultureInfo.InvariantCulture) + "," + bowler.Position.Z.ToString(CultureInfo.InvariantCulture));
                 dat.AppendLine(bowler.OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + bowler.OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + bowler.OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
             } else {
-                dat.AppendLine("" + 0);
+                dat.AppendLine("0");
             }
             // One flag covers both batsmen, so when batsman is non-null both entries are written.
             if(batsman != null) {
-                dat.AppendLine("" + 1);
+                dat.AppendLine("1");
                 dat.AppendLine(batsman[0].Name);
                 dat.AppendLine(batsman[0].Position.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].Position.Z.ToString(CultureInfo.InvariantCulture));
                 dat.AppendLine(batsman[0].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[0].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
@@ -91,7 +91,7 @@ namespace Cricket.Main
                 dat.AppendLine(batsman[1].Position.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].Position.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].Position.Z.ToString(CultureInfo.InvariantCulture));
                 dat.AppendLine(batsman[1].OriginalPosition.X.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].OriginalPosition.Y.ToString(CultureInfo.InvariantCulture) + "," + batsman[1].OriginalPosition.Z.ToString(CultureInfo.InvariantCulture));
             } else {
-                dat.AppendLine("" + 0);
+                dat.AppendLine("0");
             }
             // An empty line stands for "no pitch description". The readers test the line's length,
             // so a pitch name must never be empty.
