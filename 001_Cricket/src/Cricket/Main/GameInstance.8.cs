@@ -224,10 +224,10 @@ namespace Cricket.Main {
             // Stamina lines are always read for both sides, as "id,value". Entries for unknown ids
             // are still consumed but ignored.
             for (Int32 i = 0; i < Expected * 2; i++) {
-                String t = sr.ReadLine();
-                String[] u = t.Split(',');
-                if (PlayerDescriptionManager.Instance.List.ContainsKey(u[0])) {
-                    PlayerDescriptionManager.Instance.List[u[0]].Stamina = Single.Parse(u[1], CultureInfo.InvariantCulture);
+                String line = sr.ReadLine();
+                String[] parts = line.Split(',');
+                if (PlayerDescriptionManager.Instance.List.ContainsKey(parts[0])) {
+                    PlayerDescriptionManager.Instance.List[parts[0]].Stamina = Single.Parse(parts[1], CultureInfo.InvariantCulture);
                 }
             }
 
@@ -262,19 +262,19 @@ namespace Cricket.Main {
                 bestOf = Int32.Parse(sr.ReadLine());
                 SquadSize = Int32.Parse(sr.ReadLine());
 
-                Int32 num, num2;
+                Int32 count, n;
 
-                num = Int32.Parse(sr.ReadLine());
+                count = Int32.Parse(sr.ReadLine());
                 prevTeams = new SortedDictionary<string, SortedDictionary<string, SortedDictionary<string, TournamentTeam>>>();
-                for (num2 = 0; num2 < num; num2++) {
+                for (n = 0; n < count; n++) {
                     String key = sr.ReadLine();
-                    Int32 num3 = Int32.Parse(sr.ReadLine());
+                    Int32 groupCount = Int32.Parse(sr.ReadLine());
                     prevTeams.Add(key, new SortedDictionary<string, SortedDictionary<String, TournamentTeam>>());
-                    for (Int32 i = 0; i < num3; i++) {
+                    for (Int32 i = 0; i < groupCount; i++) {
                         String key2 = sr.ReadLine();
-                        Int32 num4 = Int32.Parse(sr.ReadLine());
+                        Int32 teamCount = Int32.Parse(sr.ReadLine());
                         prevTeams[key].Add(key2, new SortedDictionary<string, TournamentTeam>());
-                        for (Int32 j = 0; j < num4; j++) {
+                        for (Int32 j = 0; j < teamCount; j++) {
                             String key3 = sr.ReadLine();
                             TournamentTeam tournamentTeam = new TournamentTeam(key3, (TeamManager.Control)Int32.Parse(sr.ReadLine()));
                             tournamentTeam._Points = Single.Parse(sr.ReadLine());
@@ -283,8 +283,8 @@ namespace Cricket.Main {
                             tournamentTeam.Losses = Int32.Parse(sr.ReadLine());
                             tournamentTeam.Draws = Int32.Parse(sr.ReadLine());
 
-                            Int32 num5 = Int32.Parse(sr.ReadLine());
-                            for (Int32 k = 0; k < num5; k++) {
+                            Int32 resultCount = Int32.Parse(sr.ReadLine());
+                            for (Int32 k = 0; k < resultCount; k++) {
                                 sr.ReadLine();
 
                                 String s2, s3;
@@ -308,20 +308,20 @@ namespace Cricket.Main {
                     }
                 }
 
-                num = Int32.Parse(sr.ReadLine());
+                count = Int32.Parse(sr.ReadLine());
                 teams = new SortedDictionary<string, SortedDictionary<string, TournamentTeam>>();
-                for (num2 = 0; num2 < num; num2++) {
+                for (n = 0; n < count; n++) {
                     String key = sr.ReadLine();
-                    Int32 num3 = Int32.Parse(sr.ReadLine());
+                    Int32 teamCount = Int32.Parse(sr.ReadLine());
                     teams.Add(key, new SortedDictionary<string, TournamentTeam>());
-                    for (Int32 i = 0; i < num3; i++) {
+                    for (Int32 i = 0; i < teamCount; i++) {
                         String key2 = sr.ReadLine();
                         List<String> list = new List<String>();
 
-                        Int32 num4, num5;
+                        Int32 entries, k;
 
-                        num4 = Int32.Parse(sr.ReadLine());
-                        for (num5 = 0; num5 < num4; num5++) {
+                        entries = Int32.Parse(sr.ReadLine());
+                        for (k = 0; k < entries; k++) {
                             list.Add(sr.ReadLine());
                         }
                         TournamentTeam tournamentTeam2 = new TournamentTeam(key2, (TeamManager.Control)Int32.Parse(sr.ReadLine()));
@@ -333,15 +333,15 @@ namespace Cricket.Main {
                         tournamentTeam2.Wins = Int32.Parse(sr.ReadLine());
                         tournamentTeam2.Losses = Int32.Parse(sr.ReadLine());
                         tournamentTeam2.Draws = Int32.Parse(sr.ReadLine());
-                        Int32 num6 = Int32.Parse(sr.ReadLine());
-                        for (Int32 j = 0; j < num6; j++) {
-                            num4 = Int32.Parse(sr.ReadLine());
+                        Int32 resultCount = Int32.Parse(sr.ReadLine());
+                        for (Int32 j = 0; j < resultCount; j++) {
+                            entries = Int32.Parse(sr.ReadLine());
                             TournamentResult tournamentResult2 = new TournamentResult();
-                            for (num5 = 0; num5 < num4; num5++) {
+                            for (k = 0; k < entries; k++) {
                                 // Each result holds two entries per record read, keyed by team
-                                // name. If the result already has num4 keys, the loop stops early,
+                                // name. If the result already has that many keys, the loop stops early,
                                 // and any records left unread in the file shift every later read.
-                                if (tournamentResult2.Runs.Keys.Count == num4) {
+                                if (tournamentResult2.Runs.Keys.Count == entries) {
                                     break;
                                 }
                                 String s4, s5;
@@ -365,28 +365,28 @@ namespace Cricket.Main {
                     }
                 }
 
-                num = Int32.Parse(sr.ReadLine());
+                count = Int32.Parse(sr.ReadLine());
                 fixture = new Dictionary<string, List<TournamentFixture>>();
-                for (num2 = 0; num2 < num; num2++) {
+                for (n = 0; n < count; n++) {
                     String key = sr.ReadLine();
-                    Int32 num3 = Int32.Parse(sr.ReadLine());
+                    Int32 fixtureCount = Int32.Parse(sr.ReadLine());
                     fixture.Add(key, new List<TournamentFixture>());
-                    for (Int32 i = 0; i < num3; i++) {
-                        String text = sr.ReadLine();
-                        String text2 = sr.ReadLine();
+                    for (Int32 i = 0; i < fixtureCount; i++) {
+                        String team1 = sr.ReadLine();
+                        String team2 = sr.ReadLine();
                         Int32 time = Int32.Parse(sr.ReadLine());
-                        String text3 = sr.ReadLine();
-                        TournamentFixture item = new TournamentFixture(key, text, text2, this);
+                        String venue = sr.ReadLine();
+                        TournamentFixture item = new TournamentFixture(key, team1, team2, this);
                         item.Time = time;
-                        item.Venue = text3;
+                        item.Venue = venue;
                         fixture[key].Add(item);
                     }
                 }
 
-                num = Int32.Parse(sr.ReadLine());
+                count = Int32.Parse(sr.ReadLine());
                 gameNumber = new Dictionary<String, Int32>();
 
-                for (num2 = 0; num2 < num; num2++) {
+                for (n = 0; n < count; n++) {
                     String key = sr.ReadLine();
 
                     Int32 val = Int32.Parse(sr.ReadLine());
@@ -413,18 +413,18 @@ namespace Cricket.Main {
                 domesticStage = sr.ReadLine();
                 domesticPool = Int32.Parse(sr.ReadLine());
                 tournamentStage = (TournamentStages)Int32.Parse(sr.ReadLine());
-                num = Int32.Parse(sr.ReadLine());
+                count = Int32.Parse(sr.ReadLine());
                 tournamentResult = new List<String>();
 
                 Int32 numCount;
 
-                for (numCount = 0; numCount < num; numCount++) {
+                for (numCount = 0; numCount < count; numCount++) {
                     tournamentResult.Add(sr.ReadLine());
                 }
 
-                num = Int32.Parse(sr.ReadLine());
+                count = Int32.Parse(sr.ReadLine());
 
-                for (numCount = 0; numCount < num; numCount++) {
+                for (numCount = 0; numCount < count; numCount++) {
                     String id = sr.ReadLine();
 
                     // Statistics for unknown ids are skipped by consuming their 23 lines, so the
