@@ -163,13 +163,13 @@ namespace Cricket.Main.GameObject
 			for (int i = 0; i < count; i++)
 			{
 				FieldSetting f = new FieldSetting();
-				string sn = rdr.ReadLine();
-				f.Name = sn;
+				string settingName = rdr.ReadLine();
+				f.Name = settingName;
 				for (int j = 0; j < 9; j++)
 				{
-					string sp  = rdr.ReadLine();
-					string[] spp = sp.Split(new char[] { ',' });
-					f.Position.Add(new Vector3D(float.Parse(spp[0], CultureInfo.InvariantCulture), float.Parse(spp[1], CultureInfo.InvariantCulture), float.Parse(spp[2], CultureInfo.InvariantCulture), float.Parse(spp[3], CultureInfo.InvariantCulture)));
+					string line  = rdr.ReadLine();
+					string[] parts = line.Split(new char[] { ',' });
+					f.Position.Add(new Vector3D(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture)));
 				}
 				list.Add(f);
 			}
@@ -187,15 +187,15 @@ namespace Cricket.Main.GameObject
 			for (int i = 0; i < count; i++)
 			{
 				FieldSetting f = new FieldSetting();
-				string sn = rdr.ReadLine();
-				f.Name = sn;
+				string settingName = rdr.ReadLine();
+				f.Name = settingName;
 				for (int j = 0; j < 9; j++)
 				{
-					string sp  = rdr.ReadLine();
-					string[] spp = sp.Split(new char[] { ',' });
-					f.Position.Add(new Vector3D(float.Parse(spp[0], CultureInfo.InvariantCulture), float.Parse(spp[1], CultureInfo.InvariantCulture), float.Parse(spp[2], CultureInfo.InvariantCulture), float.Parse(spp[3], CultureInfo.InvariantCulture)));
+					string line  = rdr.ReadLine();
+					string[] parts = line.Split(new char[] { ',' });
+					f.Position.Add(new Vector3D(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture)));
 				}
-				if (sn.CompareTo(field) == 0)
+				if (settingName.CompareTo(field) == 0)
 				{
 					for (int s = 0; s < list.Count; s++)
 					{
