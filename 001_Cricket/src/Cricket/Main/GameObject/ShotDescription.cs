@@ -176,12 +176,12 @@ namespace Cricket.Main.GameObject
                 sd.Direction.X = float.Parse(words[4], CultureInfo.InvariantCulture);
                 sd.Direction.Y = float.Parse(words[5], CultureInfo.InvariantCulture);
                 sd.Direction.Z = float.Parse(words[6], CultureInfo.InvariantCulture);
-                sd.Width = float.Parse(words[7], CultureInfo.InvariantCulture)*1f;
+                sd.Width = float.Parse(words[7], CultureInfo.InvariantCulture);
                 sd.Bias = float.Parse(words[8], CultureInfo.InvariantCulture);
 
                 // Field 9 is the enum's integer value: 0 None, 1 Edge, 2 Sky, matching the cast in
                 // Save.
-                sd.CanTopEdge = (ShotDescription.TopEdgeType)int.Parse(words[9].ToString());
+                sd.CanTopEdge = (ShotDescription.TopEdgeType)int.Parse(words[9]);
                 sd.Width2 = float.Parse(words[10], CultureInfo.InvariantCulture);
                 sd.UIName = words[11];
 
