@@ -357,9 +357,9 @@ namespace Cricket.Main.GameObject
         /// </summary>
         public virtual void Serialize(StringBuilder dat)
         {
-            dat.AppendLine((position.X.ToString(CultureInfo.InvariantCulture)) + "," + (position.Y.ToString(CultureInfo.InvariantCulture)) + "," + (position.Z.ToString(CultureInfo.InvariantCulture)));
-            dat.AppendLine((animation) + "");
-            dat.AppendLine((frame) + "");
+            dat.AppendLine(position.X.ToString(CultureInfo.InvariantCulture) + "," + position.Y.ToString(CultureInfo.InvariantCulture) + "," + position.Z.ToString(CultureInfo.InvariantCulture));
+            dat.AppendLine(animation);
+            dat.AppendLine(frame + "");
         }
 
         /// <summary>
