@@ -57,13 +57,13 @@ namespace Cricket.Main
         /// The caller's list, held by reference: ProcessLoad clears and refills it in place, so the
         /// caller sees the loaded players.
         /// </summary>
-        List<string> selected2 = new List<string>();
+        List<string> lineup = new List<string>();
         string team = "";
 
         public GameStateLineupManagement(int type, List<String> selected, String team)
             : base()
         {
-            this.selected2 = selected;
+            this.lineup = selected;
             this.team = team;
             this.type = type;
             this.selected = "-1";
@@ -132,9 +132,9 @@ namespace Cricket.Main
                 // text before the first '-' as the team filter. A team name that contains '-'
                 // would therefore not match itself when the list is filtered.
                 sw.WriteLine(team + " - " + GameInstance.GAME_MODE_ID[(int)parent.Mode] + " @ " + DateTime.Now.ToShortDateString() + " - " + Pad(DateTime.Now.Hour, 2) + ":" + Pad(DateTime.Now.Minute, 2));
-                for (int i = 0; i < selected2.Count; i++)
+                for (int i = 0; i < lineup.Count; i++)
                 {
-                    sw.WriteLine(selected2[i]);
+                    sw.WriteLine(lineup[i]);
                 }
                 sw.Close();
             }
@@ -167,13 +167,13 @@ namespace Cricket.Main
                 sr.ReadLine();
                 // The clear happens only after the file has opened. If the file fails to open, the
                 // caller's list is left as it was.
-                selected2.Clear();
+                lineup.Clear();
                 while (!sr.EndOfStream)
                 {
                     String player = sr.ReadLine();
                     if (PlayerDescriptionManager.Instance.List.ContainsKey(player) && players.Contains(player))
                     {
-                        selected2.Add(player);
+                        lineup.Add(player);
                     }
                 }
                 sr.Close();
@@ -287,21 +287,21 @@ namespace Cricket.Main
             int j = 0;
 
             Font f = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-            int[] hs = f.MeasureString("P");
+            int[] glyph = f.MeasureString("P");
 
             // Number of rows that fit between y=58 and 50 px above the bottom, with each row the
             // glyph height plus 10 px.
-            int MAX = (OpenGL.Height - 58 - 50) / (hs[1] + 10);
+            int rows = (OpenGL.Height - 58 - 50) / (glyph[1] + 10);
 
             foreach (String key in files.Keys)
             {
-                // Only rows from start to start+MAX-1 are built; j is the on-screen slot and idx
+                // Only rows from start to start+rows-1 are built; j is the on-screen slot and idx
                 // the absolute row index.
-                if (idx >= start && idx < start + MAX)
+                if (idx >= start && idx < start + rows)
                 {
                     int[] size = f.MeasureString(key);
 
-                    MenuList m = new MenuList(35, 58 + j * (hs[1] + 10), OpenGL.Width - 60, 58 + (j + 1) * (hs[1] + 10) - 2, files[key], j);
+                    MenuList m = new MenuList(35, 58 + j * (glyph[1] + 10), OpenGL.Width - 60, 58 + (j + 1) * (glyph[1] + 10) - 2, files[key], j);
                     m.Center = false;
                     if (idx == int.Parse(selected))
                     {
@@ -388,11 +388,11 @@ namespace Cricket.Main
                         } break;
                     case 1: //Down
                         Font font = FontManager.Instance.GetFont(".\\textures\\font_default.png");
-                        int[] hs = font.MeasureString("P");
+                        int[] glyph = font.MeasureString("P");
 
-                        int MAX = (OpenGL.Height - 58 - 50) / (hs[1] + 10);
+                        int rows = (OpenGL.Height - 58 - 50) / (glyph[1] + 10);
                         // Stops scrolling once the last row is visible.
-                        if (start + MAX < files.Count)
+                        if (start + rows < files.Count)
                         {
                             start++;
                             bar.SetValue(start);
@@ -491,14 +491,14 @@ namespace Cricket.Main
                 list[i].Draw();
             }
 
-            int[] hs = font.MeasureString("P");
-            int MAX = (OpenGL.Height - 58 - 50) / (hs[1] + 10);
+            int[] glyph = font.MeasureString("P");
+            int rows = (OpenGL.Height - 58 - 50) / (glyph[1] + 10);
 
             // The track bar is created once, with the file count at the time of first drawing, so
             // later rescans do not change its range.
             if (bar == null)
             {
-                bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height - 85, 0, files.Keys.Count, 0, MAX);
+                bar = new MenuTrackBar(OpenGL.Width - 40 - 12, 90, OpenGL.Width - 40 + 12, OpenGL.Height - 85, 0, files.Keys.Count, 0, rows);
             }
 
             // Returns -1 when the bar did not move; otherwise the new scroll start.
