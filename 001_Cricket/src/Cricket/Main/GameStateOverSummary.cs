@@ -325,39 +325,39 @@ namespace Cricket.Main
                 {
                     if(this.start + i < parent.InningStatistics[iIdx].Over.Count)
                     {
-                        int w2 = 0;
+                        int rowWidth = 0;
 
                         for(int j = 0;j < parent.InningStatistics[iIdx].Over[start + i].Ball.Count;j++)
                         {
-                            string outP = (start + i + 1).ToString();
+                            string overText = (start + i + 1).ToString();
 
-                            int[] temppoints = f.MeasureString(outP);
+                            int[] temppoints = f.MeasureString(overText);
 
                             if(temppoints[0] > overWidth)
                                 overWidth = temppoints[0];
 
                             // The bowler name is the part of the first ball's intro before " to ",
                             // or the whole intro if that text is missing.
-                            string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
+                            string bowlerName = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
 
-                            temppoints = f.MeasureString(outpout2);
+                            temppoints = f.MeasureString(bowlerName);
 
                             if(temppoints[0] > bowlerWidth)
                                 bowlerWidth = temppoints[0];
 
-                            string outp = parent.InningStatistics[iIdx].Over[start + i].Ball[j].ToString();
+                            string ballText = parent.InningStatistics[iIdx].Over[start + i].Ball[j].ToString();
 
-                            temppoints = f.MeasureString(outp);
+                            temppoints = f.MeasureString(ballText);
 
-                            w2 += temppoints[0] + 10;
+                            rowWidth += temppoints[0] + 10;
                         }
-                        if(w2 > resultWidth)
-                            resultWidth = w2;
+                        if(rowWidth > resultWidth)
+                            resultWidth = rowWidth;
                     }
 
                 }
 
-                List<int> x2 = new List<int>();
+                List<int> ballWidths = new List<int>();
 
                 // Column widths are taken over every over of the innings, not just the visible
                 // rows, so the ball columns keep the same width while scrolling.
@@ -365,15 +365,15 @@ namespace Cricket.Main
                 {
                     for(int j = 0;j < parent.InningStatistics[iIdx].Over[i].Ball.Count;j++)
                     {
-                        if(j >= x2.Count)
-                            x2.Add(0);
+                        if(j >= ballWidths.Count)
+                            ballWidths.Add(0);
 
-                        string outp = parent.InningStatistics[iIdx].Over[i].Ball[j].ToString();
+                        string ballText = parent.InningStatistics[iIdx].Over[i].Ball[j].ToString();
 
-                        int temp_int = f.MeasureString(outp)[0] + 10;
+                        int cellWidth = f.MeasureString(ballText)[0] + 10;
 
-                        if(temp_int > x2[j])
-                            x2[j] = temp_int;
+                        if(cellWidth > ballWidths[j])
+                            ballWidths[j] = cellWidth;
                     }
                 }
 
@@ -382,17 +382,17 @@ namespace Cricket.Main
                 // three columns of 40 give 135.
                 resultWidth = 0;
 
-                for(int i = 0;i < x2.Count;i++)
-                    if(x2[i] > resultWidth)
-                        resultWidth = x2[i];
+                for(int i = 0;i < ballWidths.Count;i++)
+                    if(ballWidths[i] > resultWidth)
+                        resultWidth = ballWidths[i];
 
-                for(int i = 0;i < x2.Count;i++)
-                    x2[i] = resultWidth;
+                for(int i = 0;i < ballWidths.Count;i++)
+                    ballWidths[i] = resultWidth;
 
                 resultWidth = 0;
 
-                for(int i = 0;i < x2.Count;i++)
-                    resultWidth += (x2[i] + 5);
+                for(int i = 0;i < ballWidths.Count;i++)
+                    resultWidth += (ballWidths[i] + 5);
 
                 int width = 0;
 
@@ -400,11 +400,11 @@ namespace Cricket.Main
                 {
                     if(this.start + i < parent.InningStatistics[iIdx].Over.Count)
                     {
-                        string outP = (start + i + 1).ToString();
-                        string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
-                        string outpout3 = parent.InningStatistics[iIdx].CountRuns(start + i + 1) + " / " + parent.InningStatistics[iIdx].CountWickets(start + i + 1);
+                        string overText = (start + i + 1).ToString();
+                        string bowlerName = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
+                        string score = parent.InningStatistics[iIdx].CountRuns(start + i + 1) + " / " + parent.InningStatistics[iIdx].CountWickets(start + i + 1);
 
-                        int tempWidth = overWidth + 50 + bowlerWidth + 50 + resultWidth + 50 + f.MeasureString(outpout3)[0];
+                        int tempWidth = overWidth + 50 + bowlerWidth + 50 + resultWidth + 50 + f.MeasureString(score)[0];
                         if(tempWidth > width)
                             width = tempWidth;
                     }
@@ -439,46 +439,46 @@ namespace Cricket.Main
 
                         y += 5;
 
-                        string outP = (start + i + 1).ToString();
-                        string outpout2 = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
-                        string outpout3 = parent.InningStatistics[iIdx].CountRuns(start + i + 1) + " / " + parent.InningStatistics[iIdx].CountWickets(start + i + 1);
+                        string overText = (start + i + 1).ToString();
+                        string bowlerName = this.Strip(parent.InningStatistics[iIdx].Over[start + i].Ball[0].Intro.Split(new[] { " to " }, StringSplitOptions.None)[0]);
+                        string score = parent.InningStatistics[iIdx].CountRuns(start + i + 1) + " / " + parent.InningStatistics[iIdx].CountWickets(start + i + 1);
 
                         x = (OpenGL.Width / 2 - width / 2);
-                        GameState.DrawOutline(x, y, outP, Colour.White, f);
+                        GameState.DrawOutline(x, y, overText, Colour.White, f);
                         x += overWidth + 50;
 
-                        GameState.DrawOutline(x, y, outpout2, Colour.White, f);
+                        GameState.DrawOutline(x, y, bowlerName, Colour.White, f);
                         x += bowlerWidth + 50;
 
                         int offset = 0;
 
                         for(int j = 0;j < parent.InningStatistics[iIdx].Over[start + i].Ball.Count;j++)
                         {
-                            string outp = parent.InningStatistics[iIdx].Over[start + i].Ball[j].ToString();
+                            string ballText = parent.InningStatistics[iIdx].Over[start + i].Ball[j].ToString();
 
-                            int[] temppoints = f.MeasureString(outp);
+                            int[] temppoints = f.MeasureString(ballText);
 
-                            DrawButton3(x, y - temppoints[1] - 5, x + x2[j], y + 5);
+                            DrawButton3(x, y - temppoints[1] - 5, x + ballWidths[j], y + 5);
 
-                            int x3 = (x + x2[j] / 2 - temppoints[0] / 2);
+                            int x3 = (x + ballWidths[j] / 2 - temppoints[0] / 2);
 
                             // Only the first character is tested for 4 and 6, so a longer result
                             // that starts with those digits is coloured the same way. No-balls and
                             // wides are checked before W, so "WD" never falls through to the
                             // wicket colour.
-                            if(outp[0] == '4')
-                                GameState.DrawOutline(x3, y, outp, Colour.Red_, f);
-                            else if(outp[0] == '6')
-                                GameState.DrawOutline(x3, y, outp, Colour.Yellow, f);
-                            else if(outp.IndexOf("NB") != -1 || outp.IndexOf("WD") != -1)
-                                GameState.DrawOutline(x3, y, outp, Colour.Blue_, f);
-                            else if(outp.IndexOf("W") != -1 || outp.IndexOf("-5") != -1)
-                                GameState.DrawOutline(x3, y, outp, Colour.Yellow, f);
+                            if(ballText[0] == '4')
+                                GameState.DrawOutline(x3, y, ballText, Colour.Red_, f);
+                            else if(ballText[0] == '6')
+                                GameState.DrawOutline(x3, y, ballText, Colour.Yellow, f);
+                            else if(ballText.IndexOf("NB") != -1 || ballText.IndexOf("WD") != -1)
+                                GameState.DrawOutline(x3, y, ballText, Colour.Blue_, f);
+                            else if(ballText.IndexOf("W") != -1 || ballText.IndexOf("-5") != -1)
+                                GameState.DrawOutline(x3, y, ballText, Colour.Yellow, f);
                             else
-                                GameState.DrawOutline(x3, y, outp, Colour.White, f);
+                                GameState.DrawOutline(x3, y, ballText, Colour.White, f);
 
-                            x += x2[j] + 5;
-                            offset += (x2[j] + 5);
+                            x += ballWidths[j] + 5;
+                            offset += (ballWidths[j] + 5);
                         }
 
                         // The score column is moved to the full results width, so short overs
@@ -487,7 +487,7 @@ namespace Cricket.Main
 
                         x += 50;
 
-                        GameState.DrawOutline(x, y, outpout3, Colour.White, f);
+                        GameState.DrawOutline(x, y, score, Colour.White, f);
 
                         // The 5-pixel text offset is undone before stepping down one row, so each
                         // row moves by exactly glyph height plus 20, matching max.
