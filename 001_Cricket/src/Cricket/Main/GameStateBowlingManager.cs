@@ -215,7 +215,7 @@ namespace Cricket.Main
 			}
 			
 			int drawn = 0;
-			int idx2 = 0;
+			int row = 0;
 			
 			Gl.glLineWidth(1);
 			Gl.glDisable(Gl.GL_BLEND);
@@ -251,44 +251,44 @@ namespace Cricket.Main
 				{
 				
 					done.Add(name);
-					string n = name;
-					string[] p = name.Split(' ');
-					if (p.Length > 1)
+					string fullName = name;
+					string[] words = name.Split(' ');
+					if (words.Length > 1)
 					{
 						// Names with several words are shortened to the first initial plus the
-						// remaining words; the raw name n is still used for lookups.
-						name = p[0][0]+"";
-						for (int j = 1; j < p.Length; j++)
-							name += " "+p[j];
+						// remaining words; the full name is still used for lookups.
+						name = words[0][0]+"";
+						for (int j = 1; j < words.Length; j++)
+							name += " "+words[j];
 					}
 
 					
 					// The asterisk marks the bowler currently bowling.
-					if (parent.Bowler.Name == n)
+					if (parent.Bowler.Name == fullName)
 						name += "*";			
 					
-					if (parent.Bowler.Name == n || prevbowler == n)
+					if (parent.Bowler.Name == fullName || prevbowler == fullName)
 					{
 						if (drawn % 2 == 0)
-							DrawButton4((14-1), (42+s + (idx2-1) * s), (OpenGL.Width - 14 - 1), ((42-2)+s + (idx2) * s));
+							DrawButton4((14-1), (42+s + (row-1) * s), (OpenGL.Width - 14 - 1), ((42-2)+s + (row) * s));
 						else
-							DrawButton3((14-1), (42+s + (idx2-1) * s), (OpenGL.Width - 14 - 1), ((42-2)+s + (idx2) * s));
+							DrawButton3((14-1), (42+s + (row-1) * s), (OpenGL.Width - 14 - 1), ((42-2)+s + (row) * s));
 						// Score
 						Gl.glColor3f(1,1,1);
 						
-						string score = parent.InningStatistics[iIdx].Bowler[n].Wickets + " / " + parent.InningStatistics[iIdx].Bowler[n].Runs;
+						string score = parent.InningStatistics[iIdx].Bowler[fullName].Wickets + " / " + parent.InningStatistics[iIdx].Bowler[fullName].Runs;
 						int[] size = f.MeasureString(score);
-						DrawOutline(OpenGL.Width - 20 - size[0], 38 + s + idx2 * s, score, Colour.White, f);
+						DrawOutline(OpenGL.Width - 20 - size[0], 38 + s + row * s, score, Colour.White, f);
 						
 						
-						string ost = parent.InningStatistics[iIdx].Bowler[n].OverSummary + " overs, " + parent.InningStatistics[iIdx].Bowler[n].Wides + "WD, " + parent.InningStatistics[iIdx].Bowler[n].NoBalls + "NB";
-						size = f.MeasureString(ost);
-						DrawOutline(OpenGL.Width / 2 - size[0] / 2, 38 + s + idx2 * s, ost, Colour.White, f);
+						string oversText = parent.InningStatistics[iIdx].Bowler[fullName].OverSummary + " overs, " + parent.InningStatistics[iIdx].Bowler[fullName].Wides + "WD, " + parent.InningStatistics[iIdx].Bowler[fullName].NoBalls + "NB";
+						size = f.MeasureString(oversText);
+						DrawOutline(OpenGL.Width / 2 - size[0] / 2, 38 + s + row * s, oversText, Colour.White, f);
 						
-						DrawOutline(20, 38 + s + idx2 * s, name, Colour.White, f);
+						DrawOutline(20, 38 + s + row * s, name, Colour.White, f);
 
 						drawn++;
-						idx2++;
+						row++;
 					}
 					
 					if (drawn > 1)
