@@ -57,7 +57,7 @@ namespace Cricket.Main {
         private float dofRange = 0.5f;
         private float dofStrength = 0.5f;
 
-        private float ssaoMultipler = 1000;
+        private float ssaoMultiplier = 1000;
 
         public List<CameraConfig> cameras = new List<CameraConfig>();
         private bool postprocess = true;

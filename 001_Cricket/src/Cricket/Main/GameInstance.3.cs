@@ -235,7 +235,7 @@ namespace Cricket.Main
             writer.WriteLine("dofStrength=" + dofStrength);
             writer.WriteLine("");
             writer.WriteLine("# ssao settings");
-            writer.WriteLine("ssaoMultiplier=" + ssaoMultipler);
+            writer.WriteLine("ssaoMultiplier=" + ssaoMultiplier);
             writer.Close();
         }
 
@@ -329,7 +329,7 @@ namespace Cricket.Main
                     }
                     else if (key == "ssaoMultiplier")
                     {
-                        ssaoMultipler = float.Parse(value);
+                        ssaoMultiplier = float.Parse(value);
                     }
                 }
             }

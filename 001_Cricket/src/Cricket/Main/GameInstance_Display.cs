@@ -995,7 +995,7 @@ namespace Cricket.Main
                                 Tao.OpenGl.Gl.glUniform1i(texture1, 1);
                                 Tao.OpenGl.Gl.glUniform2fv(camerarange, 1, new float[] { 1, 4000 });
                                 Tao.OpenGl.Gl.glUniform2fv(screensize, 1, new float[] { global::Utility.Graphics.OpenGL.FBO_WIDTH, global::Utility.Graphics.OpenGL.FBO_HEIGHT });
-                                Tao.OpenGl.Gl.glUniform1f(aoMultiplier, this.ssaoMultipler);
+                                Tao.OpenGl.Gl.glUniform1f(aoMultiplier, this.ssaoMultiplier);
                                 global::Utility.Graphics.OpenGL.StartFBO(false);
                                 Tao.OpenGl.Gl.glActiveTexture(Tao.OpenGl.Gl.GL_TEXTURE0);
                                 Tao.OpenGl.Gl.glEnable(Tao.OpenGl.Gl.GL_TEXTURE_2D);
