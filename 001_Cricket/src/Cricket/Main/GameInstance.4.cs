@@ -278,11 +278,11 @@ namespace Cricket.Main
                     // random below runs/15, and each six takes the place of a four. For example,
                     // 30 runs gives 3–5 fours before sixes are taken out. Runs is then set to 0,
                     // which ends the loop.
-                    int s4 = (int)((rnd.NextDouble() * 0.25 + 0.75) * (runs / 6));
-                    res[0] += s4;
-                    int s6 = rnd.Next() % Math.Max(1, runs / 15);
-                    res[1] += s6;
-                    res[0] -= Math.Min(s6, res[0]);
+                    int fours = (int)((rnd.NextDouble() * 0.25 + 0.75) * (runs / 6));
+                    res[0] += fours;
+                    int sixes = rnd.Next() % Math.Max(1, runs / 15);
+                    res[1] += sixes;
+                    res[0] -= Math.Min(sixes, res[0]);
                     runs = 0;
                 }
             }
