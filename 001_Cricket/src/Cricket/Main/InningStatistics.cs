@@ -3197,8 +3197,8 @@ namespace Cricket.Main{
                 bowler[instance.Bowler.Name].UpdateBall(ball);
                 lastBall = ball;
 
-                int br1 = batsman[batsman1].Runs;
-                int br2 = batsman[batsman2].Runs;
+                int runsBefore1 = batsman[batsman1].Runs;
+                int runsBefore2 = batsman[batsman2].Runs;
 
                 if(facing1 == 0){
                     if(!batsman.ContainsKey(batsman1)){
@@ -3496,28 +3496,28 @@ namespace Cricket.Main{
                     break;
                 }
 
-                int ab1 = -1, ab2 = -1;
+                int runsAfter1 = -1, runsAfter2 = -1;
                 try{
-                    ab1 = batsman[batsman1].Runs;
-                    ab2 = batsman[batsman2].Runs;
+                    runsAfter1 = batsman[batsman1].Runs;
+                    runsAfter2 = batsman[batsman2].Runs;
                 }
                 catch(Exception){}
 
                 // Compare the scores before and after this ball so each notice fires once. Only
                 // the highest milestone crossed is shown.
-                if((ab1 > 149 && br1 < 150) || (ab2 > 149 && br2 < 150)){
+                if((runsAfter1 > 149 && runsBefore1 < 150) || (runsAfter2 > 149 && runsBefore2 < 150)){
                     GameStateNotify state = new GameStateNotify(".\\textures\\notice150.bmp");
                     state.Parent = instance;
                     
                     instance.State.Push(state);
                 }
-                else if((ab1 > 99 && br1 < 100) || (ab2 > 99 && br2 < 100)){
+                else if((runsAfter1 > 99 && runsBefore1 < 100) || (runsAfter2 > 99 && runsBefore2 < 100)){
                     GameStateNotify state = new GameStateNotify(".\\textures\\notice100.bmp");
                     state.Parent = instance;
                     
                     instance.State.Push(state);
                 }
-                else if((ab1 > 49 && br1 < 50) || (ab2 > 49 && br2 < 50)){
+                else if((runsAfter1 > 49 && runsBefore1 < 50) || (runsAfter2 > 49 && runsBefore2 < 50)){
                     GameStateNotify state = new GameStateNotify(".\\textures\\notice50.bmp");
                     state.Parent = instance;
                     
