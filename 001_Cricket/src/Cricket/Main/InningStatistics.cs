@@ -189,7 +189,7 @@ namespace Cricket.Main{
         }
 
          #region Default values
-        protected float softness = (float)1.0;
+        protected float softness = 1.0f;
         protected string managePlayer = "";
         protected bool autoBowlingLineup = true;
         protected bool autoBattingLineup = true;
@@ -2235,7 +2235,7 @@ namespace Cricket.Main{
 
         public float Diff2(float a1, float a2){
             // Difference in degrees folded into 0 to 180. For example, 350 and 10 give 20.
-            float diff = (float)Math.Abs(a1-a2);
+            float diff = Math.Abs(a1-a2);
             while(diff < -180) diff += 360;
             while(diff > 180) diff -= 360;
             return(Math.Abs(diff));
@@ -2456,8 +2456,8 @@ namespace Cricket.Main{
             else if(mode == 3){
                 t = System.Math.Max(1, runrate / 4);
             }
-            string bb = "";
-            float mn2 = float.MaxValue;
+            string nearest = "";
+            float nearestDistance = float.MaxValue;
             // First find the fielding position closest to where the ball ended.
             foreach(string s in FieldSettingManager.Instance.Position.Keys){
                 float dir1 = FieldSettingManager.Instance.Position[s][0];
@@ -2474,13 +2474,13 @@ namespace Cricket.Main{
 
                 float ds = (float)System.Math.Sqrt(dx * dx + dy * dy);
 
-                if(ds < mn2){
-                    mn2 = ds;
-                    bb = s;
+                if(ds < nearestDistance){
+                    nearestDistance = ds;
+                    nearest = s;
                 }
             }
 
-            float dir2 = FieldSettingManager.Instance.Position[bb][0];
+            float dir2 = FieldSettingManager.Instance.Position[nearest][0];
 
             foreach(string s in FieldSettingManager.Instance.Position.Keys){
                 float dir1 = FieldSettingManager.Instance.Position[s][0];
@@ -2500,7 +2500,7 @@ namespace Cricket.Main{
                 // the angle, so 20 degrees gives 1 - 20/30 = 0.33.
                 if(Diff2(dir1, dir2) <= 30){
                     float x = 1 - Diff2(dir1, dir2) / 30;
-                    float y = 1 - System.Math.Abs(ds - mn2);
+                    float y = 1 - System.Math.Abs(ds - nearestDistance);
 
                     if(mag2 < distl){
                         if(awm && mag2 > 0.25f)
@@ -2541,7 +2541,7 @@ namespace Cricket.Main{
 
         public float Diff(float a1, float a2){
             // Same as Diff2, but in radians.
-            float diff = (float)System.Math.Abs(a1 - a2);
+            float diff = System.Math.Abs(a1 - a2);
             while(diff < -System.Math.PI) diff += (float)(Math.PI*2);
             while(diff > System.Math.PI) diff -= (float)(Math.PI*2);
             return(System.Math.Abs(diff));
