@@ -673,32 +673,32 @@ namespace Cricket.Main
                 {
                     foreach (var tp in s.StageTop[stage][t].Keys)
                     {
-                        var tops2 = new List<String>();
+                        var poolTeams = new List<String>();
 
                         foreach (var j in TeamList[tp].Keys)
                         {
-                            tops2.Add(j);
+                            poolTeams.Add(j);
                         }
 
                         // Sorts an index list rather than the names: a selection-style pass that
                         // puts higher points first.
-                        var tops2I = new List<int>();
+                        var ranking = new List<int>();
 
-                        for (var t2 = 0; t2 < tops2.Count; t2++)
+                        for (var t2 = 0; t2 < poolTeams.Count; t2++)
                         {
-                            tops2I.Add(t2);
+                            ranking.Add(t2);
                         }
 
-                        for (var t2 = 0; t2 < tops2.Count; t2++)
+                        for (var t2 = 0; t2 < poolTeams.Count; t2++)
                         {
-                            for (var t3 = t2 + 1; t3 < tops2.Count; t3++)
+                            for (var t3 = t2 + 1; t3 < poolTeams.Count; t3++)
                             {
-                                if (TeamList[tp][tops2[tops2I[t3]]].Points > TeamList[tp][tops2[tops2I[t2]]].Points)
+                                if (TeamList[tp][poolTeams[ranking[t3]]].Points > TeamList[tp][poolTeams[ranking[t2]]].Points)
                                 {
-                                    var v = tops2I[t2];
+                                    var v = ranking[t2];
 
-                                    tops2I[t2] = tops2I[t3];
-                                    tops2I[t3] = v;
+                                    ranking[t2] = ranking[t3];
+                                    ranking[t3] = v;
                                 }
                                 else
                                 {
@@ -707,12 +707,12 @@ namespace Cricket.Main
                                     // earlier swaps left.
                                     if (mode != GameMode.Test)
                                     {
-                                        if (TeamList[tp][tops2[tops2I[t3]]].Points == TeamList[tp][tops2[tops2I[t2]]].Points && TeamList[tp][tops2[tops2I[t3]]].CalculateNRR(MaximumOvers) > TeamList[tp][tops2[tops2I[t2]]].CalculateNRR(MaximumOvers))
+                                        if (TeamList[tp][poolTeams[ranking[t3]]].Points == TeamList[tp][poolTeams[ranking[t2]]].Points && TeamList[tp][poolTeams[ranking[t3]]].CalculateNRR(MaximumOvers) > TeamList[tp][poolTeams[ranking[t2]]].CalculateNRR(MaximumOvers))
                                         {
-                                            var v = tops2I[t2];
+                                            var v = ranking[t2];
 
-                                            tops2I[t2] = tops2I[t3];
-                                            tops2I[t3] = v;
+                                            ranking[t2] = ranking[t3];
+                                            ranking[t3] = v;
                                         }
                                     }
                                 }
@@ -724,8 +724,8 @@ namespace Cricket.Main
                         // false.
                         for (var t2 = 0; t2 < s.StageTop[stage][t][tp]; t2++)
                         {
-                            tops.Add(tops2[tops2I[t2]]);
-                            homeGround.Add(tops2[tops2I[t2]], false);
+                            tops.Add(poolTeams[ranking[t2]]);
+                            homeGround.Add(poolTeams[ranking[t2]], false);
                         }
 
                         // A game slot whose first character equals the pool key is a placeholder:
@@ -737,13 +737,13 @@ namespace Cricket.Main
                         {
                             if (s.Games[stage][p][t2][0][0].ToString() == tp)
                             {
-                                var t3 = int.Parse(s.Games[stage][p][t2][0].Substring(1));
-                                s.Games[stage][p][t2][0] = tops[t3];
+                                var index = int.Parse(s.Games[stage][p][t2][0].Substring(1));
+                                s.Games[stage][p][t2][0] = tops[index];
                             }
                             if (s.Games[stage][p][t2][1][0].ToString() == tp)
                             {
-                                var t3 = int.Parse(s.Games[stage][p][t2][1].Substring(1));
-                                s.Games[stage][p][t2][1] = tops[t3];
+                                var index = int.Parse(s.Games[stage][p][t2][1].Substring(1));
+                                s.Games[stage][p][t2][1] = tops[index];
                             }
                         }
                     }
@@ -755,22 +755,22 @@ namespace Cricket.Main
                 // flag becomes true. When neither team is a qualifier the venue stays "TBA".
                 for (var t = 0; t < s.Games[stage][p].Count; t++)
                 {
-                    var tops2 = s.Games[stage][p][t][0];
-                    var tops3 = s.Games[stage][p][t][1];
+                    var team1 = s.Games[stage][p][t][0];
+                    var team2 = s.Games[stage][p][t][1];
                     var homeGroundN = "TBA";
 
-                    if (homeGround.ContainsKey(tops2) && homeGround[tops2])
+                    if (homeGround.ContainsKey(team1) && homeGround[team1])
                     {
-                        homeGroundN = TeamManager.Instance.TeamList[tops2].HomeGround;
-                        homeGround[tops2] = !homeGround[tops2];
+                        homeGroundN = TeamManager.Instance.TeamList[team1].HomeGround;
+                        homeGround[team1] = !homeGround[team1];
                     }
-                    else if (homeGround.ContainsKey(tops3))
+                    else if (homeGround.ContainsKey(team2))
                     {
-                        homeGroundN = TeamManager.Instance.TeamList[tops3].HomeGround;
-                        homeGround[tops3] = !homeGround[tops3];
+                        homeGroundN = TeamManager.Instance.TeamList[team2].HomeGround;
+                        homeGround[team2] = !homeGround[team2];
                     }
 
-                    var tempTourn = new TournamentFixture(p, tops2, tops3, homeGroundN, this);
+                    var tempTourn = new TournamentFixture(p, team1, team2, homeGroundN, this);
                     fixture[p].Add(tempTourn);
 
                     // Looping over a copy keeps it independent of any changes AddTeam makes to
@@ -788,26 +788,26 @@ namespace Cricket.Main
 
                     if (VERBOSE)
                     {
-                        NOPLn("LOOKING FOR: " + tops2 + " and " + tops3);
+                        NOPLn("LOOKING FOR: " + team1 + " and " + team2);
                     }
 
                     // A team is added once for every earlier pool table that contains its name.
                     foreach (var lt in chosenTeams.Keys)
                     {
-                        if (chosenTeams[lt].ContainsKey(tops2))
+                        if (chosenTeams[lt].ContainsKey(team1))
                         {
-                            AddTeam(p, tops2, chosenTeams[lt][tops2].Control);
+                            AddTeam(p, team1, chosenTeams[lt][team1].Control);
                             if (VERBOSE)
                             {
-                                NOPLn("ADDED: " + tops2);
+                                NOPLn("ADDED: " + team1);
                             }
                         }
-                        if (chosenTeams[lt].ContainsKey(tops3))
+                        if (chosenTeams[lt].ContainsKey(team2))
                         {
-                            AddTeam(p, tops3, chosenTeams[lt][tops3].Control);
+                            AddTeam(p, team2, chosenTeams[lt][team2].Control);
                             if (VERBOSE)
                             {
-                                NOPLn("ADDED: " + tops3);
+                                NOPLn("ADDED: " + team2);
                             }
                         }
                     }
