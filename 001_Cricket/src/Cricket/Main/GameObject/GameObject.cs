@@ -369,11 +369,11 @@ namespace Cricket.Main.GameObject
         /// </summary>
         public virtual void Deserialize(StringReader dat)
         {
-            String p = dat.ReadLine();
-            string[] v = p.Split(',');
-            position.X = float.Parse(v[0], CultureInfo.InvariantCulture);
-            position.Y = float.Parse(v[1], CultureInfo.InvariantCulture);
-            position.Z = float.Parse(v[2], CultureInfo.InvariantCulture);
+            String line = dat.ReadLine();
+            string[] parts = line.Split(',');
+            position.X = float.Parse(parts[0], CultureInfo.InvariantCulture);
+            position.Y = float.Parse(parts[1], CultureInfo.InvariantCulture);
+            position.Z = float.Parse(parts[2], CultureInfo.InvariantCulture);
             animation = dat.ReadLine();
             frame = int.Parse(dat.ReadLine());
         }
