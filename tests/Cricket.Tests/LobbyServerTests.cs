@@ -138,6 +138,37 @@ namespace Cricket.Tests
             }
         }
 
+        [Fact]
+        public void ChatTextWithMarkupCharactersReachesTheOtherClientWhole()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            Directory.CreateDirectory(Cricket.Main.Game.APPFOLDER);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var server = new Server();
+            try
+            {
+                server.Start(IPAddress.Loopback, port);
+                var cy = new Client("cy");
+                var c = new Inbox(cy);
+                Assert.True(cy.Start(IPAddress.Loopback, port));
+                cy.Register("cy" + port, "pw");
+                c.Next("success");
+
+                // The text keeps its markup characters, as entities, instead of ending at the first '<'.
+                cy.ChatBroadcast("1 < 2 & 3 > 2");
+                Assert.Contains("<text>1 &lt; 2 &amp; 3 &gt; 2</text>", c.Next("chat"));
+                cy.Stop();
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         static string ServerConnectionValue(string message)
         {
             return ServerConnection.ExtractValue(message, "<data>");

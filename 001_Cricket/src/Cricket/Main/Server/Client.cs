@@ -75,45 +75,54 @@ namespace Cricket.Main.Server
             return true;
         }
 
+        // A value's markup characters go as entities, so that they cannot end its tag or add fields to the message.
+        private static string Escape(string value)
+        {
+            if (value == null)
+                return value;
+
+            return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+        }
+
         public void Register(string username, string password)
         {
-            string message = "<message><command>register</command><username>" + username + "</username><password>" + password + "</password></message>";
+            string message = "<message><command>register</command><username>" + Escape(username) + "</username><password>" + Escape(password) + "</password></message>";
             Send(message);
         }
 
         public void Login(string username, string password)
         {
-            string message = "<message><command>login</command><username>" + username + "</username><password>" + password + "</password></message>";
+            string message = "<message><command>login</command><username>" + Escape(username) + "</username><password>" + Escape(password) + "</password></message>";
             Send(message);
         }
 
         public void Logout(string username)
         {
-            string message = "<message><command>logout</command><username>" + username + "</username></message>";
+            string message = "<message><command>logout</command><username>" + Escape(username) + "</username></message>";
             Send(message);
         }
 
         public void ChatBroadcast(string text)
         {
-            string message = "<message><command>chat-broadcast</command><text>" + text + "</text></message>";
+            string message = "<message><command>chat-broadcast</command><text>" + Escape(text) + "</text></message>";
             Send(message);
         }
 
         public void ChatDirected(string text, string username)
         {
-            string message = "<message><command>chat-directed</command><text>" + text + "</text><username>" + username.Substring(1) + "</username></message>";
+            string message = "<message><command>chat-directed</command><text>" + Escape(text) + "</text><username>" + Escape(username.Substring(1)) + "</username></message>";
             Send(message);
         }
 
         public void DirectInfo(string text, string username)
         {
-            string message = "<message><command>info</command><info>" + text + "</info><username>" + username + "</username></message>";
+            string message = "<message><command>info</command><info>" + Escape(text) + "</info><username>" + Escape(username) + "</username></message>";
             Send(message);
         }
 
         public void Wait(string text, string username)
         {
-            string message = "<message><command>wait</command><info>" + text + "</info><username>" + username + "</username></message>";
+            string message = "<message><command>wait</command><info>" + Escape(text) + "</info><username>" + Escape(username) + "</username></message>";
             Send(message);
         }
 
@@ -131,13 +140,13 @@ namespace Cricket.Main.Server
 
         public void SynchGame(string username)
         {
-            string message = "<message><command>synch</command><username>" + username + "</username></message>";
+            string message = "<message><command>synch</command><username>" + Escape(username) + "</username></message>";
             Send(message);
         }
 
         public void SynchUpdates(string username)
         {
-            string message = "<message><command>synch-updates</command><username>" + username + "</username></message>";
+            string message = "<message><command>synch-updates</command><username>" + Escape(username) + "</username></message>";
             Send(message);
         }
 
@@ -225,25 +234,25 @@ namespace Cricket.Main.Server
 
         public void UpdateGame(string username, string gameData)
         {
-            string message = "<message><command>update</command><username>" + username + "</username><data>" + Compress(gameData) + "</data></message>";
+            string message = "<message><command>update</command><username>" + Escape(username) + "</username><data>" + Compress(gameData) + "</data></message>";
             Send(message);
         }
 
         public void UpdateUpdates(string username, string updateData)
         {
-            string message = "<message><command>update-updates</command><username>" + username + "</username><data>" + Compress(updateData) + "</data></message>";
+            string message = "<message><command>update-updates</command><username>" + Escape(username) + "</username><data>" + Compress(updateData) + "</data></message>";
             Send(message);
         }
 
         public void CancelGame(string username)
         {
-            string message = "<message><command>cancel</command><username>" + username + "</username></message>";
+            string message = "<message><command>cancel</command><username>" + Escape(username) + "</username></message>";
             Send(message);
         }
 
         public void JoinGame(string username)
         {
-            string message = "<message><command>join</command><username>" + username + "</username><username2>" + Username + "</username2></message>";
+            string message = "<message><command>join</command><username>" + Escape(username) + "</username><username2>" + Escape(Username) + "</username2></message>";
             Send(message);
         }
 
