@@ -169,6 +169,20 @@ namespace Cricket.Tests
             }
         }
 
+        [Fact]
+        public void ClientStopsReadingWhenTheServerClosesTheConnection()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new Client("ann");
+            Assert.True(client.Start(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
+            listener.AcceptTcpClient().Close();
+            listener.Stop();
+
+            Thread reader = (Thread)typeof(Client).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client);
+            Assert.True(reader.Join(5000), "the client still reads a closed connection");
+        }
+
         static string ServerConnectionValue(string message)
         {
             return ServerConnection.ExtractValue(message, "<data>");

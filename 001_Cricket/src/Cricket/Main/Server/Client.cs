@@ -296,6 +296,9 @@ namespace Cricket.Main.Server
                 while (running)
                 {
                     int count = streamIn.Read(buff, 0, 1024);
+                    if (count == 0)
+                        break;
+
                     string readString = "";
                     for (int i = 0; i < count; i++)
                         readString += buff[i];
