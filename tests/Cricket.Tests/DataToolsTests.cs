@@ -220,5 +220,20 @@ namespace Cricket.Tests
                 }
             });
         }
+
+        [Fact]
+        public void ShotWithAFractionalMinXSavesAndLoadsBack()
+        {
+            InCopyOfShippedData(() =>
+            {
+                ShotDescriptionManager shots = ShotDescriptionManager.Instance;
+                shots.Load(SHOTS);
+                string name = shots.ShotList.Keys.First();
+                shots.ShotList[name].MinX = 2.5f;
+                shots.Save(SHOTS);
+                shots.Load(SHOTS);
+                Assert.Equal(2.5f, shots.ShotList[name].MinX);
+            });
+        }
     }
 }

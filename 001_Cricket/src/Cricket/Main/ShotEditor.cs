@@ -74,8 +74,7 @@ namespace Cricket.Main
             {
                 sd.MinHeight = float.Parse(textBox2.Text);
                 sd.MaxHeight = float.Parse(textBox3.Text);
-                // The shots file holds MinX as a whole number.
-                sd.MinX = int.Parse(textBox4.Text);
+                sd.MinX = float.Parse(textBox4.Text);
                 sd.Direction.X = float.Parse(textBox5.Text);
                 sd.Direction.Y = float.Parse(textBox6.Text);
                 sd.Direction.Z = float.Parse(textBox7.Text);

@@ -170,9 +170,7 @@ namespace Cricket.Main.GameObject
                 string name = words[0];
                 sd.MinHeight = float.Parse(words[1], CultureInfo.InvariantCulture);
                 sd.MaxHeight = float.Parse(words[2], CultureInfo.InvariantCulture);
-                // MinX is read with int.Parse, so a saved fractional MinX such as 2.5 fails to
-                // load.
-                sd.MinX = int.Parse(words[3]);
+                sd.MinX = float.Parse(words[3], CultureInfo.InvariantCulture);
                 sd.Direction.X = float.Parse(words[4], CultureInfo.InvariantCulture);
                 sd.Direction.Y = float.Parse(words[5], CultureInfo.InvariantCulture);
                 sd.Direction.Z = float.Parse(words[6], CultureInfo.InvariantCulture);
