@@ -748,10 +748,9 @@ namespace Cricket.Main.GameObject
                         Color.FromArgb(60, 46, 40), Color.FromArgb(45, 34, 30)
                     };
                     float skin = PlayerDescriptionManager.Instance.List[Name].SkinColour / 100f;
-                    // SkinColour 50 gives skin 0.5 and lower = (int)(0.5 × 18) = 9. upper is
-                    // capped at the last entry, so 100 gives lower = 18, which is clamped only on
-                    // the upper side.
-                    int lower = (int)(skin * (float)tones.Length);
+                    // SkinColour 50 gives skin 0.5 and lower = (int)(0.5 × 18) = 9. lower and upper
+                    // are capped at the last entry, so 100 gives lower = upper = 17.
+                    int lower = Math.Min((int)(skin * (float)tones.Length), tones.Length - 1);
                     int upper = Math.Min(lower + 1, tones.Length - 1);
                     float blend = skin - (float)lower / (float)(tones.Length - 1);
                     float red = (float)tones[lower].R * (1f - blend) + (float)tones[upper].R * blend;
