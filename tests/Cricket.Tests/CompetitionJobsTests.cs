@@ -28,6 +28,36 @@ namespace Cricket.Tests
         static GameInstance Start() { return MatchJobsTests.Start("Competition Jobs"); }
 
         [Fact]
+        public void ATournamentBackupReadFromItsFileKeepsTheMode()
+        {
+            TournamentBackup backup = new TournamentBackup
+            {
+                mode = GameInstance.GameMode.T20,
+                career = new Dictionary<string, Dictionary<GameInstance.GameMode, CareerDescription>>(),
+                prevTeams = new SortedDictionary<string, SortedDictionary<string, SortedDictionary<string, TournamentTeam>>>(),
+                teams = new SortedDictionary<string, SortedDictionary<string, TournamentTeam>>(),
+                fixture = new Dictionary<string, List<TournamentFixture>>(),
+                gameNumber = new Dictionary<string, int>(),
+                tournamentResult = new List<string>(),
+                stats = new Dictionary<string, TournamentStats>()
+            };
+            MemoryStream saved = new MemoryStream();
+            StreamWriter writer = new StreamWriter(saved);
+            backup.Save(writer);
+            writer.Flush();
+            string text = System.Text.Encoding.UTF8.GetString(saved.ToArray());
+            Func<string, TournamentBackup> load = t =>
+            {
+                TournamentBackup b = new TournamentBackup();
+                b.Load(new StreamReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(t))));
+                return b;
+            };
+            Assert.Equal(GameInstance.GameMode.T20, load(text).mode);
+            // A file written before the mode was saved still loads.
+            load(text.Substring(text.IndexOf('\n') + 1));
+        }
+
+        [Fact]
         public void DomesticSeriesTournamentAndCareerRunFromTheirScreens()
         {
             GameInstance gi = Start();

@@ -27,8 +27,8 @@ namespace Cricket.Main
         public int calendarDay;
 
         /// <summary>
-        /// This value is not written by Save or read by Load. Only Copy sets it, so after Load it
-        /// keeps whatever value it held before.
+        /// Save writes it on a tagged first line. A file written before that line existed loads
+        /// without it, and then this keeps whatever value it held before.
         /// </summary>
         public GameInstance.GameMode mode;
         public bool isSeries;
@@ -69,6 +69,11 @@ namespace Cricket.Main
         public void Load(StreamReader dat)
         {
             career = new Dictionary<string, Dictionary<GameInstance.GameMode, CareerDescription>>();
+            // An older file has no mode line and starts with the career count.
+            if (dat.Peek() == 'm')
+            {
+                mode = (GameInstance.GameMode)int.Parse(dat.ReadLine().Substring(5));
+            }
             int limit = int.Parse(dat.ReadLine());
             for(int i = 0; i < limit; i++)
             {
@@ -365,6 +370,9 @@ namespace Cricket.Main
         /// </summary>
         public void Save(StreamWriter dat)
         {
+            // The mode is tagged, so Load can tell it from the career count that older files start
+            // with. It is stored as its integer value, like the career modes below.
+            dat.WriteLine("mode " + (int)mode);
             // Each dictionary is written as a count line followed by its entries. Load relies on
             // the count to know how many entries to read.
             dat.WriteLine(career.Keys.Count);
