@@ -280,6 +280,43 @@ namespace Cricket.Tests
             }
         }
 
+        /// <summary>Clears the career history, then adds one bowling row (one over) per bowler: team, format, wickets.</summary>
+        static void BowlingHistory(params object[] rows)
+        {
+            foreach (string table in new[] { "batting_history", "bowling_history", "innings_history" })
+                DatabaseManager.Instance.ExecuteCommand("main", "delete from " + table);
+            for (int i = 0; i < rows.Length; i += 4)
+                DatabaseManager.Instance.ExecuteCommand("main", "insert into bowling_history(player, team, mode, balls, runs, wickets) values(@p0, @p1, @p2, 6, 10, @p3)", rows[i], rows[i + 1], rows[i + 2], rows[i + 3]);
+        }
+
+        [Fact]
+        public void CumulativeFormatViewTakesTheBowlerOfTheFormatChosenInTheBattingView()
+        {
+            GameInstance gi = Start();
+            string team = TeamManager.Instance.TeamList.Keys.First();
+            string t20 = TeamManager.Instance.TeamList[team].Players[0], odi = TeamManager.Instance.TeamList[team].Players[1];
+            try
+            {
+                BowlingHistory(t20, team, 1, 3, odi, team, 2, 2);
+                gi.RemoveAllStates();
+                GameStateCumulative cumulative = new GameStateCumulative();
+                gi.AddState(cumulative, true);
+                Frame(gi);
+                // BOWLING (T20), BATTING, the next format (ODI), then FORMAT: its bowler is the ODI one.
+                Click(gi, "BOWLING");
+                Click(gi, "BATTING");
+                Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_FORMAT_RIGHT);
+                Assert.Equal(2, (int)Field(cumulative, "format"));
+                Click(gi, "FORMAT");
+                Assert.Equal(new[] { odi }, (List<string>)Field(cumulative, "validBowl"));
+            }
+            finally
+            {
+                BowlingHistory();
+                gi.RemoveAllStates();
+            }
+        }
+
         /// <summary>Presses space through the screens before the first ball, up to its delivery.</summary>
         internal static void PlayToFirstDelivery(GameInstance gi)
         {

@@ -1134,6 +1134,8 @@ namespace Cricket.Main
                         }
                     case (int)GameState.MenuOptionID.CUMULATIVE_VIEW_FORMAT:
                         {
+                            FetchBatData();
+                            FetchBowlingData();
                             FetchFormatData();
                             lastFound = -1;
                             mode = 2;
