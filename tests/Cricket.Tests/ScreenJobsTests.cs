@@ -317,6 +317,33 @@ namespace Cricket.Tests
             }
         }
 
+        [Fact]
+        public void CumulativeFormatViewTakesTheBowlerOfTheTeamTypeChosenInIt()
+        {
+            GameInstance gi = Start();
+            string country = TeamManager.Instance.TeamList.Keys.First(k => TeamManager.Instance.TeamList[k].Type == Team.TeamType.Country);
+            string domestic = TeamManager.Instance.TeamList.Keys.First(k => TeamManager.Instance.TeamList[k].Type == Team.TeamType.Domestic);
+            string bowler = TeamManager.Instance.TeamList[country].Players[0], other = TeamManager.Instance.TeamList[country].Players[1];
+            try
+            {
+                // The other bowler's wickets were taken for a domestic team.
+                BowlingHistory(bowler, country, 1, 3, other, domestic, 1, 5);
+                gi.RemoveAllStates();
+                GameStateCumulative cumulative = new GameStateCumulative();
+                gi.AddState(cumulative, true);
+                Frame(gi);
+                // FORMAT with ALL teams, then the team type COUNTRY: its bowler is the country's.
+                Click(gi, "FORMAT");
+                Click(gi, "ALL");
+                Assert.Equal(new[] { bowler }, (List<string>)Field(cumulative, "validBowl"));
+            }
+            finally
+            {
+                BowlingHistory();
+                gi.RemoveAllStates();
+            }
+        }
+
         /// <summary>Presses space through the screens before the first ball, up to its delivery.</summary>
         internal static void PlayToFirstDelivery(GameInstance gi)
         {

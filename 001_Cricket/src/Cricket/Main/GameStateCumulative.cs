@@ -1000,7 +1000,7 @@ namespace Cricket.Main
                             {
                                 case 0: FetchBatData(); start = 0; lastFound = -1; CreateMenu(); break;
                                 case 1: FetchBowlingData(); start = 0; lastFound = -1; CreateMenu(); break;
-                                case 2: FetchFormatData(); start = 0; lastFound = -1; CreateMenu(); break;
+                                case 2: FetchBatData(); FetchBowlingData(); FetchFormatData(); start = 0; lastFound = -1; CreateMenu(); break;
                             }
                             break;
                         }
