@@ -321,6 +321,35 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void ASimulatedTossIsWonByTheComputerBowlingSideAboutOneTimeInTen()
+        {
+            GameInstance gi = Start();
+            StartMatch(gi);
+            string managed = TeamManager.Instance.BattingTeam, cpu = TeamManager.Instance.BowlingTeam;
+            TeamManager.Instance.Controls[managed] = TeamManager.Control.Manage;
+            int cpuWins = 0;
+            try
+            {
+                for (int i = 0; i < 200; i++)
+                {
+                    TeamManager.Instance.BattingTeam = managed;
+                    TeamManager.Instance.BowlingTeam = cpu;
+                    gi.State.Clear();
+                    gi.AddState(new GameStateToss(), true);
+                    gi.State.Peek().ProcessInput(16f);
+                    if (TeamManager.Instance.WonToss == cpu)
+                        cpuWins++;
+                }
+                Assert.InRange(cpuWins, 1, 50);
+            }
+            finally
+            {
+                TeamManager.Instance.Controls[managed] = TeamManager.Control.CPU;
+                gi.RemoveAllStates();
+            }
+        }
+
+        [Fact]
         public void FileMenuListsAnEmptySaveFileAsEmpty()
         {
             Start();

@@ -131,12 +131,12 @@ namespace Cricket.Main
                     // time.
                     if (r.NextDouble() < 0.10f)
                     {
-                        TeamManager.Instance.WonToss = TeamManager.Instance.BattingTeam;
+                        TeamManager.Instance.WonToss = TeamManager.Instance.BowlingTeam;
                         TeamManager.Instance.MakeCPUChoose();
                     }
                     else
                     {
-                        TeamManager.Instance.WonToss = TeamManager.Instance.BowlingTeam;
+                        TeamManager.Instance.WonToss = TeamManager.Instance.BattingTeam;
                     }
                 }
                 else
