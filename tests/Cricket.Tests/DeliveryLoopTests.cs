@@ -337,6 +337,29 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void AQuickSimulatedTestInningsAllOutGoesToTheInningsBreak()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi, GameInstance.GameMode.Test);
+            // The tenth wicket falls in a quick simulation: the delivery leaves only the wicket
+            // screen on the stack, which is stepped as GameInstance.Loop steps a quick simulation.
+            gi.InningStatistics[0].Wickets = 10;
+            gi.QuickSim = true;
+            gi.State.Clear();
+            gi.AddState(new GameStateFallOfWicket(null, 0, null), true);
+            for (int i = 0; i < 5 && gi.State.Count > 0 && gi.InningNumber == 0; i++)
+            {
+                GameState s = gi.State.Peek();
+                gi.UpdateOnly(2f);
+                s.ProcessInput(2f);
+                gi.Simulation.ProcessInput(2f);
+                global::Utility.Input.SDL.Update();
+            }
+            Assert.Equal(1, gi.InningNumber);
+            Assert.IsType<GameStateMatchState>(gi.State.Peek());
+        }
+
+        [Fact]
         public void AQuickSimulatedOddRunChangesTheStrike()
         {
             GameInstance gi = MatchJobsTests.Start();

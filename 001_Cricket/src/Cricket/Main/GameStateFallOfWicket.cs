@@ -232,6 +232,7 @@ namespace Cricket.Main
 				}
 				if (parent.InningStatistics[parent.InningNumber].Wickets == 10)
 				{
+					state2 = new GameStateMatchState("INNINGS BREAK", true, false);
 					this.parent.AddState(state2, false);
 				}
 				else
