@@ -251,6 +251,31 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void QuitCancelledInNetPracticeLeavesThePracticeGoingOn()
+        {
+            GameInstance gi = Start();
+            gi.RemoveAllStates();
+            gi.AddState(new GameStateMatchMenu(), true);
+            Frame(gi);
+            Click(gi, "NET PRACTICE");
+            for (int i = 0; i < 5 && gi.State.Peek() is GameStateNetPractice; i++)
+                Frame(gi);
+            // Escape in the nets, QUIT, then NO on the confirmation.
+            gi.AddState(new GameStateInGameMenu(), false);
+            Frame(gi);
+            Click(gi, "QUIT");
+            Click(gi, "NO");
+            Assert.Equal(GameInstance.PracticeMode.Batting, gi.IsPracticing);
+            // QUIT, then YES, leaves the practice for the main menu.
+            Frame(gi);
+            Click(gi, "QUIT");
+            Click(gi, "YES");
+            Assert.Equal(GameInstance.PracticeMode.None, gi.IsPracticing);
+            Assert.IsType<GameStateMainMenu>(gi.State.Peek());
+            gi.RemoveAllStates();
+        }
+
+        [Fact]
         public void RandomTeamsOfATypeWithNoTeamsChooseNone()
         {
             GameInstance gi = Start();

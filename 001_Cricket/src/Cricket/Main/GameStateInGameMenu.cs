@@ -277,6 +277,7 @@ namespace Cricket.Main
 
 		public void ProcessQuit()
 		{
+			parent.IsPracticing = GameInstance.PracticeMode.None;
 			PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
 			OptionsManager.Instance.Simulate = false;
 			if(GameInstance.Suite != null)
@@ -374,12 +375,6 @@ namespace Cricket.Main
 						GameState state = new GameStateDialog("WARNING!", "Are you sure you want to quit your game?", ProcessQuit, ProcessNone);
 						state.Parent = Parent;
 						parent.State.Push(state);
-						// These resets run as soon as the dialog opens, before the user answers
-						// it.
-						parent.IsPracticing = GameInstance.PracticeMode.None;
-                        if (GameInstance.Suite != null)
-							GameInstance.Suite.Close(false);
-						PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
 						break;
 					case 6:
 						AnimateOut(option, ProcessVisual);
