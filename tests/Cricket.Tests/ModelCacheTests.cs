@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Cricket.Main.GameObject;
+using Resources.Models;
 using Xunit;
 
 namespace Cricket.Tests
@@ -32,6 +33,17 @@ namespace Cricket.Tests
                 Assert.False(models.FindIsoModel(key));
             }
             finally { File.Delete(key); }
+        }
+
+        [Fact]
+        public void FlippingAnAnimationMirrorsEachFrameAboutItsCentre()
+        {
+            // Two points with centre X 2: mirrored in place they swap, and the centre stays at 2.
+            ModelAnimation anim = new ModelAnimation();
+            anim.Frames.Add(new ModelFrame { vertexList = new float[,] { { 1, 0, 0 }, { 3, 0, 0 } } });
+            anim.Flip(1);
+            Assert.Equal(3f, anim.Frames[0].vertexList[0, 0]);
+            Assert.Equal(1f, anim.Frames[0].vertexList[1, 0]);
         }
     }
 }

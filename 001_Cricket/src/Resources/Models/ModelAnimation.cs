@@ -82,18 +82,17 @@ namespace Resources.Models
                 {
                     if ((axis & 1) == 1) // check if X bit is set
                     {
-                        // The centre is subtracted but not added back, so the frame ends up
-                        // mirrored about its centre and moved to the origin. For centre X 2, a
-                        // vertex at X 5 becomes -3.
-                        Frames[frameIndex].vertexList[ptIndex, 0] = -(Frames[frameIndex].vertexList[ptIndex, 0] - center.X);
+                        // Mirrored about the centre, which stays where it was. For centre X 2, a
+                        // vertex at X 5 becomes -1.
+                        Frames[frameIndex].vertexList[ptIndex, 0] = center.X - (Frames[frameIndex].vertexList[ptIndex, 0] - center.X);
                     }
                     else if ((axis & 2) == 2) // check if Y bit is set
                     {
-                        Frames[frameIndex].vertexList[ptIndex, 1] = -(Frames[frameIndex].vertexList[ptIndex, 1] - center.Y);
+                        Frames[frameIndex].vertexList[ptIndex, 1] = center.Y - (Frames[frameIndex].vertexList[ptIndex, 1] - center.Y);
                     }
                     else if ((axis & 4) == 4) // check if Z bit is set
                     {
-                        Frames[frameIndex].vertexList[ptIndex, 2] = -(Frames[frameIndex].vertexList[ptIndex, 2] - center.Z);
+                        Frames[frameIndex].vertexList[ptIndex, 2] = center.Z - (Frames[frameIndex].vertexList[ptIndex, 2] - center.Z);
                     }
                 }
             }
