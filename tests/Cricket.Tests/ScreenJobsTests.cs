@@ -10,6 +10,8 @@ using GameEngine.Database;
 using Tao.Sdl;
 using Xunit;
 using SDL = global::Utility.Input.SDL;
+using Gl = Tao.OpenGl.Gl;
+using OpenGL = global::Utility.Graphics.OpenGL;
 
 namespace Cricket.Tests
 {
@@ -428,6 +430,37 @@ namespace Cricket.Tests
                 GameInstance._isRegistered = false;
                 gi.RemoveAllStates();
             }
+        }
+
+        [Fact]
+        public void AFlippedPerspectiveSpriteKeepsItsTopRowsAtTheTop()
+        {
+            Start();
+            // A 64x64 texture, red in its top half (the sheet's first rows) and blue below.
+            byte[] texels = new byte[64 * 64 * 3];
+            for (int i = 0; i < 64 * 64; i++)
+                texels[i * 3 + (i < 64 * 32 ? 0 : 2)] = 255;
+            int[] id = new int[1];
+            Gl.glGenTextures(1, id);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D, id[0]);
+            Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_NEAREST);
+            Gl.glTexParameteri(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_NEAREST);
+            Gl.glTexImage2D(Gl.GL_TEXTURE_2D, 0, Gl.GL_RGB, 64, 64, 0, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, texels);
+            OpenGL.Clear();
+            OpenGL.Init2D();
+            foreach (int cap in new[] { Gl.GL_BLEND, Gl.GL_LIGHTING, Gl.GL_ALPHA_TEST, Gl.GL_CULL_FACE, Gl.GL_FOG })
+                Gl.glDisable(cap);
+            Gl.glEnable(Gl.GL_TEXTURE_2D);
+            Gl.glColor3f(1, 1, 1);
+            new global::Resources.Sprites.SpriteFrame(0, 0, 0, 64, 64).BlitSprite2DFlipHorizPerspective(100, 100, 64, 64, new global::Utility.Graphics.Camera2D());
+            OpenGL.Stop2D();
+            // A pixel near the top of the quad and one near its bottom (GL counts rows from the bottom).
+            byte[] top = new byte[3], bottom = new byte[3];
+            Gl.glReadPixels(132, OpenGL.Height - 110, 1, 1, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, top);
+            Gl.glReadPixels(132, OpenGL.Height - 154, 1, 1, Gl.GL_RGB, Gl.GL_UNSIGNED_BYTE, bottom);
+            Gl.glDeleteTextures(1, id);
+            Assert.Equal(new byte[] { 255, 0, 0 }, top);
+            Assert.Equal(new byte[] { 0, 0, 255 }, bottom);
         }
 
         [Fact]

@@ -542,14 +542,14 @@ namespace Resources.Sprites
             float y3a = (-x + camera.Offset.X) * ((((y2 - y1)) * 0.05f) / 100) + x;
             float y3b = (-y + camera.Offset.Y) * ((((y2 - y1)) * 0.05f) / 100) + y;
             Gl.glBegin(Gl.GL_QUADS);
-            Gl.glTexCoord2f((float)(x2) / w, (float)(y1) / h);
+            Gl.glTexCoord2f((float)(x2) / w, (float)(y2) / h);
             Gl.glVertex2f(x1a, y1a);
-            Gl.glTexCoord2f((float)(x1) / w, (float)(y1) / h);
-            Gl.glVertex2f(x2a, y2a);
             Gl.glTexCoord2f((float)(x1) / w, (float)(y2) / h);
+            Gl.glVertex2f(x2a, y2a);
+            Gl.glTexCoord2f((float)(x1) / w, (float)(y1) / h);
 
             Gl.glVertex2f(y4a, y4b);
-            Gl.glTexCoord2f((float)(x2) / w, (float)(y2) / h);
+            Gl.glTexCoord2f((float)(x2) / w, (float)(y1) / h);
             Gl.glVertex2f(y3a, y3b);
             Gl.glEnd();
 
