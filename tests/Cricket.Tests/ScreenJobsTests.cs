@@ -432,6 +432,37 @@ namespace Cricket.Tests
             }
         }
 
+        /// <summary>Saves a 24-bit BMP (no "gui" in its name) to a temporary file; each pixel set by (x, y) => colour.</summary>
+        static string SaveBmp(int w, int h, Func<int, int, System.Drawing.Color> colour)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "tex-" + Guid.NewGuid() + ".bmp");
+            using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            {
+                for (int y = 0; y < h; y++)
+                    for (int x = 0; x < w; x++)
+                        b.SetPixel(x, y, colour(x, y));
+                b.Save(file, System.Drawing.Imaging.ImageFormat.Bmp);
+            }
+            return file;
+        }
+
+        [Fact]
+        public void AMipmappedFileTextureMagnifiesLinearly()
+        {
+            Start();
+            string file = SaveBmp(4, 4, (x, y) => System.Drawing.Color.White);
+            try
+            {
+                global::Resources.Textures.Texture t = new global::Resources.Textures.Texture(file, null);
+                Gl.glBindTexture(Gl.GL_TEXTURE_2D, t.ID);
+                int mag;
+                Gl.glGetTexParameteriv(Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, out mag);
+                Gl.glDeleteTextures(1, t.IDPtr);
+                Assert.Equal(Gl.GL_LINEAR, mag);
+            }
+            finally { File.Delete(file); }
+        }
+
         [Fact]
         public void AFlippedPerspectiveSpriteKeepsItsTopRowsAtTheTop()
         {
