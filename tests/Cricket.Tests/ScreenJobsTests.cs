@@ -464,6 +464,22 @@ namespace Cricket.Tests
         }
 
         [Fact]
+        public void StoredDataOfA24BitTextureHoldsEachRowWithoutItsPadding()
+        {
+            Start();
+            // 3 pixels make 9 bytes a row, which the locked bitmap pads to 12.
+            string file = SaveBmp(3, 2, (x, y) => System.Drawing.Color.FromArgb(10 * x + 1, 100 * y + 2, 3));
+            try
+            {
+                global::Resources.Textures.Texture t = new global::Resources.Textures.Texture(file, true, null);
+                Gl.glDeleteTextures(1, t.IDPtr);
+                // The second row's first pixel, blue-green-red, follows the first row's 9 bytes.
+                Assert.Equal(new byte[] { 3, 102, 1 }, t.Data.Skip(9).Take(3).ToArray());
+            }
+            finally { File.Delete(file); }
+        }
+
+        [Fact]
         public void AFlippedPerspectiveSpriteKeepsItsTopRowsAtTheTop()
         {
             Start();

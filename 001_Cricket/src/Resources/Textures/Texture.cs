@@ -205,6 +205,9 @@ namespace Resources.Textures
                         
                         this.data[i] = *ptr;
                         ptr++;
+                        // locked rows are padded to Stride bytes: skip the padding after each row
+                        if ((i + 1) % (width * bpp) == 0)
+                            ptr += data.Stride - width * bpp;
                     }
                 }
 
