@@ -390,5 +390,32 @@ namespace Cricket.Tests
                 File.Delete(empty);
             }
         }
+
+        [Fact]
+        public void ANewInningAddsASharedStatsFilesRowsAndRunsNoOtherLine()
+        {
+            GameInstance gi = Start();
+            StartMatch(gi);
+            string shared = Game.APPFOLDER + "\\share\\Other-stats", rows = "select count(*) from batting_history where player in (\"Local Batsman\", \"Shared Batsman\")";
+            string[] idx = File.Exists("share.idx") ? File.ReadAllLines("share.idx") : new string[0];
+            bool share = OptionsManager.Instance.ShareStats;
+            try
+            {
+                DatabaseManager.Instance.ExecuteCommand("main", "insert into batting_history(player, team, mode, runs, balls, fours, sixes, not_out) values(\"Local Batsman\", \"Local XI\", 1, 10, 12, 1, 0, 0)");
+                // Another profile's file: its new row, then the command its owner's cumulative CLEAR runs.
+                File.WriteAllLines(shared, new[] { "insert into batting_history values(null, \"Shared Batsman\", \"Shared XI\", 1, 71, 50, 8, 1, 0)", "delete from batting_history where mode = 1" });
+                OptionsManager.Instance.ShareStats = true;
+                gi.NewInning();
+                Assert.Equal("2", DatabaseManager.Instance.ExecuteQuery("main", rows)[0][0] + "");
+            }
+            finally
+            {
+                OptionsManager.Instance.ShareStats = share;
+                File.Delete(shared);
+                File.WriteAllLines("share.idx", idx);
+                DatabaseManager.Instance.ExecuteCommand("main", "delete from batting_history where player in (\"Local Batsman\", \"Shared Batsman\")");
+                gi.RemoveAllStates();
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using GameEngine.Database;
 using Cricket.Utility.Maths;
 
@@ -8,6 +9,36 @@ namespace Cricket.Main
 {
     public partial class GameInstance
     {
+        /// <summary>
+        /// Runs one line of a shared stats file: an insert of plain values (numbers, quoted text or
+        /// null) into one of the history tables, with the values bound as parameters. Any other
+        /// line is skipped, so another profile's file adds its rows and changes nothing else.
+        /// </summary>
+        internal static void ExecuteShared(string line)
+        {
+            Match insert = Regex.Match(line, @"^\s*insert\s+into\s+(batting_history|bowling_history|innings_history)\s*(\(\s*\w+(?:\s*,\s*\w+)*\s*\))?\s*values\s*\((.*)\)\s*;?\s*$", RegexOptions.IgnoreCase);
+            if (!insert.Success)
+                return;
+            string text = insert.Groups[3].Value;
+            List<object> values = new List<object>();
+            List<string> names = new List<string>();
+            int end = 0;
+            foreach (Match v in Regex.Matches(text, @"\G\s*(?:'((?:[^']|'')*)'|""((?:[^""]|"""")*)""|(-?[0-9]+(?:\.[0-9]+)?)|(null))\s*(?:,(?=.)|$)", RegexOptions.IgnoreCase))
+            {
+                if (v.Groups[1].Success)
+                    values.Add(v.Groups[1].Value.Replace("''", "'"));
+                else if (v.Groups[2].Success)
+                    values.Add(v.Groups[2].Value.Replace("\"\"", "\""));
+                else if (v.Groups[3].Success)
+                    values.Add(v.Groups[3].Value.Contains(".") ? (object)double.Parse(v.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture) : long.Parse(v.Groups[3].Value));
+                else
+                    values.Add(DBNull.Value);
+                names.Add("@p" + names.Count);
+                end = v.Index + v.Length;
+            }
+            if (end == text.Length && values.Count > 0)
+                DatabaseManager.Instance.ExecuteCommand("main", "insert into " + insert.Groups[1].Value + insert.Groups[2].Value + " values(" + string.Join(", ", names.ToArray()) + ")", values.ToArray());
+        }
 
         /// <summary>
         /// Update field for new innings
@@ -37,7 +68,7 @@ namespace Cricket.Main
                                 var commands = File.ReadAllLines(local);
                                 for (int q = 0; q < commands.Length; q++)
                                 {
-                                    DatabaseManager.Instance.ExecuteCommand("main", commands[q]);
+                                    ExecuteShared(commands[q]);
                                 }
                                 processed.Add(local);
                                 File.WriteAllLines("share.idx", processed.ToArray());
