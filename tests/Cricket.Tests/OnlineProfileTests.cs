@@ -172,5 +172,43 @@ namespace Cricket.Tests
                 }
             }
         }
+
+        [Fact]
+        public void PlayingAProfileOfflineAddsASharedStatsFilesRowsAndRunsNoOtherLine()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            OptionsManager options = OptionsManager.Instance;
+            bool online = options.Online, share = options.ShareStats;
+            string last = options.LastProfile, profile = ProfileManager.Instance.ActiveProfile.Name;
+            string shared = Game.APPFOLDER + "\\share\\Other-stats", rows = "select count(*) from bowling_history where player in (\"Local Bowler\", \"Shared Bowler\")";
+            string[] idx = File.Exists("share.idx") ? File.ReadAllLines("share.idx") : new string[0];
+            try
+            {
+                GameEngine.Database.DatabaseManager.Instance.ExecuteCommand("main", "insert into bowling_history(player, team, mode, balls, runs, wickets) values(\"Local Bowler\", \"Local XI\", 1, 24, 30, 1)");
+                // Another profile's file: its new row, then the command its owner's cumulative CLEAR runs.
+                File.WriteAllLines(shared, new[] { "insert into bowling_history values(null, \"Shared Bowler\", \"Shared XI\", 1, 24, 18, 3)", "delete from bowling_history where mode = 1" });
+                options.Online = false;
+                options.ShareStats = true;
+                gi.RemoveAllStates();
+                gi.AddState(new GameStateProfile(false), false);
+                MatchJobsTests.Frame(gi);
+                MenuList row = ((IEnumerable)Field(gi.State.Peek(), "list")).Cast<MenuList>().First(m => m.Text == profile);
+                ClickAt(gi, (row.x1 + row.x2) / 2, (row.y1 + row.y2) / 2);
+                Click(gi, "PLAY");
+                Assert.IsType<GameStateMainMenu>(gi.State.Peek());
+                Assert.Equal("2", GameEngine.Database.DatabaseManager.Instance.ExecuteQuery("main", rows)[0][0] + "");
+            }
+            finally
+            {
+                File.Delete(shared);
+                File.WriteAllLines("share.idx", idx);
+                GameEngine.Database.DatabaseManager.Instance.ExecuteCommand("main", "delete from bowling_history where player in (\"Local Bowler\", \"Shared Bowler\")");
+                gi.RemoveAllStates();
+                options.Online = online;
+                options.ShareStats = share;
+                options.LastProfile = last;
+                options.Save(Game.APPFOLDER + "\\data\\options.ini");
+            }
+        }
     }
 }

@@ -177,7 +177,7 @@ namespace Cricket.Main
 
                                 for (int i = 0; i < lines.Length; i++)
                                 {
-                                    DatabaseManager.Instance.ExecuteCommand("main", lines[i]);
+                                    GameInstance.ExecuteShared(lines[i]);
                                 }
                                 processed.Add(fil);
                                 File.WriteAllLines("share.idx", processed.ToArray());
@@ -250,7 +250,7 @@ namespace Cricket.Main
 
                                                 for (int j = 0; j < lines.Length; j++)
                                                 {
-                                                    DatabaseManager.Instance.ExecuteCommand("main", lines[j]);
+                                                    GameInstance.ExecuteShared(lines[j]);
                                                 }
                                                 processed.Add(fil);
                                                 File.WriteAllLines("share.idx", processed.ToArray());
@@ -337,7 +337,7 @@ namespace Cricket.Main
 
                                                 for (int j = 0; j < lines.Length; j++)
                                                 {
-                                                    DatabaseManager.Instance.ExecuteCommand("main", lines[j]);
+                                                    GameInstance.ExecuteShared(lines[j]);
                                                 }
                                                 processed.Add(fil);
                                                 File.WriteAllLines("share.idx", processed.ToArray());
