@@ -156,5 +156,22 @@ namespace Cricket.Tests
             Assert.True(System.Windows.Forms.Clipboard.ContainsImage());
             gi.RemoveAllStates();
         }
+
+        [Fact]
+        public void OptionsSavedWithTheDefaultSpeedOpenGameplayAtVeryFast()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            Restoring(gi, INI, () =>
+            {
+                // The speed line (the ninth) as the manager's default 120 saves it.
+                string[] lines = File.ReadAllLines(INI);
+                lines[8] = "120";
+                File.WriteAllLines(INI, lines);
+                OptionsManager.Instance.Load(INI);
+                OpenOptions(gi, "GAMEPLAY");
+                Assert.IsType<GameStateGamePlayOptionsMenu>(gi.State.Peek());
+                Assert.Contains(((IEnumerable)MatchJobsTests.Field(gi.State.Peek(), "option")).Cast<MenuOption>(), m => m.Text == "VERY FAST");
+            });
+        }
     }
 }

@@ -1181,11 +1181,12 @@ namespace Cricket.Main.GameObject
             this.soundVolume = float.Parse(reader.ReadLine());
             this.musicVolume = float.Parse(reader.ReadLine());
             this.speed = float.Parse(reader.ReadLine());
-            // Speed is clamped to 0..5 on load. Example: a stored 120 becomes 5.
+            // Speed is clamped to 0..4 on load, the five speeds the options screens list. Example:
+            // a stored 120 becomes 4.
             if (speed < 0)
                 speed = 0;
-            if (speed > 5)
-                speed = 5;
+            if (speed > 4)
+                speed = 4;
             // For fullscreen, watchCPU and autoReplay, any line other than "0" counts as true. The
             // fields read further down count only "1" as true.
             if (reader.ReadLine().CompareTo("0") == 0)
