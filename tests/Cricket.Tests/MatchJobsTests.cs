@@ -417,5 +417,21 @@ namespace Cricket.Tests
                 gi.RemoveAllStates();
             }
         }
+
+        [Fact]
+        public void BattingOrderBuiltToLoadTeamsListsTheBattingSide()
+        {
+            GameInstance gi = Start();
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            string bat = TeamManager.Instance.TeamList.Keys.First();
+            TeamManager.Instance.BattingTeam = bat;
+            TeamManager.Instance.Controls[bat] = TeamManager.Control.HumanKeyboard;
+            gi.RemoveAllStates();
+            gi.AddState(new GameStateBattingOrder(false), true);
+            Frame(gi);
+            Assert.StartsWith(TeamManager.Instance.TeamList[bat].Players[0], ((List<MenuList>)Field(gi.State.Peek(), "list"))[0].Text);
+            gi.RemoveAllStates();
+        }
     }
 }

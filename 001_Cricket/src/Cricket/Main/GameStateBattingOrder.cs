@@ -134,6 +134,8 @@ namespace Cricket.Main
 
         public GameStateBattingOrder(bool load)
         {
+            this.team = TeamManager.Instance.BattingTeam;
+
             this.selected = null;
 
             this.activate = true;
