@@ -433,5 +433,21 @@ namespace Cricket.Tests
             Assert.StartsWith(TeamManager.Instance.TeamList[bat].Players[0], ((List<MenuList>)Field(gi.State.Peek(), "list"))[0].Text);
             gi.RemoveAllStates();
         }
+
+        [Fact]
+        public void SelectKeeperBuiltToLoadTeamsListsTheBattingSidesKeepers()
+        {
+            GameInstance gi = Start();
+            TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+            PlayerDescriptionManager.Instance.Load(Game.APPFOLDER + "\\data\\players.bdb");
+            string bat = TeamManager.Instance.TeamList.Keys.First(t => TeamManager.Instance.TeamList[t].Players.Any(p => PlayerDescriptionManager.Instance.List[p].Keeper));
+            TeamManager.Instance.BattingTeam = bat;
+            TeamManager.Instance.Controls[bat] = TeamManager.Control.HumanKeyboard;
+            gi.RemoveAllStates();
+            gi.AddState(new GameStateSelectKeeper(false), true);
+            Frame(gi);
+            Assert.NotEmpty((List<MenuList>)Field(gi.State.Peek(), "list"));
+            gi.RemoveAllStates();
+        }
     }
 }

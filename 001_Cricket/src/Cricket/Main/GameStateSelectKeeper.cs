@@ -125,6 +125,7 @@ namespace Cricket.Main
 
         public GameStateSelectKeeper(Boolean load)
         {
+            team = TeamManager.Instance.BattingTeam;
             selected = null;
             First = true;
 
