@@ -475,5 +475,32 @@ namespace Cricket.Tests
                 EndCareer(gi);
             }
         }
+
+        [Fact]
+        public void CareerFinancesShowTheShareLeftOfASponsorshipPastItsMidpoint()
+        {
+            GameInstance gi = Start();
+            GameInstance._isRegistered = true;
+            bool done = false;
+            Clicker(gi, () => done);
+            try
+            {
+                // A four-month sponsorship three months in: CAREER -> FINANCES shows a quarter of it left.
+                StartCareer(gi);
+                gi.SimulateUntilGame = false; // as a SKIP in an earlier test may have left it
+                gi.careerSponsorship.Clear();
+                gi.careerSponsorship.Add(new CareerSponsorship() { Name = "Willow Works", Amount = 500, Duration = 4, Start = new DateTime(gi.calendarYear, gi.calendarMonth, gi.calendarDay).AddMonths(-3) });
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "CAREER");
+                MatchJobsTests.Frame(gi);
+                Click(gi, o => o.Text == "FINANCES");
+                Assert.InRange(((List<MenuSlider>)MatchJobsTests.Field(gi.State.Peek(), "list")).Last().Value, 0.2f, 0.3f);
+            }
+            finally
+            {
+                done = true;
+                EndCareer(gi);
+            }
+        }
     }
 }

@@ -546,11 +546,11 @@ namespace Cricket.Main
                                 TimeSpan diff = dt.Subtract(sponsor.Start);
                                 DateTime end = sponsor.Start.AddMonths(sponsor.Duration);
                                 TimeSpan diff2 = end.Subtract(dt);
-                                // Progress is 1 minus elapsed time over remaining time. Halfway
-                                // through a contract the elapsed and remaining days are equal, so
-                                // it shows 0. It is 1 only on the start day. The value is passed
-                                // to the slider without clamping.
-                                float progress = 1 - ((float)diff.TotalDays / (float)diff2.TotalDays);
+                                // Progress is 1 minus elapsed time over the contract's length
+                                // (elapsed plus remaining), the share of the contract left: 1 on
+                                // the start day, 0 at its end. The value is passed to the slider
+                                // without clamping.
+                                float progress = 1 - ((float)diff.TotalDays / (float)(diff + diff2).TotalDays);
 
                                 if (j > 0)
                                 {
