@@ -48,10 +48,7 @@ namespace Cricket.Tests
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Directory.CreateDirectory(Cricket.Main.Game.APPFOLDER);
             File.Delete("server.db");
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
 
             var server = new Server();
             try
@@ -143,10 +140,7 @@ namespace Cricket.Tests
         {
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Directory.CreateDirectory(Cricket.Main.Game.APPFOLDER);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
 
             var server = new Server();
             try
@@ -181,6 +175,15 @@ namespace Cricket.Tests
 
             Thread reader = (Thread)typeof(Client).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client);
             Assert.True(reader.Join(5000), "the client still reads a closed connection");
+        }
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         static string ServerConnectionValue(string message)

@@ -216,8 +216,8 @@ namespace Cricket.Tests
             Assert.Equal(20, Directory.GetFiles(folder, "*.sv").Length);
         }
 
-        [Fact]
-        public void NetPracticeLoadsTheBattingTutorial()
+        /// <summary>Match menu NET PRACTICE, up to the practice's first screen.</summary>
+        static GameInstance StartNetPractice()
         {
             GameInstance gi = Start();
             gi.RemoveAllStates();
@@ -226,6 +226,13 @@ namespace Cricket.Tests
             Click(gi, "NET PRACTICE");
             for (int i = 0; i < 5 && gi.State.Peek() is GameStateNetPractice; i++)
                 Frame(gi);
+            return gi;
+        }
+
+        [Fact]
+        public void NetPracticeLoadsTheBattingTutorial()
+        {
+            GameInstance gi = StartNetPractice();
             Assert.Equal(GameInstance.PracticeMode.Batting, gi.IsPracticing);
             Assert.True(gi.State.Peek() is GameStateChooseBowler || gi.State.Peek() is GameStateChooseDelivery);
             Assert.Equal(TeamManager.Control.HumanKeyboard, TeamManager.Instance.Controls[TeamManager.Instance.BattingTeam]);
@@ -253,13 +260,7 @@ namespace Cricket.Tests
         [Fact]
         public void QuitCancelledInNetPracticeLeavesThePracticeGoingOn()
         {
-            GameInstance gi = Start();
-            gi.RemoveAllStates();
-            gi.AddState(new GameStateMatchMenu(), true);
-            Frame(gi);
-            Click(gi, "NET PRACTICE");
-            for (int i = 0; i < 5 && gi.State.Peek() is GameStateNetPractice; i++)
-                Frame(gi);
+            GameInstance gi = StartNetPractice();
             // Escape in the nets, QUIT, then NO on the confirmation.
             gi.AddState(new GameStateInGameMenu(), false);
             Frame(gi);
