@@ -545,7 +545,7 @@ namespace Cricket.Main {
                  && GameObject.OptionsManager.Instance.SaveHighlights) {
 
                 // Any open replay suite is closed before a new one is made. The new one uses
-                // FileMode.Create, which overwrites the current innings' replay file.
+                // FileMode.Create, which reopens the current innings' replay file and appends to it.
                 if (Suite != null) {
                     Suite.Close(false);
                 }

@@ -102,9 +102,9 @@ namespace Cricket.Main
             {
                 if (OptionsManager.Instance.SaveHighlights)
                 {
-                    // Opens the live innings' replay with FileMode.Create, which discards any
-                    // existing file at that name, and records from then on only when the highlight
-                    // option is turned on. oldIdx, not the idx argument, selects the innings.
+                    // Opens the live innings' replay with FileMode.Create, which ReplaySuite reads as
+                    // reopen and append to an existing file, and records from then on only when the
+                    // highlight option is turned on. oldIdx, not the idx argument, selects the innings.
                     GameInstance.Suite = new ReplaySuite(this.parent.InningStatistics[this.oldIdx].ReplayFile, FileMode.Create);
                 }
                 
