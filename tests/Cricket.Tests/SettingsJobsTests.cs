@@ -84,6 +84,14 @@ namespace Cricket.Tests
                 Frame(gi);
                 Click(gi, null, 0); Click(gi, null, 1);
                 Assert.Equal("slips", MatchJobsTests.Field(editor, "n"));
+                // Back to the first layout, AUTO, named "slips" and SAVE: "slips" takes the field, the first keeps its own.
+                Click(gi, null, 0); Click(gi, "AUTO");
+                ClickAt(gi, OptionsManager.Instance.Width / 2, 20);
+                foreach (char c in "\b\b\b\b\b\bslips\r")
+                    Press(gi, c);
+                string[] saved = File.ReadAllLines(".\\data\\fields.bdb");
+                Click(gi, "SAVE");
+                Assert.Equal(saved.Take(11), File.ReadAllLines(".\\data\\fields.bdb").Take(11));
             });
         }
 

@@ -351,8 +351,9 @@ namespace Cricket.Main
 					break;
 				}
 				// SAVE adds a new layout only if no entry has the same name (ordinal compare,
-				// case-sensitive). Either way, the current positions are then written into the
-				// entry at the current index and the file is rewritten.
+				// case-sensitive); otherwise it selects the entry of that name, keeping the
+				// selected one if it has it. Either way, the current positions are then written
+				// into the entry at the current index and the file is rewritten.
 				case 2:
 				{
 					bool nameExists = false;
@@ -361,6 +362,10 @@ namespace Cricket.Main
 						if (FieldSettingManager.Instance.List[i].Name.CompareTo(n) == 0)
 						{
 							nameExists = true;
+							if (FieldSettingManager.Instance.List[FieldSettingManager.Instance.Index].Name.CompareTo(n) != 0)
+							{
+								FieldSettingManager.Instance.Index = i;
+							}
 							break;
 						}
 					}
