@@ -45,5 +45,23 @@ namespace Cricket.Tests
             Assert.Equal(3f, anim.Frames[0].vertexList[0, 0]);
             Assert.Equal(1f, anim.Frames[0].vertexList[1, 0]);
         }
+
+        [Fact]
+        public void ASavedModelLoadsBackWithItsAxesInPlace()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "model-" + Guid.NewGuid() + ".bin");
+            AnimatedModel saved = new AnimatedModel { textureName = "none", textureCoordinateList = new float[0, 2], triangleList = new ushort[0, 3] };
+            ModelAnimation anim = new ModelAnimation();
+            anim.Frames.Add(new ModelFrame { vertexList = new float[,] { { 1, 2, 3 } } });
+            saved.Animations.Add("base", anim);
+            try
+            {
+                saved.SaveModel(file);
+                AnimatedModel loaded = new AnimatedModel();
+                loaded.LoadModel(file, new Cricket.Utility.Maths.Vector3D(1, 1, 1));
+                Assert.Equal(new float[,] { { 1, 2, 3 } }, loaded.Animations["base"].Frames[0].vertexList);
+            }
+            finally { File.Delete(file); }
+        }
     }
 }

@@ -273,7 +273,8 @@ namespace Resources.Models
         }
 
         /// <summary>
-        /// Writes the layout LoadModel reads, using the vertices exactly as stored in memory.
+        /// Writes the layout LoadModel reads, with each vertex's second and third components
+        /// swapped as LoadModel swaps them back.
         /// CreateNew throws if the file already exists.
         /// </summary>
         public void SaveModel(string filename)
@@ -322,8 +323,8 @@ namespace Resources.Models
                     for (int i = 0; i < Animations[key].Frames[j].vertexList.Length / 3; i++)
                     {
                         write.Write(Animations[key].Frames[j].vertexList[i, 0]);
-                        write.Write(Animations[key].Frames[j].vertexList[i, 1]);
                         write.Write(Animations[key].Frames[j].vertexList[i, 2]);
+                        write.Write(Animations[key].Frames[j].vertexList[i, 1]);
                     }
                 }
             }
