@@ -532,5 +532,30 @@ namespace Cricket.Tests
                 gi.RemoveAllStates();
             }
         }
+
+        [Fact]
+        public void An8BitIndexedFileTextureLoadsAs32Bit()
+        {
+            Start();
+            string file = Path.Combine(Path.GetTempPath(), "tex-" + Guid.NewGuid() + ".bmp");
+            using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(2, 2, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+            {
+                System.Drawing.Imaging.ColorPalette p = b.Palette;
+                p.Entries[0] = System.Drawing.Color.FromArgb(200, 100, 50);
+                b.Palette = p;
+                b.Save(file, System.Drawing.Imaging.ImageFormat.Bmp);
+            }
+            try
+            {
+                global::Resources.Textures.Texture t = new global::Resources.Textures.Texture(file, true, null);
+                Gl.glBindTexture(Gl.GL_TEXTURE_2D, t.ID);
+                int width;
+                Gl.glGetTexLevelParameteriv(Gl.GL_TEXTURE_2D, 0, Gl.GL_TEXTURE_WIDTH, out width);
+                Gl.glDeleteTextures(1, t.IDPtr);
+                Assert.Equal(2, width);
+                Assert.Equal(new byte[] { 50, 100, 200, 255 }, t.Data.Take(4).ToArray());
+            }
+            finally { File.Delete(file); }
+        }
     }
 }

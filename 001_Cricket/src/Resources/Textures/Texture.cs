@@ -169,6 +169,11 @@ namespace Resources.Textures
                             }
                         }
 
+                // Indexed and 16-bit images have no upload case below, so they are copied to
+                // 32-bit ARGB first.
+                if (Image.GetPixelFormatSize(bmp.PixelFormat) < 24)
+                    bmp = new Bitmap(bmp);
+
                 // Keeps a copy for the Bitmap property; bmp itself is disposed at the end.
                 bitmap = new Bitmap(bmp);
                 System.Console.WriteLine(filename);
@@ -310,6 +315,8 @@ namespace Resources.Textures
             {
                 MemoryStream ms = new MemoryStream(data);
                 Bitmap bmp = new Bitmap(ms);
+                if (Image.GetPixelFormatSize(bmp.PixelFormat) < 24)
+                    bmp = new Bitmap(bmp);
 
                 // store the pixel data
                 BitmapData d = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
