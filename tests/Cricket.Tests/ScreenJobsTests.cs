@@ -557,5 +557,35 @@ namespace Cricket.Tests
             }
             finally { File.Delete(file); }
         }
+
+        [Fact]
+        public void CumulativeBowlingBestFiguresAreTheFewestRunsForTheTeamChosen()
+        {
+            GameInstance gi = Start();
+            string team = TeamManager.Instance.TeamList.Keys.First(), other = TeamManager.Instance.TeamList.Keys.Last();
+            string bowler = TeamManager.Instance.TeamList[team].Players[0];
+            try
+            {
+                // Three innings of three wickets: 3/10 for the other team, 3/40 and 3/20 for the team.
+                BowlingHistory(bowler, other, 1, 3);
+                foreach (int runs in new[] { 40, 20 })
+                    DatabaseManager.Instance.ExecuteCommand("main", "insert into bowling_history(player, team, mode, balls, runs, wickets) values(@p0, @p1, 1, 6, @p2, 3)", bowler, team, runs);
+                gi.RemoveAllStates();
+                GameStateCumulative cumulative = new GameStateCumulative();
+                gi.AddState(cumulative, true);
+                Frame(gi);
+                Click(gi, "BOWLING");
+                Assert.Equal(10, cumulative.bowlData[0].bRuns);
+                // The team's own best is 3/20.
+                Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_TEAM_LEFT);
+                Assert.Equal(team, Field(cumulative, "steam"));
+                Assert.Equal(20, cumulative.bowlData[0].bRuns);
+            }
+            finally
+            {
+                BowlingHistory();
+                gi.RemoveAllStates();
+            }
+        }
     }
 }

@@ -620,9 +620,9 @@ namespace Cricket.Main
                         wkt = int.Parse(result[0][3].ToString())
                     });
                     // Best figures are the innings with the most wickets. Rows are ordered by runs
-                    // descending and the first row is used.
+                    // ascending and the first row is used, so 5/20 beats 5/35.
                     result = DatabaseManager.Instance.ExecuteQuery("main",
-                        "select wickets, runs from bowling_history where player=\"" + EscapeSql(valid[i]) + "\" and mode=" + format + " and wickets=(select max(wickets) from bowling_history where player=\"" + EscapeSql(valid[i]) + "\" " + (steam != null ? " and team=\"" + EscapeSql(steam) + "\"" : "") + "and mode=" + format + GenerateIn() + ")" + GenerateIn() + " order by runs desc");
+                        "select wickets, runs from bowling_history where player=\"" + EscapeSql(valid[i]) + "\" and mode=" + format + (steam != null ? " and team=@p0" : "") + " and wickets=(select max(wickets) from bowling_history where player=\"" + EscapeSql(valid[i]) + "\" " + (steam != null ? " and team=\"" + EscapeSql(steam) + "\"" : "") + "and mode=" + format + GenerateIn() + ")" + GenerateIn() + " order by runs asc", steam);
                     bowlData[i].bWkt = int.Parse(result[0][0].ToString());
                     bowlData[i].bRuns = int.Parse(result[0][1].ToString());
 

@@ -82,7 +82,8 @@ namespace GameEngine.Database {
             }
         }
 
-        public List<List<object>> ExecuteQuery(string name, string sql) {
+        /// <summary>Runs sql and returns its rows; any values are bound in order to @p0, @p1, ...</summary>
+        public List<List<object>> ExecuteQuery(string name, string sql, params object[] values) {
             Connection c = Get(name);
             if (c == null) {
                 return null;
@@ -90,14 +91,16 @@ namespace GameEngine.Database {
 
             lock (c) {
                 List<List<object>> rows;
-                if (c.Caching && c.Cache.TryGetValue(sql, out rows)) {
+                if (c.Caching && values.Length == 0 && c.Cache.TryGetValue(sql, out rows)) {
                     return rows;
                 }
 
                 try {
                     rows = new List<List<object>>();
-                    using (SQLiteCommand command = new SQLiteCommand(sql, c.Database))
-                    using (SQLiteDataReader reader = command.ExecuteReader()) {
+                    using (SQLiteCommand command = new SQLiteCommand(sql, c.Database)) {
+                        for (int i = 0; i < values.Length; i++)
+                            command.Parameters.AddWithValue("@p" + i, values[i]);
+                        using (SQLiteDataReader reader = command.ExecuteReader())
                         while (reader.Read()) {
                             List<object> row = new List<object>(reader.FieldCount);
                             for (int i = 0; i < reader.FieldCount; i++) {
@@ -111,7 +114,7 @@ namespace GameEngine.Database {
                     return null;
                 }
 
-                if (c.Caching) {
+                if (c.Caching && values.Length == 0) {
                     c.Cache[sql] = rows;
                 }
                 return rows;
