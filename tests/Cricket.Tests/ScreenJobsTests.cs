@@ -564,6 +564,7 @@ namespace Cricket.Tests
             GameInstance gi = Start();
             string team = TeamManager.Instance.TeamList.Keys.First(), other = TeamManager.Instance.TeamList.Keys.Last();
             string bowler = TeamManager.Instance.TeamList[team].Players[0];
+            GameInstance.GameMode mode = gi.Mode;
             try
             {
                 // Three innings of three wickets: 3/10 for the other team, 3/40 and 3/20 for the team.
@@ -580,9 +581,16 @@ namespace Cricket.Tests
                 Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_TEAM_LEFT);
                 Assert.Equal(team, Field(cumulative, "steam"));
                 Assert.Equal(20, cumulative.bowlData[0].bRuns);
+                // In a Test, the 10w column counts the team's innings of ten wickets.
+                gi.Mode = GameInstance.GameMode.Test;
+                BowlingHistory(bowler, team, 3, 10);
+                Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_FORMAT_RIGHT);
+                Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_FORMAT_RIGHT);
+                Assert.Equal(1, cumulative.bowlData[0].tens);
             }
             finally
             {
+                gi.Mode = mode;
                 BowlingHistory();
                 gi.RemoveAllStates();
             }

@@ -626,13 +626,15 @@ namespace Cricket.Main
                     bowlData[i].bWkt = int.Parse(result[0][0].ToString());
                     bowlData[i].bRuns = int.Parse(result[0][1].ToString());
 
-                    // Counts innings with exactly four wickets, then innings with more than four.
+                    // Counts innings with exactly four wickets, then innings with more than four,
+                    // then innings with ten; the history holds innings, not matches.
                     result = DatabaseManager.Instance.ExecuteQuery("main",
                         "select count(*) from bowling_history where player=\"" + EscapeSql(valid[i]) + "\" and mode=" + format + (steam != null ? " and team=\"" + EscapeSql(steam) + "\"" : "") + " and wickets=4" + GenerateIn());
                     bowlData[i].fours = int.Parse(result[0][0].ToString());
                     result = DatabaseManager.Instance.ExecuteQuery("main",
-                        "select count(*) from bowling_history where player=\"" + EscapeSql(valid[i]) + "\" and mode=" + format + (steam != null ? " and team=\"" + EscapeSql(steam) + "\"" : "") + " and wickets>4" + GenerateIn());
+                        "select count(*), count(case when wickets>9 then 1 end) from bowling_history where player=\"" + EscapeSql(valid[i]) + "\" and mode=" + format + (steam != null ? " and team=\"" + EscapeSql(steam) + "\"" : "") + " and wickets>4" + GenerateIn());
                     bowlData[i].fives = int.Parse(result[0][0].ToString());
+                    bowlData[i].tens = int.Parse(result[0][1].ToString());
                 }
                 else
                 {
