@@ -587,6 +587,12 @@ namespace Cricket.Tests
                 Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_FORMAT_RIGHT);
                 Click(gi, null, (int)GameState.MenuOptionID.CUMULATIVE_FORMAT_RIGHT);
                 Assert.Equal(1, cumulative.bowlData[0].tens);
+                // FORMAT has no surname box: a click where the lists have it, then backspace, edits nothing.
+                Click(gi, "FORMAT");
+                SetInput("mouseX", 100); SetInput("mouseY", 100); SetInput("leftButton", true); SetInput("oldLeftButton", false);
+                Frame(gi);
+                SDL.SetKey(Sdl.SDLK_BACKSPACE, true);
+                Frame(gi);
             }
             finally
             {

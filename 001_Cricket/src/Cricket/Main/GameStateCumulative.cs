@@ -865,7 +865,8 @@ namespace Cricket.Main
                 }
                 return;
             }
-            if (edit)
+            // Only the list views have the surname box, and the track bar that editing resets.
+            if (edit && mode < 2)
             {
                 // Enter confirms the search only when text exists, and edit mode ends.
                 if (SDL.Key(Sdl.SDLK_RETURN) && n.Length > 0)
