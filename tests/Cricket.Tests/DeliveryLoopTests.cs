@@ -501,5 +501,28 @@ namespace Cricket.Tests
             MatchJobsTests.SetInput("mouseY", 80 + frames / 2 % 400);
             MatchJobsTests.SetInput("leftButton", s is GameStateChooseBowler && frames % 2 == 1 && (int)MatchJobsTests.Field(s, "idx") > -1 && pick((string)MatchJobsTests.Field(s, "player")));
         }
+
+        [Fact]
+        public void AFielderOnNoTeamIsDrawnInALoadedTestMatch()
+        {
+            GameInstance gi = MatchJobsTests.Start();
+            MatchJobsTests.StartMatch(gi, GameInstance.GameMode.Test);
+            Player p = gi.Fielder[0];
+            foreach (Team t in TeamManager.Instance.TeamList.Values)
+            {
+                t.Players.Remove(p.Name);
+                t.Squad?.Remove(p.Name);
+            }
+            try
+            {
+                p.Test = true; // as loading a Test match's save sets it
+                Assert.True(p.UpdateSheets());
+            }
+            finally
+            {
+                TeamManager.Instance.Load(Game.APPFOLDER + "\\data\\teams.bdb");
+                gi.RemoveAllStates();
+            }
+        }
     }
 }

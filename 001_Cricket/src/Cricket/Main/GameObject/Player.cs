@@ -561,8 +561,8 @@ namespace Cricket.Main.GameObject
         /// <summary>
         /// Picks the team sprite sheet for the current role and, when 3D is on, makes sure the
         /// team- and skin-coloured texture file exists and is loaded. Returns false when the player
-        /// cannot be drawn yet (no real name, or no team found). Every render and update stops
-        /// early on false.
+        /// cannot be drawn yet (no real name, or no team found outside Test mode). Every render and
+        /// update stops early on false.
         /// </summary>
         public bool UpdateSheets()
         {
@@ -601,7 +601,7 @@ namespace Cricket.Main.GameObject
             if (t == null && !test) 
                 return false;
             string abbr = "";
-            abbr = t.Abbrev;
+            abbr = t != null ? t.Abbrev : "";
 
             // pic is the shipped template image. picz is the generated file, whose name encodes
             // the team's flag animation and the skin value. Each distinct team and skin pair
