@@ -450,5 +450,25 @@ namespace Cricket.Tests
             Assert.NotEmpty((List<MenuList>)Field(gi.State.Peek(), "list"));
             gi.RemoveAllStates();
         }
+
+        [Fact]
+        public void ABowlersStateSentAfterHisRunUpReadsBackHisApproach()
+        {
+            GameInstance gi = Start();
+            StartMatch(gi);
+            for (int i = 0; i < 20000 && !(gi.State.Peek() is GameStateDeliver && Ball.Instance.Bounced); i++)
+            {
+                SDL.SetKey(Sdl.SDLK_SPACE, gi.State.Peek() is GameStateRunUp && i % 2 == 0);
+                Frame(gi);
+            }
+            // The side he ran in on, as the delivery screen keeps it, in the state sent to the other side.
+            gi.Bowler.LastApproach = 12.5f;
+            System.Text.StringBuilder sent = new System.Text.StringBuilder();
+            gi.Bowler.Serialize(sent);
+            gi.Bowler.LastApproach = 0;
+            gi.Bowler.Deserialize(new StringReader(sent.ToString()));
+            Assert.Equal(12.5f, gi.Bowler.LastApproach);
+            gi.RemoveAllStates();
+        }
     }
 }

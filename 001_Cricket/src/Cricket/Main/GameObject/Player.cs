@@ -301,9 +301,9 @@ namespace Cricket.Main.GameObject
             originalPos.X = float.Parse(vals[0], CultureInfo.InvariantCulture);
             originalPos.Y = float.Parse(vals[1], CultureInfo.InvariantCulture);
             originalPos.Z = float.Parse(vals[2], CultureInfo.InvariantCulture);
-            lastApproachX = int.Parse(dat.ReadLine());
+            lastApproachX = float.Parse(dat.ReadLine());
             test = dat.ReadLine().CompareTo("1") == 0;
-            score = int.Parse(dat.ReadLine());
+            score = float.Parse(dat.ReadLine());
             scoreCount = int.Parse(dat.ReadLine());
             hit = int.Parse(dat.ReadLine());
             faced = int.Parse(dat.ReadLine());
