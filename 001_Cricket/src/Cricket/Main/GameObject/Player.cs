@@ -109,7 +109,7 @@ namespace Cricket.Main.GameObject
             ar = replay[idx].Position.Copy();
             animation = replay[idx].Animation;
             frame = replay[idx].Frame;
-            diveVector = (replay[idx] as PlayerReplay).Dive.Copy();
+            diveVector = (replay[idx] as PlayerReplay).Dive != null ? (replay[idx] as PlayerReplay).Dive.Copy() : null;
 
             if (Velocity == null)
                 Velocity = new Vector3D();
