@@ -190,5 +190,31 @@ namespace Cricket.Tests
         {
             return ServerConnection.ExtractValue(message, "<data>");
         }
+
+        [Fact]
+        public void EventsClearedWhileTheReaderDispatchesLeaveTheClientReading()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new Client("ann");
+            var inChat = new ManualResetEventSlim(); var release = new ManualResetEventSlim(); var info = new ManualResetEventSlim();
+            client.RegisterEvent("<command>chat</command>", (m, c) => { inChat.Set(); release.Wait(); });
+            client.RegisterEvent("</server-message>", (m, c) => { });
+            Assert.True(client.Start(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port));
+            using (TcpClient peer = listener.AcceptTcpClient())
+            {
+                var writer = new StreamWriter(peer.GetStream()) { AutoFlush = true };
+                writer.WriteLine("<server-message><command>chat</command></server-message>");
+                Assert.True(inChat.Wait(5000));
+                // Another thread swaps the events while the reader is in the chat handler.
+                Task swap = Task.Run(() => { client.ClearEvents(); client.RegisterEvent("<command>info</command>", (m, c) => info.Set()); });
+                Thread.Sleep(500);
+                release.Set();
+                swap.Wait();
+                writer.WriteLine("<server-message><command>info</command></server-message>");
+                Assert.True(info.Wait(5000), "the client stopped reading");
+            }
+            listener.Stop();
+        }
     }
 }

@@ -41,21 +41,28 @@ namespace Cricket.Main.Server
 
         public void ClearEvents()
         {
-            events.Clear();
+            lock (events)
+                events.Clear();
         }
 
         public void RegisterEvent(string command, MessageEvent newEvent)
         {
-            if (!events.ContainsKey(command))
-                events.Add(command, newEvent);
-            else
-                events[command] = newEvent;
+            lock (events)
+            {
+                if (!events.ContainsKey(command))
+                    events.Add(command, newEvent);
+                else
+                    events[command] = newEvent;
+            }
         }
 
         public void DeregisterEvent(string command)
         {
-            if (events.ContainsKey(command))
-                events.Remove(command);
+            lock (events)
+            {
+                if (events.ContainsKey(command))
+                    events.Remove(command);
+            }
         }
 
         public bool Start(IPAddress address, int port)
