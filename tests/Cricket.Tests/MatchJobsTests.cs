@@ -470,5 +470,23 @@ namespace Cricket.Tests
             Assert.Equal(12.5f, gi.Bowler.LastApproach);
             gi.RemoveAllStates();
         }
+
+        [Fact]
+        public void CloudNoiseWithHalfTheAmplitudeIsHalfAsStrong()
+        {
+            // The clouds' noise: 7 octaves from frequency 0.015 at persistence 0.65.
+            PerlinNoise noise = new PerlinNoise(256, 256);
+            int seen = 0;
+            for (int x = 0; x < 256; x++)
+            {
+                float full = noise.PerlinNoise2D(x, x, 0.015f, 0.65f, 7, 1f);
+                if (full > 0 && full < 1)
+                {
+                    seen++;
+                    Assert.Equal(full / 2, noise.PerlinNoise2D(x, x, 0.015f, 0.65f, 7, 0.5f), 5);
+                }
+            }
+            Assert.NotEqual(0, seen);
+        }
     }
 }

@@ -139,9 +139,9 @@ namespace Cricket.Main.GameObject
 				t3 = Smooth2D(x2, y2) * x1 * y1;
 				t = t + t2 + t1 + t3;
 				t /= width * height;
-				final += t;
+				final += t * amplitude;
 				freq *= 2;
-				// Amplitude is scaled on every octave but never used in the sum.
+				// Each octave weighs persist times the one before it.
 				amplitude *= persist;
 			}
 			// The sum is clamped to 0..1 so the *255 in the callers stays within a byte.
