@@ -48,7 +48,7 @@ namespace Cricket.Tests
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Directory.CreateDirectory(Cricket.Main.Game.APPFOLDER);
             File.Delete("server.db");
-            int port = FreePort();
+            int port = ServiceHost.FreePort();
 
             var server = new Server();
             try
@@ -140,7 +140,7 @@ namespace Cricket.Tests
         {
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Directory.CreateDirectory(Cricket.Main.Game.APPFOLDER);
-            int port = FreePort();
+            int port = ServiceHost.FreePort();
 
             var server = new Server();
             try
@@ -175,15 +175,6 @@ namespace Cricket.Tests
 
             Thread reader = (Thread)typeof(Client).GetField("thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(client);
             Assert.True(reader.Join(5000), "the client still reads a closed connection");
-        }
-
-        static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         static string ServerConnectionValue(string message)

@@ -35,7 +35,7 @@ namespace Cricket.Tests
             throw new TimeoutException("the service did not answer at " + Url);
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
